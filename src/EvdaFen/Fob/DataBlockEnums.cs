@@ -1,0 +1,74 @@
+namespace EvdaFen.Fob
+{
+	/// <summary>
+	/// Block codes are ushort values; TYPE_VER, at 4096, sits well apart from the 1 to 11 range.
+	/// </summary>
+	public enum DataBlockType : ushort
+	{
+		TYPE_MESH = 1,
+		TYPE_HIERARCHY = 2,
+		TYPE_ANIMATION = 3,
+		TYPE_MATERIAL = 4,
+		TYPE_SKIN_BINDING = 5,
+		TYPE_ACTOR_SKELETON = 6,
+		TYPE_VISUAL_OBJECT = 7,
+		TYPE_TRANSFORM_OBJECT = 8,
+		TYPE_MORPH_CHANNEL = 9,
+		TYPE_REF_BIND_TRANS = 10,
+		TYPE_MORPH_CHANNEL_REFERENCE = 11,
+		TYPE_VER = 4096
+	}
+
+	public enum DataSubType : ushort
+	{
+		SUBTYPE_VERTEX_ARRAY = 1,
+		SUBTYPE_NORMAL_ARRAY = 2,
+		SUBTYPE_UV_ARRAY = 3,
+		SUBTYPE_VERTEX_WEIGHT_ARRAY = 4,
+		SUBTYPE_INFLUENCE_MAP = 5,
+		SUBTYPE_TRANSFORM_HIERARCHY = 6,
+		SUBTYPE_FACE_INDICES = 7,
+		SUBTYPE_MATERIAL = 8,
+		SUBTYPE_TEXTURE_LIST = 9,
+		SUBTYPE_TRANSFORM_NODES = 10,
+		SUBTYPE_ANIMATION_TRACK = 11,
+		SUBTYPE_TRACK_PR = 12,
+		SUBTYPE_TRACK_R = 13,
+		SUBTYPE_MORPH_TARGET = 14,
+		SUBTYPE_MATERIAL_NODE_LIST = 15,
+		SUBTYPE_MATERIAL_SHADER_LIST = 16,
+		SUBTYPE_MATERIAL_SHADER = 17,
+		SUBTYPE_MATERIAL_BLENDRECT = 18,
+		SUBTYPE_PARAMETER_BLOCK = 19,
+		SUBTYPE_TRACK_FLOAT = 20,
+		SUBTYPE_TRACK_BFLOAT_UV = 21,
+		SUBTYPE_TRACK_RXYZ = 22,
+		SUBTYPE_TRACK_PRS = 23,
+		SUBTYPE_TRACK_PC = 24,
+		SUBTYPE_TRACK_RC = 25,
+		SUBTYPE_TRACK_SC = 26,
+		SUBTYPE_BIND_REFERENCE = 27,
+		SUBTYPE_TEXTURE_PARAMS = 28,
+		/// <summary>
+		/// Code 29 is skipped; these codes are fixed numbers, so keep existing values unchanged.
+		/// </summary>
+		SUBTYPE_MORPH_TARGET_REFERENCE = 30
+	}
+
+	/// <summary>
+	/// One-byte tags that name the type of a parameter value.
+	/// </summary>
+	public enum ParamDataType : byte
+	{
+		TYPE_STRING = 1,
+		TYPE_BOOL = 2,
+		TYPE_FLOAT = 3,
+		TYPE_U8 = 4,
+		TYPE_S8 = 5,
+		TYPE_U16 = 6,
+		TYPE_S16 = 7,
+		TYPE_U32 = 8,
+		TYPE_S32 = 9,
+		TYPE_VECTOR = 10
+	}
+}

@@ -1,0 +1,92 @@
+namespace LanteFen.Models.DB
+{
+    using System;
+
+    /// <summary>
+    /// Landmark adds no columns of its own. Every setter forwards to Structure, so it loads exactly
+    /// the fields Structure handles, through Structure's own cases.
+    /// </summary>
+    public class Landmark : Structure, global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, IUpgradable
+    {
+        /// <summary>
+        /// Every override below only calls base, and it is kept so the setters stay overridable at
+        /// this level. Handling Landmark-only columns would go before or after each base call.
+        /// </summary>
+        public Landmark()
+        {
+        }
+
+        /// <summary>
+        /// The base call handles all known columns, and removing it would leave every field unset.
+        /// </summary>
+        public override void SetInt(string columnName, int value)
+        {
+            base.SetInt(columnName, value);
+        }
+
+        public override void SetFloat(string columnName, float value)
+        {
+            base.SetFloat(columnName, value);
+        }
+
+        public override void SetDouble(string columnName, double value)
+        {
+            base.SetDouble(columnName, value);
+        }
+
+        public override void SetBool(string columnName, bool value)
+        {
+            base.SetBool(columnName, value);
+        }
+
+        public override void SetString(string columnName, string value)
+        {
+            base.SetString(columnName, value);
+        }
+
+        public override void SetDateTime(string columnName, DateTime value)
+        {
+            base.SetDateTime(columnName, value);
+        }
+
+        public override void SetByte(string columnName, byte value)
+        {
+            base.SetByte(columnName, value);
+        }
+
+        public override void SetSByte(string columnName, sbyte value)
+        {
+            base.SetSByte(columnName, value);
+        }
+
+        public override void SetInt16(string columnName, short value)
+        {
+            base.SetInt16(columnName, value);
+        }
+
+        public override void SetUInt16(string columnName, ushort value)
+        {
+            base.SetUInt16(columnName, value);
+        }
+
+        public override void SetUInt32(string columnName, uint value)
+        {
+            base.SetUInt32(columnName, value);
+        }
+
+        public override void SetLong(string columnName, long value)
+        {
+            base.SetLong(columnName, value);
+        }
+
+        public override void SetDecimal(string columnName, decimal value)
+        {
+            base.SetDecimal(columnName, value);
+        }
+
+        public override void SetByteArray(string columnName, byte[] value)
+        {
+            base.SetByteArray(columnName, value);
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using SQLite;
+using System;
+using EvdaFen.Data;
+
+namespace LanteFen.Models.DB {
+	
+	/// <summary>
+	/// Carries no table mapping or fields of its own; every column comes from Character.
+	/// </summary>
+	public class Staff : Character, IDataAccessObject {
+		
+		/// <summary>
+		/// Each override only forwards to Character, so its behaviour for any column name is
+		/// exactly the base behaviour. They stay as the place to add Staff-only columns; a new
+		/// field must be handled before or after the base call.
+		/// </summary>
+		public override void SetInt(string columnName, int value) {
+			base.SetInt(columnName, value);
+		}
+		
+		public override void SetFloat(string columnName, float value) {
+			base.SetFloat(columnName, value);
+		}
+		
+		public override void SetDouble(string columnName, double value) {
+			base.SetDouble(columnName, value);
+		}
+		
+		public override void SetBool(string columnName, bool value) {
+			base.SetBool(columnName, value);
+		}
+		
+		public override void SetString(string columnName, string value) {
+			base.SetString(columnName, value);
+		}
+		
+		public override void SetDateTime(string columnName, DateTime value) {
+			base.SetDateTime(columnName, value);
+		}
+		
+		public override void SetByte(string columnName, byte value) {
+			base.SetByte(columnName, value);
+		}
+		
+		public override void SetSByte(string columnName, sbyte value) {
+			base.SetSByte(columnName, value);
+		}
+		
+		public override void SetInt16(string columnName, short value) {
+			base.SetInt16(columnName, value);
+		}
+		
+		public override void SetUInt16(string columnName, ushort value) {
+			base.SetUInt16(columnName, value);
+		}
+		
+		public override void SetUInt32(string columnName, uint value) {
+			base.SetUInt32(columnName, value);
+		}
+		
+		public override void SetLong(string columnName, long value) {
+			base.SetLong(columnName, value);
+		}
+		
+		public override void SetDecimal(string columnName, decimal value) {
+			base.SetDecimal(columnName, value);
+		}
+		
+		public override void SetByteArray(string columnName, byte[] value) {
+			base.SetByteArray(columnName, value);
+		}
+
+	}
+}

@@ -1,0 +1,6 @@
+namespace LanteFen.ViewModels
+{
+    public class BuildItemRequirementViewModel : BaseItemElementViewModel
+    {
+    }
+}
