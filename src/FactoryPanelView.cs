@@ -11,8 +11,6 @@ using Cirrious.CrossCore.WeakSubscription;
 
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
-using P31.Challenge;
-using P31RestKit;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using LanteFen.Models;

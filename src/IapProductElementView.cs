@@ -1,5 +1,4 @@
 using System;
-using Uniject;
 
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.Unity.Views;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Uniject;
 
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.Unity.Views;

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using System.ComponentModel;
-using Uniject;
 
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
@@ -10,8 +9,6 @@ using Cirrious.CrossCore.Unity;
 using LanteFen.ViewModels;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using TouchScript.Gestures;
-using TileSystem.Runtime;
 using RAIN.Core;
 using System.Windows.Interactivity;
 using Cirrious.CrossCore.WeakSubscription;

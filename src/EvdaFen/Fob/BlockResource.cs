@@ -68,6 +68,16 @@ namespace EvdaFen.Fob
 		}
 
 		/// <summary>
+		/// Reads position, rotation and scale. Version 1 files store no scale, which is then one.
+		/// </summary>
+		protected static void ReadTransform(BinaryReader reader, int version, out Vector3 pos, out Quaternion rot, out Vector3 scale)
+		{
+			pos = ReadVector3(reader);
+			rot = ReadQuaternion(reader);
+			scale = version == 1 ? Vector3.one : ReadVector3(reader);
+		}
+
+		/// <summary>
 		/// Consumes every remaining byte of the reader, so the caller must bound the reader to this
 		/// block's parameters.
 		/// </summary>

@@ -7,7 +7,7 @@ namespace EvdaFen.Fob
 
     public class TextureParameter
     {
-        public TextureSlot      texSlot   = null;
+        public TextureSlot?     texSlot   = null;
         public string           texName   = String.Empty;
         public Vector2          uvOffset  = Vector2.zero;
         public Vector2          uvScale   = Vector2.one;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Reflection;
+using EvdaFen.Data;
 using EvdaFen.Threading;
 using UnityEngine;
 using SQLite;

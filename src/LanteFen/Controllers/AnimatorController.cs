@@ -2,9 +2,6 @@ using UnityEngine;
 using Pathfinding;
 using System.Collections.Generic;
 using RAIN.Core;
-using RAIN.Animation;
-using RAIN.Navigation.Graph;
-using RAIN.Navigation.NavMesh;
 using System;
 
 namespace LanteFen.Controllers

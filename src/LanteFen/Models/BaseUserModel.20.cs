@@ -11,7 +11,6 @@ using System.Collections;
 using LanteFen.Models;
 using EvdaFen.Util;
 using EvdaFen.Quest;
-using P31;
 using EvdaFen.Exception;
 using Cirrious.MvvmCross.Plugins.Sound;
 

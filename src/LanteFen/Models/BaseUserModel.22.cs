@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using EvdaFen.Data;
 using EvdaFen.Util;
-using P31;
 using EvdaFen.Quest;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Services;

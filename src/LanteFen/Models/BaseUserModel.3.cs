@@ -91,7 +91,7 @@ namespace LanteFen.Models
                     var userCharacter = GetUserCharacterByCharacterId(staff.CharacterId);
                     if (userCharacter != null)
                     {
-                        if (userCharacter.ActionType == CharacterActionType.idle && 
+                        if (userCharacter.ActionType == CharacterAction.Idle && 
                             userCharacter.ActionUserStructureId == 0 && 
                             !userCharacter.HiddenByImo)
                         {
@@ -123,7 +123,7 @@ namespace LanteFen.Models
                     }
                     // Pending takes the staff member out of the idle pool right away, before it
                     // reaches the structure.
-                    nearestIdleStaff.ActionType = CharacterActionType.pending;
+                    nearestIdleStaff.ActionType = CharacterAction.Pending;
                     // The structure and the staff member are saved in one transaction so neither
                     // ends up assigned without the other.
                     TryRunInTransaction(() =>
@@ -280,14 +280,14 @@ namespace LanteFen.Models
                         if (userCharacter.IsUniqueGuestTrigger)
                         {
                             userCharacter.ActionUserStructureId = actionUserStructureId;
-                            userCharacter.ActionType = actionType == CharacterActionType.leaving ? CharacterActionType.idle : actionType;
+                            userCharacter.ActionType = actionType == CharacterAction.Leaving ? CharacterAction.Idle : actionType;
                         }
                         else if (userCharacter.HiddenByImo)
                         {
                             userCharacter.ActionUserStructureId = 0;
-                            userCharacter.ActionType = actionType == CharacterActionType.leaving
-                                                       ? CharacterActionType.leaving
-                                                       : CharacterActionType.idle;
+                            userCharacter.ActionType = actionType == CharacterAction.Leaving
+                                                       ? CharacterAction.Leaving
+                                                       : CharacterAction.Idle;
                         }
                         else
                         {
@@ -298,11 +298,11 @@ namespace LanteFen.Models
                         // Only these action types claim a spot on a structure. Here the structure
                         // is looked up from the id already written above, so for a hidden guest it
                         // is looked up with id zero.
-                        if (userCharacter.ActionType == CharacterActionType.serving ||
-                            userCharacter.ActionType == CharacterActionType.searching ||
-                            userCharacter.ActionType == CharacterActionType.removing ||
-                            userCharacter.ActionType == CharacterActionType.order
-                            ||userCharacter.ActionType == CharacterActionType.market)
+                        if (userCharacter.ActionType == CharacterAction.Serving ||
+                            userCharacter.ActionType == CharacterAction.Searching ||
+                            userCharacter.ActionType == CharacterAction.Removing ||
+                            userCharacter.ActionType == CharacterAction.Order
+                            ||userCharacter.ActionType == CharacterAction.Market)
                         {
                             var userStructure = GetUserStructure(userCharacter.ActionUserStructureId);
                             // A spot number of zero or below means no spot was chosen. Only a
@@ -328,7 +328,7 @@ namespace LanteFen.Models
                                                    UserStructureSpotId = userStructureSpot.UserStructureSpotId
                                                });
 
-                                    if (userCharacter.ActionType == CharacterActionType.searching)
+                                    if (userCharacter.ActionType == CharacterAction.Searching)
                                     {
                                         // When the structure can no longer be searched the
                                         // character is released from it with no remaining time, so
@@ -337,7 +337,7 @@ namespace LanteFen.Models
                                         {
                                             SearchUserStructure(userCharacter.ActionUserStructureId);
                                             var structure = GetStructure(userStructure.StructureId);
-                                            if (structure.StructureType == StructureCategoryType.resource)
+                                            if (structure.StructureType == Structure.Resource)
                                             {
                                                 // Resources carry their own search period; other
                                                 // searchable structures share the default period
@@ -355,7 +355,7 @@ namespace LanteFen.Models
                                             userCharacter.ActionUserStructureId = 0;
                                         }
                                     }
-                                    else if (userCharacter.ActionType == CharacterActionType.removing)
+                                    else if (userCharacter.ActionType == CharacterAction.Removing)
                                     {
 
                                         // The structure is removed as soon as the work starts; the
@@ -373,7 +373,7 @@ namespace LanteFen.Models
                                             userCharacter.ActionUserStructureId = 0;
                                         }
                                     }
-                                    else if (userCharacter.ActionType == CharacterActionType.serving)
+                                    else if (userCharacter.ActionType == CharacterAction.Serving)
                                     {
                                         // While the guest house wish tutorial is running, serving
                                         // takes a fixed 5 instead of the rating's serve period,
@@ -394,15 +394,15 @@ namespace LanteFen.Models
                                         }
                                     }
                                 }
-                            }else if(userCharacter.ActionType == CharacterActionType.market){
+                            }else if(userCharacter.ActionType == CharacterAction.Market){
                                 userCharacter.ActionUserStructureId = 0;
-                                userCharacter.ActionType = CharacterActionType.idle;
+                                userCharacter.ActionType = CharacterAction.Idle;
                                 userCharacter.MarketVisited = true;
                                 BuyItemFromUserMarketSlot();
                             }
                         }
-                        else if (userCharacter.ActionType == CharacterActionType.idle
-                                 || userCharacter.ActionType == CharacterActionType.leaving)
+                        else if (userCharacter.ActionType == CharacterAction.Idle
+                                 || userCharacter.ActionType == CharacterAction.Leaving)
                         {
                             var userStructureSpot = GetUserStructureSpotByUserCharacterId(userCharacter.UserCharacterId);
                             if (userStructureSpot != null)
@@ -416,7 +416,7 @@ namespace LanteFen.Models
                                     // Only factories get a cooldown when a character leaves the
                                     // spot: the serve time is stamped and the spot cannot serve
                                     // until it is reset elsewhere.
-                                    if(structure.StructureType == StructureCategoryType.factory){
+                                    if(structure.StructureType == Structure.Factory){
                                         userStructureSpot.LastServeGameTime = CurrentGameTime;
                                         userStructureSpot.CanServe = false;
                                     }
@@ -431,7 +431,7 @@ namespace LanteFen.Models
                                             });
                             }
                         }
-                        else if (userCharacter.ActionType == CharacterActionType.request_interact)
+                        else if (userCharacter.ActionType == CharacterAction.RequestInteract)
                         {
                             // A guest asking to interact waits from now until now plus the
                             // interaction's wait period. For example, at game time 100 with a wait
@@ -479,7 +479,7 @@ namespace LanteFen.Models
                 // GuestShouldLeave treats as settled.
                 if (userCharacter.DesireFactoryRemainAttempt == 0)
                 {
-                    userCharacter.DesireItemOrderState = CharacterDesireState.rejected;
+                    userCharacter.DesireItemOrderState = GuestDesireState.Rejected;
                     if (GuestShouldLeave(userCharacter.UserCharacterId))
                     {
                         // Setting the staying time to 1 rather than 0 leaves the guest one more
@@ -537,7 +537,7 @@ namespace LanteFen.Models
                 var userCharacter = GetUserCharacterByCharacterId(staff.CharacterId);
                 if (userCharacter != null)
                 {
-                    if (userCharacter.ActionType == CharacterActionType.idle &&
+                    if (userCharacter.ActionType == CharacterAction.Idle &&
                         userCharacter.ActionUserStructureId == 0 && !userCharacter.HiddenByImo)
                     {
                         var userCharPos = new Vector3(userCharacter.PositionX, 0, userCharacter.PositionZ);
@@ -558,10 +558,10 @@ namespace LanteFen.Models
                 {
                     // The guest's action is checked again under its lock, since it may have
                     // changed while the staff were being searched.
-                    if (guest.ActionType == CharacterActionType.request_interact)
+                    if (guest.ActionType == CharacterAction.RequestInteract)
                     {
                         guest.StaffUserCharacterId = nearestIdleStaff.UserCharacterId;
-                        nearestIdleStaff.ActionType = CharacterActionType.pending;
+                        nearestIdleStaff.ActionType = CharacterAction.Pending;
                         TryRunInTransaction(() =>
                         {
                             guest.Save();
@@ -589,13 +589,13 @@ namespace LanteFen.Models
 
                 if (staff != null && guest != null)
                 {
-                    if (guest.ActionType == CharacterActionType.request_interact)
+                    if (guest.ActionType == CharacterAction.RequestInteract)
                     {
                         lock (guest.UpdateLock)
                         {
                             guest.InteractStartGameTime = CurrentGameTime;
                             guest.InteractEndGameTime = CurrentGameTime + GetGuestInteraction(guest.GuestInteractionId).InteractPeriod;
-                            guest.ActionType = CharacterActionType.interact;
+                            guest.ActionType = CharacterAction.Interact;
                             guest.Save();
                         }
 
@@ -603,7 +603,7 @@ namespace LanteFen.Models
                         {
                             staff.InteractStartGameTime = CurrentGameTime;
                             staff.InteractEndGameTime = CurrentGameTime + GetGuestInteraction(guest.GuestInteractionId).InteractPeriod;
-                            staff.ActionType = CharacterActionType.interact;
+                            staff.ActionType = CharacterAction.Interact;
                             // The staff member takes the guest's interaction id, so the staff side
                             // holds the same interaction as the guest.
                             staff.GuestInteractionId = guest.GuestInteractionId;
@@ -633,24 +633,24 @@ namespace LanteFen.Models
 
             // Only an interaction still in progress can be rushed; a finished one is left as it
             // is.
-            if (guest.ActionType == CharacterActionType.interact && guest.ProcessProgress < 1)
+            if (guest.ActionType == CharacterAction.Interact && guest.ProcessProgress < 1)
             {
                 lock (guest.UpdateLock)
                 {
                     guest.InteractEndGameTime = CurrentGameTime;
-                    guest.ActionType = CharacterActionType.pending_collect;
+                    guest.ActionType = CharacterAction.PendingCollect;
                     guest.Save();
                 }
 
                 if (guest.StaffUserCharacterId > 0)
                 {
                     var staff = GetUserCharacter(guest.StaffUserCharacterId);
-                    if (staff.ActionType == CharacterActionType.interact && staff.ProcessProgress < 1)
+                    if (staff.ActionType == CharacterAction.Interact && staff.ProcessProgress < 1)
                     {
                         lock (staff.UpdateLock)
                         {
                             staff.InteractEndGameTime = CurrentGameTime;
-                            staff.ActionType = CharacterActionType.idle;
+                            staff.ActionType = CharacterAction.Idle;
                             staff.Save();
                         }
                     }
@@ -675,7 +675,7 @@ namespace LanteFen.Models
             lock (guest.UpdateLock)
             {
                 guest.StaffUserCharacterId = 0;
-                guest.ActionType = CharacterActionType.idle;
+                guest.ActionType = CharacterAction.Idle;
                 guest.GuestInteractionId = 0;
 
                 if (GuestShouldLeave(guest.UserCharacterId))
@@ -701,7 +701,7 @@ namespace LanteFen.Models
         public void StaffRemovedObstacle(int userCharacterId)
         {
             var userCharacter = GetUserCharacter(userCharacterId);
-            if (userCharacter.ActionType == CharacterActionType.removing &&
+            if (userCharacter.ActionType == CharacterAction.Removing &&
                 userCharacter.ActionUserStructureId > 0)
             {
                 userCharacter.RemainServingTime = 0;
@@ -718,7 +718,7 @@ namespace LanteFen.Models
         public void CollectStructurePayGuestBudget(int userCharacterId)
         {
             var userCharacter = GetUserCharacter(userCharacterId);
-            if (userCharacter.ActionType == CharacterActionType.serving &&
+            if (userCharacter.ActionType == CharacterAction.Serving &&
                 userCharacter.ActionUserStructureId > 0)
             {
                 var userStructure = GetUserStructure(userCharacter.ActionUserStructureId);
@@ -736,16 +736,16 @@ namespace LanteFen.Models
                     {
                         switch (structure.StructureType)
                         {
-                            case StructureCategoryType.house:
-                                userCharacter.DesireHouseState = CharacterDesireState.served;
+                            case Structure.House:
+                                userCharacter.DesireHouseState = GuestDesireState.Served;
                                 if (userUnlockUniqueRecord != null)
                                 {
                                     userUnlockUniqueRecord.DesireHouseServed = true;
                                     userUnlockUniqueRecord.Save();
                                 }
                                 break;
-                            case StructureCategoryType.facility:
-                                userCharacter.DesireFacilityState = CharacterDesireState.served;
+                            case Structure.Facility:
+                                userCharacter.DesireFacilityState = GuestDesireState.Served;
                                 if (userUnlockUniqueRecord != null)
                                 {
                                     userUnlockUniqueRecord.DesireFacilityServed = true;
@@ -781,11 +781,11 @@ namespace LanteFen.Models
             {
                 if (GetStructure(structureId) is House)
                 {
-                    userCharacter.DesireHouseState = CharacterDesireState.served;
+                    userCharacter.DesireHouseState = GuestDesireState.Served;
                 }
                 else if (GetStructure(structureId) is Facility)
                 {
-                    userCharacter.DesireFacilityState = CharacterDesireState.served;
+                    userCharacter.DesireFacilityState = GuestDesireState.Served;
                 }
 
                 if (GuestShouldLeave(userCharacter.UserCharacterId))
@@ -806,19 +806,19 @@ namespace LanteFen.Models
         private bool GuestShouldLeave(int userCharacterId)
         {
             var userCharacter = GetUserCharacter(userCharacterId);
-            if (userCharacter.DesireHouseStructureId > 0 && userCharacter.DesireHouseState != CharacterDesireState.served)
+            if (userCharacter.DesireHouseStructureId > 0 && userCharacter.DesireHouseState != GuestDesireState.Served)
             {
                 return (false);
             }
 
-            if (userCharacter.DesireFacilityStructureId > 0 && userCharacter.DesireFacilityState != CharacterDesireState.served)
+            if (userCharacter.DesireFacilityStructureId > 0 && userCharacter.DesireFacilityState != GuestDesireState.Served)
             {
                 return (false);
             }
 
             // Unlike the house and facility checks, this tests for "present" rather than for
             // "served", so a rejected order also lets the guest go.
-            if (userCharacter.DesireItemOrderId > 0 && userCharacter.DesireItemOrderState == CharacterDesireState.present)
+            if (userCharacter.DesireItemOrderId > 0 && userCharacter.DesireItemOrderState == GuestDesireState.Present)
             {
                 return (false);
             }

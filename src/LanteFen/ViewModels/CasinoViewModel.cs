@@ -3,7 +3,6 @@ using LanteFen.Models.DB;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.CrossCore;
 using LanteFen.Services;
-using P31RestKit.Assets.Scripts.Models.UI;
 using LanteFen.Messages;
 using LanteFen.Models;
 

@@ -12,7 +12,6 @@ using LanteFen.Models.Local;
 using LanteFen.Notice;
 using Pathfinding;
 using UnityEngine;
-using Xsolla;
 
 namespace LanteFen.ViewModels
 {

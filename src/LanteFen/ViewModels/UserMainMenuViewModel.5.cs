@@ -20,7 +20,6 @@ using LanteFen.Services;
 using LanteFen.Interactivity;
 using EvdaFen3D;
 
-using GoogleAnalytics;
 
 namespace LanteFen.ViewModels
 {

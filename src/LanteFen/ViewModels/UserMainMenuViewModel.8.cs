@@ -29,7 +29,6 @@ using LanteFen.Models.DB;
 using LanteFen.Services;
 using LanteFen.SupportedObjects;
 using RAIN.Action;
-using RAIN.Navigation.NavMesh;
 using RAIN.Serialization;
 using UnityEngine;
 using Vectrosity;

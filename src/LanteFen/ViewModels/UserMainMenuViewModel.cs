@@ -34,8 +34,6 @@ namespace LanteFen.ViewModels
     using LanteFen.Rules;
     using LanteFen.UI.UX;
     using LanteFen.Utilities;
-    using P31RestKit;
-    using P31RestKit.DataAccess;
     using Services.Platform;
     using Services.User.Exceptions;
     using SimpleIoc;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RAIN.Animation;
 using RAIN.Core;
 using RAIN.Serialization;
 

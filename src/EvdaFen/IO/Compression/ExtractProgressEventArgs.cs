@@ -1,4 +1,5 @@
 using System;
+using Ionic.Zip;
 
 namespace EvdaFen.IO.Compression
 {

@@ -8,7 +8,6 @@ using Cirrious.MvvmCross.Commands;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
 using LanteFen.Models;
-using RAIN.Perception.Sensors;
 using RAIN.Serialization;
 using RAIN.Minds;
 using LanteFen.Controllers;

@@ -1,6 +1,5 @@
 using System;
 using EvdaFen.Data;
-using P31RestKit;
 using SQLite;
 
 namespace LanteFen.Models.DB

@@ -1,7 +1,6 @@
 using System;
 using EvdaFen.Data;
 using LanteFen.Models;
-using P31RestKit;
 using SQLite;
 
 namespace LanteFen.Models.DB

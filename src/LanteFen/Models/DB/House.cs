@@ -1,7 +1,6 @@
 using System;
 
 using EvdaFen.Data;
-using LanteFen.Interfaces;
 
 using SQLite;
 #if UNITY_IPHONE || UNITY_ANDROID || UNITY_WP8

@@ -1,7 +1,6 @@
 using System;
 using SQLite;
 using EvdaFen.Data;
-using CommonUtils;
 
 namespace LanteFen.Models.DB
 {

@@ -1,4 +1,3 @@
-using Constant;
 using EvdaFen.Data;
 using SQLite;
 

@@ -1,7 +1,5 @@
-using Constant;
 using SQLite;
 using EvdaFen.Data;
-using EvdaFen.Audio;
 
 namespace LanteFen.Models.DB
 {

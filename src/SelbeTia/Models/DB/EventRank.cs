@@ -1,3 +1,4 @@
+using EvdaFen.Data;
 using SQLite;
 
 namespace SelbeTia.Models.DB

@@ -1,3 +1,4 @@
+using EvdaFen.Data;
 using System;
 using SQLite;
 

@@ -1,3 +1,4 @@
+using EvdaFen.Data;
 using UnityEngine;
 
 namespace SelbeTia.Models.DB{

@@ -1,3 +1,4 @@
+using EvdaFen.Data;
 using System.Collections;
 using System.Collections.Generic;
 using EvdaFen.SelbeTia;

@@ -1,0 +1,9 @@
+namespace LanteFen.Models.DB
+{
+	/// <summary>
+	/// Marks a structure type that builds up coins and XP for the player to collect.
+	/// </summary>
+	public interface ICollectable
+	{
+	}
+}

@@ -1,0 +1,82 @@
+namespace LanteFen.Models.DB
+{
+    using System;
+
+    /// <summary>
+    /// The guest drop chance zone table, created with the other user tables.
+    /// </summary>
+    [global::SQLite.Table("user_guest_drop_chance_zone")]
+    public class UserGuestDropChanceZone : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    {
+        public UserGuestDropChanceZone()
+        {
+        }
+
+        public virtual void SetInt(string columnName, int value)
+        {
+            switch (columnName)
+            {
+                case "UserGuestDropChanceZoneId":
+                    UserGuestDropChanceZoneId = value;
+                    break;
+            }
+        }
+
+        public virtual void SetFloat(string columnName, float value)
+        {
+        }
+
+        public virtual void SetDouble(string columnName, double value)
+        {
+        }
+
+        public virtual void SetBool(string columnName, bool value)
+        {
+        }
+
+        public virtual void SetString(string columnName, string value)
+        {
+        }
+
+        public virtual void SetDateTime(string columnName, DateTime value)
+        {
+        }
+
+        public virtual void SetByte(string columnName, byte value)
+        {
+        }
+
+        public virtual void SetSByte(string columnName, sbyte value)
+        {
+        }
+
+        public virtual void SetInt16(string columnName, short value)
+        {
+        }
+
+        public virtual void SetUInt16(string columnName, ushort value)
+        {
+        }
+
+        public virtual void SetUInt32(string columnName, uint value)
+        {
+        }
+
+        public virtual void SetLong(string columnName, long value)
+        {
+        }
+
+        public virtual void SetDecimal(string columnName, decimal value)
+        {
+        }
+
+        public virtual void SetByteArray(string columnName, byte[] value)
+        {
+        }
+
+        [global::SQLite.PrimaryKey]
+        [global::SQLite.AutoIncrement]
+        [global::SQLite.Column("user_guest_drop_chance_zone_id")]
+        public int UserGuestDropChanceZoneId { get; set; }
+    }
+}

@@ -1,0 +1,331 @@
+// Stand-in for the Unity engine: scene objects.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+
+    public sealed partial class GameObject : Object
+    {
+        // The components in the order they were added; the Transform is always first.
+        internal readonly List<Component> components = new List<Component>();
+
+        // A prefab or bundle asset: not in the scene, its behaviours get no messages.
+        internal readonly bool isAsset;
+
+        internal bool activeSelfValue = true;
+        internal bool dontDestroyOnLoad;
+
+        string tagValue = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, false)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, false)
+        {
+            foreach (Type type in components)
+                AddComponent(type);
+        }
+
+        internal GameObject(string name, bool asset)
+        {
+            this.name = name;
+            isAsset = asset;
+            transform = new Transform();
+            transform.gameObject = this;
+            components.Add(transform);
+            if (!asset)
+                Engine.World.Register(this);
+        }
+
+        public Transform transform { get; private set; }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public string tag
+        {
+            get { return tagValue; }
+            set { tagValue = value; }
+        }
+
+        public int layer { get; set; }
+
+        public bool activeSelf
+        {
+            get { return activeSelfValue; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || !activeSelfValue)
+                    return false;
+                Transform parent = transform.parent;
+                return parent == null || parent.gameObject.activeInHierarchy;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfValue == value)
+                return;
+            Engine.World.ChangeHierarchy(this, () => activeSelfValue = value);
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return tagValue == tag;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform))
+                throw new ArgumentException("A GameObject already has a Transform.");
+            Component component = Engine.CreateComponent(componentType);
+            component.gameObject = this;
+            components.Add(component);
+            Engine.World.ComponentAdded(component);
+            return component;
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (type.IsInstanceOfType(c))
+                    return c;
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in components)
+            {
+                if (c.GetType().Name == type)
+                    return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return Cast<T>(Collect(typeof(T), false, true, false));
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return Collect(type, false, true, false).ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return (T)(object)GetComponentInChildren(typeof(T));
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            List<Component> found = Collect(type, true, false, true);
+            return found.Count > 0 ? found[0] : null;
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return Cast<T>(Collect(typeof(T), true, includeInactive, false));
+        }
+
+        public Component[] GetComponentsInChildren(Type type)
+        {
+            return GetComponentsInChildren(type, false);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            return Collect(type, true, includeInactive, false).ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return (T)(object)GetComponentInParent(typeof(T));
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!t.gameObject.activeInHierarchy)
+                    continue;
+                Component c = t.gameObject.GetComponent(type);
+                if (c != null)
+                    return c;
+            }
+            return null;
+        }
+
+        // Depth-first over this object and (if recursive) its children; inactive objects are
+        // skipped unless includeInactive.
+        internal List<Component> Collect(Type type, bool recursive, bool includeInactive, bool firstOnly)
+        {
+            List<Component> found = new List<Component>();
+            Collect(this, type, recursive, includeInactive, firstOnly, found);
+            return found;
+        }
+
+        static void Collect(GameObject go, Type type, bool recursive, bool includeInactive, bool firstOnly, List<Component> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy)
+                return;
+            foreach (Component c in go.components)
+            {
+                if (type.IsInstanceOfType(c))
+                {
+                    found.Add(c);
+                    if (firstOnly)
+                        return;
+                }
+            }
+            if (!recursive)
+                return;
+            foreach (Transform child in go.transform.children.ToArray())
+            {
+                Collect(child.gameObject, type, true, includeInactive, firstOnly, found);
+                if (firstOnly && found.Count > 0)
+                    return;
+            }
+        }
+
+        static T[] Cast<T>(List<Component> found)
+        {
+            T[] result = new T[found.Count];
+            for (int i = 0; i < result.Length; i++)
+                result[i] = (T)(object)found[i];
+            return result;
+        }
+
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        // Calls the method on every MonoBehaviour of this object, enabled or not.
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = activeInHierarchy && Engine.World.SendMessage(this, methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName)
+        {
+            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, object value)
+        {
+            BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            BroadcastMessage(methodName, null, options);
+        }
+
+        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (Transform t in transform.Descendants(true))
+            {
+                if (t.gameObject.activeInHierarchy && Engine.World.SendMessage(t.gameObject, methodName, value))
+                    received = true;
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        // Finds an active object by name, or by a path of names ("Root/Child") from a root object.
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string path = name.TrimStart('/');
+                int slash = path.IndexOf('/');
+                string rootName = slash < 0 ? path : path.Substring(0, slash);
+                foreach (GameObject go in Engine.World.SceneObjects())
+                {
+                    if (go.transform.parent != null || go.name != rootName)
+                        continue;
+                    Transform found = slash < 0 ? go.transform : go.transform.Find(path.Substring(slash + 1));
+                    if (found != null && found.gameObject.activeInHierarchy)
+                        return found.gameObject;
+                }
+                return null;
+            }
+            foreach (GameObject go in Engine.World.SceneObjects())
+            {
+                if (go.name == name && go.activeInHierarchy)
+                    return go;
+            }
+            return null;
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in Engine.World.SceneObjects())
+            {
+                if (go.tagValue == tag && go.activeInHierarchy)
+                    return go;
+            }
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> found = new List<GameObject>();
+            foreach (GameObject go in Engine.World.SceneObjects())
+            {
+                if (go.tagValue == tag && go.activeInHierarchy)
+                    found.Add(go);
+            }
+            return found.ToArray();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the Unity engine: data objects not attached to a GameObject.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = "";
+            Send(instance, "Awake");
+            Send(instance, "OnEnable");
+            return instance;
+        }
+
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        static void Send(ScriptableObject target, string message)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
+            {
+                System.Reflection.MethodInfo m = t.GetMethod(message, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (m != null)
+                {
+                    m.Invoke(target, null);
+                    return;
+                }
+            }
+        }
+    }
+}

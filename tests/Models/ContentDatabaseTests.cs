@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using LanteFen.Models.DB;
+using Microsoft.Data.Sqlite;
+using SQLite;
+using Xunit;
+
+namespace Tests.Models
+{
+    public class ContentDatabaseTests
+    {
+        static string ContentPath(string name, [CallerFilePath] string testFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", name);
+        }
+
+        static void Load(string dbPath, string sqlName)
+        {
+            using (var c = new SqliteConnection("Data Source=" + dbPath))
+            {
+                c.Open();
+                var cmd = c.CreateCommand();
+                cmd.CommandText = File.ReadAllText(ContentPath(sqlName));
+                cmd.ExecuteNonQuery();
+            }
+            SqliteConnection.ClearAllPools();
+        }
+
+        [Fact]
+        public void StartingSaveReadsLevelOneStructuresAndItemsFromTheContent()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Load(Path.Combine(dir, "app.db"), "app.sql");
+            Load(Path.Combine(dir, "user.db"), "user.sql");
+
+            using (var db = new SQLiteConnection(Path.Combine(dir, "user.db"), SQLiteOpenFlags.ReadWrite))
+            {
+                db.Execute("ATTACH DATABASE ? AS \"app\"", Path.Combine(dir, "app.db"));
+
+                object[] userData = db.Query("SELECT \"inited\", \"user_level\", \"launch_version\" FROM \"user_data\"").Single();
+                Assert.Equal(0, (int)userData[0]);
+                Assert.Equal(1, (int)userData[1]);
+                Assert.Equal(string.Empty, userData[2]);
+
+                LevelConfig level1 = db.Table<LevelConfig>().Where(x => x.UserLevel == 1).First();
+                Assert.True(level1.RewardCoin > 0 && level1.RewardGem > 0);
+
+                var ratings = db.Table<StructureRating>().ToList();
+                var startingStructures = db.Query("SELECT \"structure_id\", \"rating\" FROM \"user_structure\"");
+                Assert.NotEmpty(startingStructures);
+                foreach (object[] userStructure in startingStructures)
+                {
+                    StructureRating rating = ratings.Single(x => x.StructureId == (int)userStructure[0] && x.Rating == (int)userStructure[1]);
+                    Assert.False(string.IsNullOrEmpty(rating.ResourcePath));
+                }
+
+                Item juice = db.Table<Item>().Where(x => x.ItemId == 201).First();
+                Assert.Equal("crafted", juice.ItemType);
+                Assert.True(juice.ItemOrderCoin > 0);
+            }
+            SqliteConnection.ClearAllPools();
+            Directory.Delete(dir, true);
+        }
+    }
+}
