@@ -47,7 +47,7 @@ public class LanteFenAppDelegate : ApplicationDelegate
     {
         base.Awake();
 
-        LanteFen.JitFix.Execute();
+        EvdaFen.Net.JitFix.Execute();
 
         Application.targetFrameRate = 30;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;

@@ -40,11 +40,12 @@ namespace UnityEngine
     {
         static readonly uint[] s_Crc = BuildCrcTable();
 
-        readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
-        readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-        readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
-        readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
+        // Runtime state: a copy made by Instantiate starts with its own.
+        [NonSerialized] readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+        [NonSerialized] readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
+        [NonSerialized] readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+        [NonSerialized] readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
+        [NonSerialized] readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
@@ -189,7 +190,24 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> m_States = new List<AnimationState>();
+        // The clips and their names are what a copy keeps; the play states are runtime and rebuilt for it.
+        readonly List<AnimationClip> m_Clips = new List<AnimationClip>();
+        readonly List<string> m_Names = new List<string>();
+        [NonSerialized] List<AnimationState> m_StateList;
+
+        List<AnimationState> m_States
+        {
+            get
+            {
+                if (m_StateList == null || m_StateList.Count != m_Clips.Count)
+                {
+                    m_StateList = new List<AnimationState>();
+                    for (int i = 0; i < m_Clips.Count; i++)
+                        m_StateList.Add(new AnimationState(m_Clips[i], m_Names[i]) { wrapMode = m_Clips[i].wrapMode != WrapMode.Default ? m_Clips[i].wrapMode : wrapMode });
+                }
+                return m_StateList;
+            }
+        }
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
@@ -214,11 +232,26 @@ namespace UnityEngine
         public void AddClip(AnimationClip clip, string newName)
         {
             RemoveClip(newName);
-            m_States.Add(new AnimationState(clip, newName) { wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
+            List<AnimationState> states = m_States;
+            m_Clips.Add(clip);
+            m_Names.Add(newName);
+            states.Add(new AnimationState(clip, newName) { wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
 
-        public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
-        public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
+        public void RemoveClip(string clipName) { RemoveWhere(i => m_Names[i] == clipName); }
+        public void RemoveClip(AnimationClip clip) { RemoveWhere(i => m_Clips[i] == clip); }
+
+        void RemoveWhere(Predicate<int> match)
+        {
+            List<AnimationState> states = m_States;
+            for (int i = m_Clips.Count - 1; i >= 0; i--)
+            {
+                if (!match(i)) continue;
+                m_Clips.RemoveAt(i);
+                m_Names.RemoveAt(i);
+                states.RemoveAt(i);
+            }
+        }
 
         public bool Play() { return Play(PlayMode.StopSameLayer); }
         public bool Play(PlayMode mode)

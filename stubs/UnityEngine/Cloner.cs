@@ -69,7 +69,7 @@ namespace UnityEngine
             {
                 if (c is Transform)
                     continue;
-                Component copy = clone.AddComponent(c.GetType());
+                Component copy = clone.Attach(c.GetType());
                 Behaviour behaviour = c as Behaviour;
                 if (behaviour != null)
                     ((Behaviour)copy).SetEnabledSilently(behaviour.enabled);

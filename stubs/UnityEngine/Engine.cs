@@ -32,6 +32,14 @@ namespace UnityEngine
         // Registers the scene builder and loads level 0: every object that is not kept with
         // DontDestroyOnLoad is destroyed, the builder runs, then the new objects are awoken
         // (fields set by the builder are in place before Awake, as for a scene Unity loads).
+        // When true, each frame waits until the wall clock has caught up with the engine's clock,
+        // so frames take real time as on a device (background downloads keep pace with timeouts).
+        public static bool Paced
+        {
+            get { return World.paced; }
+            set { World.paced = value; }
+        }
+
         public static void LoadScene(Action builder)
         {
             World.sceneBuilder = builder;
@@ -182,6 +190,9 @@ namespace UnityEngine
         internal float timeScale = 1f;
         internal float fixedDeltaTime = 0.02f;
         internal float frameStep;
+        internal bool paced;
+        readonly System.Diagnostics.Stopwatch wallClock = new System.Diagnostics.Stopwatch();
+        double wallClockOffset;
         internal bool inFixedUpdate;
         int fixedStep;
 
@@ -429,6 +440,20 @@ namespace UnityEngine
             }
         }
 
+        // Sleeps until the wall clock (counted from the first paced frame) reaches the engine's
+        // unscaled time.
+        void Pace()
+        {
+            if (!wallClock.IsRunning)
+            {
+                wallClockOffset = unscaledTime;
+                wallClock.Start();
+            }
+            double ahead = unscaledTime - wallClockOffset - wallClock.Elapsed.TotalSeconds;
+            if (ahead > 0)
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
+
         internal void Frame()
         {
             if (quit)
@@ -439,6 +464,8 @@ namespace UnityEngine
             unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
+            if (paced)
+                Pace();
 
             while (timeScale > 0f && fixedTime + fixedDeltaTime <= time + 1e-6)
             {

@@ -100,6 +100,21 @@ namespace UnityEngine
         {
             if (componentType == typeof(Transform))
                 throw new ArgumentException("A GameObject already has a Transform.");
+            // Components named by [RequireComponent] are added first when missing.
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                {
+                    if (required != null && GetComponent(required) == null)
+                        AddComponent(required);
+                }
+            }
+            return Attach(componentType);
+        }
+
+        // Adds the component without its required ones (used when copying a whole object).
+        internal Component Attach(Type componentType)
+        {
             Component component = Engine.CreateComponent(componentType);
             component.gameObject = this;
             components.Add(component);

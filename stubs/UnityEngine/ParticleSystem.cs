@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: ParticleSystem, AudioSource, AudioListener and Light (settings and play state held; nothing is simulated, heard or lit).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,9 +8,9 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        bool m_Playing;
-        bool m_Paused;
-        float m_StartTime;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] bool m_Paused;
+        [NonSerialized] float m_StartTime;
 
         public bool loop { get; set; } = true;
         public float duration { get; set; } = 5f;
@@ -78,8 +79,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        bool m_Playing;
-        float m_StartTime;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] float m_StartTime;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;

@@ -26,6 +26,7 @@ namespace UnityEngine
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
         public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+        public float SqrMagnitude() { return x * x + y * y; }
 
         public void Set(float newX, float newY) { x = newX; y = newY; }
         public void Normalize()

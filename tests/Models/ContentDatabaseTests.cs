@@ -40,20 +40,20 @@ namespace Tests.Models
             {
                 db.Execute("ATTACH DATABASE ? AS \"app\"", Path.Combine(dir, "app.db"));
 
-                object[] userData = db.Query("SELECT \"inited\", \"user_level\", \"launch_version\" FROM \"user_data\"").Single();
-                Assert.Equal(0, (int)userData[0]);
-                Assert.Equal(1, (int)userData[1]);
-                Assert.Equal(string.Empty, userData[2]);
+                UserData userData = db.Table<UserData>().First();
+                Assert.False(userData.Inited);
+                Assert.Equal(1, userData.UserLevel);
+                Assert.Equal(string.Empty, userData.LaunchVersion);
 
                 LevelConfig level1 = db.Table<LevelConfig>().Where(x => x.UserLevel == 1).First();
                 Assert.True(level1.RewardCoin > 0 && level1.RewardGem > 0);
 
                 var ratings = db.Table<StructureRating>().ToList();
-                var startingStructures = db.Query("SELECT \"structure_id\", \"rating\" FROM \"user_structure\"");
+                var startingStructures = db.Table<UserStructure>().ToList();
                 Assert.NotEmpty(startingStructures);
-                foreach (object[] userStructure in startingStructures)
+                foreach (var userStructure in startingStructures)
                 {
-                    StructureRating rating = ratings.Single(x => x.StructureId == (int)userStructure[0] && x.Rating == (int)userStructure[1]);
+                    StructureRating rating = ratings.Single(x => x.StructureId == userStructure.StructureId && x.Rating == userStructure.Rating);
                     Assert.False(string.IsNullOrEmpty(rating.ResourcePath));
                 }
 

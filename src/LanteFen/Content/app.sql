@@ -216,7 +216,7 @@ INSERT INTO "fetcher_reward_chance" ("structure_id","total_cart","cart","item_id
 INSERT INTO "time_limit_orders_noun" ("npc","level_show_from","adjective_1","adjective_2","adjective_3","adjective_4") VALUES ('Tom',1,'Quick','Tasty','Fresh','Big'),('Ann',2,'Sweet','Cold','Fine','Grand');
 INSERT INTO "dynamic_quest_template" ("quest_type","quest_character_id","quest_title") VALUES ('give',101,'A Gift for Tom'),('serve',102,'Serve Ann'),('satisfy',103,'Make Leo Happy');
 INSERT INTO "dynamic_quest" ("quest_type","user_level","quantity","time_limited_chance","quest_period","give_quest_reward_coin_multiplier","reward_coin","reward_gem","reward_xp") VALUES
-('give',1,2,0.0,600,1.5,50,0,10),('give',2,3,0.2,900,1.5,80,0,15),('serve',2,3,0.2,900,1.0,60,0,12),('satisfy',3,2,0.2,900,1.0,90,1,20);
+('give',1,2,0.0,600,1.5,50,0,10),('give',2,3,0.2,900,1.5,80,0,15),('serve',1,2,0.0,600,1.0,40,0,8),('serve',2,3,0.2,900,1.0,60,0,12),('satisfy',1,1,0.0,600,1.0,60,0,10),('satisfy',3,2,0.2,900,1.0,90,1,20);
 INSERT INTO "facility_event" ("structure_id","event_name","icon_path","unlock_level","period","rush_gem","earn_coin","earn_xp") VALUES (5,'Bubble Party','Icon/BubbleParty',1,60,1,40,8),(6,'Water Show','Icon/WaterShow',1,90,2,60,12);
 INSERT INTO "quest" ("quest_id","quest_title","quest_order","quest_description","quest_finish_description","auto_start","is_visible","quest_character_id","unlock_level","time_limited","quest_period","reward_coin","reward_gem","reward_xp","start_dialog_group_id","finish_dialog_group_id") VALUES
 (1,'Welcome',1,'Hear the traveller out.','Welcome to the island!',1,1,301,1,0,0,50,0,10,1,0),

@@ -219,7 +219,7 @@ namespace LanteFen.Models {
                 PositionZ = positionZ,
                 Rotation = rotation,
                 ProcessProgress = 0,
-                ProcessType = KUserStructureProcessTypeEnum.none.ToString(),
+                ProcessType = StructureProcess.None.ToString(),
                 IsInvisible = isInvisible,
             };
 
@@ -331,7 +331,7 @@ namespace LanteFen.Models {
             // The timer runs on game time. For example, a start at 1000 with RequirePeriod 300
             // ends at 1300, and progress runs from 0 to 1 over that span.
             userStructure.ProcessEndGameTime = CurrentGameTime + sr.RequirePeriod;
-            userStructure.ProcessType = KUserStructureProcessTypeEnum.build.ToString();
+            userStructure.ProcessType = StructureProcess.Build.ToString();
             userStructure.Save();
             IMvxSound.Play("Construction");
         }
@@ -347,13 +347,13 @@ namespace LanteFen.Models {
             // A rush needs an active build that is not yet complete (progress < 1) and enough gems
             // for the caller's quoted price. The price comes from the caller and is not computed
             // here.
-            return CanSpendGem(currentRushGem) && us.ProcessType == KUserStructureProcessTypeEnum.build.ToString() && us.ProcessProgress < 1;
+            return CanSpendGem(currentRushGem) && us.ProcessType == StructureProcess.Build.ToString() && us.ProcessProgress < 1;
         }
 
         public void RushBuildUserStructure(int userStructureId, int currentRushGem) {
             TryRunInTransaction(() => {
                 var us = GetUserStructure(userStructureId);
-                if (us.ProcessType == KUserStructureProcessTypeEnum.build.ToString() && us.ProcessProgress < 1) {
+                if (us.ProcessType == StructureProcess.Build.ToString() && us.ProcessProgress < 1) {
                     var sr = GetStructureRating(us.StructureId, 1);
                     var s = GetStructure(us.StructureId);
                     InvokeOnMainThread (() => {
@@ -391,7 +391,7 @@ namespace LanteFen.Models {
                 if (s is ICollectable)
                     userStructure.LastUpdateCollectGameTime = CurrentGameTime;
 
-                userStructure.ProcessType = KUserStructureProcessTypeEnum.none.ToString();
+                userStructure.ProcessType = StructureProcess.None.ToString();
 
                 userStructure.Save();
 
@@ -540,7 +540,7 @@ namespace LanteFen.Models {
             userStructure.ProcessProgress = 0;
             userStructure.ProcessStartGameTime = CurrentGameTime;
             userStructure.ProcessEndGameTime = CurrentGameTime + sr.RequirePeriod;
-            userStructure.ProcessType = KUserStructureProcessTypeEnum.upgrade.ToString();
+            userStructure.ProcessType = StructureProcess.Upgrade.ToString();
             userStructure.Save();
             IMvxSound.Play("Construction");
         }
@@ -559,7 +559,7 @@ namespace LanteFen.Models {
         public void RushUpgradeUserStructure(int userStructureId, int currentRushGem) {
             TryRunInTransaction(() => {
                 var us = GetUserStructure(userStructureId);
-                if (us.ProcessType == KUserStructureProcessTypeEnum.upgrade.ToString() && us.ProcessProgress < 1) {
+                if (us.ProcessType == StructureProcess.Upgrade.ToString() && us.ProcessProgress < 1) {
                     var usr = GetStructureRating(us.StructureId, us.Rating + 1);
                     var s = GetStructure(us.StructureId);
                     InvokeOnMainThread (() => {
@@ -589,7 +589,7 @@ namespace LanteFen.Models {
                 var s = GetStructure(userStructure.StructureId);
                 if (s is ICollectable)
                     userStructure.LastUpdateCollectGameTime = CurrentGameTime;
-                userStructure.ProcessType = KUserStructureProcessTypeEnum.none.ToString();
+                userStructure.ProcessType = StructureProcess.None.ToString();
                 // Rating goes up only when the upgrade finishes. During the timer, Rating + 1
                 // stays the target that costs and rush logs refer to.
                 userStructure.Rating++;

@@ -169,7 +169,7 @@ namespace LanteFen.ViewModels
 
     public void DoHelp()
     {
-      if(ApplicationDetails.CurrentSkin == eSkinTypes.MGR)
+      if(ApplicationDetails.CurrentSkin == ApplicationSkin.MGR)
         CustomerService.Instance.ShowHelpWebPage ("mgr", "faq");
       else    // MGLi
         CustomerService.Instance.ShowHelpWebPage ("loveisland", "faq");
@@ -298,7 +298,7 @@ namespace LanteFen.ViewModels
     public void DoForumButton()
     {
       // Every skin other than MGR falls into the else branch and gets the "loveisland" page.
-      if(ApplicationDetails.CurrentSkin == eSkinTypes.MGR)
+      if(ApplicationDetails.CurrentSkin == ApplicationSkin.MGR)
         CustomerService.Instance.ShowHelpWebPage ("mgr", string.Empty);
       else      // MGLi
         CustomerService.Instance.ShowHelpWebPage ("loveisland", string.Empty);

@@ -360,8 +360,8 @@ namespace LanteFen.ViewModels
             _previousMinorVersion = _previousVersion[1];
             _previousContentVersion = _previousVersion[2];
 
-            if (ApplicationDetails.CurrentSkin == Skin.evdafen ||
-                ApplicationDetails.CurrentSkin == Skin.amazon)
+            if (ApplicationDetails.CurrentSkin == ApplicationSkin.evdafen ||
+                ApplicationDetails.CurrentSkin == ApplicationSkin.amazon)
             {
                 bool needConfirmStartFresh = false;
 
@@ -1079,8 +1079,8 @@ namespace LanteFen.ViewModels
                 }
             }
 
-            if (ApplicationDetails.CurrentSkin == Skin.evdafen ||
-                ApplicationDetails.CurrentSkin == Skin.amazon)
+            if (ApplicationDetails.CurrentSkin == ApplicationSkin.evdafen ||
+                ApplicationDetails.CurrentSkin == ApplicationSkin.amazon)
             {
                 // Redemption values come from preferences written during the upgrade flow. Zero or
                 // missing keys grant nothing.

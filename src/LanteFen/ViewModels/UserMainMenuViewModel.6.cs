@@ -447,7 +447,7 @@ namespace LanteFen.ViewModels
                     {
                         UserModel.FinishUserTutorial(TutorialId.GuestItemOrderDesire);
                         InvokeOnMainThread(() => IStatisticsService.LogFinishTutorial());
-                        if (EvdaFen.ApplicationDetails.CurrentSkin == SkinType.GunSword)
+                        if (EvdaFen.ApplicationDetails.CurrentSkin == ApplicationSkin.GunSword)
                         {
                             ITapjoyService tapjoyService = Cirrious.CrossCore.Mvx.Resolve<ITapjoyService>();
                             if (tapjoyService != null)

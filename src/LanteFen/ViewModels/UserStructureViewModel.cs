@@ -836,20 +836,20 @@ namespace LanteFen.ViewModels
 			ProcessType = IUserStructure.ProcessType;
 			ProgressHalfPassed = false;
 			
-			if (ProcessType == UserStructureProcessType.Build)
+			if (ProcessType == StructureProcess.Build)
 			{
 				RemainTime = StructureRating.RequirePeriod;
 				RushGem = StructureRating.RushGem;
 				ProcessFinished = false;
 			}
-			else if (ProcessType == UserStructureProcessType.Upgrade && !MaxRating)
+			else if (ProcessType == StructureProcess.Upgrade && !MaxRating)
 			{
 				RemainTime = NextStructureRating.RequirePeriod;
 				RushGem = NextStructureRating.RushGem;
 				ProcessFinished = false;
 
 			} 
-			else if (ProcessType == UserStructureProcessType.Event)
+			else if (ProcessType == StructureProcess.Event)
 			{
 				// The event period and rush price come from the facility event this structure is
 				// running. This path needs an unlocked structure.
@@ -879,7 +879,7 @@ namespace LanteFen.ViewModels
 			WorkingText = Structure.WorkingText;
 			
 
-			if (ProcessType == UserStructureProcessType.Build)
+			if (ProcessType == StructureProcess.Build)
 			{
 				RemainTime = (int)((1f - UserStructure.ProcessProgress) * StructureRating.RequirePeriod);
 				RushGem = (int)Math.Ceiling(StructureRating.RushGem * (1f - ProcessProgress));
@@ -891,7 +891,7 @@ namespace LanteFen.ViewModels
 					RaiseRequest(CloseInfoViewRequest);
 				}
 			}
-			else if (ProcessType == UserStructureProcessType.Upgrade && !MaxRating)
+			else if (ProcessType == StructureProcess.Upgrade && !MaxRating)
 			{
 				RemainTime = (int)((1f - UserStructure.ProcessProgress) * NextStructureRating.RequirePeriod);
 				RushGem = (int)Math.Ceiling(NextStructureRating.RushGem * (1f - ProcessProgress));
@@ -901,7 +901,7 @@ namespace LanteFen.ViewModels
 					RaiseRequest(CloseInfoViewRequest);
 				}
 			}
-			else if (ProcessType == UserStructureProcessType.Event)
+			else if (ProcessType == StructureProcess.Event)
 			{
 				UserFacilityEvent session = UserModel.GetUserFacilityEvent(UserStructure.UserStructureId);
 				FacilityEvent data = UserModel.GetFacilityEvent(session.FacilityEventId);
@@ -1488,7 +1488,7 @@ namespace LanteFen.ViewModels
 
 			switch (ProcessType)
 			{
-				case UserStructureProcessType.None:
+				case StructureProcess.None:
 
 				// Obstacles and resources need a free staff member. With none free but some staff
 				// busy, the panel offers to rush the interaction that will finish soonest.
@@ -1552,17 +1552,17 @@ namespace LanteFen.ViewModels
 
 				break;
 
-				case UserStructureProcessType.Build:
+				case StructureProcess.Build:
 					Mvx.TaggedTrace("UserStructureViewModel", "{0} DoStructureClickWhenBuild", GetType().Name);
 					DoStructureClickWhenBuild();
 					break;
 
-				case UserStructureProcessType.Upgrade:
+				case StructureProcess.Upgrade:
 					Mvx.TaggedTrace("UserStructureViewModel", "{0} DoStructureClickWhenUpgrade", GetType().Name);
 					DoStructureClickWhenUpgrade();
 					break;
 
-				case UserStructureProcessType.Search:
+				case StructureProcess.Search:
 				Mvx.TaggedTrace("UserStructureViewModel", "{0} DoStructureClickWhenSearch", GetType().Name);
 				if(UserModel.HaveIdleStaff())
 				{
@@ -1609,12 +1609,12 @@ namespace LanteFen.ViewModels
 
 					break;
 
-				case UserStructureProcessType.Locked:
+				case StructureProcess.Locked:
 					Mvx.TaggedTrace("UserStructureViewModel", "{0} DoStructureClickWhenLocked", GetType().Name);
 					DoStructureClickWhenLocked();
 					break;
 
-				case UserStructureProcessType.Event:
+				case StructureProcess.Event:
 					Mvx.TaggedTrace("UserStructureViewModel", "{0} DoStructureClickWhenEvent", GetType().Name);
 					DoStructureClickWhenEvent();
 					break;
@@ -1724,21 +1724,21 @@ namespace LanteFen.ViewModels
 				}
 				if (UserModel.CanSpendGem(RushGem))
 				{
-					if (ProcessType == UserStructureProcessType.Build)
+					if (ProcessType == StructureProcess.Build)
 					{
 						if (UserModel.CanRushBuildUserStructure(UserStructure.UserStructureId, RushGem))
 						{
 							UserModel.RushBuildUserStructure(UserStructure.UserStructureId, RushGem);
 						}
 					}
-					else if (ProcessType == UserStructureProcessType.Upgrade)
+					else if (ProcessType == StructureProcess.Upgrade)
 					{
 						if (UserModel.CanRushUpgradeUserStructure(UserStructure.UserStructureId, RushGem))
 						{
 							UserModel.RushUpgradeUserStructure(UserStructure.UserStructureId, RushGem);
 						}
 					} 
-					else if (ProcessType == UserStructureProcessType.Event)
+					else if (ProcessType == StructureProcess.Event)
 					{
 						if (UserModel.IsUserTutorialStarted(TutorialId.StartEventTutorial))
 						{
@@ -1755,13 +1755,13 @@ namespace LanteFen.ViewModels
 
 					switch (ProcessType)
 					{
-					case UserStructureProcessType.Build:
+					case StructureProcess.Build:
 						actionType = "rush_build";
 						break;
-					case UserStructureProcessType.Upgrade:
+					case StructureProcess.Upgrade:
 						actionType = "rush_upgrade";
 						break;
-					case UserStructureProcessType.Event:
+					case StructureProcess.Event:
 						actionType = "rush_event";
 						break;
 					}
@@ -1770,7 +1770,7 @@ namespace LanteFen.ViewModels
 						{ 
 							GemAmount = RushGem - UserModel.UserData.UserGem,
 							StructureId = Structure.StructureId,
-							Rating = ProcessType == UserStructureProcessType.Build ? UserStructure.Rating : NextStructureRating.Rating,
+							Rating = ProcessType == StructureProcess.Build ? UserStructure.Rating : NextStructureRating.Rating,
 							ActionType = actionType,
 							SelectedProductType = "gem",
 							UpdateUIProcess = false

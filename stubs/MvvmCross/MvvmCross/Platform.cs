@@ -5,7 +5,9 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore.Exceptions;
+using Cirrious.MvvmCross.ViewModels;
 
 namespace Cirrious.MvvmCross.Platform
 {
@@ -148,6 +150,59 @@ namespace Cirrious.MvvmCross.Platform
         }
 
         public MvxLifetimeEvent LifetimeEvent { get; private set; }
+    }
+
+    public interface IMvxSingletonCache
+    {
+        IMvxSettings Settings { get; }
+        IMvxInpcInterceptor InpcInterceptor { get; }
+    }
+
+    /// <summary>
+    /// Holds the settings and the property-changed interceptor once resolved, so every model object
+    /// reads them without going through the container.
+    /// </summary>
+    public class MvxSingletonCache : MvxSingleton<IMvxSingletonCache>, IMvxSingletonCache
+    {
+        private bool _settingsResolved;
+        private IMvxSettings _settings;
+        private bool _interceptorResolved;
+        private IMvxInpcInterceptor _interceptor;
+
+        public static IMvxSingletonCache Initialize()
+        {
+            return Instance ?? new MvxSingletonCache();
+        }
+
+        private MvxSingletonCache()
+        {
+        }
+
+        public IMvxSettings Settings
+        {
+            get
+            {
+                if (!_settingsResolved)
+                {
+                    Mvx.TryResolve(out _settings);
+                    _settingsResolved = _settings != null;
+                }
+                return _settings;
+            }
+        }
+
+        public IMvxInpcInterceptor InpcInterceptor
+        {
+            get
+            {
+                if (!_interceptorResolved)
+                {
+                    Mvx.TryResolve(out _interceptor);
+                    _interceptorResolved = true;
+                }
+                return _interceptor;
+            }
+        }
     }
 
     public class MvxSettings : IMvxSettings

@@ -269,9 +269,9 @@ namespace Cirrious.MvvmCross.ViewModels
 
         protected MvxNotifyPropertyChanged()
         {
-            IMvxSettings settings;
-            var alwaysOnUIThread = !Mvx.TryResolve(out settings) || settings.AlwaysRaiseInpcOnUserInterfaceThread;
-            ShouldAlwaysRaiseInpcOnUserInterfaceThread(alwaysOnUIThread);
+            var cache = MvxSingleton<IMvxSingletonCache>.Instance;
+            var settings = cache == null ? null : cache.Settings;
+            ShouldAlwaysRaiseInpcOnUserInterfaceThread(settings == null || settings.AlwaysRaiseInpcOnUserInterfaceThread);
         }
 
         public void RaisePropertyChanged<T>(Expression<Func<T>> property)
@@ -312,8 +312,9 @@ namespace Cirrious.MvvmCross.ViewModels
 
         protected virtual MvxInpcInterceptionResult InterceptRaisePropertyChanged(PropertyChangedEventArgs changedArgs)
         {
-            IMvxInpcInterceptor interceptor;
-            if (Mvx.TryResolve(out interceptor))
+            var cache = MvxSingleton<IMvxSingletonCache>.Instance;
+            var interceptor = cache == null ? null : cache.InpcInterceptor;
+            if (interceptor != null)
                 return interceptor.Intercept(this, changedArgs);
             return MvxInpcInterceptionResult.NotIntercepted;
         }

@@ -66,6 +66,7 @@ namespace Cirrious.MvvmCross.Platform
             MvxTrace.Trace("Setup: Primary start");
             InitializePlatformServices();
             InitializeSettings();
+            InitializeSingletonCache();
             State = MvxSetupState.InitializedPrimary;
         }
 
@@ -124,6 +125,11 @@ namespace Cirrious.MvvmCross.Platform
         protected virtual void InitializeSettings()
         {
             Mvx.RegisterSingleton<IMvxSettings>(CreateMvxSettings());
+        }
+
+        protected virtual void InitializeSingletonCache()
+        {
+            MvxSingletonCache.Initialize();
         }
 
         protected virtual void InitializeStringToTypeParser()

@@ -238,7 +238,7 @@ namespace Cirrious.MvvmCross.Unity.Views
     {
     }
 
-    public interface IMvxModalUnityView : IMvxUnityView
+    public interface IMvxModalUnityView
     {
     }
 

@@ -9,7 +9,7 @@ namespace LanteFen.Models.DB
     /// recharge and time limit countdowns.
     /// </summary>
     [global::SQLite.Table("user_board_order")]
-    public class UserBoardOrder : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserBoardOrder : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -9,7 +9,7 @@ namespace LanteFen.Models.DB
     /// desires. Changes are reported through PropertyChanged.
     /// </summary>
     [global::SQLite.Table("user_character")]
-    public class UserCharacter : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserCharacter : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -9,7 +9,7 @@ namespace LanteFen.Models.DB
     /// between sessions. Changes are reported through PropertyChanged.
     /// </summary>
     [global::SQLite.Table("user_data")]
-    public class UserData : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserData : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -8,7 +8,7 @@ namespace LanteFen.Models.DB
     /// One production slot of a factory the player owns and the item crafting in it.
     /// </summary>
     [global::SQLite.Table("user_factory_slot")]
-    public class UserFactorySlot : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserFactorySlot : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -9,7 +9,7 @@ namespace LanteFen.Models.DB
     /// reported through PropertyChanged.
     /// </summary>
     [global::SQLite.Table("user_fetcher")]
-    public class UserFetcher : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserFetcher : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -8,7 +8,7 @@ namespace LanteFen.Models.DB
     /// The quantity of one item in the player's storage.
     /// </summary>
     [global::SQLite.Table("user_item")]
-    public class UserItem : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserItem : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -8,7 +8,7 @@ namespace LanteFen.Models.DB
     /// One slot of the player's market and the item on sale in it.
     /// </summary>
     [global::SQLite.Table("user_market_slot")]
-    public class UserMarketSlot : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter
+    public class UserMarketSlot : global::EvdaFen.Data.IDataAccessObject, global::SQLite.IDataSetter, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -16,6 +16,9 @@ namespace LanteFen.Models.DB
         {
             switch (columnName)
             {
+                case "UserNewStructureRecordId":
+                    UserNewStructureRecordId = value;
+                    break;
                 case "StructureId":
                     StructureId = value;
                     break;
@@ -75,7 +78,12 @@ namespace LanteFen.Models.DB
         }
 
         [global::SQLite.PrimaryKey]
+        [global::SQLite.AutoIncrement]
+        [global::SQLite.Column("user_new_structure_record_id")]
+        public int UserNewStructureRecordId { get; set; }
+
         [global::SQLite.Column("structure_id")]
+        [global::SQLite.Indexed]
         public int StructureId { get; set; }
     }
 }

@@ -5,7 +5,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.ViewModels;
-using LanteFen.EventDelegate;
 using LanteFen.ViewModels;
 using LanteFen.Views.TableViewCell;
 using LanteFen.Views.UserInterfaces.TableViewCell;

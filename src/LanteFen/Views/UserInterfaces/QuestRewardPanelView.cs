@@ -5,10 +5,8 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.ViewModels;
-using LanteFen.EventDelegate;
 using LanteFen.ViewModels;
 using UnityEngine;
-using TileSystem;
 
 namespace LanteFen.Views.UserInterfaces
 {

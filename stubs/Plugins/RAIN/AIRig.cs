@@ -1,0 +1,40 @@
+// Stand-in for RAIN's AIRig (RAIN.Core): the component that holds an AI and runs it each frame (think, then act).
+using UnityEngine;
+
+namespace RAIN.Core
+{
+	public class AIRig : MonoBehaviour
+	{
+		private AI _ai;
+
+		// While false the rig leaves its AI alone; whoever turned it off drives it.
+		public bool UseUnityMessages = true;
+
+		public AI AI
+		{
+			get { return _ai ?? (_ai = new AI()); }
+		}
+
+		public void Awake()
+		{
+			if (AI.Body == null)
+				AI.Body = transform.parent != null ? transform.parent.gameObject : gameObject;
+			AI.AIInit();
+		}
+
+		public void Start()
+		{
+			if (UseUnityMessages)
+				AI.BodyInit();
+		}
+
+		public void Update()
+		{
+			if (!UseUnityMessages)
+				return;
+			AI.UpdateTime(Time.deltaTime);
+			AI.Think();
+			AI.Act();
+		}
+	}
+}

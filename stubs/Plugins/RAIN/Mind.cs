@@ -1,0 +1,64 @@
+// Stand-in for RAIN's minds (RAIN.Minds): BasicMind runs its behaviour, a sequence of actions, each through Start, Execute and Stop.
+using System.Collections.Generic;
+using RAIN.Action;
+
+namespace RAIN.Minds
+{
+	public abstract class RAINMind
+	{
+		public RAIN.Core.AI AI { get; private set; }
+
+		public virtual void AIInit(RAIN.Core.AI ai)
+		{
+			AI = ai;
+		}
+
+		public abstract void Think();
+
+		public virtual void ResetBehavior()
+		{
+		}
+	}
+
+	// The behaviour is a repeating sequence: an action that is RUNNING is executed again on the next
+	// Think; one that succeeds hands over to the next; a failure or the end starts again from the top.
+	public class BasicMind : RAINMind
+	{
+		private readonly List<RAINAction> _behavior = new List<RAINAction>();
+		private int _current;
+		private bool _started;
+
+		public void SetBehavior(params RAINAction[] actions)
+		{
+			ResetBehavior();
+			_behavior.Clear();
+			_behavior.AddRange(actions);
+		}
+
+		public override void Think()
+		{
+			if (_behavior.Count == 0)
+				return;
+			RAINAction action = _behavior[_current];
+			if (!_started)
+			{
+				action.Start(AI);
+				_started = true;
+			}
+			ActionResult result = action.Execute(AI);
+			if (result == ActionResult.RUNNING)
+				return;
+			action.Stop(AI);
+			_started = false;
+			_current = result == ActionResult.SUCCESS ? (_current + 1) % _behavior.Count : 0;
+		}
+
+		public override void ResetBehavior()
+		{
+			if (_started && _current < _behavior.Count)
+				_behavior[_current].Stop(AI);
+			_started = false;
+			_current = 0;
+		}
+	}
+}

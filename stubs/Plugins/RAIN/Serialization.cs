@@ -1,0 +1,10 @@
+// Stand-in for RAIN's serialization markers (RAIN.Serialization).
+using System;
+
+namespace RAIN.Serialization
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public class RAINSerializableClassAttribute : Attribute
+	{
+	}
+}

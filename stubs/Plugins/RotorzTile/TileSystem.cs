@@ -1,0 +1,128 @@
+// Stand-in for Rotorz Tile System (Rotorz.Tile): a grid of tile data painted with brushes; no tile art is made.
+using UnityEngine;
+
+namespace Rotorz.Tile
+{
+	public struct TileIndex
+	{
+		public int row;
+		public int column;
+
+		public TileIndex(int row, int column)
+		{
+			this.row = row;
+			this.column = column;
+		}
+	}
+
+	public class TileData
+	{
+		public Brush brush;
+		public int tilesetIndex = -1;
+		public int variationIndex;
+		public GameObject gameObject;
+
+		public bool Empty { get; set; }
+	}
+
+	public class Brush : ScriptableObject
+	{
+		public TileData Paint(TileSystem system, int row, int column)
+		{
+			return Paint(system, new TileIndex(row, column), 0);
+		}
+
+		public TileData Paint(TileSystem system, TileIndex index, int variation)
+		{
+			if (!system.InBounds(index))
+				return null;
+			var tile = new TileData { brush = this, variationIndex = variation };
+			system.SetTile(index.row, index.column, tile);
+			return tile;
+		}
+	}
+
+	// Row-major grid laid out from the system's position, one CellSize per tile.
+	public class TileSystem : MonoBehaviour
+	{
+		[SerializeField] int rows;
+		[SerializeField] int columns;
+		[SerializeField] Vector3 cellSize = Vector3.one;
+
+		TileData[,] mTiles;
+
+		public int RowCount { get { return rows; } }
+		public int ColumnCount { get { return columns; } }
+		public Vector3 CellSize { get { return cellSize; } }
+		public bool BulkEditMode { get; private set; }
+
+		TileData[,] Tiles
+		{
+			get
+			{
+				if (mTiles == null || mTiles.GetLength(0) != rows || mTiles.GetLength(1) != columns)
+					mTiles = new TileData[rows, columns];
+				return mTiles;
+			}
+		}
+
+		internal bool InBounds(TileIndex index)
+		{
+			return index.row >= 0 && index.row < rows && index.column >= 0 && index.column < columns;
+		}
+
+		public void BeginBulkEdit()
+		{
+			BulkEditMode = true;
+		}
+
+		public void EndBulkEdit()
+		{
+			BulkEditMode = false;
+		}
+
+		public TileData GetTile(int row, int column)
+		{
+			return GetTile(new TileIndex(row, column));
+		}
+
+		public TileData GetTile(TileIndex index)
+		{
+			return InBounds(index) ? Tiles[index.row, index.column] : null;
+		}
+
+		public void SetTile(int row, int column, TileData tile)
+		{
+			if (InBounds(new TileIndex(row, column)))
+				Tiles[row, column] = tile;
+		}
+
+		public void EraseTile(int row, int column)
+		{
+			SetTile(row, column, null);
+		}
+
+		public void EraseTile(TileIndex index)
+		{
+			SetTile(index.row, index.column, null);
+		}
+
+		public void RefreshSurroundingTiles(int row, int column)
+		{
+		}
+
+		public Vector3 WorldPositionFromTileIndex(int row, int column, bool world)
+		{
+			Vector3 local = new Vector3((column + 0.5f) * cellSize.x, 0f, -(row + 0.5f) * cellSize.z);
+			return world ? transform.position + local : local;
+		}
+
+		public TileIndex ClosestTileIndexFromWorld(Vector3 worldPoint)
+		{
+			Vector3 local = worldPoint - transform.position;
+			int row = Mathf.Clamp(Mathf.FloorToInt(-local.z / cellSize.z), 0, Mathf.Max(rows - 1, 0));
+			int column = Mathf.Clamp(Mathf.FloorToInt(local.x / cellSize.x), 0, Mathf.Max(columns - 1, 0));
+			return new TileIndex(row, column);
+		}
+	}
+}
