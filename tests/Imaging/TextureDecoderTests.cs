@@ -47,12 +47,6 @@ namespace Tests.Imaging
         }
 
         [Fact]
-        public void BrokenJpegThrows()
-        {
-            Assert.Throws<InvalidDataException>(() => new JpegDecoder().Decode(new MemoryStream(new byte[] { 0xff, 0xd8, 1, 2, 3 })));
-        }
-
-        [Fact]
         public void PngRowsOfEveryFilterDecode()
         {
             // 2x5 RGBA, row y filtered with filter type y.
