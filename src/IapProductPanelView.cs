@@ -16,10 +16,8 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Unity.Droid.Views;
 using Cirrious.MvvmCross.Unity;
 using Cirrious.MvvmCross.Unity.Views.Presenters.Attributes;
-using UnityStandardAssets.ImageEffects;
 
 using UnityEngine;
-using ProtoBuf;
 using EvdaFen.Models;
 using EvdaFen.ViewModels;
 using LanteFen.Models;

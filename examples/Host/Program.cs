@@ -68,7 +68,9 @@ public static class Program
     }
 
     /// <summary>
-    /// The delegate indexes its details by skin, so every skin has an entry, in skin order.
+    /// The delegate indexes its details by skin, so every skin has an entry, in skin order. The
+    /// ad and poll services get keys so that they are registered; their SDKs report themselves
+    /// not available.
     /// </summary>
     static EvdaFenApplicationDetails[] DetailsForEverySkin()
     {
@@ -82,7 +84,11 @@ public static class Program
                 ApplicationVersion = "1.36.0",
                 BuildVersion = "1",
                 ServerUrl = serverUrl,
-                EmailInfo = new EmailInfo()
+                EmailInfo = new EmailInfo(),
+                ChartboostInfo = new ChartboostInfo { AppId = "host", AppSignature = "host" },
+                TapjoyInfo = new TapjoyInfo { AppId = "host" },
+                AdColonyInfo = new AdColonyInfo { AppId = "host", ZoneIds = new[] { "host" } },
+                PolljoyInfo = new PolljoyInfo { AppId = "host" }
             };
         }
         return details;

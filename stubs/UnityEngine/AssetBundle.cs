@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: asset bundles. No art ships, so what a bundle gives by name is
-// the blank placeholder Resources would give.
+// Stand-in for the Unity engine: asset bundles (no art ships: an asset by name is a blank placeholder).
 using System;
 using System.Collections.Generic;
 
@@ -30,12 +29,7 @@ namespace UnityEngine
             return bundle;
         }
 
-        public Object Load(string name)
-        {
-            return Load(name, typeof(Object));
-        }
-
-        public Object Load(string name, Type type)
+        Object Load(string name, Type type)
         {
             string key = type.FullName + "|" + name;
             Object asset;

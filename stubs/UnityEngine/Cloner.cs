@@ -156,7 +156,7 @@ namespace UnityEngine
                     copy.Add(Remap(item, map));
                 return copy;
             }
-            return value;
+            return CopyCollection(value);
         }
 
         static bool IsList(Type type)

@@ -33,12 +33,6 @@ namespace UnityEngine
         public string tag
         {
             get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return gameObject.CompareTag(tag);
         }
 
         public T GetComponent<T>()
@@ -46,34 +40,9 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return gameObject.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return gameObject.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObject.GetComponentInChildren<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return gameObject.GetComponentInChildren(type);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -91,31 +60,6 @@ namespace UnityEngine
             return gameObject.GetComponentsInChildren(type);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return gameObject.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return gameObject.GetComponentInParent(type);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObject.SendMessage(methodName, value);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             gameObject.SendMessage(methodName, options);
@@ -126,25 +70,6 @@ namespace UnityEngine
             gameObject.SendMessage(methodName, value, options);
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            gameObject.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            gameObject.BroadcastMessage(methodName, value);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            gameObject.BroadcastMessage(methodName, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObject.BroadcastMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -164,11 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && gameObject != null && gameObject.activeInHierarchy; }
-        }
-
         // Sets the flag without messages (used while copying an object tree).
         internal void SetEnabledSilently(bool value)
         {
@@ -180,11 +100,6 @@ namespace UnityEngine
     {
         public bool useGUILayout { get; set; } = true;
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         // Runs the routine up to its first yield now; the frame loop resumes it.
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -193,12 +108,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = Engine.InvokeByName(this, methodName, value) as IEnumerator;
+            IEnumerator routine = Engine.InvokeByName(this, methodName, null) as IEnumerator;
             if (routine == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -233,29 +143,5 @@ namespace UnityEngine
             Engine.World.AddInvoke(this, methodName, time, -1f);
         }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.World.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.World.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.World.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.World.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.World.IsInvoking(this, methodName);
-        }
     }
 }

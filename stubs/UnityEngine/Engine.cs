@@ -10,15 +10,25 @@ namespace UnityEngine
 {
     // The host's entry: Engine.LoadScene(builder) builds the start scene (and builds it again on
     // Application.LoadLevel), then Engine.Frame()/RunFrames(n)/RunUntil(done, max) run frames.
-    // The scene belongs to the thread that builds it, as Unity's objects belong to its main thread.
+    // The scene belongs to the flow of execution that builds it (the host's main thread, or one
+    // test) and to the threads and tasks started from it, so tests running side by side each have
+    // their own.
     public static class Engine
     {
-        [ThreadStatic]
-        static World world;
+        static readonly System.Threading.AsyncLocal<World> world = new System.Threading.AsyncLocal<World>();
 
         internal static World World
         {
-            get { return world ?? (world = new World()); }
+            get
+            {
+                World current = world.Value;
+                if (current == null)
+                {
+                    current = new World();
+                    world.Value = current;
+                }
+                return current;
+            }
         }
 
         // Seconds of unscaled time one frame advances; 0 takes 1/Application.targetFrameRate,
@@ -29,9 +39,6 @@ namespace UnityEngine
             set { World.frameStep = value; }
         }
 
-        // Registers the scene builder and loads level 0: every object that is not kept with
-        // DontDestroyOnLoad is destroyed, the builder runs, then the new objects are awoken
-        // (fields set by the builder are in place before Awake, as for a scene Unity loads).
         // When true, each frame waits until the wall clock has caught up with the engine's clock,
         // so frames take real time as on a device (background downloads keep pace with timeouts).
         public static bool Paced
@@ -40,6 +47,9 @@ namespace UnityEngine
             set { World.paced = value; }
         }
 
+        // Registers the scene builder and loads level 0: every object that is not kept with
+        // DontDestroyOnLoad is destroyed, the builder runs, then the new objects are awoken
+        // (fields set by the builder are in place before Awake, as for a scene Unity loads).
         public static void LoadScene(Action builder)
         {
             World.sceneBuilder = builder;
@@ -91,10 +101,14 @@ namespace UnityEngine
             World.DoQuit();
         }
 
-        // Drops the scene, time and timers of this thread without any messages (for tests).
+        // Starts a fresh scene, clock and timers (for tests): the objects of the old scene are gone
+        // (they compare equal to null) without any messages.
         public static void Reset()
         {
-            world = new World();
+            World old = world.Value;
+            if (old != null)
+                old.Abandon();
+            world.Value = new World();
         }
 
         internal static Component CreateComponent(Type type)
@@ -124,7 +138,7 @@ namespace UnityEngine
             {
                 for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
-                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (m.Name == name && m.GetParameters().Length == argCount && !m.ContainsGenericParameters)
                             return m;
@@ -158,7 +172,7 @@ namespace UnityEngine
                 throw new MissingMethodException(target.GetType().FullName, methodName);
             try
             {
-                return method.Invoke(method.IsStatic ? null : target, args);
+                return method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -185,8 +199,8 @@ namespace UnityEngine
         int deferDepth;
 
         internal int frameCount;
-        internal double time, unscaledTime, fixedTime, levelLoadTime;
-        internal float deltaTime, unscaledDeltaTime;
+        internal double time, unscaledTime, fixedTime;
+        internal float deltaTime;
         internal float timeScale = 1f;
         internal float fixedDeltaTime = 0.02f;
         internal float frameStep;
@@ -365,7 +379,7 @@ namespace UnityEngine
             object result;
             try
             {
-                result = method.Invoke(method.IsStatic ? null : mb, args);
+                result = method.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {
@@ -399,7 +413,7 @@ namespace UnityEngine
                 object[] args = method.GetParameters().Length == 0 ? new object[0] : new object[] { value };
                 try
                 {
-                    method.Invoke(method.IsStatic ? null : mb, args);
+                    method.Invoke(mb, args);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -460,7 +474,6 @@ namespace UnityEngine
                 return;
             frameCount++;
             float step = Step;
-            unscaledDeltaTime = step;
             unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
@@ -815,7 +828,6 @@ namespace UnityEngine
                     DestroyNow(go);
             }
             loadedLevel = index;
-            levelLoadTime = time;
             BeginDefer();
             try
             {
@@ -826,6 +838,21 @@ namespace UnityEngine
             {
                 EndDefer();
             }
+        }
+
+        internal void Abandon()
+        {
+            foreach (GameObject go in objects.ToArray())
+            {
+                foreach (Component c in go.components)
+                    c.destroyed = true;
+                go.destroyed = true;
+            }
+            objects.Clear();
+            behaviours.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            destroys.Clear();
         }
 
         internal void DoQuit()

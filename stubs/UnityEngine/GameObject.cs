@@ -31,12 +31,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type type in components)
-                AddComponent(type);
-        }
-
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -86,11 +80,6 @@ namespace UnityEngine
             Engine.World.ChangeHierarchy(this, () => activeSelfValue = value);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -137,35 +126,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (c.GetType().Name == type)
-                    return c;
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return Cast<T>(Collect(typeof(T), false, true, false));
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return Collect(type, false, true, false).ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
-            return (T)(object)GetComponentInChildren(typeof(T));
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            List<Component> found = Collect(type, true, false, true);
-            return found.Count > 0 ? found[0] : null;
+            List<Component> found = Collect(typeof(T), true, false, true);
+            return found.Count > 0 ? (T)(object)found[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -180,30 +144,20 @@ namespace UnityEngine
 
         public Component[] GetComponentsInChildren(Type type)
         {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return Collect(type, true, includeInactive, false).ToArray();
+            return Collect(type, true, false, false).ToArray();
         }
 
         public T GetComponentInParent<T>()
-        {
-            return (T)(object)GetComponentInParent(typeof(T));
-        }
-
-        public Component GetComponentInParent(Type type)
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
                 if (!t.gameObject.activeInHierarchy)
                     continue;
-                Component c = t.gameObject.GetComponent(type);
+                Component c = t.gameObject.GetComponent(typeof(T));
                 if (c != null)
-                    return c;
+                    return (T)(object)c;
             }
-            return null;
+            return default(T);
         }
 
         // Depth-first over this object and (if recursive) its children; inactive objects are
@@ -246,16 +200,6 @@ namespace UnityEngine
             return result;
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             SendMessage(methodName, null, options);
@@ -267,33 +211,6 @@ namespace UnityEngine
             bool received = activeInHierarchy && Engine.World.SendMessage(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (Transform t in transform.Descendants(true))
-            {
-                if (t.gameObject.activeInHierarchy && Engine.World.SendMessage(t.gameObject, methodName, value))
-                    received = true;
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // Finds an active object by name, or by a path of names ("Root/Child") from a root object.
@@ -308,7 +225,7 @@ namespace UnityEngine
                 {
                     if (go.transform.parent != null || go.name != rootName)
                         continue;
-                    Transform found = slash < 0 ? go.transform : go.transform.Find(path.Substring(slash + 1));
+                    Transform found = slash < 0 ? go.transform : go.transform.FindChild(path.Substring(slash + 1));
                     if (found != null && found.gameObject.activeInHierarchy)
                         return found.gameObject;
                 }

@@ -96,17 +96,12 @@ namespace UnityEngine
             return !CompareObjects(exists, null);
         }
 
-        // Destroys the object after the current frame's updates (or t seconds later).
+        // Destroys the object after the current frame's updates.
         public static void Destroy(Object obj)
-        {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
         {
             if (obj == null)
                 return;
-            Engine.World.ScheduleDestroy(obj, t);
+            Engine.World.ScheduleDestroy(obj, 0f);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -116,11 +111,7 @@ namespace UnityEngine
             Engine.World.DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
-        }
-
+        // Keeps the object (with its whole tree) when Application.LoadLevel rebuilds the scene.
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;

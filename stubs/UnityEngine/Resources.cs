@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: loading assets by path. No art ships, so every asset is a blank
-// placeholder made on first load (see Placeholders).
+// Stand-in for the Unity engine: loading assets by path (no art ships: each is a blank placeholder).
 using System;
 using System.Collections.Concurrent;
 
@@ -25,16 +24,6 @@ namespace UnityEngine
             if (asset != null)
                 loaded[key] = asset;
             return asset;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
         }
 
         public static ResourceRequest LoadAsync(string path, Type type)

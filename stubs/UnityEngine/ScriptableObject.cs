@@ -5,18 +5,14 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
+        // Makes the object and sends it Awake and OnEnable.
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            T instance = (T)Activator.CreateInstance(typeof(T), true);
             instance.name = "";
             Send(instance, "Awake");
             Send(instance, "OnEnable");
             return instance;
-        }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
         }
 
         static void Send(ScriptableObject target, string message)

@@ -22,26 +22,6 @@ namespace UnityEngine
             }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return Engine.World.unscaledDeltaTime; }
-        }
-
-        // Unscaled seconds the frames have advanced since the start.
-        public static float realtimeSinceStartup
-        {
-            get { return (float)Engine.World.unscaledTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get
-            {
-                World w = Engine.World;
-                return (float)(w.time - w.levelLoadTime);
-            }
-        }
-
         public static float fixedDeltaTime
         {
             get { return Engine.World.fixedDeltaTime; }

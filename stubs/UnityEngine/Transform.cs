@@ -22,12 +22,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
-
-        public void SetParent(Transform parent, bool worldPositionStays)
+        internal void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, parentValue))
                 return;
@@ -58,7 +53,7 @@ namespace UnityEngine
             parentValue = null;
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -79,14 +74,8 @@ namespace UnityEngine
             return children[index];
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-                child.parent = null;
-        }
-
         // Finds a child by name, or by a path of names ("A/B"), inactive ones included.
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             Transform current = this;
             foreach (string part in name.Split('/'))
@@ -107,11 +96,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public Transform FindChild(string name)
-        {
-            return Find(name);
         }
 
         public IEnumerator GetEnumerator()

@@ -135,5 +135,30 @@ namespace Tests.Data
 			Assert.Equal(0, db.ExecuteScalar<int>("SELECT count(*) FROM main.sqlite_master WHERE name = 'user_item'"));
 			Assert.Equal("Tomato", db.Table<Item>().First().ItemName);
 		}
+
+		[Fact]
+		public void SaveOnlyQueuesInTheUnitOfWorkUntilCreateCommitsIt()
+		{
+			Save("user.db", new UserItem { ItemId = 1, Quantity = 2 });
+			database.Connect();
+			var db = database.Connection;
+			var unitOfWork = new UnitOfWork { Connection = db };
+			IDataAccessObjectExtensionMethods.UnitOfWork = unitOfWork;
+			try
+			{
+				UserItem item = db.Table<UserItem>().First();
+				item.Quantity = 7;
+				item.Save();
+				Assert.Equal(2, db.Table<UserItem>().First().Quantity);
+
+				new UserItem { ItemId = 2, Quantity = 1 }.Create();
+				Assert.Equal(new[] { 7, 1 }, db.Table<UserItem>().ToList().Select(x => x.Quantity));
+			}
+			finally
+			{
+				IDataAccessObjectExtensionMethods.UnitOfWork = null;
+				GC.KeepAlive(unitOfWork);
+			}
+		}
 	}
 }

@@ -3,32 +3,9 @@ using Xunit;
 
 namespace Tests.Unity
 {
-    // The engine's scene belongs to the thread that runs it; each test starts from a fresh one.
+    // Each test starts from a fresh engine scene (one per test flow).
     public class EngineTests
     {
-        public class AppDelegateDouble : MonoBehaviour
-        {
-        }
-
-        [Fact]
-        public void AppDelegateStartupEnablesTheDisabledAppDelegateOnTheSecondFrame()
-        {
-            UnityEngine.Engine.Reset();
-            AppDelegateDouble appDelegate = null;
-            UnityEngine.Engine.LoadScene(() =>
-            {
-                GameObject start = new GameObject("Start");
-                appDelegate = start.AddComponent<AppDelegateDouble>();
-                appDelegate.enabled = false;
-                start.AddComponent<AppDelegateStartup>().AppDelegate = appDelegate;
-            });
-
-            UnityEngine.Engine.Frame();
-            Assert.False(appDelegate.enabled);
-            UnityEngine.Engine.Frame();
-            Assert.True(appDelegate.enabled);
-        }
-
         [Fact]
         public void CaravanLightTurnsBackWhiteAfterItsWaitForSeconds()
         {

@@ -97,31 +97,31 @@ INSERT INTO "level_daily_bonus" ("user_level","day_ref","coin","gem") VALUES
 INSERT INTO "level_rare_drop_item" ("user_level","item_id","item_xp","item_quantity") VALUES (1,301,20,1),(2,301,100,2);
 INSERT INTO "level_expansion_drop_item" ("user_level","item_id","item_xp","item_quantity") VALUES (1,302,50,1),(2,302,150,1);
 INSERT INTO "level_bundle_mapping" ("user_level","notify_level") VALUES (1,1),(2,2),(3,3),(4,4);
-INSERT INTO "structure" ("structure_id","structure_type","structure_name","display_name","structure_description","structure_size_x","structure_size_z","allow_spawn","not_allow_build","not_allow_move","not_allow_remove","recipe_text","second_build_time","remove_period","remove_energy","cooldown_period","resources_search_period","search_energy","search_xp","search_rush_gem") VALUES
-(1,'house','Beach Hut','Beach Hut','A hut by the sea.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(2,'house','Villa','Villa','A roomy villa.',3,3,1,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(3,'resource','Palm Grove','Palm Grove','Coconuts and berries.',2,2,0,0,0,0,NULL,0,0,0,120,30,1,2,2),
-(4,'resource','Wheat Field','Wheat Field','Wheat and eggs.',2,2,0,0,0,0,NULL,0,0,0,180,30,1,3,2),
-(5,'facility','Jacuzzi','Jacuzzi','Warm bubbles.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(6,'facility','Water Fountain','Water Fountain','Fresh water.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(7,'factory','Juice Bar','Juice Bar','Makes drinks.',2,2,1,0,0,0,'Juice Bar recipes',30,0,0,0,0,0,0,0),
-(8,'factory','Bakery','Bakery','Bakes bread.',2,2,1,0,0,0,'Bakery recipes',40,0,0,0,0,0,0,0),
-(9,'decoration','Flower Bed','Flower Bed','Pretty flowers.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(10,'decoration','Lamp Post','Lamp Post','Lights the path.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(11,'landmark','Lighthouse','Lighthouse','Seen from afar.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(12,'landmark','Statue','Statue','The island founder.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0),
-(13,'pier','Pier','Pier','Boats land here.',3,2,0,1,0,1,NULL,0,0,0,0,0,0,0,0),
-(14,'pier','Dock','Dock','A second landing.',3,2,0,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(15,'obstacle','Bush','Bush','Blocks the way.',1,1,0,1,1,0,NULL,0,10,1,0,0,0,0,0),
-(16,'obstacle','Boulder','Boulder','A big rock.',2,2,0,1,1,0,NULL,0,20,2,0,0,0,0,0),
-(17,'imo_structure','Tent','Tent','A traveller camps here.',2,2,0,1,1,1,NULL,0,0,0,0,0,0,0,0),
-(18,'imo_structure','Campfire','Campfire','Stories at night.',1,1,0,1,1,1,NULL,0,0,0,0,0,0,0,0),
-(19,'market','Market','Market','Sells your goods.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(20,'market','Bazaar','Bazaar','A bigger market.',3,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(21,'casino','Casino','Casino','Try your luck.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(22,'casino','Arcade','Arcade','Games for all.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(23,'order_board','Order Board','Order Board','Orders from visitors.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0),
-(24,'order_board','Notice Board','Notice Board','More orders.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0);
+INSERT INTO "structure" ("structure_id","structure_type","structure_name","display_name","structure_description","structure_size_x","structure_size_z","allow_spawn","not_allow_build","not_allow_move","not_allow_remove","recipe_text","second_build_time","remove_period","remove_energy","cooldown_period","resources_search_period","search_energy","search_xp","search_rush_gem","structure_tag") VALUES
+(1,'house','Beach Hut','Beach Hut','A hut by the sea.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(2,'house','Villa','Villa','A roomy villa.',3,3,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(3,'resource','Palm Grove','Palm Grove','Coconuts and berries.',2,2,0,0,0,0,NULL,0,0,0,120,30,1,2,2,'land'),
+(4,'resource','Wheat Field','Wheat Field','Wheat and eggs.',2,2,0,0,0,0,NULL,0,0,0,180,30,1,3,2,'land'),
+(5,'facility','Jacuzzi','Jacuzzi','Warm bubbles.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(6,'facility','Water Fountain','Water Fountain','Fresh water.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(7,'factory','Juice Bar','Juice Bar','Makes drinks.',2,2,1,0,0,0,'Juice Bar recipes',30,0,0,0,0,0,0,0,'land'),
+(8,'factory','Bakery','Bakery','Bakes bread.',2,2,1,0,0,0,'Bakery recipes',40,0,0,0,0,0,0,0,'land'),
+(9,'decoration','Flower Bed','Flower Bed','Pretty flowers.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(10,'decoration','Lamp Post','Lamp Post','Lights the path.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(11,'landmark','Lighthouse','Lighthouse','Seen from afar.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(12,'landmark','Statue','Statue','The island founder.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(13,'pier','Pier','Pier','Boats land here.',3,2,0,1,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
+(14,'pier','Dock','Dock','A second landing.',3,2,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
+(15,'obstacle','Bush','Bush','Blocks the way.',1,1,0,1,1,0,NULL,0,10,1,0,0,0,0,0,'land'),
+(16,'obstacle','Boulder','Boulder','A big rock.',2,2,0,1,1,0,NULL,0,20,2,0,0,0,0,0,'land'),
+(17,'imo_structure','Tent','Tent','A traveller camps here.',2,2,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(18,'imo_structure','Campfire','Campfire','Stories at night.',1,1,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(19,'market','Market','Market','Sells your goods.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(20,'market','Bazaar','Bazaar','A bigger market.',3,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(21,'casino','Casino','Casino','Try your luck.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(22,'casino','Arcade','Arcade','Games for all.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(23,'order_board','Order Board','Order Board','Orders from visitors.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(24,'order_board','Notice Board','Notice Board','More orders.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land');
 INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_coin","require_gem","require_period","rush_gem","collect_coin_max","collect_coin_max_period","collect_xp_max","serve_period","structure_spot_count","earn_coin","earn_xp","facility_event_reward_modifier","resource_path","icon_path","structure_sprite_name") VALUES
 (1,1,1,100,0,10,1,50,600,10,20,2,0,10,0,'Structure/BeachHut1','Icon/BeachHut1','BeachHut1'),
 (1,2,2,300,0,60,2,100,600,20,20,3,0,20,0,'Structure/BeachHut2','Icon/BeachHut2','BeachHut2'),
@@ -268,7 +268,7 @@ INSERT INTO "slot_machine_payout" ("spin_type","payout_type","payout_item_id","p
 ('left','coin',0,50,0.5,1.0,1,1,1,3),('left','item',101,2,0.3,0,1,1,1,3),('center','coin',0,150,0.4,1.5,1,2,1,3),('center','item',201,1,0.3,0,1,2,1,3),('right','gem',0,2,0.2,0,1,3,1,3),('right','coin',0,100,0.5,1.0,1,1,1,3);
 INSERT INTO "iap_product" ("name","sprite_name","sku","type","amount","purchase_cost","bonus") VALUES
 ('Pile of Coins','Coins1','coins_small','coin',1000,0.99,NULL),('Chest of Coins','Coins2','coins_large','coin',6000,4.99,'20%'),('Handful of Gems','Gems1','gems_small','gem',10,0.99,NULL),('Bag of Gems','Gems2','gems_large','gem',60,4.99,'20%');
-INSERT INTO "tile_type" ("tile_type_name","tile_type_sprite_name","build_coin","unlock_level") VALUES ('grass','Grass',0,1),('sand','Sand',0,1);
+INSERT INTO "tile_type" ("tile_type_name","tile_type_sprite_name","build_coin","unlock_level") VALUES ('rock','Rock',0,1),('land','Land',0,1),('water','Water',0,1);
 INSERT INTO "tile_group" ("tile_group_id","unlock_level","buy_coin","available","available_quest_id","visible","remove_coin_per_unit","remove_earn_xp_per_unit") VALUES
 (1,4,2000,1,0,0,5,1),(2,4,2000,1,0,0,5,1),(3,3,1500,1,0,0,5,1),(4,4,2000,1,0,0,5,1),(5,4,2000,1,0,0,5,1),
 (6,4,2000,1,0,0,5,1),(7,3,1500,1,0,1,5,1),(8,2,800,1,0,1,5,1),(9,3,1500,1,0,1,5,1),(10,4,2000,1,0,0,5,1),
@@ -279,4 +279,7 @@ INSERT INTO "tile_group_item_requirement" ("tile_group_id","item_id","quantity")
 INSERT INTO "adjacent_tile_group" ("tile_group_1_id","tile_group_2_id") VALUES
 (1,2),(2,3),(3,4),(4,5),(6,7),(7,8),(8,9),(9,10),(11,12),(12,13),(13,14),(14,15),(16,17),(17,18),(18,19),(19,20),(21,22),(22,23),(23,24),(24,25),
 (1,6),(6,11),(11,16),(16,21),(2,7),(7,12),(12,17),(17,22),(3,8),(8,13),(13,18),(18,23),(4,9),(9,14),(14,19),(19,24),(5,10),(10,15),(15,20),(20,25);
+INSERT INTO "user_tile" ("map_id","row","column","tile_type_id","variation_index","tile_group_id")
+WITH RECURSIVE n(i) AS (SELECT 0 UNION ALL SELECT i + 1 FROM n WHERE i < 49)
+SELECT 1, r.i, c.i, 2, 0, (r.i / 10) * 5 + c.i / 10 + 1 FROM n AS r, n AS c;
 INSERT INTO "locked_user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_invisible") VALUES (16,1,1,34.0,24.0,0,0),(15,1,1,36.0,28.0,0,0),(16,1,1,44.0,24.0,0,0);

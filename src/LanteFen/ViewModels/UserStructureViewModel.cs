@@ -1101,7 +1101,7 @@ namespace LanteFen.ViewModels
 					// player is told to collect it and the gem offer is skipped.
 					foreach (var itemRequirement in UserModel.GetItemRequirementListForStructure(Structure.StructureId, 1))
 					{
-						if (UserModel.GetItem(itemRequirement.ItemId).ItemType == ItemType.NonRecycle)
+						if (UserModel.GetItem(itemRequirement.ItemId).ItemType == ItemType.Nonrecycle)
 						{
 							var userItem = UserModel.GetUserItem(itemRequirement.ItemId);
 							

@@ -247,3 +247,19 @@ namespace Cirrious.CrossCore.WeakSubscription
         }
     }
 }
+
+namespace Cirrious.MvvmCross.ExtensionMethods.WeakSubscription
+{
+    using Cirrious.CrossCore.WeakSubscription;
+
+    /// <summary>
+    /// The same weak property subscription under the namespace older views import.
+    /// </summary>
+    public static class MvxWeakSubscriptionExtensionMethods
+    {
+        public static MvxNamedNotifyPropertyChangedEventSubscription<T> WeakSubscribe<T>(this INotifyPropertyChanged source, Expression<Func<T>> property, EventHandler<PropertyChangedEventArgs> eventHandler)
+        {
+            return new MvxNamedNotifyPropertyChangedEventSubscription<T>(source, property, eventHandler);
+        }
+    }
+}

@@ -235,11 +235,10 @@ namespace Cirrious.CrossCore.Unity.Views
             var cell = _source.CreateCell(this, new IndexPath(index, 0));
             if (cell == null)
                 return;
-            Attach(cell);
             Cells.Insert(Math.Min(index, Cells.Count), cell);
         }
 
-        private void Attach(UICollectionViewCell cell)
+        internal void Attach(UICollectionViewCell cell)
         {
             cell.CollectionView = this;
             var parent = transform;
@@ -383,6 +382,9 @@ namespace Cirrious.MvvmCross.Binding.Unity.Views
         {
             var item = GetItemAt(indexPath);
             var cell = GetOrCreateCellFor(collectionView, indexPath, item);
+            if (cell == null)
+                return null;
+            collectionView.Attach(cell);
             var bindable = cell as IMvxDataConsumer;
             if (bindable != null)
                 bindable.DataContext = item;

@@ -28,6 +28,7 @@ namespace Cirrious.MvvmCross.Binding.Unity
             registry.RegisterCustomBindingFactory<UIButton>("onClick", button => new MvxUIButtonClickTargetBinding(button));
             registry.RegisterCustomBindingFactory<UIButton>("onPress", button => new MvxPressTargetBinding(button.gameObject));
             registry.RegisterCustomBindingFactory<GameObject>("onClick", target => new MvxUIEventListenerClickTargetBinding(target));
+            registry.RegisterCustomBindingFactory<UIButtonMessage>("onClick", button => new MvxUIEventListenerClickTargetBinding(button.gameObject));
             registry.RegisterCustomBindingFactory<GameObject>("onPress", target => new MvxPressTargetBinding(target));
             registry.RegisterCustomBindingFactory<UITexture>("mainTexture", texture => new MvxUITextureResourceTargetBinding(texture));
         }
@@ -37,6 +38,7 @@ namespace Cirrious.MvvmCross.Binding.Unity
             registry.AddOrOverwrite(typeof(UILabel), "text");
             registry.AddOrOverwrite(typeof(UISprite), "spriteName");
             registry.AddOrOverwrite(typeof(UIButton), "onClick");
+            registry.AddOrOverwrite(typeof(UIButtonMessage), "onClick");
             registry.AddOrOverwrite(typeof(UITexture), "mainTexture");
             registry.AddOrOverwrite(typeof(UIToggle), "value");
             registry.AddOrOverwrite(typeof(UISlider), "value");

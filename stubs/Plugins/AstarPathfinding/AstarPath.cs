@@ -5,6 +5,7 @@ using Pathfinding;
 
 public class AstarPath : MonoBehaviour
 {
+	[System.ThreadStatic]
 	public static AstarPath active;
 
 	void Awake()

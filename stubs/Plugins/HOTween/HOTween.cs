@@ -46,8 +46,16 @@ namespace Holoville.HOTween
 
 	public static class HOTween
 	{
-		private static readonly List<ABSTweenComponent> running = new List<ABSTweenComponent>();
+		// Like the engine's scene, the running tweens belong to one thread.
+		[System.ThreadStatic]
+		private static List<ABSTweenComponent> runningList;
+		[System.ThreadStatic]
 		private static HOTweenComponent manager;
+
+		private static List<ABSTweenComponent> running
+		{
+			get { return runningList ?? (runningList = new List<ABSTweenComponent>()); }
+		}
 
 		// Runs the tweens each frame; lives on a hidden object that survives scene loads.
 		internal class HOTweenComponent : MonoBehaviour
@@ -140,10 +148,12 @@ namespace Holoville.HOTween
 			}
 		}
 
+		// A manager left in a scene that was dropped (not destroyed) is replaced, with its tweens.
 		private static void EnsureManager()
 		{
-			if (manager != null)
+			if (manager != null && Object.FindObjectOfType(typeof(HOTweenComponent)) == manager)
 				return;
+			running.Clear();
 			var go = new GameObject("HOTween");
 			go.hideFlags = HideFlags.HideAndDontSave;
 			Object.DontDestroyOnLoad(go);

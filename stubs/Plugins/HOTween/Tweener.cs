@@ -63,7 +63,11 @@ namespace Holoville.HOTween
 				if (prop.property == null)
 					prop.field = type.GetField(data.name, BindingFlags.Public | BindingFlags.Instance);
 				if (prop.property == null && prop.field == null)
-					throw new ArgumentException("HOTween: " + type.Name + " has no property or field named " + data.name);
+				{
+					// As HOTween does, a property the target lacks is left out with a warning.
+					Debug.LogWarning("HOTween : Property named \"" + data.name + "\" not found on " + type.Name);
+					continue;
+				}
 				_props.Add(prop);
 			}
 			if (isFrom)

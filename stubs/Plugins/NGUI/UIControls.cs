@@ -88,7 +88,7 @@ public class UIToggle : UIWidgetContainer
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	[SerializeField] bool mIsActive = true;
+	[SerializeField] bool mIsActive;
 
 	public bool value
 	{

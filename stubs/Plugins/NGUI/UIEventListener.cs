@@ -6,8 +6,8 @@ public class UIEventListener : MonoBehaviour
 	public delegate void VoidDelegate(GameObject go);
 	public delegate void BoolDelegate(GameObject go, bool state);
 
-	public VoidDelegate onClick;
-	public BoolDelegate onPress;
+	[System.NonSerialized] public VoidDelegate onClick;
+	[System.NonSerialized] public BoolDelegate onPress;
 
 	void OnClick()
 	{

@@ -64,7 +64,7 @@ public class UILabel : UIWidget
 	public string text
 	{
 		get { return mText; }
-		set { mText = value; }
+		set { mText = value ?? ""; }
 	}
 
 	public int fontSize
@@ -99,7 +99,7 @@ public class UISprite : UIBasicSprite
 	public string spriteName
 	{
 		get { return mSpriteName; }
-		set { mSpriteName = value; }
+		set { mSpriteName = value ?? ""; }
 	}
 }
 

@@ -6,7 +6,14 @@ namespace PathologicalGames
 {
 	public static class PoolManager
 	{
-		public static readonly SpawnPoolsDict Pools = new SpawnPoolsDict();
+		// Like the engine's scene, the pools belong to one thread.
+		[System.ThreadStatic]
+		static SpawnPoolsDict pools;
+
+		public static SpawnPoolsDict Pools
+		{
+			get { return pools ?? (pools = new SpawnPoolsDict()); }
+		}
 	}
 
 	public class SpawnPoolsDict : Dictionary<string, SpawnPool>

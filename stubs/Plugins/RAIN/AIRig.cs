@@ -5,6 +5,8 @@ namespace RAIN.Core
 {
 	public class AIRig : MonoBehaviour
 	{
+		// Each rig, a copy too, gets an AI of its own.
+		[System.NonSerialized]
 		private AI _ai;
 
 		// While false the rig leaves its AI alone; whoever turned it off drives it.

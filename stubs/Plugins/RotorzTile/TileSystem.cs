@@ -49,19 +49,20 @@ namespace Rotorz.Tile
 		[SerializeField] int columns;
 		[SerializeField] Vector3 cellSize = Vector3.one;
 
-		TileData[,] mTiles;
+		// Row-major, RowCount * ColumnCount.
+		TileData[] mTiles;
 
 		public int RowCount { get { return rows; } }
 		public int ColumnCount { get { return columns; } }
 		public Vector3 CellSize { get { return cellSize; } }
 		public bool BulkEditMode { get; private set; }
 
-		TileData[,] Tiles
+		TileData[] Tiles
 		{
 			get
 			{
-				if (mTiles == null || mTiles.GetLength(0) != rows || mTiles.GetLength(1) != columns)
-					mTiles = new TileData[rows, columns];
+				if (mTiles == null || mTiles.Length != rows * columns)
+					mTiles = new TileData[rows * columns];
 				return mTiles;
 			}
 		}
@@ -88,13 +89,13 @@ namespace Rotorz.Tile
 
 		public TileData GetTile(TileIndex index)
 		{
-			return InBounds(index) ? Tiles[index.row, index.column] : null;
+			return InBounds(index) ? Tiles[index.row * columns + index.column] : null;
 		}
 
 		public void SetTile(int row, int column, TileData tile)
 		{
 			if (InBounds(new TileIndex(row, column)))
-				Tiles[row, column] = tile;
+				Tiles[row * columns + column] = tile;
 		}
 
 		public void EraseTile(int row, int column)

@@ -4,7 +4,6 @@ using RAIN.Core;
 using RAIN.Navigation;
 using RAIN.Motion;
 using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Commands;
 using Holoville.HOTween;
 using Holoville.HOTween.Path;
 using Holoville.HOTween.Plugins;

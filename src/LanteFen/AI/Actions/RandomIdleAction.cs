@@ -5,7 +5,6 @@ using RAIN.Core;
 using RAIN.Navigation;
 using RAIN.Motion;
 using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Commands;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
 using LanteFen.Models;

@@ -3,6 +3,12 @@ namespace LanteFen.Models.DB
 	public partial class TileType: EvdaFen.Data.IDataAccessObject, SQLite.IDataSetter
 	{
 		/// <summary>
+		/// Id of the land tile type, the tiles a structure may stand on (StructureController takes
+		/// the same id for "land").
+		/// </summary>
+		public const int Occupied = 2;
+
+		/// <summary>
 		/// A public parameterless constructor is needed so the loader can create an instance before
 		/// it calls the setters.
 		/// </summary>
