@@ -1,6 +1,5 @@
 using UnityEngine;
 using EvdaFen;
-using EvdaFen.Debugger;
 using EvdaFen.Threading;
 using EvdaFen.WebService;
 

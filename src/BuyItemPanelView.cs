@@ -5,7 +5,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.Unity.Views;
 using LanteFen.Messages;
-using LanteFen.Utils;
 using LanteFen.ViewModels;
 using UnityEngine;
 

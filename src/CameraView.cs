@@ -2,7 +2,6 @@ using UnityEngine;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Platform;
 using Cirrious.MvvmCross.Plugins.Messenger;
-using LanteFen.Utils;
 using LanteFen.Messages;
 using LanteFen.ViewModels;
 

@@ -8,7 +8,6 @@ using LanteFen.ViewModels;
 using Cirrious.CrossCore.Unity.Views;
 using Cirrious.CrossCore.WeakSubscription;
 using System.ComponentModel;
-using System.Windows.Interactivity;
 using LanteFen.Interactivity;
 using Holoville.HOTween;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using EvdaFen;
-using EvdaFen.Debugger;
 using EvdaFen.Threading;
 using EvdaFen.WebService;
 

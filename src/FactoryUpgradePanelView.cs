@@ -1,6 +1,5 @@
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using EvdaFen.Helpers;
 using LanteFen.ViewModels;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.Unity.Views;

@@ -1,15 +1,10 @@
 using UnityEngine;
-using Cirrious.CrossCore.UI;
-using Cirrious.CrossCore.Unity.Converters;
 using Cirrious.CrossCore.Unity.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Views;
-using Helpers;
-using EvdaFen.ViewModels;
 using LanteFen.ViewModels;
-using Helpers.Extensions;
 
 /// <summary>
 /// Fields only, assigned in the scene; the bindings for them live elsewhere.

@@ -1,7 +1,6 @@
 using LanteFen.ViewModels;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.CrossCore.Unity.Converters;
 using EvdaFen.MvvmCross.Binding.Unity.Views;
 
 /// <summary>

@@ -14,13 +14,11 @@ using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins;
 using Holoville.HOTween.Plugins.Core;
 
-using System.Windows.Interactivity;
 
 using LanteFen.Messages;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
 using LanteFen.Interactivity;
-using LanteFen.Template.Animators;
 
 public class GuestView : CharacterView
 {

@@ -2,7 +2,6 @@ using System;
 
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.Unity.Views;
-using Cirrious.MvvmCross.Unity.Droid.Bindings;
 using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
@@ -12,13 +11,9 @@ using EvdaFen.MvvmCross.Binding.Unity.Views;
 
 using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Unity.Droid.Views;
 using Cirrious.MvvmCross.Unity;
-using Cirrious.MvvmCross.Unity.Views.Presenters.Attributes;
 
 using UnityEngine;
-using EvdaFen.Models;
-using EvdaFen.ViewModels;
 using LanteFen.Models;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using Cirrious.MvvmCross.Unity.Views;
+using Cirrious.CrossCore.Unity.Views;
 using Cirrious.MvvmCross.Binding.Unity.Views;
-using Cirrious.MvvmCross.Unity.Droid.Bindings;
 using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
@@ -13,17 +13,12 @@ using EvdaFen.MvvmCross.Binding.Unity.Views;
 
 using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Unity.Droid.Views;
 using Cirrious.MvvmCross.Unity;
-using Cirrious.MvvmCross.Unity.Views.Presenters.Attributes;
 
 using UnityEngine;
-using EvdaFen.Models;
-using EvdaFen.ViewModels;
 using LanteFen.Models;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
-using EvdaFen.Models.DB;
 using System.ComponentModel;
 
 using Holoville.HOTween;

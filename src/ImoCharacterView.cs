@@ -10,7 +10,7 @@ using LanteFen.ViewModels;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using RAIN.Core;
-using System.Windows.Interactivity;
+using LanteFen.Interactivity;
 using Cirrious.CrossCore.WeakSubscription;
 
 public class ImoCharacterView : CharacterView

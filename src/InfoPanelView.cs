@@ -4,7 +4,6 @@ using System;
 using Cirrious.CrossCore.Core;
 using System.ComponentModel;
 using LanteFen.ViewModels;
-using Cirrious.MvvmCross.Unity.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.BindingContext;
 
 using LanteFen.Messages;

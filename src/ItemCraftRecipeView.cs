@@ -3,7 +3,6 @@ using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.ExtensionMethods;
 using EvdaFen.MvvmCross.Binding.Unity.Views;
-using LanteFen.Core.BaseBinding;
 using LanteFen.ViewModels;
 using Holoville.HOTween;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using LanteFen.Core.BaseBinding;
 using LanteFen.ViewModels;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using EvdaFen.MvvmCross.Binding.Unity.Views;
-using LanteFen.Core.BaseBinding;
 using LanteFen.ViewModels;
 /// <summary>
 /// Cell for one item a recipe needs, showing owned over required counts, a tick when there are

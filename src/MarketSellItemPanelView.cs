@@ -6,7 +6,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.CrossCore.WeakSubscription;
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
-using LanteFen.Views.Components;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using UnityEngine;

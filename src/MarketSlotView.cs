@@ -10,9 +10,7 @@ using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using System.ComponentModel;
-using System.Windows.Interactivity;
 using LanteFen.Messages;
-using LanteFen.Views.Structures;
 
 [MvxUnityView("Views/UserStructureListView")]
 public class UserStructureListView : BaseCollectionViewController

@@ -3,7 +3,6 @@ using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using LanteFen.Models;
 using LanteFen.ViewModels;
-using LanteFen.Views.Components;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using UnityEngine;

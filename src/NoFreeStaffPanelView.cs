@@ -3,9 +3,7 @@ using LanteFen.ViewModels;
 using Cirrious.MvvmCross.Unity.Views;
 
 using Cirrious.MvvmCross.Binding.BindingContext;
-using LanteFen.Converters;
 
-using Framework.AssetManager;
 using Holoville.HOTween;
 using UnityEngine;
 

@@ -1,14 +1,12 @@
 using System.Collections;
 using System.ComponentModel;
 using System.Linq;
-using System.Windows.Interactivity;
 using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using EvdaFen;
 using LanteFen.Interactivity;
-using LanteFen.Managers;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
 using LanteFen.ViewModels;
@@ -60,7 +58,7 @@ public class ObstacleView : StructureView
 
     #region StructureInfoView
 
-    protected override void OnStructureInfoViewOpened(object sender, System.Windows.Interactivity.InteractionRequestedEventArgs e)
+    protected override void OnStructureInfoViewOpened(object sender, LanteFen.Interactivity.InteractionRequestedEventArgs e)
     {
         base.OnStructureInfoViewOpened (sender, e);
 

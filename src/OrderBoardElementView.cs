@@ -6,7 +6,6 @@ using EvdaFen.MvvmCross.Binding.Unity.Views;
 using LanteFen.Models.DB;
 using System.ComponentModel;
 using System.Collections;
-using System.Windows.Interactivity;
 using UnityEngine;
 using LanteFen.ViewModels;
 using LanteFen.Interactivity;

@@ -8,7 +8,6 @@ using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Unity;
-using LanteFen.Converters;
 using Cirrious.MvvmCross.Binding.Unity;
 using LanteFen.Messages;
 using LanteFen.Models.DB;

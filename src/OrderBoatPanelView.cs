@@ -45,7 +45,8 @@ public class OrderBoatPanelView : BaseCollectionViewController, IMvxModalUnityVi
     public enum BoatDirection
     {
         Left = 0,
-        Right
+        Right,
+        None
     }
 
     #endregion

@@ -9,7 +9,6 @@ using Cirrious.MvvmCross.Binding.Unity.Views;
 
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
-using LanteFen.Services.Service;
 
 using Cirrious.MvvmCross.Views;
 using Holoville.HOTween;

@@ -5,10 +5,9 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.CrossCore.Converters;
 
-using LanteFen.Services.Service;
 using LanteFen.Models.DB;
 using LanteFen.ViewModels;
-using System.Windows.Interactivity;
+using LanteFen.Interactivity;
 
 public class PierView :
 StructureView

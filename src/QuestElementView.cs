@@ -12,7 +12,6 @@ using Cirrious.MvvmCross.Binding.BindingContext;
 
 using LanteFen.ViewModels;
 using LanteFen.Models.DB;
-using LanteFen.Services.Service;
 using LanteFen.Models;
 
 using Cirrious.MvvmCross.Views;

@@ -1,4 +1,3 @@
-using System.Windows.Interactivity;
 using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Holoville.HOTween;

@@ -5,7 +5,6 @@ using LanteFen.Controllers;
 using LanteFen.Models.DB;
 using LanteFen.ViewModels;
 using UnityEngine;
-using EvdaFen.NGUIItemCarousel;
 
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.Binding.BindingContext;

@@ -18,13 +18,12 @@ using Holoville.HOTween.Core;
 using EvdaFen;
 using UnityEngine;
 using LanteFen.Interactivity;
-using System.Windows.Interactivity;
 
 using LanteFen.ViewModels;
 using LanteFen.Messages;
 using LanteFen.Views.SlotMachine;
 using LanteFen.Models.DB;
-using EvdaFen.Sound;
+using Animation = UnityEngine.Animation;
 
 #endregion
 

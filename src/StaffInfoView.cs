@@ -1,7 +1,6 @@
 using Cirrious.MvvmCross.Unity.Views;using Cirrious.MvvmCross.Views;using Cirrious.MvvmCross.ViewModels;
 using UnityEngine;
 using Cirrious.CrossCore.Converters;
-using Cirrious.MvvmCross.Interfaces.Commands;
 using LanteFen.ViewModels;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.ExtensionMethods.WeakSubscription;

@@ -1,6 +1,5 @@
 using Cirrious.MvvmCross.Unity.Views;using Cirrious.MvvmCross.Views;using Cirrious.MvvmCross.ViewModels;
 using UnityEngine;
-using Cirrious.MvvmCross.Unity.Attributes;
 
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.ExtensionMethods.WeakSubscription;

@@ -6,8 +6,6 @@ using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.CrossCore.Converters;
 using LanteFen.Models.DB;
-using LanteFen.Models.Event;
-using LanteFen.Models.Enums;
 
 /// <summary>
 /// Holds the inspector references for the structure info panel's per-kind sections, with no

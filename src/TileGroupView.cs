@@ -4,13 +4,10 @@ using System.Linq;
 
 using UnityEngine;
 
-using Assets.GameAssets.Scripts.views;
 
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Binding.BindingContext;
-using Cirrious.MvvmCross.Binding.Unity.BindingContext;
 
-using EvdaFen.MvvmCross.Binding.Unity.BindingContext;
 using EvdaFen.MvvmCross.Binding.Unity.Views;
 
 using LanteFen.ViewModels;

@@ -3,8 +3,6 @@ using System;
 using Rotorz.Tile;
 using LanteFen.Models.DB;
 using UnityEngine;
-using LanteFen.Managers;
-using LanteFen.Utilities;
 using Pathfinding;
 
 /// <summary>

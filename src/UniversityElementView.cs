@@ -6,7 +6,6 @@ using UnityEngine;
 using Vectrosity;
 using System.Collections.Generic;
 using Cirrious.CrossCore.Unity.Views;
-using LanteFen.Presenters;
 using System.ComponentModel;
 
 /// <summary>

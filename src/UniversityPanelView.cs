@@ -6,6 +6,7 @@ using Cirrious.MvvmCross.Binding.Unity.Views;
 using LanteFen.ViewModels;
 using UnityEngine;
 using Cirrious.MvvmCross.Unity.Views;
+using Cirrious.CrossCore.Unity.Views;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using System.Windows.Interactivity;
+using LanteFen.Interactivity;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Unity.Views;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Windows.Interactivity;
 using System.Linq;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Unity.Views;
-using Cirrious.MvvmCross.Unity.Sounds;
 using Cirrious.CrossCore.Unity.Views;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Messages;
@@ -16,6 +14,7 @@ using LanteFen.Services;
 using LanteFen.ViewModels;
 using LanteFen.Interactivity;
 using UnityEngine;
+using Component = UnityEngine.Component;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 
@@ -456,7 +455,7 @@ public class UserMainMenuView : BaseCollectionViewController
 		}
 	}
 
-	[DevGUICallBack("", false, Label = "UserMainMenuView", width = 250f, height = 200f, top = 500f, left = 1000f, visible = false)]
+	[DevGUICallBack("", visible: false, Label = "UserMainMenuView", width = 250f, height = 200f, top = 500f, left = 1000f, visible = false)]
 	public void DebugWindow()
 	{
 		if (GUILayout.Button("Create obstacle", new GUILayoutOption[0]))

@@ -240,6 +240,8 @@ namespace Server
 							{ "url", server.Url + "bundles/" + Uri.EscapeDataString(b.FileName) },
 							{ "size", (long)b.Bytes.Length },
 							{ "md5", b.Md5 },
+							{ "initial", b.Initial },
+							{ "priority", b.Priority },
 						}).ToList() },
 				};
 			};
@@ -907,7 +909,9 @@ namespace Server
 			{
 				long appsAfter = f.Long("appsLastUpdate"), questsAfter = f.Long("iqLastUpdate");
 				bool beta = f.Flag("isBeta");
-				List<Row> appQuests = quests.Where(q => (bool)q["beta"] == beta && (f["app"] == null || Table.Same(q["belongApp"], f["app"]))).ToList();
+				// The app comes as its id or its short form; its quests are those it offers and those done in it.
+				object app = apps.Where(a => Table.Same(a["app_short_form"], f["app"])).Select(a => a["app_id"]).FirstOrDefault() ?? f["app"];
+				List<Row> appQuests = quests.Where(q => (bool)q["beta"] == beta && (f["app"] == null || Table.Same(q["belongApp"], app) || Table.Same(q["targetApp"], app))).ToList();
 				return new Row
 				{
 					{ "apps", apps.Where(a => AsLong(a["last_update"]) > appsAfter).ToList() },
@@ -923,6 +927,7 @@ namespace Server
 				foreach (KeyValuePair<string, object> p in f.Pick("device_model", "device_name", "operating_system", "version_name", "openudid", "app", "platform")) d[p.Key] = p.Value;
 				Row answer = (Row)updated(f);
 				answer["token"] = Md5(Encoding.UTF8.GetBytes("cross-promo:" + device));
+				answer["device_id"] = d["device_id"];
 				return answer;
 			};
 			Func<string, string, long, object> statesOf = (device, user, after) => questStates.Where(s =>

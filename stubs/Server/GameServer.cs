@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
+using Microsoft.Data.Sqlite;
 
 namespace Server
 {
@@ -21,6 +22,9 @@ namespace Server
 	///   GET  /uploads/{file}                     a file stored by the file uploader
 	/// A find answer's data is {"header":[columns],"rows":[[values]]}. What is stored lives in
 	/// memory; uploads also go to the data folder when one is given.
+	/// Given a content folder (the game's *.sql), the server also serves "Content.zip": each X.sql
+	/// run into a fresh X.db. The game needs it to start, so the latest-version answer marks it
+	/// initial, ahead of the bundles folder's.
 	/// </summary>
 	public class GameServer
 	{
@@ -30,6 +34,9 @@ namespace Server
 
 		public string BundlesFolder { get; private set; }
 		public string DataFolder { get; private set; }
+		public string ContentFolder { get; private set; }
+		private Bundle content;
+		private string contentStamp;
 		public int Port { get; private set; }
 
 		public string Url
@@ -37,10 +44,11 @@ namespace Server
 			get { return "http://127.0.0.1:" + Port + "/"; }
 		}
 
-		public GameServer(string bundlesFolder = null, string dataFolder = null)
+		public GameServer(string bundlesFolder = null, string dataFolder = null, string contentFolder = null)
 		{
 			BundlesFolder = bundlesFolder;
 			DataFolder = dataFolder;
+			ContentFolder = contentFolder;
 			models = new DomainModels(this);
 		}
 
@@ -217,6 +225,11 @@ namespace Server
 		public List<Bundle> Bundles()
 		{
 			List<Bundle> bundles = new List<Bundle>();
+			Bundle contentBundle = Content();
+			if (contentBundle != null)
+			{
+				bundles.Add(contentBundle);
+			}
 			if (BundlesFolder == null || !Directory.Exists(BundlesFolder))
 			{
 				return bundles;
@@ -233,8 +246,63 @@ namespace Server
 					bundles.Add(new Bundle(name, Zip(folder)));
 				}
 			}
-			bundles.Sort((a, b) => string.CompareOrdinal(a.FileName, b.FileName));
+			bundles.Sort((a, b) => a.Initial != b.Initial ? (a.Initial ? -1 : 1) : string.CompareOrdinal(a.FileName, b.FileName));
 			return bundles;
+		}
+
+		/// <summary>
+		/// "Content.zip" built from the content folder's SQL, again only when the SQL changed.
+		/// </summary>
+		private Bundle Content()
+		{
+			if (ContentFolder == null || !Directory.Exists(ContentFolder))
+			{
+				return null;
+			}
+			string[] sqlFiles = Directory.GetFiles(ContentFolder, "*.sql");
+			Array.Sort(sqlFiles, StringComparer.Ordinal);
+			string stamp = string.Join(";", Array.ConvertAll(sqlFiles, f => f + ":" + File.GetLastWriteTimeUtc(f).Ticks));
+			lock (this)
+			{
+				if (content == null || contentStamp != stamp)
+				{
+					string folder = Path.Combine(Path.GetTempPath(), "server-content-" + Guid.NewGuid().ToString("N"));
+					Directory.CreateDirectory(folder);
+					try
+					{
+						foreach (string sql in sqlFiles)
+						{
+							Database(sql, Path.Combine(folder, Path.GetFileNameWithoutExtension(sql) + ".db"));
+						}
+						content = new Bundle("Content.zip", Zip(folder)) { Initial = true, Priority = 10 };
+						contentStamp = stamp;
+					}
+					finally
+					{
+						Directory.Delete(folder, true);
+					}
+				}
+				return content;
+			}
+		}
+
+		/// <summary>
+		/// Runs the SQL text into a new SQLite database file.
+		/// </summary>
+		private static void Database(string sqlFile, string dbFile)
+		{
+			using (SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = dbFile, Pooling = false }.ToString()))
+			{
+				connection.Open();
+				using (SqliteTransaction transaction = connection.BeginTransaction())
+				using (SqliteCommand command = connection.CreateCommand())
+				{
+					command.Transaction = transaction;
+					command.CommandText = File.ReadAllText(sqlFile);
+					command.ExecuteNonQuery();
+					transaction.Commit();
+				}
+			}
 		}
 
 		private byte[] BundleFile(string fileName)
@@ -274,6 +342,11 @@ namespace Server
 			public string FileName;
 			public byte[] Bytes;
 			public string Md5;
+			/// <summary>
+			/// Whether the game needs it to start; higher priority is downloaded first.
+			/// </summary>
+			public bool Initial;
+			public int Priority;
 
 			public Bundle(string fileName, byte[] bytes)
 			{

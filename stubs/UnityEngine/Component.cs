@@ -140,8 +140,7 @@ namespace UnityEngine
         // Calls the named method after time seconds (scaled time).
         public void Invoke(string methodName, float time)
         {
-            Engine.World.AddInvoke(this, methodName, time, -1f);
+            Engine.World.AddInvoke(this, methodName, time);
         }
-
     }
 }

@@ -223,7 +223,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string methodName;
             public double due;
-            public float repeatRate;
             public int frame;
             public bool cancelled;
         }
@@ -654,31 +653,21 @@ namespace UnityEngine
 
         // --- Invoke ------------------------------------------------------------------------
 
-        internal void AddInvoke(MonoBehaviour mb, string methodName, float delay, float repeatRate)
+        internal void AddInvoke(MonoBehaviour mb, string methodName, float delay)
         {
-            invokes.Add(new InvokeTimer { owner = mb, methodName = methodName, due = time + delay, repeatRate = repeatRate, frame = frameCount });
+            invokes.Add(new InvokeTimer { owner = mb, methodName = methodName, due = time + delay, frame = frameCount });
         }
 
-        internal void CancelInvoke(MonoBehaviour mb, string methodName)
+        void CancelInvokes(MonoBehaviour mb)
         {
             foreach (InvokeTimer timer in invokes.ToArray())
             {
-                if (ReferenceEquals(timer.owner, mb) && (methodName == null || timer.methodName == methodName))
+                if (ReferenceEquals(timer.owner, mb))
                 {
                     timer.cancelled = true;
                     invokes.Remove(timer);
                 }
             }
-        }
-
-        internal bool IsInvoking(MonoBehaviour mb, string methodName)
-        {
-            foreach (InvokeTimer timer in invokes)
-            {
-                if (ReferenceEquals(timer.owner, mb) && (methodName == null || timer.methodName == methodName))
-                    return true;
-            }
-            return false;
         }
 
         void RunInvokes()
@@ -696,10 +685,7 @@ namespace UnityEngine
                 }
                 if (frameCount <= timer.frame || time + 1e-6 < timer.due)
                     continue;
-                if (timer.repeatRate > 0f)
-                    timer.due += timer.repeatRate;
-                else
-                    invokes.Remove(timer);
+                invokes.Remove(timer);
                 try
                 {
                     Engine.InvokeByName(timer.owner, timer.methodName, null);
@@ -804,7 +790,7 @@ namespace UnityEngine
             if (mb != null)
             {
                 StopCoroutines(mb, co => true);
-                CancelInvoke(mb, null);
+                CancelInvokes(mb);
                 if (mb.awoken)
                     Send(mb, "OnDestroy");
                 behaviours.Remove(mb);

@@ -109,7 +109,7 @@ namespace Tests.Start
 		static IEnumerator Count(int[] counter)
 		{
 			counter[0]++;
-			yield return null;
+			yield return new ContinueAfterSeconds(0.5f);
 			counter[0]++;
 		}
 
@@ -136,9 +136,16 @@ namespace Tests.Start
 				Engine.RunFrames(3);
 
 				Assert.Same(Thread.CurrentThread, ranOn);
-				Assert.Equal(2, kept[0]);
+				Assert.Equal(1, kept[0]);
 				Assert.Equal(0, removed[0]);
 				Assert.False(UIThreadDispatcher.Instance.RemoveTaskFromMainThread(removedNode));
+
+				// A started coroutine is stopped at its next step.
+				UIThreadDispatcher.TaskNode started = UIThreadDispatcher.Instance.EnqueueOnMainThread(Count(removed));
+				Engine.RunFrames(2);
+				Assert.True(UIThreadDispatcher.Instance.RemoveTaskFromMainThread(started));
+				Assert.True(Engine.RunUntil(() => kept[0] == 2, 60));
+				Assert.Equal(1, removed[0]);
 			});
 		}
 

@@ -9,6 +9,7 @@ namespace EvdaFen.Data
 	/// <summary>
 	/// Opens the named database in the secure document folder and attaches each of the
 	/// attachments, loaded from the folder that From names, under its file name without extension.
+	/// The named database itself starts as the copy in that folder.
 	/// </summary>
 	public abstract class SQLiteDatabaseManager : ISQLiteDatabaseManager
 	{
@@ -50,7 +51,16 @@ namespace EvdaFen.Data
 				return;
 			}
 
-			var connection = CreateConnection(StoragePath.Instance.GetSecureDocumentPath(Name));
+			// A database not yet written (missing or empty) starts as the copy loaded from the same
+			// folder as the attachments, when there is one.
+			var path = StoragePath.Instance.GetSecureDocumentPath(Name);
+			var loaded = GetAttachmentPath(Name);
+			if ((!File.Exists(path) || new FileInfo(path).Length == 0) && File.Exists(loaded))
+			{
+				File.Copy(loaded, path, true);
+			}
+
+			var connection = CreateConnection(path);
 
 			var onPrimaryDBConnected = OnPrimaryDBConnected;
 			if (onPrimaryDBConnected != null)
@@ -76,7 +86,7 @@ namespace EvdaFen.Data
 		}
 
 		/// <summary>
-		/// Starts over with an empty user database; the attachments are kept.
+		/// Starts over with a new user database; the attachments are kept.
 		/// </summary>
 		public void ResetAndConnect()
 		{

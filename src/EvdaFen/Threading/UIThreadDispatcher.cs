@@ -20,9 +20,10 @@ namespace EvdaFen.Threading
 		{
 			internal Action Action;
 			internal IEnumerator Routine;
-			internal Coroutine Coroutine;
-			internal bool Running;
 			internal ManualResetEvent Done;
+			internal bool Started;
+			internal bool Finished;
+			internal volatile bool Removed;
 		}
 
 		private static UIThreadDispatcher instance;
@@ -55,7 +56,6 @@ namespace EvdaFen.Threading
 		}
 
 		private readonly LinkedList<TaskNode> queue = new LinkedList<TaskNode>();
-		private readonly List<TaskNode> running = new List<TaskNode>();
 
 		private static bool IsMainThread
 		{
@@ -114,8 +114,8 @@ namespace EvdaFen.Threading
 		}
 
 		/// <summary>
-		/// Takes a task out of the queue, or stops its coroutine if it has started. False when the
-		/// task has already finished.
+		/// Takes a task out of the queue, or stops its coroutine at its next step if it has
+		/// started. False when the task has already finished or been removed.
 		/// </summary>
 		public bool RemoveTaskFromMainThread(TaskNode node)
 		{
@@ -125,13 +125,11 @@ namespace EvdaFen.Threading
 				{
 					return true;
 				}
-			}
-
-			if (running.Remove(node))
-			{
-				StopCoroutine(node.Coroutine);
-				node.Running = false;
-				return true;
+				if (node.Started && !node.Finished && !node.Removed)
+				{
+					node.Removed = true;
+					return true;
+				}
 			}
 			return false;
 		}
@@ -153,9 +151,8 @@ namespace EvdaFen.Threading
 
 				if (node.Routine != null)
 				{
-					node.Running = true;
-					running.Add(node);
-					node.Coroutine = StartCoroutine(Run(node));
+					node.Started = true;
+					StartCoroutine(Run(node));
 				}
 				else
 				{
@@ -178,11 +175,21 @@ namespace EvdaFen.Threading
 			}
 		}
 
+		/// <summary>
+		/// Steps the task's coroutine, handing on what it yields, until it ends or is removed. A
+		/// ContinueAfterSeconds is waited out here.
+		/// </summary>
 		private IEnumerator Run(TaskNode node)
 		{
-			yield return StartCoroutine(node.Routine);
-			running.Remove(node);
-			node.Running = false;
+			while (!node.Removed && node.Routine.MoveNext())
+			{
+				ContinueAfterSeconds wait = node.Routine.Current as ContinueAfterSeconds;
+				yield return wait != null ? new WaitForSeconds(wait.Seconds) : node.Routine.Current;
+			}
+			lock (queue)
+			{
+				node.Finished = true;
+			}
 		}
 
 		void OnDestroy()

@@ -11,6 +11,11 @@ CREATE TABLE "user_quest_imo_requirement" ("user_quest_imo_requirement_id" integ
 CREATE TABLE "user_unlocked_unique_guest_record" ("user_unlocked_unique_guest_record_id" integer primary key autoincrement, "character_id" integer, "guest_book_revealed" integer, "desire_house_served" integer, "desire_facility_served" integer, "desire_item_served" integer);
 CREATE TABLE "user_iap_record" ("user_iap_record_id" integer primary key autoincrement, "type" varchar, "amount" integer, "purchase_cost" float, "purchase_time" bigint);
 CREATE TABLE "user_new_structure_record" ("user_new_structure_record_id" integer primary key autoincrement, "structure_id" integer);
+CREATE TABLE "user_item" ("item_id" integer primary key, "quantity" integer);
+CREATE TABLE "user_tile" ("user_tile_id" integer primary key autoincrement, "map_id" integer, "row" integer, "column" integer, "tile_type_id" integer, "variation_index" integer, "tile_group_id" integer);
+CREATE INDEX "user_tile_tile_group_id" ON "user_tile" ("tile_group_id");
+CREATE TABLE "locked_user_structure" ("locked_user_structure_id" integer primary key autoincrement, "structure_id" integer, "map_id" integer, "rating" integer, "position_x" float, "position_z" float, "rotation" integer, "is_invisible" integer);
+CREATE INDEX "locked_user_structure_structure_id" ON "locked_user_structure" ("structure_id");
 INSERT INTO "user_data" ("user_id","user_coin","user_gem","user_xp","user_level","storage_count","inited","launch_version","game_time") VALUES (1,0,0,0,1,0,0,'',0);
 INSERT INTO "user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_constructing","process_type","process_progress","can_search","is_invisible") VALUES
 (13,1,1,20.0,20.0,0,0,'none',1,0,0),(23,1,1,21.0,27.0,0,0,'none',1,0,0),(1,1,1,24.0,22.0,0,0,'none',1,0,0),(3,1,1,26.0,26.0,0,0,'none',1,0,0),(15,1,1,28.0,21.0,0,0,'none',1,0,0);

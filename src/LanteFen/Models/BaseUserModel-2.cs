@@ -1,18 +1,17 @@
 using Cirrious.MvvmCross.ViewModels;
-using LanteFen.Data;
 using LanteFen.Models.DB;
 using LanteFen.Services;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Sound;
 using System.Linq;
 using System;
 using RAIN.Action;
 using RAIN.Core;
-using LanteFen.Behaviours;
 using EvdaFen.Quest;
 
 namespace LanteFen.Models

@@ -5,9 +5,9 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Linq;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 using LanteFen.Models.DB;
-using EvdaFen.Statistics;
 using UnityEngine;
 
 namespace LanteFen.Models

@@ -11,15 +11,11 @@ namespace LanteFen.Models
     using Cirrious.MvvmCross.Plugins.Messenger;
 
     using EvdaFen;
-    using EvdaFen.Apptimize;
-    using EvdaFen.Attributes;
-    using EvdaFen.Messages;
     using EvdaFen.Quest;
     using EvdaFen.Data;
-    using EvdaFen.Utility;
+    using EvdaFen.IO;
 
     using LanteFen.Models.DB;
-    using LanteFen.Models.DB.Combinations;
 
     #endregion
 

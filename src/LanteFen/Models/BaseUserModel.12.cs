@@ -9,10 +9,7 @@ using Cirrious.CrossCore;
 using UnityEngine;
 
 using EvdaFen.Data;
-using EvdaFen.Http;
-using EvdaFen.Json;
-using EvdaFen.Images;
-using EvdaFen.Time;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 
 using LanteFen.Models.DB;

@@ -12,6 +12,7 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Debug=UnityEngine.Debug;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 using LanteFen.Models.DB;
 using Action=System.Action;

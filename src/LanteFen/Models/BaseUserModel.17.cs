@@ -8,20 +8,14 @@ using Cirrious.CrossCore;
 
 using EvdaFen;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
-using EvdaFen.Triggers;
-using EvdaFen.Structures;
 
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.CrossCore.Platform;
 
-using LanteFen.DI;
-using LanteFen.Helpers;
 using LanteFen.Services;
-using EvdaFen.Information.Structures;
 using LanteFen.Models.DB;
-using GarleTecNetworking_2_0;
-using EvdaFen.Structures.Services;
 
 namespace LanteFen.Models
 {

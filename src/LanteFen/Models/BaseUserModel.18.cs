@@ -4,18 +4,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Community.Plugins.Sqlite;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen;
-using EvdaFen.Bbtv;
 using EvdaFen.Data;
-using EvdaFen.Json;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 using LanteFen.Models.DB;
-using RestSharp;
-using RestSharp.Deserializers;
 using UnityEngine;
-using RalvarexCommon.Framework.Util;
 
 namespace LanteFen.Models
 {

@@ -9,10 +9,10 @@ using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Diagnostics;
 using EvdaFen.Quest;
 using EvdaFen.Services;
-using LanteFen.Models.DataModels;
 using LanteFen.Models.DB;
 using SQLite;
 using UnityEngine;
@@ -234,6 +234,41 @@ namespace LanteFen.Models
             int tileGroupId = GetTileGroupId(positionX, positionZ);
             return GetUserTileGroup(tileGroupId);
         }
+
+        /// <summary>
+        /// Stores the unlocked group, adds it to the lists and tells listeners, with the groups
+        /// beside it.
+        /// </summary>
+        private UserTileGroup CreateUserTileGroup(int tileGroupId)
+        {
+            var userTileGroup = new UserTileGroup { TileGroupId = tileGroupId };
+            userTileGroup.Create();
+            UserTileGroupList.Add(userTileGroup);
+            UserTileGroupDictionary[tileGroupId] = userTileGroup;
+
+            var adjacentTileGroupIdList = GetAdjacentTileGroupByTileGroupId(tileGroupId)
+                .Select(x => x.TileGroup1Id == tileGroupId ? x.TileGroup2Id : x.TileGroup1Id).ToArray();
+            RaiseEvent(UserTileGroupUnlocked, new UserTileGroupUnlockedEventArgs
+            {
+                TileGroupId = tileGroupId,
+                AdjacentTileGroupIdList = adjacentTileGroupIdList
+            });
+            return userTileGroup;
+        }
+
+        /// <summary>
+        /// Tries the unique guests not unlocked yet again once new land is open.
+        /// </summary>
+        private void UnlockUniqueGuestByTileGroup(TileGroup tileGroup)
+        {
+            foreach (Guest guest in from x in GuestList where x.IsUnique select x)
+            {
+                if (GetUserUnlockedUniqueGuestRecordByCharacterId(guest.CharacterId) == null)
+                {
+                    CheckUniqueGuestUnlocked(guest);
+                }
+            }
+        }
         
         public bool CanUnlockUserTileGroup(int tileGroupId)
         {
@@ -310,7 +345,7 @@ namespace LanteFen.Models
                     // Requirements are not re-checked here. Call CanUnlockUserTileGroup first so
                     // the item exists and has enough quantity.
                     userItem.Quantity -= tileGroupItemRequirement.Quantity;
-                    Save(userItem);
+                    userItem.Save();
 
                     int value;
                     if (!consumedItemAmountList.TryGetValue(tileGroupItemRequirement.ItemId, out value))
@@ -328,7 +363,7 @@ namespace LanteFen.Models
                     // transaction.
                     try
                     {
-                        var itemName = DataService.GetItem(consumedItemAmount.Key).ItemName;
+                        var itemName = GetItem(consumedItemAmount.Key).ItemName;
                         IStatisticsService.LogExpense("tile_group", string.Format("unlock_tile_group_{0}", itemName),
                             "item", consumedItemAmount.Value);
                     }

@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using LanteFen.Models.DB;
 using EvdaFen.Quest;
 using EvdaFen.Data;
+using EvdaFen.IO;
 
 namespace LanteFen.Models
 {

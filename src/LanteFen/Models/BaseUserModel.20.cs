@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Services;
 using LanteFen.Services;
 using LanteFen.Models.DB;
 using Cirrious.MvvmCross.ViewModels;
 using System.Collections;
 using LanteFen.Models;
-using EvdaFen.Util;
 using EvdaFen.Quest;
-using EvdaFen.Exception;
 using Cirrious.MvvmCross.Plugins.Sound;
 
 namespace LanteFen.Models

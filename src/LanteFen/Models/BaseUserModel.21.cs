@@ -13,24 +13,20 @@ using System.IO;
 using System.Threading;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
-using Cirrious.MvvmCross.Plugins.File;
-using Cirrious.MvvmCross.Plugins.File.JsonStore;
 using Cirrious.MvvmCross.Plugins.ResourceLoader;
 using Cirrious.MvvmCross.Plugins.Sound;
 using Cirrious.MvvmCross.ViewModels;
 using EvdaFen;
 using EvdaFen.Quest;
 using EvdaFen.Data;
-using EvdaFen.UI;
+using EvdaFen.IO;
 using LanteFen.Models.DB;
 using LanteFen.Services;
 using SQLite;
-using UnityAppFacts;
 using UnityEngine;
-using Assets.Plugins.Logic.Common;
 
 using System.Windows;
-using System.Windows.Interactivity;
+using LanteFen.Interactivity;
 using System.Linq;
 namespace LanteFen.Models
 {

@@ -4,12 +4,12 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using EvdaFen.Data;
-using EvdaFen.Util;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Services;
 using LanteFen.Models.DB;
-using LanteFen.Models.Service;
+using Debug = UnityEngine.Debug;
 
 namespace LanteFen.Models
 {

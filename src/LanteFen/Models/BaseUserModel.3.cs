@@ -1,5 +1,6 @@
 using EvdaFen;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 using LanteFen.Models.DB;
 using Cirrious.MvvmCross.ViewModels;

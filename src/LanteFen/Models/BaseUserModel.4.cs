@@ -13,11 +13,11 @@ using EvdaFen.Quest;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using Cirrious.CrossCore.Platform;
 using Cirrious.CrossCore.Plugins;
 using System.IO;
 using LanteFen.Services;
-using LanteFen.ViewModels.PanelModels;
 using LanteFen.ViewModels;
 
 namespace LanteFen.Models

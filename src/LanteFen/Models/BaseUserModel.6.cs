@@ -6,10 +6,8 @@ using System.Collections.ObjectModel;
 using LanteFen.Models.DB;
 using LanteFen.Services;
 using EvdaFen.Data;
-using LanteFen.Utils;
+using EvdaFen.IO;
 using Cirrious.CrossCore;
-using EvdaFen.Sync;
-using EvdaFen.Config;
 using EvdaFen.Quest;
 using System.Threading;
 

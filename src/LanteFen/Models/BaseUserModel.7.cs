@@ -5,11 +5,11 @@ using System.Linq;
 using Cirrious.MvvmCross.ViewModels;
 
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 
 using LanteFen.Models.DB;
 using LanteFen.Services;
-using LanteFen.Models.State;
 using System.Collections.ObjectModel;
 using UnityEngine;
 

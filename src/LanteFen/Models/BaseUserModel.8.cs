@@ -9,6 +9,7 @@ using Cirrious.MvvmCross.ViewModels;
 
 using EvdaFen;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Quest;
 
 using LanteFen.Models.DB;
@@ -756,7 +757,6 @@ namespace LanteFen.Models
         #endregion
         #region LevelRareDropItem
 
-        List<LevelRareDropItem> _levelRareDropItemList;
 
         /// <summary>
         /// Gets the level rare drop item list.
@@ -789,7 +789,6 @@ namespace LanteFen.Models
 
         #region LevelExpansionDropItem
 
-        List<LevelExpansionDropItem> _levelExpansionDropItemList;
 
         /// <summary>
         /// Gets the level expansion drop item list.

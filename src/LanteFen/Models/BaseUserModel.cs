@@ -7,13 +7,11 @@ using System.Diagnostics;
 using UnityEngine;
 using EvdaFen;
 using EvdaFen.Quest;
-using EvdaFen.Lua;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Sound;
 
 using LanteFen.Models.DB;
 using LanteFen.Services;
-using LanteFen.Utilities;
 using EvdaFen.Data;
 using Random = UnityEngine.Random;
 using SQLite;
@@ -76,7 +74,6 @@ namespace LanteFen.Models
         #endregion
 
         #region Facility events
-        EventObject<FacilityEventCompletedEventArgs> _FacilityEventCompleted;
 
 
         IEnumerable<FacilityEvent> _facilityEventList;
@@ -170,8 +167,6 @@ namespace LanteFen.Models
         ObservableCollection<UserBoardOrder> _userBoardOrderList;
         IEnumerable<LevelRareDropItem> _levelRareDropItemList;
         IEnumerable<LevelExpansionDropItem> _levelExpansionDropItemList;
-        ObservableCollection<UserRareItemReward> _userRareItemRewardList;
-        ObservableCollection<UserExpansionItemReward> _userExpansionItemRewardList;
 
         IEnumerable<OrderBoat> _orderBoatList;
         #endregion
@@ -212,14 +207,6 @@ namespace LanteFen.Models
         ObservableCollection<UserQuestRemoveRequirement> _userQuestRemoveRequirementList;
         IEnumerable<QuestReadRequirement> _questReadRequirementList;
         ObservableCollection<UserQuestReadRequirement> _userQuestReadRequirementList;
-        IEnumerable<QuestCurrencyRequirement> _questCurrencyRequirementList;
-        ObservableCollection<UserQuestCurrencyRequirement> _userQuestCurrencyRequirementList;
-        IEnumerable<QuestItemRequirement> _questItemRequirementList;
-        ObservableCollection<UserQuestItemRequirement> _userQuestItemRequirementList;
-        IEnumerable<QuestEventRequirement> _questEventRequirementList;
-        ObservableCollection<UserQuestEventRequirement> _userQuestEventRequirementList;
-        IEnumerable<QuestStorageRequirement> _questStorageRequirementList;
-        IEnumerable<QuestMoveRequirement> _questMoveRequirementList;
         ObservableCollection<UserQuestMoveRequirement> _userQuestMoveRequirementList;
         IEnumerable<QuestTileGroupRequirement> _questTileGroupRequirementList;
         IEnumerable<QuestImoRequirement> _questImoRequirementList;
@@ -527,7 +514,6 @@ namespace LanteFen.Models
         /// not seen.
         /// </summary>
         protected abstract IEnumerable<UserCharacter> GetUserCharacterList();
-        protected abstract IEnumerable<CharacterAsset> GetCharacterAssetList();
         protected abstract IEnumerable<Asset> GetAssetList();
         #endregion
 

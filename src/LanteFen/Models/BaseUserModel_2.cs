@@ -7,7 +7,7 @@ namespace LanteFen.Models {
     using Cirrious.MvvmCross.ViewModels;
     using EvdaFen;
     using EvdaFen.Data;
-    using EvdaFen.Extensions;
+    using EvdaFen.IO;
     using EvdaFen.Quest;
     using LanteFen.Models.DB;
     using LanteFen.Services;

@@ -16,14 +16,14 @@ namespace LanteFen.Services
 		void TickAds();
 		void InitCounterDatabase();
 		void IncrementCounter(string counterName, int amount = 1);
-		bool ABTestGroup(string testName);
+		string ABTestGroup(string testName);
 
 		void LogIAP(string sku, IapState state, IapType type, Dictionary<string, object> param = null, string receipt = "");
 		void LogLevelUp(int level, Dictionary<string, object> param = null);
 		void LogIapPackage(float purchaseCost, string orderId, string sku);
 		void LogIapActionSequence(string currency, int step, string action, int amount, string detail = "");
 
-		void LogLoadComplete(string process);
+		void LogLoadComplete(string process = null);
 		void LogTutorialComplete(int tutorialId, string detail);
 		void LogFinishTutorial();
 		void LogBreadCrumb(string crumb);

@@ -127,17 +127,19 @@ namespace LanteFen.Services
 		}
 
 		/// <summary>
-		/// Splits the devices in two fixed halves per test: the same device always falls in the
-		/// same group of a test.
+		/// Splits the devices in two fixed halves per test, "A" and "B": the same device always
+		/// falls in the same group of a test. Each ask is logged with the group given.
 		/// </summary>
-		public bool ABTestGroup(string testName)
+		public string ABTestGroup(string testName)
 		{
 			int hash = 17;
 			foreach (char c in EvdaFen.SystemInfo.DeviceUniqueIdentifier + testName)
 			{
 				hash = unchecked(hash * 31 + c);
 			}
-			return (hash & 1) == 0;
+			string group = (hash & 1) == 0 ? "A" : "B";
+			Log("ab_test", "test", testName, "group", group);
+			return group;
 		}
 
 		#endregion
@@ -241,9 +243,13 @@ namespace LanteFen.Services
 
 		#region Progress
 
-		public void LogLoadComplete(string process)
+		/// <summary>
+		/// A load step done, with the seconds since the session started; without a step, the
+		/// whole load.
+		/// </summary>
+		public void LogLoadComplete(string process = null)
 		{
-			Log("load_complete", "process", process);
+			Log("load_complete", "process", process ?? "all", "seconds", (int)session.Elapsed.TotalSeconds);
 		}
 
 		public void LogTutorialComplete(int tutorialId, string detail)

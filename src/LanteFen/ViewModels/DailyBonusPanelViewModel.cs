@@ -8,7 +8,6 @@ using LanteFen.Messages;
 using System.Linq;
 using System.Collections.Generic;
 using LanteFen.Models.DB;
-using System.Windows.Interactivity;
 
 namespace LanteFen.ViewModels 
 {	

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 
 using LanteFen.Messages;
 using LanteFen.Models.DB;
-using LanteFen.Common.Messages;
 
 namespace LanteFen.ViewModels
 {

@@ -5,11 +5,8 @@ using System.Collections.ObjectModel;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Messenger;
-using GameSparks.Api.Messages;
-using I2.Loc;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
-using LanteFen.Helpers;
 using UnityEngine;
 namespace LanteFen.ViewModels
 {

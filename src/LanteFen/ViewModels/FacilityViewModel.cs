@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Interactivity;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Sound;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Models.DB;
 using LanteFen.Interactivity;
 using LanteFen.Messages;
-using LanteFen.Helpers;
 using UnityEngine;
 
 namespace LanteFen.ViewModels

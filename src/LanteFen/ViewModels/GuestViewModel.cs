@@ -5,7 +5,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.CrossCore;

@@ -1,7 +1,6 @@
 using Cirrious.MvvmCross.ViewModels;
 using System.Windows.Input;
 using UnityEngine;
-using Cirrious.MvvmCross.Binding.ValueConverters;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.Messages;

@@ -2,7 +2,6 @@ using System;
 using Cirrious.CrossCore;
 using UnityEngine;
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.MvvmCross.Binding.ValueConverters;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using EvdaFen.Diagnostics;
@@ -18,7 +17,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 
 using EvdaFen;
-using EvdaFen.CustomerService;
 using LanteFen.Services;
 
 using EvdaFen.Services.Adcolony;

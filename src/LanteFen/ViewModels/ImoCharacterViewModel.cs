@@ -4,12 +4,12 @@ using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
 
+using LanteFen.Interactivity;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
 using LanteFen.Models;
 using System.ComponentModel;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using System.Linq;
 using UnityEngine;
 

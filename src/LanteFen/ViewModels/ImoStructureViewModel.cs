@@ -4,7 +4,6 @@ using LanteFen.Services;
 using Cirrious.MvvmCross.ViewModels;
 using System;
 using System.Windows.Input;
-using LanteFen.Managers;
 using LanteFen.Messages;
 using Cirrious.MvvmCross.Plugins.Messenger;
 

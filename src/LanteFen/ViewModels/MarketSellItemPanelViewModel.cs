@@ -9,9 +9,7 @@ using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.CrossCore.WeakSubscription;
 using LanteFen.Messages;
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.MvvmCross.Plugins.Color;
 using LanteFen.Services;
-using LanteFen.Messages.Services;
 
 namespace LanteFen.ViewModels
 {

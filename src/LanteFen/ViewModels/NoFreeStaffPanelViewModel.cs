@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 
 using Cirrious.CrossCore;
-using FlatBuffers;
 using UnityEngine;
 
 using LanteFen.Messages;
@@ -14,9 +13,7 @@ using Cirrious.MvvmCross.Localization;
 
 
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.CrossCore.Services;
 using Cirrious.CrossCore.IoC;
-using Cirrious.MvvmCross.Community.Plugins.Sqlite;
 using Cirrious.CrossCore.Exceptions;
 
 namespace LanteFen.ViewModels

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
 
-using FlatBuffers;
 
 using LanteFen.Messages;
 
@@ -12,9 +11,7 @@ using Cirrious.MvvmCross.Localization;
 
 
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.CrossCore.Services;
 using Cirrious.CrossCore.IoC;
-using Cirrious.MvvmCross.Community.Plugins.Sqlite;
 
 namespace LanteFen.ViewModels
 {

@@ -1,9 +1,7 @@
 using System;
-using System.Windows.Interactivity;
 using System.Windows.Input;
 
 using Cirrious.CrossCore;
-using FlatBuffers;
 using UnityEngine;
 
 using LanteFen.Interactivity;
@@ -14,10 +12,7 @@ using LanteFen.Models.DB;
 using Cirrious.MvvmCross.Localization;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.ViewModels;
-using Cirrious.CrossCore.Services;
 using Cirrious.CrossCore.IoC;
-using Cirrious.MvvmCross.Community.Plugins.Sqlite;
-using Cirrious.CrossCore.Plugins.File;
 
 namespace LanteFen.ViewModels
 {

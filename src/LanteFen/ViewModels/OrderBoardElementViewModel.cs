@@ -1,14 +1,10 @@
 using Cirrious.MvvmCross.ViewModels;
-using LanteFen.Data.Parser;
-using LanteFen.Interactivities;
 using LanteFen.Interactivity;
-using LanteFen.Logics;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using System;
 using System.Linq;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using UnityEngine;
 
 namespace LanteFen.ViewModels

@@ -1,4 +1,3 @@
-using LanteFen.ViewModels.Structures;
 using UnityEngine;
 using LanteFen.Services;
 using LanteFen.Models;

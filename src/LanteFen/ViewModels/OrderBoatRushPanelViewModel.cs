@@ -4,7 +4,6 @@ using Cirrious.MvvmCross.ViewModels;
 using Cirrious.CrossCore.WeakSubscription;
 using WidodWeak = Cirrious.CrossCore.WeakSubscription.MvxWeakSubscriptionExtensionMethods;
 using LanteFen.ViewModels;
-using LanteFen.ViewModels.Structures;
 using LanteFen.Services;
 using LanteFen.Messages;
 using LanteFen.Models;

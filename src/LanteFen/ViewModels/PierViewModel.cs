@@ -4,11 +4,9 @@ using System.Windows.Input;
 using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Plugins.Sound;
 using Cirrious.MvvmCross.ViewModels;
-using LanteFen.Managers;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
 using LanteFen.Services;
-using LanteFen.Utils;
 
 namespace LanteFen.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Models.DB;
-using LanteFen.Utility;
 using EvdaFen.SelbeTia;
 using EvdaFen.Quest;
 

@@ -9,7 +9,6 @@ using Cirrious.MvvmCross.ViewModels;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.Messages;
-using LanteFen.Models.Data;
 using EvdaFen.SelbeTia;
 using Debug = UnityEngine.Debug;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using LanteFen.Models.DB;
 using LanteFen.Messages;
-using LanteFen.Models.Data;
 using EvdaFen.SelbeTia;
 
 namespace LanteFen.ViewModels

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Interactivity;
 
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;

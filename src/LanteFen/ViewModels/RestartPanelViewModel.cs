@@ -1,5 +1,4 @@
 using UnityEngine;
-using LanteFen.Data;
 using LanteFen.Messages;
 
 namespace LanteFen.ViewModels

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanteFen.Controllers;
-using LanteFen.Services.SharingService;
 using LanteFen.Messages;
 using EvdaFen;
 using EvdaFen.IO;

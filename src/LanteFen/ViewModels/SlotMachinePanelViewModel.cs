@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using UnityEngine;
 
 namespace LanteFen.ViewModels

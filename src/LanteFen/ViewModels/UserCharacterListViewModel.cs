@@ -1,3 +1,4 @@
+using LanteFen.Interactivity;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
 using System;
@@ -5,7 +6,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Windows.Interactivity;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.WeakSubscription;

@@ -1,15 +1,6 @@
-using GameInput.Input;
-using LanteFen.Events;
-using LanteFen.Extensions;
-using LanteFen.Globals;
-using LanteFen.Helpers;
 using LanteFen.Interactivity;
 using LanteFen.Models;
-using LanteFen.Models.API;
-using LanteFen.Models.Cache;
 using LanteFen.Models.DB;
-using LanteFen.Models.Local;
-using LanteFen.Notice;
 using Pathfinding;
 using UnityEngine;
 
@@ -368,28 +359,28 @@ namespace LanteFen.ViewModels
         /// Each request is created lazily on first access and then reused, so bindings that
         /// subscribe to it and code that raises it share one instance.
         /// </summary>
-        public System.Windows.Interactivity.InteractionRequest<CollectEffect<int>> DisplayQuestXpRequest
+        public InteractionRequest<CollectEffect<int>> DisplayQuestXpRequest
         {
-            get { return _displayQuestXpRequest ?? (_displayQuestXpRequest = new System.Windows.Interactivity.InteractionRequest<CollectEffect<int>>()); }
+            get { return _displayQuestXpRequest ?? (_displayQuestXpRequest = new InteractionRequest<CollectEffect<int>>()); }
         }
 
-        public System.Windows.Interactivity.InteractionRequest<CollectEffect<int>> DisplayQuestCoinRequest
+        public InteractionRequest<CollectEffect<int>> DisplayQuestCoinRequest
         {
-            get { return _displayQuestCoinRequest ?? (_displayQuestCoinRequest = new System.Windows.Interactivity.InteractionRequest<CollectEffect<int>>()); }
+            get { return _displayQuestCoinRequest ?? (_displayQuestCoinRequest = new InteractionRequest<CollectEffect<int>>()); }
         }
 
-        public System.Windows.Interactivity.InteractionRequest<CollectEffect<int>> DisplayQuestGemRequest
+        public InteractionRequest<CollectEffect<int>> DisplayQuestGemRequest
         {
-            get { return _displayQuestGemRequest ?? (_displayQuestGemRequest = new System.Windows.Interactivity.InteractionRequest<CollectEffect<int>>()); }
+            get { return _displayQuestGemRequest ?? (_displayQuestGemRequest = new InteractionRequest<CollectEffect<int>>()); }
         }
 
         /// <summary>
         /// The payload is a CollectEffect of int, the same type as the quest XP, coin and gem
         /// requests, so a bonus gem effect is told apart only by which request raises it.
         /// </summary>
-        public System.Windows.Interactivity.InteractionRequest<CollectEffect<int>> DisplayBonusGemRequest
+        public InteractionRequest<CollectEffect<int>> DisplayBonusGemRequest
         {
-            get { return _displayBonusGemRequest ?? (_displayBonusGemRequest = new System.Windows.Interactivity.InteractionRequest<CollectEffect<int>>()); }
+            get { return _displayBonusGemRequest ?? (_displayBonusGemRequest = new InteractionRequest<CollectEffect<int>>()); }
         }
         #endregion
 

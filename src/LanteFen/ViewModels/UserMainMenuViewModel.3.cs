@@ -14,12 +14,10 @@ using LanteFen.Messages;
 using EvdaFen;
 using EvdaFen.SelbeTia;
 using EvdaFen.SelbeTia.Announcement;
-using EvdaFen.Message;
 using EvdaFen.Quest;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.Services;
-using LanteFen.Operation.Common;
 using UnityEngine;
 
 namespace LanteFen.ViewModels

@@ -10,15 +10,11 @@ using Cirrious.CrossCore.WeakSubscription;
 using EvdaFen;
 using EvdaFen.SelbeTia;
 using EvdaFen.Services.Adcolony;
-using EvdaFen.ImpactShader;
-using EvdaFen.ImpactShader.Effects;
-using EvdaFen.CustomerService;
 using LanteFen.Messages;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.Services;
 using LanteFen.Interactivity;
-using EvdaFen3D;
 
 
 namespace LanteFen.ViewModels

@@ -16,7 +16,6 @@ using EvdaFen.Services.Adjust;
 using EvdaFen.Services.Adcolony;
 using EvdaFen.Services.Chartboost;
 using EvdaFen.Services.Iap;
-using EvdaFen.Services.Push;
 using EvdaFen.Services.Tapjoy;
 using LanteFen.Messages;
 using LanteFen.Models.DB;

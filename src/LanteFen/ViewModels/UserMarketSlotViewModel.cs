@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Messenger;

@@ -12,7 +12,6 @@ using LanteFen.Services;
 using LanteFen.Messages;
 using Cirrious.CrossCore.WeakSubscription;
 using System.Linq;
-using System.Windows.Interactivity;
 using LanteFen.Interactivity;
 using LanteFen.Views;
 

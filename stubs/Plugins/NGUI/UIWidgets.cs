@@ -157,6 +157,10 @@ public class UIAtlas : MonoBehaviour
 {
 	[SerializeField] System.Collections.Generic.List<UISpriteData> mSprites = new System.Collections.Generic.List<UISpriteData>();
 
+	// The atlas drawn in this one's place (an atlas of another scale), and the atlas texture.
+	public UIAtlas replacement;
+	public Texture texture;
+
 	public UISpriteData GetSprite(string name)
 	{
 		foreach (var sprite in mSprites)

@@ -6,6 +6,7 @@ namespace LanteFen.Models.DB
 	/// </summary>
 	public enum TutorialId
 	{
+		None = 0,
 		StoryIntro = 1,
 		StoryIntroYouArrival = 2,
 		StoryIntroCheer = 3,
@@ -28,6 +29,12 @@ namespace LanteFen.Models.DB
 		/// TutorialEnd has the value 13, the same as BuildRecource, so the two members compare
 		/// equal.
 		/// </summary>
-		TutorialEnd = 13
+		TutorialEnd = 13,
+
+		/// <summary>
+		/// The last tutorial of the story intro, and of the first factory tutorials.
+		/// </summary>
+		StoryIntroEnd = 3,
+		Tutorial1FactoryEnd = 23
 	}
 }

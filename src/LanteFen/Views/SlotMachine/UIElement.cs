@@ -52,7 +52,7 @@ namespace LanteFen.Views.SlotMachine
         /// <summary>
         /// Display NGUI on the screen
         /// </summary>
-        public void Show(bool force)
+        public void Show(bool force = false)
         {
             Visiable(true, force);
         }
@@ -61,7 +61,7 @@ namespace LanteFen.Views.SlotMachine
         /// Hide NGUI from the screen
         /// </summary>
         /// <param name="force"></param>
-        public void Hide(bool force)
+        public void Hide(bool force = false)
         {
             Visiable(false, force);
         }

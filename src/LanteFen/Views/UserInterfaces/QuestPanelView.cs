@@ -6,8 +6,6 @@ using Cirrious.MvvmCross.Binding.Unity.Views;
 using Cirrious.MvvmCross.Unity.Views;
 using Cirrious.MvvmCross.ViewModels;
 using LanteFen.ViewModels;
-using LanteFen.Views.TableViewCell;
-using LanteFen.Views.UserInterfaces.TableViewCell;
 using UnityEngine;
 
 namespace LanteFen.Views.UserInterfaces

@@ -1,4 +1,5 @@
 using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Unity.Views;
 namespace EvdaFen.MvvmCross.Binding.Unity.Views
 {
 	public abstract class BaseTabBarViewController<TViewModel> : BaseTabBarViewController where TViewModel : class, IMvxViewModel

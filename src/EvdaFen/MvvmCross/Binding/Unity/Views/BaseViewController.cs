@@ -1,4 +1,5 @@
 using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Unity.Views;
 namespace EvdaFen.MvvmCross.Binding.Unity.Views
 {
 	public abstract class BaseViewController<TViewModel> : BaseViewController where TViewModel : class, IMvxViewModel

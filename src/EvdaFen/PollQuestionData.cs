@@ -1,0 +1,9 @@
+namespace EvdaFen
+{
+	/// <summary>
+	/// A poll question waiting to be shown to the player.
+	/// </summary>
+	public class PollQuestionData
+	{
+	}
+}
