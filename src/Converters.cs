@@ -28,4 +28,5 @@ public static class Converters
 	public static readonly DesireSpriteScaleConverter DesireSpriteScale = new DesireSpriteScaleConverter();
 	public static readonly TimerTextConverter TimerText = new TimerTextConverter();
 	public static readonly RatingTextConverter RatingText = new RatingTextConverter();
+	public static readonly BoolToVisibilityConverter BoolToVisibility = new BoolToVisibilityConverter();
 }

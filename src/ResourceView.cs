@@ -1,6 +1,7 @@
 using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Holoville.HOTween;
+using Holoville.HOTween.Plugins;
 using LanteFen.Controllers;
 using LanteFen.Interactivity;
 using LanteFen.Models.DB;

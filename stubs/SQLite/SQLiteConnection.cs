@@ -122,7 +122,8 @@ namespace SQLite
 		}
 
 		/// <summary>
-		/// An AutoIncrement key left at 0 is chosen by SQLite and written back to the object.
+		/// An AutoIncrement key is always chosen by SQLite (whatever the object holds, e.g. a -1
+		/// placeholder) and written back to the object.
 		/// </summary>
 		public int Insert(object obj)
 		{
@@ -130,7 +131,7 @@ namespace SQLite
 				return 0;
 
 			var map = TableMapping.Get(obj.GetType());
-			var columns = map.Columns.Where(c => !(c.IsAutoInc && Convert.ToInt64(c.Property.GetValue(obj, null)) == 0)).ToArray();
+			var columns = map.Columns.Where(c => !c.IsAutoInc).ToArray();
 			string sql;
 			if (columns.Length == 0)
 			{

@@ -228,7 +228,6 @@ namespace EvdaFen.WebService
 			IsStarted = true;
 			State = BundleUpdateProgressState.Processing;
 			SetupProgress.Set(ProgressState.Extracting, 0f);
-			OnSetupStart();
 			try
 			{
 				string lastAppVersion = null;
@@ -246,6 +245,8 @@ namespace EvdaFen.WebService
 						BundleHistoryInfo.Save(HistoryPath, History.Values);
 					}
 				}
+				// The handler may read the last version as soon as it is told.
+				OnSetupStart();
 
 				BundleUpdateInfo general = GeneralInfo;
 				general.SetBundles(History.Values.Select(x => x.BundleFileInfo).ToList());

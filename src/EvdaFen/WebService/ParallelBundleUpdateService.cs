@@ -89,11 +89,11 @@ namespace EvdaFen.WebService
 		/// <summary>
 		/// The service's own statistics events, for the game to hand on to its collector.
 		/// </summary>
-		public static class StatisticsCollector
+		public class StatisticsEvents
 		{
-			public static event Action<string, Dictionary<string, object>> LogEvent;
+			public event Action<string, Dictionary<string, object>> LogEvent;
 
-			internal static void Log(string eventName, Dictionary<string, object> param)
+			internal void Log(string eventName, Dictionary<string, object> param)
 			{
 				Action<string, Dictionary<string, object>> logEvent = LogEvent;
 				if (logEvent != null)
@@ -101,6 +101,13 @@ namespace EvdaFen.WebService
 					ParallelBundleUpdateServiceThreadManager.Enqueue(() => logEvent(eventName, param));
 				}
 			}
+		}
+
+		private readonly StatisticsEvents statisticsCollector = new StatisticsEvents();
+
+		public StatisticsEvents StatisticsCollector
+		{
+			get { return statisticsCollector; }
 		}
 
 		private const int StreamCount = 2;
@@ -354,6 +361,12 @@ namespace EvdaFen.WebService
 				{
 					HttpRequest.OnInternetConnectionAvailable -= OnInternetConnectionAvailable;
 					HttpRequest.OnInternetConnectionAvailable += OnInternetConnectionAvailable;
+					// Downloads do not go through HttpRequest, so the shared connection state is
+					// brought up to date here; the resume follows when it comes back.
+					if (progress.ErrorType != BundleErrorType.NotEnoughDiskSpace)
+					{
+						HttpRequest.TestInternetConnection();
+					}
 				}
 			}
 			else if (progress.State == ProgressState.Complete)

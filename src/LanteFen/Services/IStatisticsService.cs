@@ -14,6 +14,8 @@ namespace LanteFen.Services
 		void LogAppLaunchResume();
 		void TickSession();
 		void TickAds();
+		bool CanShowAds();
+		void ResetTimer();
 		void InitCounterDatabase();
 		void IncrementCounter(string counterName, int amount = 1);
 		string ABTestGroup(string testName);

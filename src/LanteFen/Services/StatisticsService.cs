@@ -39,6 +39,7 @@ namespace LanteFen.Services
 		private readonly Stopwatch session = new Stopwatch();
 		private double sessionTickLogged;
 		private double adsTickLogged;
+		private double adShown = double.NegativeInfinity;
 		private Hashtable counters = new Hashtable();
 		private readonly Dictionary<string, int> storageFull = new Dictionary<string, int>();
 		private int level;
@@ -103,6 +104,19 @@ namespace LanteFen.Services
 				adsTickLogged = seconds;
 				Log("ads_tick", "seconds", (int)seconds);
 			}
+		}
+
+		/// <summary>
+		/// An interstitial may show once the ad interval has passed since the last one.
+		/// </summary>
+		public bool CanShowAds()
+		{
+			return session.Elapsed.TotalSeconds - adShown >= AdsTickSeconds;
+		}
+
+		public void ResetTimer()
+		{
+			adShown = session.Elapsed.TotalSeconds;
 		}
 
 		#endregion

@@ -71,6 +71,17 @@ namespace LanteFen.ViewModels
             set { _title = value; }
         }
 
+        private bool _large;
+        public bool Large
+        {
+            get { return _large; }
+            set
+            {
+                _large = value;
+                RaisePropertyChanged<bool>(() => Large);
+            }
+        }
+
         private bool _showCloseButton;
         public bool ShowCloseButton
         {
@@ -90,6 +101,8 @@ namespace LanteFen.ViewModels
             {
                 this.ShowCloseButton = true;
             }
+
+            public bool Large { get; set; }
 
             public string Title { get; set; }
 
@@ -120,6 +133,7 @@ namespace LanteFen.ViewModels
                 SubscribeClosePanelMessage();
             }
 
+            Large = parameters.Large;
             Title = parameters.Title;
             Message = parameters.Message;
             ConfirmButtonText = parameters.ConfirmButtonText;

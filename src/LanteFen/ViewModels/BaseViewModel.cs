@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.Plugins.Sound;
+using Cirrious.MvvmCross.Unity.Views.Presenters;
 using Cirrious.MvvmCross.ViewModels;
+using EvdaFen;
 using LanteFen.Interactivity;
 using LanteFen.Messages;
 using LanteFen.Models;
@@ -31,6 +34,7 @@ namespace LanteFen.ViewModels
 		private readonly List<MvxSubscriptionToken> _subscriptionTokens = new List<MvxSubscriptionToken>();
 		private MvxSubscriptionToken _onClosePanelToken;
 		private ICommand _closeCommand;
+		private ICommand _updateGameCommand;
 		private bool _disposed;
 
 		private UserModel _userModel;
@@ -104,6 +108,14 @@ namespace LanteFen.ViewModels
 			}
 		}
 
+		/// <summary>
+		/// Raises the change with the old and the new value.
+		/// </summary>
+		protected void RaisePropertyChanged<T>(Expression<Func<T>> property, T oldValue, T newValue)
+		{
+			RaisePropertyChanged(new PropertyChangedExtendedEventArgs<T>(GetPropertyNameFromExpression(property), oldValue, newValue));
+		}
+
 		#region Close
 
 		public ICommand CloseCommand
@@ -150,9 +162,50 @@ namespace LanteFen.ViewModels
 			UserModel.UpdateUIPanelOpened(flag);
 		}
 
+		protected void UpdateEditMode(bool flag)
+		{
+			UserModel.UpdateEditMode(flag);
+		}
+
+		protected void UpdateMapCutsceneStarted(bool flag)
+		{
+			UserModel.UpdateMapCutsceneStarted(flag);
+		}
+
+		protected void UpdateFactoryPanelOpened(bool flag)
+		{
+			UserModel.UpdateFactoryPanelOpened(flag);
+		}
+
+		#endregion
+
+		#region Game progress
+
+		/// <summary>
+		/// Brings the game up to the current game time and commits what changed.
+		/// </summary>
+		public ICommand UpdateGameCommand
+		{
+			get { return _updateGameCommand ?? (_updateGameCommand = new MvxCommand(DoUpdateGame)); }
+		}
+
+		private void DoUpdateGame()
+		{
+			UserModel.UpdateGameProgress(GameTime.CurrentGameTime);
+			UserModel.CommitDatabase();
+		}
+
 		#endregion
 
 		#region Navigation
+
+		/// <summary>
+		/// The view model of the view shown last.
+		/// </summary>
+		protected IMvxViewModel GetCurrentViewModel()
+		{
+			return Mvx.Resolve<IMvxUnityViewPresenter>().GetCurrentViewModel();
+		}
 
 		/// <summary>
 		/// Shows the view model with its parameters; whether it is wanted as a modal goes to the
@@ -247,18 +300,26 @@ namespace LanteFen.ViewModels
 		{
 			if (disposing)
 			{
-				foreach (var token in _subscriptionTokens.ToArray())
-				{
-					token.Dispose();
-				}
-				_subscriptionTokens.Clear();
-
-				foreach (var disposable in _disposables.ToArray())
-				{
-					disposable.Dispose();
-				}
-				_disposables.Clear();
+				Clear();
 			}
+		}
+
+		/// <summary>
+		/// Drops every messenger subscription and releases every disposable the view model holds.
+		/// </summary>
+		protected void Clear()
+		{
+			foreach (var token in _subscriptionTokens.ToArray())
+			{
+				token.Dispose();
+			}
+			_subscriptionTokens.Clear();
+
+			foreach (var disposable in _disposables.ToArray())
+			{
+				disposable.Dispose();
+			}
+			_disposables.Clear();
 		}
 
 		#endregion

@@ -100,7 +100,7 @@ namespace LanteFen.ViewModels
                 }
                 else
                 {
-                    if (UserModel.IsOwnedStructure(structureId))
+                    if (UserModel.IsOwnedStructure(structureId, 1))
                     {
                         ActionText = "Search from";
                         GoText = "Search now";
@@ -256,7 +256,7 @@ namespace LanteFen.ViewModels
                     IStatisticsService.LogGemUse(StatisticsService.GemAction.buyOne, Item.BuyGem, string.Empty, 0, Item.ItemSpriteName, string.Empty);
                     IStatisticsService.LogIapActionSequence("gem", 0, "buy_1_" + Item.ItemSpriteName + "_buy_panel", Item.BuyGem, string.Empty);
                 });
-                UserModel.BuyItemWithGem(Item.ItemId);
+                UserModel.BuyItemWithGem(Item.ItemId, 1);
                 DoClose();
             }
             else

@@ -171,7 +171,7 @@ namespace LanteFen.ViewModels
                     m1.StructureType = Structure.StructureType;
                     m1.HintedStructureId = Structure.StructureId;
                     m1.UpdateUIProcess = true;
-                    ShowViewModel<BuildStructurePanelViewModel>(m1, addToStack: true);
+                    ShowViewModel<BuildStructurePanelViewModel>(m1, showAsModal: true);
                 }
                 else
                 {
@@ -236,7 +236,7 @@ namespace LanteFen.ViewModels
                                         m4.UserStructureId = resourceUserStructure.UserStructureId;
                                         m4.HintItemId = Item.ItemId;
                                         m4.UpdateUIProcess = true;
-                                        ShowViewModel<FactoryPanelViewModel>(m4, addToStack: true);
+                                        ShowViewModel<FactoryPanelViewModel>(m4, showAsModal: true);
                                     }
                                 }
                             }
@@ -291,7 +291,7 @@ namespace LanteFen.ViewModels
                 
                 vm.SelectedProductType = "gem";
                 vm.UpdateUIProcess = false;
-                ShowViewModel<IapProductPanelViewModel>(vm, addToStack: false);
+                ShowViewModel<IapProductPanelViewModel>(vm, showAsModal: false);
             }
         }
 

@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 
 using EvdaFen;
+using EvdaFen.CustomerService;
 using LanteFen.Services;
 
 using EvdaFen.Services.Adcolony;

@@ -295,7 +295,7 @@ namespace LanteFen.ViewModels
                     IVoiceOverService.Play("nonedibleitem");
                 }
             }
-            UserModel.EarnItem(item.ItemId, quantity, editXpQuest: true);
+            UserModel.EarnItem(item.ItemId, quantity, true);
             UserModel.UpdateUserDynamicQuestByType("search", item.ItemId, quantity);
             // Collecting an item finishes the Searching tutorial if it has started, and closes its
             // dialog.

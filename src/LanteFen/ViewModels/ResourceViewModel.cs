@@ -327,7 +327,7 @@ namespace LanteFen.ViewModels
 
       if (item.ItemType == "raw")
       {
-        IStatisticsService.IncrementCounter("resource_collected", 1L);
+        IStatisticsService.IncrementCounter("resource_collected", 1);
       }
 
       // Collecting any item finishes the searching tutorial.

@@ -2,6 +2,7 @@ using Cirrious.CrossCore;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.Plugins.Sound;
 using EvdaFen;
+using EvdaFen.CustomerService;
 using EvdaFen.IO;
 using EvdaFen.Services.GooglePlayGameServices;
 using LanteFen.Controllers;

@@ -13,6 +13,7 @@ using EvdaFen.Net;
 using EvdaFen.Quest;
 using EvdaFen.Threading;
 using EvdaFen.WebService;
+using EvdaFen.Services.PacketZoom;
 using LanteFen.Messages;
 using LanteFen.Models;
 using LanteFen.Models.DB;
@@ -1353,17 +1354,25 @@ namespace LanteFen.ViewModels
             EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame after connect");
             EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame before getting level bundle mapping");
             List<LevelBundleMapping> levelBundleMappingList = new List<LevelBundleMapping>();
-            UserData userData = database.Connection.Table<UserData>().FirstOrDefault();
-            if (userData != null)
+            // Disconnects even when the content is not downloaded yet (no user_data table), so a
+            // later Connect opens the downloaded databases.
+            try
             {
-                // Keeps only mappings already unlocked: those whose NotifyLevel is at or below the
-                // user's level. With no UserData row the list stays empty.
-                levelBundleMappingList.AddRange(database.Connection.Table<LevelBundleMapping>().Where(x => userData.UserLevel >= x.NotifyLevel));
+                UserData userData = database.Connection.Table<UserData>().FirstOrDefault();
+                if (userData != null)
+                {
+                    // Keeps only mappings already unlocked: those whose NotifyLevel is at or below the
+                    // user's level. With no UserData row the list stays empty.
+                    levelBundleMappingList.AddRange(database.Connection.Table<LevelBundleMapping>().Where(x => userData.UserLevel >= x.NotifyLevel));
+                }
+                EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame after getting level bundle mapping");
             }
-            EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame after getting level bundle mapping");
-            EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame before disconnect");
-            database.Disconnect();
-            EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame after disconnect");
+            finally
+            {
+                EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame before disconnect");
+                database.Disconnect();
+                EvdaFen.EvdaFenDebugTrace.TaggedTrace(GetType().Name, "OnEnterGame after disconnect");
+            }
 
             return levelBundleMappingList;
         }

@@ -18,6 +18,7 @@ using EvdaFen.Quest;
 using EvdaFen.WebService;
 using EvdaFen.Services.Chartboost;
 using EvdaFen.Services.Polljoy;
+using EvdaFen.Services.WebPage;
 
 using LanteFen.Messages;
 using LanteFen.Models;

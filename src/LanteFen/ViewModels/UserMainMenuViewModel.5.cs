@@ -9,6 +9,7 @@ using Cirrious.MvvmCross.ViewModels;
 using Cirrious.CrossCore.WeakSubscription;
 using EvdaFen;
 using EvdaFen.SelbeTia;
+using EvdaFen.CustomerService;
 using EvdaFen.Services.Adcolony;
 using LanteFen.Messages;
 using LanteFen.Models;

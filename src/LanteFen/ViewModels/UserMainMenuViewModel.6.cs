@@ -579,7 +579,7 @@ namespace LanteFen.ViewModels
 		private void ShowDialog(int questId, int dialogGroupId)
 		{
 			// An empty dialog group is treated as a map cutscene and not as a panel.
-			List<LanteFen.Models.DB.Dialog> dialogs = UserModel.GetDialogByDialogGroupId(dialogGroupId);
+			IEnumerable<LanteFen.Models.DB.Dialog> dialogs = UserModel.GetDialogByDialogGroupId(dialogGroupId);
 			if (dialogs.Any())
 			{
 				this.ShowViewModel<DialogPanelViewModel>(new DialogPanelViewModel.Parameters { QuestId = questId, DialogGroupId = dialogGroupId, AnimatePanel = true, UpdateUIProcess = true });

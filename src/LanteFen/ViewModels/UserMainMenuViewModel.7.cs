@@ -11,6 +11,7 @@ using Cirrious.MvvmCross.ViewModels;
 using EvdaFen;
 using EvdaFen.Quest;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.Diagnostics;
 using EvdaFen.Services.Adjust;
 using EvdaFen.Services.Adcolony;

@@ -8,6 +8,7 @@ using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using EvdaFen;
 using EvdaFen.Data;
+using EvdaFen.IO;
 using EvdaFen.SelbeTia;
 using EvdaFen.SelbeTia.Announcement;
 using EvdaFen.Services.Iap;

@@ -176,6 +176,31 @@ namespace LanteFen.ViewModels
 	  return viewModel;
 	}
 
+	/// <summary>
+	/// Structures shown or hidden on the map get or lose their view model; the removed one is
+	/// disposed first, which drops its subscriptions.
+	/// </summary>
+	void OnUserStructureCollectionChanged (object sender, NotifyCollectionChangedEventArgs e)
+	{
+	  InvokeOnMainThread(() => {
+		switch (e.Action) {
+		  case NotifyCollectionChangedAction.Add:
+			foreach (var userStructure in e.NewItems.Cast<IUserStructure>()) {
+			  List.Add(CreateViewModel(userStructure));
+			}
+			break;
+		  case NotifyCollectionChangedAction.Remove:
+			foreach (var userStructure in e.OldItems.Cast<IUserStructure>()) {
+			  var viewModel = List.FirstOrDefault(x => x.IUserStructure == userStructure);
+			  if (viewModel == null) continue;
+			  viewModel.Dispose();
+			  List.Remove(viewModel);
+			}
+			break;
+		}
+	  });
+	}
+
 	void OnUserStructureBuilt (object sender, UserStructureBuiltEventArgs e)
 	{
 	  // The matches are copied with ToList so a handler that changes List does not break the

@@ -57,9 +57,11 @@ namespace Holoville.HOTween
 			return InsertCallback(_duration, callback);
 		}
 
-		public float AppendCallback(TweenDelegate.TweenCallbackWParms callback, params object[] callbackParms)
+		internal float InsertCallback(float time, TweenDelegate.TweenCallbackWParms callback, object[] callbackParms)
 		{
-			_items.Add(new Item { startTime = _duration, callbackWParms = callback, callbackParms = callbackParms });
+			_items.Add(new Item { startTime = time, callbackWParms = callback, callbackParms = callbackParms });
+			if (time > _duration)
+				_duration = time;
 			return _duration;
 		}
 

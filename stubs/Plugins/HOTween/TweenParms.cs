@@ -32,12 +32,6 @@ namespace Holoville.HOTween
 			return (T)this;
 		}
 
-		public T OnComplete(TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
-		{
-			onCompleteWParms = function;
-			onCompleteParms = funcParms;
-			return (T)this;
-		}
 
 		internal void ApplyTo(ABSTweenComponent component)
 		{
@@ -102,13 +96,6 @@ namespace Holoville.HOTween
 			return this;
 		}
 
-		public TweenParms OnUpdate(TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
-		{
-			onUpdateWParms = function;
-			onUpdateParms = funcParms;
-			return this;
-		}
-
 		public TweenParms Delay(float delay)
 		{
 			this.delay = delay;
@@ -118,5 +105,29 @@ namespace Holoville.HOTween
 
 	public class SequenceParms : ABSTweenParms<SequenceParms>
 	{
+	}
+
+	// The callbacks that take a TweenEvent are extensions, so a parameterless anonymous method
+	// (delegate { ... }) binds to the plain callback first, as Unity's compiler binds it.
+	public static class TweenCallbackExtensions
+	{
+		public static T OnComplete<T>(this T parms, TweenDelegate.TweenCallbackWParms function, params object[] funcParms) where T : ABSTweenParms<T>
+		{
+			parms.onCompleteWParms = function;
+			parms.onCompleteParms = funcParms;
+			return parms;
+		}
+
+		public static TweenParms OnUpdate(this TweenParms parms, TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
+		{
+			parms.onUpdateWParms = function;
+			parms.onUpdateParms = funcParms;
+			return parms;
+		}
+
+		public static float AppendCallback(this Sequence sequence, TweenDelegate.TweenCallbackWParms callback, params object[] callbackParms)
+		{
+			return sequence.InsertCallback(sequence.duration, callback, callbackParms);
+		}
 	}
 }

@@ -8,6 +8,26 @@ public class UIWidgetContainer : MonoBehaviour
 
 public class UIButtonColor : UIWidgetContainer
 {
+	public enum State
+	{
+		Normal,
+		Hover,
+		Pressed,
+		Disabled
+	}
+
+	protected State mState = State.Normal;
+
+	public State state
+	{
+		get { return mState; }
+		set { SetState(value, false); }
+	}
+
+	public virtual void SetState(State state, bool instant)
+	{
+		mState = state;
+	}
 }
 
 public class UIButton : UIButtonColor
@@ -18,10 +38,17 @@ public class UIButton : UIButtonColor
 
 	[SerializeField] bool mIsEnabled = true;
 
+	// A bound command, run on a click after the onClick list.
+	[System.NonSerialized] public System.Windows.Input.ICommand Command;
+
 	public bool isEnabled
 	{
 		get { return enabled && mIsEnabled; }
-		set { mIsEnabled = value; }
+		set
+		{
+			mIsEnabled = value;
+			SetState(value ? State.Normal : State.Disabled, false);
+		}
 	}
 
 	// Sent by UICamera when the button's object is clicked.
@@ -33,6 +60,8 @@ public class UIButton : UIButtonColor
 		try
 		{
 			EventDelegate.Execute(onClick);
+			if (Command != null && Command.CanExecute(null))
+				Command.Execute(null);
 		}
 		finally
 		{
@@ -122,6 +151,28 @@ public class UIGrid : UIWidgetContainer
 {
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
+
+	public Transform GetChild(int index)
+	{
+		int found = 0;
+		for (int i = 0; i < transform.childCount; ++i)
+		{
+			Transform child = transform.GetChild(i);
+			if (!child.gameObject.activeSelf)
+				continue;
+			if (found++ == index)
+				return child;
+		}
+		return null;
+	}
+
+	public void AddChild(Transform trans)
+	{
+		if (trans == null)
+			return;
+		trans.parent = transform;
+		Reposition();
+	}
 
 	public void Reposition()
 	{

@@ -126,6 +126,26 @@ public class UIPanel : UIRect
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
+	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
+	[SerializeField] int mSortingOrder;
+
+	public int sortingOrder
+	{
+		get { return mSortingOrder; }
+		set { mSortingOrder = value; }
+	}
+
+	public Vector4 baseClipRegion
+	{
+		get { return mClipRange; }
+		set { mClipRange = value; }
+	}
+
+	// The clip region (centre x, y, width, height) moved by the clip offset.
+	public Vector4 finalClipRegion
+	{
+		get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); }
+	}
 
 	public override float alpha
 	{
@@ -149,13 +169,60 @@ public class UIPanel : UIRect
 public class UISpriteData
 {
 	public string name = "Sprite";
+	public int x;
+	public int y;
 	public int width;
 	public int height;
+	public int borderLeft;
+	public int borderRight;
+	public int borderTop;
+	public int borderBottom;
+	public int paddingLeft;
+	public int paddingRight;
+	public int paddingTop;
+	public int paddingBottom;
+
+	public void SetRect(int x, int y, int width, int height)
+	{
+		this.x = x;
+		this.y = y;
+		this.width = width;
+		this.height = height;
+	}
+
+	public void SetPadding(int left, int bottom, int right, int top)
+	{
+		paddingLeft = left;
+		paddingBottom = bottom;
+		paddingRight = right;
+		paddingTop = top;
+	}
+
+	public void SetBorder(int left, int bottom, int right, int top)
+	{
+		borderLeft = left;
+		borderBottom = bottom;
+		borderRight = right;
+		borderTop = top;
+	}
 }
 
 public class UIAtlas : MonoBehaviour
 {
+	[SerializeField] Material material;
 	[SerializeField] System.Collections.Generic.List<UISpriteData> mSprites = new System.Collections.Generic.List<UISpriteData>();
+
+	public Material spriteMaterial
+	{
+		get { return material; }
+		set { material = value; }
+	}
+
+	public System.Collections.Generic.List<UISpriteData> spriteList
+	{
+		get { return mSprites; }
+		set { mSprites = value; }
+	}
 
 	// The atlas drawn in this one's place (an atlas of another scale), and the atlas texture.
 	public UIAtlas replacement;

@@ -13,6 +13,26 @@ namespace Rotorz.Tile
 			this.row = row;
 			this.column = column;
 		}
+
+		public static bool operator ==(TileIndex lhs, TileIndex rhs)
+		{
+			return lhs.row == rhs.row && lhs.column == rhs.column;
+		}
+
+		public static bool operator !=(TileIndex lhs, TileIndex rhs)
+		{
+			return !(lhs == rhs);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is TileIndex && this == (TileIndex)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return row * 31 + column;
+		}
 	}
 
 	public class TileData

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
+using Cirrious.CrossCore.IoC;
+using EvdaFen;
+using EvdaFen.Data;
+using EvdaFen.Diagnostics;
+using EvdaFen.IO;
+using EvdaFen.Quest;
+using LanteFen.Models;
+using LanteFen.Models.DB;
+using LanteFen.Services;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Tests.Models
+{
+    /// <summary>
+    /// UserModel over a new player's save (user.sql) with the content (app.sql) attached, in a
+    /// fresh data folder, as the game connects it.
+    /// </summary>
+    public class UserModelTests : IDisposable
+    {
+        class Events : IEventLoggable
+        {
+            public readonly List<string> Names = new List<string>();
+            public bool IsThreadable { get { return true; } }
+            public void LogEvent(string eventName, Dictionary<string, object> parameters) { Names.Add(eventName); }
+        }
+
+        readonly string folder = Path.Combine(Path.GetTempPath(), "model-tests-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
+        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly Events events = new Events();
+        readonly UserModel model;
+
+        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
+        {
+            using (var c = new SqliteConnection("Data Source=" + dbPath))
+            {
+                c.Open();
+                var cmd = c.CreateCommand();
+                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
+                cmd.ExecuteNonQuery();
+            }
+            SqliteConnection.ClearAllPools();
+        }
+
+        public UserModelTests()
+        {
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
+            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
+            {
+                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
+            }
+            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
+            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+
+            MvxSingleton.ClearAllSingletons();
+            MvxSimpleIoCContainer.Initialize();
+            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
+            database.Connect();
+            database.Upgrade(new List<int> { 1, 60 });
+            Mvx.RegisterSingleton(database);
+            new Cirrious.MvvmCross.Plugins.Sound.Unity.Plugin().Load();
+            Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], events));
+            model = new UserModel();
+            var questSystem = new QuestSystem();
+            questSystem.Init(model);
+            Mvx.RegisterSingleton(questSystem);
+        }
+
+        public void Dispose()
+        {
+            database.Disconnect();
+            SqliteConnection.ClearAllPools();
+            MvxSingleton.ClearAllSingletons();
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void ReadsTheStartingSaveAndTheContentThroughItsGetters()
+        {
+            Assert.Equal(1, model.UserData.UserLevel);
+            Assert.Equal(1000, model.GetLevelConfig(1).RewardCoin);
+            Assert.Equal("Beach Hut", model.GetStructure(1).StructureName);
+            Assert.Equal("Structure/BeachHut1", model.GetStructureRating(1, 1).ResourcePath);
+            Assert.Equal("Coconut", model.GetItem(101).ItemName);
+        }
+
+        [Fact]
+        public void BuildingASecondCopyChargesThatCopysBuildCost()
+        {
+            model.EarnCoin(1000);
+            Assert.True(model.CanBuildStructure(1));
+
+            model.PreBuildStructure(1);
+            var placeholder = model.GetUserStructure(-1);
+            model.BuildUserStructure(placeholder);
+
+            // The rating's price is 100; the second Beach Hut costs its own 150.
+            Assert.Equal(850, model.UserData.UserCoin);
+            Assert.True(placeholder.UserStructureId > 0);
+            Assert.Same(placeholder, model.GetUserStructure(placeholder.UserStructureId));
+            Assert.Equal(2, model.GetUserStructureCount(1));
+            Assert.Equal(850, database.Connection.Table<UserData>().First().UserCoin);
+        }
+        [Fact]
+        public void CollectingPaysOutTheWholeCoinsAndKeepsTheFraction()
+        {
+            var beachHut = model.GetUserStructure(3);
+            beachHut.CurrentCollectCoin = 12.5f;
+
+            model.CollectUserStructure(3);
+
+            Assert.Equal(12, model.GetUserIncomeRecord("coin", "collect_structure").Amount);
+            Assert.Equal(0.5f, beachHut.CurrentCollectCoin);
+        }
+
+        [Fact]
+        public void EarningXpPastTheNextLevelLevelsUpOnceAndCarriesTheRestOver()
+        {
+            var levels = new List<int>();
+            model.UserLevelUp.Raised += (sender, e) => levels.Add(e.UserLevel);
+            model.UpdateUserIncomeRecord("coin", "collect_structure", 12);
+
+            // Level 2 needs 300 XP.
+            model.EarnXp(350);
+
+            Assert.Equal(2, model.UserData.UserLevel);
+            Assert.Equal(50, model.UserData.UserXp);
+            Assert.Equal(new[] { 2 }, levels);
+            // A level-up hands the income gathered so far to the statistics and starts over.
+            Assert.Equal(0, model.GetUserIncomeRecord("coin", "collect_structure").Amount);
+        }
+        [Fact]
+        public void CraftingSpendsTheMaterialsAndQueuesBehindTheSlotAlreadyWorking()
+        {
+            model.EarnCoin(1000);
+            model.PreBuildStructure(7);
+            var juiceBar = model.GetUserStructure(-1);
+            model.BuildUserStructure(juiceBar);
+            model.EarnItem(101, 5);
+
+            // Coconut Juice takes two coconuts.
+            model.CraftItem(201, juiceBar.UserStructureId);
+            model.CraftItem(201, juiceBar.UserStructureId);
+
+            Assert.Equal(1, model.GetUserItem(101).Quantity);
+            var slots = model.GetUserFactorySlotListForStructure(juiceBar.UserStructureId).OrderBy(x => x.Slot).Select(x => x.Status);
+            Assert.Equal(new[] { "started", "waiting", "locked" }, slots);
+        }
+        [Fact]
+        public void AQuestStartsOnlyOnceTheQuestBeforeItIsRewarded()
+        {
+            // "A Roof for Guests" (2) follows "Welcome" (1).
+            model.CheckAndStartUserQuests(1, 2);
+
+            Assert.NotNull(model.GetUserQuest(1));
+            Assert.Null(model.GetUserQuest(2));
+            Assert.Equal(1, Mvx.Resolve<QuestSystem>().GetQuestFlow().QuestId);
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
+using Cirrious.MvvmCross.Binding;
+using Cirrious.MvvmCross.Binding.Unity;
+using Cirrious.MvvmCross.Platform;
+using Cirrious.MvvmCross.Unity.Views.Presenters;
+using Cirrious.MvvmCross.ViewModels;
+using Cirrious.MvvmCross.Views;
+using EvdaFen;
+using EvdaFen.Data;
+using EvdaFen.Diagnostics;
+using EvdaFen.IO;
+using EvdaFen.Quest;
+using LanteFen.Models;
+using LanteFen.Services;
+using LanteFen.ViewModels;
+using Microsoft.Data.Sqlite;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Views
+{
+    /// <summary>
+    /// A panel shown through the Unity binding builder and the Unity presenter, over a new
+    /// player's save.
+    /// </summary>
+    public class PanelViewTests : IDisposable
+    {
+        class App : MvxApplication
+        {
+        }
+
+        class ViewsSetup : MvxSetup
+        {
+            protected override IMvxApplication CreateApp() { return new App(); }
+            protected override MvxBindingBuilder CreateBindingBuilder() { return new MvxUnityBindingBuilder(); }
+            protected override Assembly[] GetViewAssemblies() { return new[] { typeof(EarnGemPanelView).Assembly }; }
+            protected override Assembly[] GetViewModelAssemblies() { return new[] { typeof(EarnGemPanelViewModel).Assembly }; }
+        }
+
+        class NoEvents : IEventLoggable
+        {
+            public bool IsThreadable { get { return true; } }
+            public void LogEvent(string eventName, Dictionary<string, object> parameters) { }
+        }
+
+        readonly string folder = Path.Combine(Path.GetTempPath(), "views-tests-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
+        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly UserModel model;
+
+        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
+        {
+            using (var c = new SqliteConnection("Data Source=" + dbPath))
+            {
+                c.Open();
+                var cmd = c.CreateCommand();
+                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
+                cmd.ExecuteNonQuery();
+            }
+            SqliteConnection.ClearAllPools();
+        }
+
+        public PanelViewTests()
+        {
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
+            Engine.Reset();
+            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
+            {
+                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
+            }
+            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
+            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+
+            MvxSingleton.ClearAllSingletons();
+            new ViewsSetup().Initialize();
+            Cirrious.MvvmCross.Plugins.Messenger.PluginLoader.Instance.EnsureLoaded();
+            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
+            database.Connect();
+            database.Upgrade(new List<int> { 1, 60 });
+            Mvx.RegisterSingleton(database);
+            Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], new NoEvents()));
+            model = new UserModel();
+            var questSystem = new QuestSystem();
+            questSystem.Init(model);
+            Mvx.RegisterSingleton(questSystem);
+            Mvx.RegisterSingleton(model);
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            database.Disconnect();
+            SqliteConnection.ClearAllPools();
+            MvxSingleton.ClearAllSingletons();
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void EarnGemPanelOpensFromItsViewModelAndItsConfirmButtonCloses()
+        {
+            int gems = model.UserData.UserGem;
+            var parameters = new Dictionary<string, string> { { "EarnGem", "25" } };
+            Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(new MvxViewModelRequest(typeof(EarnGemPanelViewModel), new MvxBundle(parameters), null, null));
+
+            var presenter = Mvx.Resolve<IMvxUnityViewPresenter>();
+            var viewModel = Assert.IsType<EarnGemPanelViewModel>(presenter.GetVisibleViewModel());
+            var view = UnityEngine.Object.FindObjectOfType<EarnGemPanelView>();
+            Assert.Same(viewModel, view.ViewModel);
+            // Init grants the gems, and the label shows them through the StringFormat binding
+            Assert.Equal(gems + 25, model.UserData.UserGem);
+            Assert.Equal("[gem] 25", view.EarnGemLabel.text);
+
+            view.ConfirmButton.gameObject.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+            Engine.Frame();
+
+            Assert.Null(presenter.GetVisibleViewModel());
+            Assert.True(view == null);
+        }
+    }
+}
