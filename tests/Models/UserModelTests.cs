@@ -43,9 +43,14 @@ namespace Tests.Models
             using (var c = new SqliteConnection("Data Source=" + dbPath))
             {
                 c.Open();
-                var cmd = c.CreateCommand();
-                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
-                cmd.ExecuteNonQuery();
+                using (var transaction = c.BeginTransaction())
+                {
+                    var cmd = c.CreateCommand();
+                    cmd.Transaction = transaction;
+                    cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
+                    cmd.ExecuteNonQuery();
+                    transaction.Commit();
+                }
             }
             SqliteConnection.ClearAllPools();
         }

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding;
-using Cirrious.MvvmCross.Binding.Unity;
 using Cirrious.MvvmCross.Platform;
 using Cirrious.MvvmCross.Unity.Views.Presenters;
 using Cirrious.MvvmCross.ViewModels;
@@ -26,7 +25,7 @@ using Xunit;
 namespace Tests.Views
 {
     /// <summary>
-    /// A panel shown through the Unity binding builder and the Unity presenter, over a new
+    /// A panel shown through the game's binding builder and the Unity presenter, over a new
     /// player's save.
     /// </summary>
     public class PanelViewTests : IDisposable
@@ -38,7 +37,7 @@ namespace Tests.Views
         class ViewsSetup : MvxSetup
         {
             protected override IMvxApplication CreateApp() { return new App(); }
-            protected override MvxBindingBuilder CreateBindingBuilder() { return new MvxUnityBindingBuilder(); }
+            protected override MvxBindingBuilder CreateBindingBuilder() { return new LanteFenBindingBuilder(); }
             protected override Assembly[] GetViewAssemblies() { return new[] { typeof(EarnGemPanelView).Assembly }; }
             protected override Assembly[] GetViewModelAssemblies() { return new[] { typeof(EarnGemPanelViewModel).Assembly }; }
         }

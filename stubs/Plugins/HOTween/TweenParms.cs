@@ -106,28 +106,29 @@ namespace Holoville.HOTween
 	public class SequenceParms : ABSTweenParms<SequenceParms>
 	{
 	}
+}
 
-	// The callbacks that take a TweenEvent are extensions, so a parameterless anonymous method
-	// (delegate { ... }) binds to the plain callback first, as Unity's compiler binds it.
-	public static class TweenCallbackExtensions
+// The callbacks that take a TweenEvent are extensions, so a parameterless anonymous method
+// (delegate { ... }) binds to the plain callback first, as Unity's compiler binds it; they live in
+// the global namespace so code naming HOTween's types in full sees them too.
+public static class TweenCallbackExtensions
+{
+	public static T OnComplete<T>(this T parms, Holoville.HOTween.Core.TweenDelegate.TweenCallbackWParms function, params object[] funcParms) where T : Holoville.HOTween.ABSTweenParms<T>
 	{
-		public static T OnComplete<T>(this T parms, TweenDelegate.TweenCallbackWParms function, params object[] funcParms) where T : ABSTweenParms<T>
-		{
-			parms.onCompleteWParms = function;
-			parms.onCompleteParms = funcParms;
-			return parms;
-		}
+		parms.onCompleteWParms = function;
+		parms.onCompleteParms = funcParms;
+		return parms;
+	}
 
-		public static TweenParms OnUpdate(this TweenParms parms, TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
-		{
-			parms.onUpdateWParms = function;
-			parms.onUpdateParms = funcParms;
-			return parms;
-		}
+	public static Holoville.HOTween.TweenParms OnUpdate(this Holoville.HOTween.TweenParms parms, Holoville.HOTween.Core.TweenDelegate.TweenCallbackWParms function, params object[] funcParms)
+	{
+		parms.onUpdateWParms = function;
+		parms.onUpdateParms = funcParms;
+		return parms;
+	}
 
-		public static float AppendCallback(this Sequence sequence, TweenDelegate.TweenCallbackWParms callback, params object[] callbackParms)
-		{
-			return sequence.InsertCallback(sequence.duration, callback, callbackParms);
-		}
+	public static float AppendCallback(this Holoville.HOTween.Sequence sequence, Holoville.HOTween.Core.TweenDelegate.TweenCallbackWParms callback, params object[] callbackParms)
+	{
+		return sequence.InsertCallback(sequence.duration, callback, callbackParms);
 	}
 }

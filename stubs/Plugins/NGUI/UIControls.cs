@@ -39,7 +39,7 @@ public class UIButton : UIButtonColor
 	[SerializeField] bool mIsEnabled = true;
 
 	// A bound command, run on a click after the onClick list.
-	[System.NonSerialized] public System.Windows.Input.ICommand Command;
+	[field: System.NonSerialized] public System.Windows.Input.ICommand Command { get; set; }
 
 	public bool isEnabled
 	{

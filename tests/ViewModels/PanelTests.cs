@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
+using Cirrious.CrossCore.IoC;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using EvdaFen;
+using EvdaFen.Data;
+using EvdaFen.Diagnostics;
+using EvdaFen.IO;
+using LanteFen.Messages;
+using LanteFen.Models;
+using LanteFen.Services;
+using LanteFen.ViewModels;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace Tests.ViewModels
+{
+    /// <summary>
+    /// A panel view model over a new player's save, as the main menu's UI process opens it.
+    /// </summary>
+    public class PanelTests : IDisposable
+    {
+        class NoEvents : IEventLoggable
+        {
+            public bool IsThreadable { get { return true; } }
+            public void LogEvent(string eventName, Dictionary<string, object> parameters) { }
+        }
+
+        readonly string folder = Path.Combine(Path.GetTempPath(), "panel-tests-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
+        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly MvxMessenger messenger = new MvxMessenger();
+        readonly UserModel model;
+
+        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
+        {
+            using (var c = new SqliteConnection("Data Source=" + dbPath))
+            {
+                c.Open();
+                var cmd = c.CreateCommand();
+                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
+                cmd.ExecuteNonQuery();
+            }
+            SqliteConnection.ClearAllPools();
+        }
+
+        public PanelTests()
+        {
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
+            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
+            {
+                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
+            }
+            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
+            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+
+            MvxSingleton.ClearAllSingletons();
+            MvxSimpleIoCContainer.Initialize();
+            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
+            database.Connect();
+            database.Upgrade(new List<int> { 1, 60 });
+            Mvx.RegisterSingleton(database);
+            Mvx.RegisterSingleton<IMvxMessenger>(messenger);
+            new Cirrious.MvvmCross.Plugins.Sound.Unity.Plugin().Load();
+            Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], new NoEvents()));
+            model = new UserModel();
+            Mvx.RegisterSingleton(model);
+        }
+
+        public void Dispose()
+        {
+            database.Disconnect();
+            SqliteConnection.ClearAllPools();
+            MvxSingleton.ClearAllSingletons();
+            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void PanelOfTheUIProcessHoldsItUntilAClosePanelMessageClosesIt()
+        {
+            var gems = model.UserData.UserGem;
+            var panel = new EarnGemPanelViewModel();
+            panel.Init(new EarnGemPanelViewModel.Parameters { EarnGem = 5, UpdateUIProcess = true });
+
+            Assert.Equal(gems + 5, model.UserData.UserGem);
+            Assert.True(model.UserData.IsUIPanelOpened);
+
+            // the back key publishes ClosePanelMessage while a panel is open
+            messenger.Publish(new ClosePanelMessage(this));
+            Assert.False(model.UserData.IsUIPanelOpened);
+        }
+    }
+}
