@@ -284,6 +284,11 @@ namespace LanteFen.ViewModels
 			_disposables.Remove(disposable);
 		}
 
+		public IDisposable WeakSubscribe<T>(Expression<Func<T>> property, EventHandler<System.ComponentModel.PropertyChangedEventArgs> handler)
+		{
+			return Cirrious.CrossCore.WeakSubscription.MvxWeakSubscriptionExtensionMethods.WeakSubscribe(this, property, handler);
+		}
+
 		public void Dispose()
 		{
 			if (_disposed)
