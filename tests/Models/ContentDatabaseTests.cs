@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using LanteFen.Models.DB;
 using Microsoft.Data.Sqlite;
 using SQLite;
@@ -11,30 +10,14 @@ namespace Tests.Models
 {
     public class ContentDatabaseTests
     {
-        static string ContentPath(string name, [CallerFilePath] string testFile = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", name);
-        }
-
-        static void Load(string dbPath, string sqlName)
-        {
-            using (var c = new SqliteConnection("Data Source=" + dbPath))
-            {
-                c.Open();
-                var cmd = c.CreateCommand();
-                cmd.CommandText = File.ReadAllText(ContentPath(sqlName));
-                cmd.ExecuteNonQuery();
-            }
-            SqliteConnection.ClearAllPools();
-        }
 
         [Fact]
         public void StartingSaveReadsLevelOneStructuresAndItemsFromTheContent()
         {
             string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            Load(Path.Combine(dir, "app.db"), "app.sql");
-            Load(Path.Combine(dir, "user.db"), "user.sql");
+            ContentFiles.Load(Path.Combine(dir, "app.db"), "app.sql");
+            ContentFiles.Load(Path.Combine(dir, "user.db"), "user.sql");
 
             using (var db = new SQLiteConnection(Path.Combine(dir, "user.db"), SQLiteOpenFlags.ReadWrite))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore.IoC;
@@ -38,23 +37,6 @@ namespace Tests.Models
         readonly Events events = new Events();
         readonly UserModel model;
 
-        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
-        {
-            using (var c = new SqliteConnection("Data Source=" + dbPath))
-            {
-                c.Open();
-                using (var transaction = c.BeginTransaction())
-                {
-                    var cmd = c.CreateCommand();
-                    cmd.Transaction = transaction;
-                    cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
-                    cmd.ExecuteNonQuery();
-                    transaction.Commit();
-                }
-            }
-            SqliteConnection.ClearAllPools();
-        }
-
         public UserModelTests()
         {
             Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
@@ -63,8 +45,8 @@ namespace Tests.Models
                 ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
             }
             StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
 
             MvxSingleton.ClearAllSingletons();
             MvxSimpleIoCContainer.Initialize();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore.IoC;
@@ -36,18 +35,6 @@ namespace Tests.ViewModels
         readonly MvxMessenger messenger = new MvxMessenger();
         readonly UserModel model;
 
-        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
-        {
-            using (var c = new SqliteConnection("Data Source=" + dbPath))
-            {
-                c.Open();
-                var cmd = c.CreateCommand();
-                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
-                cmd.ExecuteNonQuery();
-            }
-            SqliteConnection.ClearAllPools();
-        }
-
         public PanelTests()
         {
             Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
@@ -56,8 +43,8 @@ namespace Tests.ViewModels
                 ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
             }
             StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
 
             MvxSingleton.ClearAllSingletons();
             MvxSimpleIoCContainer.Initialize();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding;
@@ -53,18 +52,6 @@ namespace Tests.Views
         readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
         readonly UserModel model;
 
-        static void Load(string dbPath, string sqlName, [CallerFilePath] string testFile = "")
-        {
-            using (var c = new SqliteConnection("Data Source=" + dbPath))
-            {
-                c.Open();
-                var cmd = c.CreateCommand();
-                cmd.CommandText = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile), "..", "..", "src", "LanteFen", "Content", sqlName));
-                cmd.ExecuteNonQuery();
-            }
-            SqliteConnection.ClearAllPools();
-        }
-
         public PanelViewTests()
         {
             Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
@@ -74,8 +61,8 @@ namespace Tests.Views
                 ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
             }
             StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
+            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
+            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
 
             MvxSingleton.ClearAllSingletons();
             new ViewsSetup().Initialize();
