@@ -12,6 +12,7 @@ using LanteFen.Models.DB;
 using LanteFen.ViewModels;
 using LanteFen.Messages;
 using Object = UnityEngine.Object;
+using Character = EvdaFen.Efa.Character;
 using Cirrious.CrossCore.WeakSubscription;
 using EvdaFen.WebService;
 
@@ -223,7 +224,7 @@ public class DialogCharacterView : BaseCollectionViewCell
             if (cameraController != null)
             {
                 cameraController.avatar = characterController;
-                cameraController.ZoomToBody();
+                cameraController.ZoomToBody(CharacterCameraController.Transition.None);
             }
         }
         else

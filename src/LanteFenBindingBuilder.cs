@@ -2,6 +2,7 @@ using Cirrious.CrossCore.Converters;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
 using Cirrious.MvvmCross.Binding.EvdaFen.Target;
 using Cirrious.MvvmCross.Binding.Unity;
+using LanteFen.Interactivity;
 
 /// <summary>
 /// The binding builder of the game: the engine and widget bindings, the atlas content bindings and
@@ -16,6 +17,14 @@ public class LanteFenBindingBuilder : MvxUnityBindingBuilder
 		// The binding name is the atlas part to replace: its texture or its sprite data.
 		registry.RegisterCustomBindingFactory<UIAtlas>("mainTexture", atlas => new MvxUIAtlasChangeContentTargetBinding(atlas, "mainTexture"));
 		registry.RegisterCustomBindingFactory<UIAtlas>("data", atlas => new MvxUIAtlasChangeContentTargetBinding(atlas, "data"));
+	}
+
+	protected override void FillDefaultBindingNames(IMvxBindingNameRegistry registry)
+	{
+		base.FillDefaultBindingNames(registry);
+
+		// Views bind the triggers without naming the target property.
+		registry.AddOrOverwrite(typeof(InteractionRequestTrigger), "InteractionRequest");
 	}
 
 	protected override void FillValueConverters(IMvxValueConverterRegistry registry)

@@ -144,6 +144,9 @@ public class LanteFenSetup : BaseSetup
         RegisterMobileAppTrackerService();
         yield return new WaitForEndOfFrame();
 
+        RegisterAdjustService();
+        yield return new WaitForEndOfFrame();
+
         RegisterChartboostService();
         yield return new WaitForEndOfFrame();
 

@@ -9,6 +9,7 @@ using UnityEngine;
 using Cirrious.CrossCore.Unity.Views;
 using LanteFen.Messages;
 using LanteFen.Models.DB;
+using LanteFen.Views;
 
 [MvxUnityView("Views/UserCharacterListView")]
 public class UserCharacterListView : BaseCollectionViewController {

@@ -9,9 +9,14 @@ namespace Tests
     /// </summary>
     public static class ContentFiles
     {
-        public static string PathOf(string name, [CallerFilePath] string thisFile = "")
+        public static string PathOf(string name)
         {
-            return Path.Combine(Path.GetDirectoryName(thisFile), "..", "src", "LanteFen", "Content", name);
+            return Path.Combine(Folder(), name);
+        }
+
+        static string Folder([CallerFilePath] string thisFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(thisFile), "..", "src", "LanteFen", "Content");
         }
 
         public static void Load(string dbPath, string sqlName)

@@ -1,16 +1,16 @@
 using System;
-using System.Reflection;
 using EvdaFen;
 using UnityEngine;
 
 // The host's part of the start: builds the scene's start objects as Unity's scene holds them, and
-// runs the engine stand-in's frame loop. The scene's behaviours are named by class, as a scene
-// file names them, and their fields are filled as the scene's inspector values would be.
+// runs the engine stand-in's frame loop. The scene's behaviours get their fields as the scene's
+// inspector values would give them.
 public static class Program
 {
-    static readonly Assembly Game = typeof(ApplicationDetails).Assembly;
-
-    static string serverUrl;
+    /// <summary>
+    /// The game server's base address that the scene's application details carry.
+    /// </summary>
+    public static string ServerUrl;
 
     /// <summary>
     /// Arguments: [SERVER] [--frames N]. SERVER is the game server's address (default
@@ -29,48 +29,65 @@ public static class Program
         }
         if (string.IsNullOrEmpty(server))
             server = "127.0.0.1:8080";
-        serverUrl = (server.Contains("://") ? server : "http://" + server).TrimEnd('/') + "/";
+        ServerUrl = (server.Contains("://") ? server : "http://" + server).TrimEnd('/') + "/";
 
         Engine.LoadScene(BuildScene);
         Engine.RunUntil(() => Engine.HasQuit, frames);
+
+        UserMainMenuView mainMenu = UnityEngine.Object.FindObjectOfType<UserMainMenuView>();
+        if (mainMenu != null && mainMenu.ViewModel != null)
+        {
+            LanteFen.Models.UserModel user = mainMenu.ViewModel.UserModel;
+            Debug.Log(string.Format("Host: main menu open at level {0} with {1} coins, {2} gems and {3} structures",
+                user.UserData.UserLevel, user.UserData.UserCoin, user.UserData.UserGem, user.UserStructureList.Count));
+        }
         return 0;
     }
 
     /// <summary>
     /// The start scene. Application.LoadLevel (reset, restart) builds it again.
     /// </summary>
-    static void BuildScene()
+    public static void BuildScene()
     {
         GameObject appDelegateObject = new GameObject("AppDelegate");
-        Component appDelegate = Add(appDelegateObject, "LanteFenAppDelegate");
-        if (appDelegate != null)
-        {
-            // Enabled by AppDelegateStartup once the bundle update service has had its frames.
-            ((Behaviour)appDelegate).enabled = false;
-            Set(appDelegate, "ApplicationSkin", ApplicationSkin.MGR);
-            Set(appDelegate, "ApplicationDetailsSettings", DetailsForEverySkin());
-        }
-        Component bundleLaunchHandler = Add(appDelegateObject, "BundleLaunchHandler");
-        if (bundleLaunchHandler != null)
-            Set(bundleLaunchHandler, "Delegate", appDelegate);
-        Add(appDelegateObject, "WorldLoader");
+        LanteFenAppDelegate appDelegate = appDelegateObject.AddComponent<LanteFenAppDelegate>();
+        // Enabled by AppDelegateStartup once the bundle update service has had its frames.
+        appDelegate.enabled = false;
+        appDelegate.ApplicationSkin = ApplicationSkin.MGR;
+        appDelegate.ApplicationDetailsSettings = DetailsForEverySkin();
+        appDelegateObject.AddComponent<BundleLaunchHandler>().Delegate = appDelegate;
+        appDelegateObject.AddComponent<WorldLoader>();
 
-        Component startup = Add(new GameObject("AppDelegateStartup"), "AppDelegateStartup");
-        if (startup != null)
-            Set(startup, "AppDelegate", appDelegate);
+        new GameObject("AppDelegateStartup").AddComponent<AppDelegateStartup>().AppDelegate = appDelegate;
 
-        // The objects the start looks up by tag.
+        // The objects the start and the main menu look up by tag or type.
         Tagged("IntermediateSplashScreen");
-        Add(Tagged("CameraPivot"), "CameraController");
         Tagged("WorldBounds").AddComponent<BoxCollider>();
         Tagged("UICamera").AddComponent<Camera>();
         Tagged("OverlayCamera").AddComponent<Camera>();
+        new GameObject("AstarPath").AddComponent<AstarPath>();
+        new GameObject("DevManager").AddComponent<DevManager>();
+        GameObject structureGrid = new GameObject("StructureGrid");
+        structureGrid.AddComponent<StructureGrid>().Grid = structureGrid.AddComponent<GFRectGrid>();
+
+        // The camera rig: the pivot carries the controller and its gesture recognizers, the main
+        // camera hangs below it.
+        GameObject cameraPivot = Tagged("CameraPivot");
+        cameraPivot.AddComponent<TapRecognizer>();
+        cameraPivot.AddComponent<HoldPressRecognizer>();
+        cameraPivot.AddComponent<PinchRecognizer>();
+        cameraPivot.AddComponent<TwistRecognizer>();
+        cameraPivot.AddComponent<DragRecognizer>();
+        GameObject mainCamera = Tagged("MainCamera");
+        mainCamera.transform.parent = cameraPivot.transform;
+        mainCamera.transform.localEulerAngles = new Vector3(30f, 0f, 0f);
+        cameraPivot.AddComponent<CameraController>().cameras = new[] { mainCamera.AddComponent<Camera>() };
     }
 
     /// <summary>
     /// The delegate indexes its details by skin, so every skin has an entry, in skin order. The
-    /// ad and poll services get keys so that they are registered; their SDKs report themselves
-    /// not available.
+    /// ad, tracking and poll services get keys so that they are registered; their SDKs report
+    /// themselves not available.
     /// </summary>
     static EvdaFenApplicationDetails[] DetailsForEverySkin()
     {
@@ -81,14 +98,15 @@ public static class Program
             details[(int)skin] = new EvdaFenApplicationDetails
             {
                 AppId = "mgr",
-                ApplicationVersion = "1.36.0",
+                ApplicationVersion = "1.68.0",
                 BuildVersion = "1",
-                ServerUrl = serverUrl,
+                ServerUrl = ServerUrl,
                 EmailInfo = new EmailInfo(),
                 ChartboostInfo = new ChartboostInfo { AppId = "host", AppSignature = "host" },
                 TapjoyInfo = new TapjoyInfo { AppId = "host" },
                 AdColonyInfo = new AdColonyInfo { AppId = "host", ZoneIds = new[] { "host" } },
-                PolljoyInfo = new PolljoyInfo { AppId = "host" }
+                PolljoyInfo = new PolljoyInfo { AppId = "host" },
+                AdjustInfo = new AdjustInfo { AppToken = "host", OpenudidUniqueToken = "host" }
             };
         }
         return details;
@@ -99,21 +117,5 @@ public static class Program
         GameObject go = new GameObject(tag);
         go.tag = tag;
         return go;
-    }
-
-    static Component Add(GameObject go, string className)
-    {
-        Type type = Game.GetType(className);
-        if (type == null)
-        {
-            Debug.LogError("Host: " + className + " is not in the build; the scene goes without it");
-            return null;
-        }
-        return go.AddComponent(type);
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field).SetValue(target, value);
     }
 }

@@ -23,8 +23,14 @@ namespace EvdaFen
 			UIThreadDispatcher.Instantiate();
 		}
 
+		/// <summary>
+		/// True once Start has run, which sets the application up.
+		/// </summary>
+		public bool IsStarted { get; private set; }
+
 		protected virtual void Start()
 		{
+			IsStarted = true;
 		}
 
 		protected virtual void OnApplicationFocus(bool focusStatus)

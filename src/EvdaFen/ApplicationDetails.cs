@@ -30,14 +30,19 @@ namespace EvdaFen
 		}
 
 		/// <summary>
-		/// Splits a version such as "1.35.2" into its numbers, major first.
+		/// Splits a version such as "1.35.2" into its numbers, major first. Missing parts count as 0,
+		/// so there are always at least major, minor and content: "" (no version yet) gives 0.0.0.
 		/// </summary>
 		public static IList<int> GetApplicationVersion(string version)
 		{
 			List<int> parts = new List<int>();
-			foreach (string part in version.Split('.'))
+			foreach (string part in (version ?? "").Split('.'))
 			{
-				parts.Add(int.Parse(part));
+				parts.Add(part.Length == 0 ? 0 : int.Parse(part));
+			}
+			while (parts.Count < 3)
+			{
+				parts.Add(0);
 			}
 			return parts;
 		}

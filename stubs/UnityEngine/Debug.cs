@@ -16,6 +16,11 @@ namespace UnityEngine
             Write("Log", message);
         }
 
+        public static void Log(object message, Object context)
+        {
+            Write("Log", message);
+        }
+
         public static void LogWarning(object message)
         {
             Write("Warning", message);

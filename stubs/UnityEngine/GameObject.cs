@@ -80,6 +80,13 @@ namespace UnityEngine
             Engine.World.ChangeHierarchy(this, () => activeSelfValue = value);
         }
 
+        // The active state as one property, which views bind (For(x => x.Active)).
+        public bool Active
+        {
+            get { return activeSelf; }
+            set { SetActive(value); }
+        }
+
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));

@@ -53,7 +53,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object obj = other as Object;
-            if (obj == null && other != null)
+            if ((object)obj == null && other != null)
                 return false;
             return CompareObjects(this, obj);
         }

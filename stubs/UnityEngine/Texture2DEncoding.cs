@@ -1,7 +1,8 @@
-// Stand-in for Unity's Texture2D.ReadPixels/EncodeToPNG (the screen holds nothing drawn: reads give the cleared frame).
+// Stand-in for Unity's Texture2D.ReadPixels/EncodeToPNG/EncodeToJPG (the screen holds nothing drawn: reads give the cleared frame; JPEG through Debian's libturbojpeg).
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -40,6 +41,59 @@ namespace UnityEngine
             WriteChunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
+
+        public static byte[] EncodeToJPG(this Texture2D texture)
+        {
+            int w = texture.width, h = texture.height;
+            Color32[] pixels = texture.GetPixels32();
+            var rgb = new byte[w * h * 3];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                rgb[i * 3] = pixels[i].r; rgb[i * 3 + 1] = pixels[i].g; rgb[i * 3 + 2] = pixels[i].b;
+            }
+            IntPtr handle = tjInitCompress();
+            if (handle == IntPtr.Zero)
+                throw new UnityException("Could not start the JPEG encoder");
+            IntPtr jpeg = IntPtr.Zero;
+            try
+            {
+                UIntPtr size = UIntPtr.Zero;
+                // The texture's first row is its bottom one.
+                if (tjCompress2(handle, rgb, w, 0, h, TJPF_RGB, ref jpeg, ref size, TJSAMP_420, JpegQuality, TJFLAG_BOTTOMUP) != 0)
+                    throw new UnityException("Could not encode the texture as JPEG: " + Marshal.PtrToStringAnsi(tjGetErrorStr2(handle)));
+                var bytes = new byte[(int)size];
+                Marshal.Copy(jpeg, bytes, 0, bytes.Length);
+                return bytes;
+            }
+            finally
+            {
+                if (jpeg != IntPtr.Zero)
+                    tjFree(jpeg);
+                tjDestroy(handle);
+            }
+        }
+
+        // Unity's default quality.
+        const int JpegQuality = 75;
+        const int TJPF_RGB = 0;
+        const int TJSAMP_420 = 2;
+        const int TJFLAG_BOTTOMUP = 2;
+
+        [DllImport("turbojpeg")]
+        static extern IntPtr tjInitCompress();
+
+        [DllImport("turbojpeg")]
+        static extern int tjCompress2(IntPtr handle, byte[] srcBuf, int width, int pitch, int height, int pixelFormat,
+            ref IntPtr jpegBuf, ref UIntPtr jpegSize, int jpegSubsamp, int jpegQual, int flags);
+
+        [DllImport("turbojpeg")]
+        static extern IntPtr tjGetErrorStr2(IntPtr handle);
+
+        [DllImport("turbojpeg")]
+        static extern void tjFree(IntPtr buffer);
+
+        [DllImport("turbojpeg")]
+        static extern int tjDestroy(IntPtr handle);
 
         static void WriteInt(byte[] b, int at, int v)
         {

@@ -3,6 +3,7 @@ using Cirrious.CrossCore.Converters;
 using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Binding.BindingContext;
 using Cirrious.MvvmCross.Binding.Unity;
+using LanteFen.Interactivity;
 using LanteFen.Models;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,11 @@ namespace Tests.MvvmCross
             }
 
             public IMvxBindingContext BindingContext { get; set; }
+        }
+
+        private class Requests
+        {
+            public InteractionRequest DisplayItemRequest { get; } = new InteractionRequest();
         }
 
         [Fact]
@@ -50,6 +56,23 @@ namespace Tests.MvvmCross
             owner.BindingContext.DataContext = new FetcherItemObject { RequestItemQuantity = 2, RewardItemQuantity = 1, RewardCoins = 3725 };
             Assert.Equal("[FF0000]1/2", quantity.text);
             Assert.Equal("[timer] 1h", timer.text);
+        }
+
+        [Fact]
+        public void GameBindingBuilderBindsAnInteractionTriggerNamingNoTargetProperty()
+        {
+            MvxSingleton.ClearAllSingletons();
+            new LanteFenBindingBuilder().DoRegistration();
+            var requests = new Requests();
+            var trigger = new InteractionRequestTrigger();
+            int raised = 0;
+            trigger.Raised += (sender, args) => raised++;
+
+            // as ResourceView binds its trigger
+            new Owner(requests).CreateBinding(trigger).To<Requests>(vm => vm.DisplayItemRequest).Apply();
+            requests.DisplayItemRequest.Raise();
+
+            Assert.Equal(1, raised);
         }
     }
 }

@@ -9,6 +9,8 @@ using EvdaFen;
 using EvdaFen.Data;
 using EvdaFen.Diagnostics;
 using EvdaFen.IO;
+using EvdaFen.Quest;
+using LanteFen.Interactivity;
 using LanteFen.Messages;
 using LanteFen.Models;
 using LanteFen.Services;
@@ -81,6 +83,30 @@ namespace Tests.ViewModels
             // the back key publishes ClosePanelMessage while a panel is open
             messenger.Publish(new ClosePanelMessage(this));
             Assert.False(model.UserData.IsUIPanelOpened);
+        }
+
+        [Fact]
+        public void MainMenuRewardsAFinishedQuestWithItsItemsAndItsCoinsWhenTheEffectLands()
+        {
+            var questSystem = new QuestSystem();
+            Mvx.RegisterSingleton(questSystem);
+            questSystem.Init(model);
+            model.AddUserQuest(3);
+            var menu = new UserMainMenuViewModel();
+            CollectEffect<int> coins = null;
+            menu.DisplayQuestCoinRequest.Raised += (sender, e) => coins = (CollectEffect<int>)e.Context;
+
+            menu.CheatQuestCommand.Execute(null);
+            Assert.Equal(QuestState.finished.ToString(), model.GetUserQuest(3).State);
+
+            // the view runs this a second after the reward panel closes
+            menu.QuestRewardCommand.Execute(new QuestRewardMessage(this) { QuestId = 3, RewardCoin = 120 });
+            Assert.Equal(QuestState.rewarded.ToString(), model.GetUserQuest(3).State);
+            Assert.Equal(1, model.GetUserItem(202).Quantity);
+
+            var before = model.UserData.UserCoin;
+            coins.OnAfterEffect(coins.Value);
+            Assert.Equal(before + 120, model.UserData.UserCoin);
         }
     }
 }

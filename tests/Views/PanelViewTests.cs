@@ -14,6 +14,7 @@ using EvdaFen.Data;
 using EvdaFen.Diagnostics;
 using EvdaFen.IO;
 using EvdaFen.Quest;
+using EvdaFen.Services.Iap;
 using LanteFen.Models;
 using LanteFen.Services;
 using LanteFen.ViewModels;
@@ -109,6 +110,37 @@ namespace Tests.Views
 
             Assert.Null(presenter.GetVisibleViewModel());
             Assert.True(view == null);
+        }
+
+        [Fact]
+        public void DesireStructureHintPanelChainedBindingsAllApply()
+        {
+            var parameters = new Dictionary<string, string> { { "StructureId", "1" }, { "Rating", "1" } };
+            Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(new MvxViewModelRequest(typeof(DesireStructureHintPanelViewModel), new MvxBundle(parameters), null, null));
+            var view = UnityEngine.Object.FindObjectOfType<DesireStructureHintPanelView>();
+
+            // the set's first binding (the close button) and a later one (the name label) are both in
+            Assert.Equal("Beach Hut", view.StructureNameLabel.text);
+            view.CloseButton.gameObject.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+            Engine.Frame();
+
+            Assert.Null(Mvx.Resolve<IMvxUnityViewPresenter>().GetVisibleViewModel());
+        }
+
+        [Fact]
+        public void IapProductPanelGemToggleClickRunsTheSelectCommandWithItsParameter()
+        {
+            Mvx.RegisterSingleton<IIapService>(IapService.Instantiate());
+            var parameters = new Dictionary<string, string> { { "SelectedProductType", "coin" } };
+            Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(new MvxViewModelRequest(typeof(IapProductPanelViewModel), new MvxBundle(parameters), null, null));
+            var view = UnityEngine.Object.FindObjectOfType<IapProductPanelView>();
+            Assert.True(view.CoinToggle.value);
+
+            view.GemToggle.gameObject.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+
+            Assert.Equal("gem", view.ViewModel.SelectedProductType);
+            Assert.True(view.GemToggle.value);
+            Assert.False(view.CoinToggle.value);
         }
     }
 }

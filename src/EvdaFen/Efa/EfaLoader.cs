@@ -101,7 +101,10 @@ namespace EvdaFen.Efa
             return texture;
         }
 
-        private void CreateGameObject(Transform parent)
+        /// <summary>
+        /// Builds the models' hierarchies under parent from the FobLoaders already read.
+        /// </summary>
+        public void CreateGameObject(Transform parent)
         {
             EfaGameObject = new GameObject(AssetId);
             EfaGameObject.transform.parent = parent;

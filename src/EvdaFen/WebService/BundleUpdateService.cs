@@ -230,6 +230,12 @@ namespace EvdaFen.WebService
 			SetupProgress.Set(ProgressState.Extracting, 0f);
 			try
 			{
+				// The launching handler starts the setup a few frames before the application
+				// delegate's setup creates the storage paths and preferences read below.
+				while (StoragePath.Instance == null || Preferences.Instance == null)
+				{
+					Thread.Sleep(10);
+				}
 				string lastAppVersion = null;
 				UIThreadDispatcher.Instance.ExecuteOnMainThread(() => lastAppVersion = Preferences.Instance.GetString(LastAppVersionKey));
 				if (string.IsNullOrEmpty(lastAppVersion))

@@ -33,6 +33,13 @@ namespace EvdaFen.WebService
 
 		void Update()
 		{
+			// The handlers work with the application that the scene's delegate sets up once it is
+			// enabled, a few frames after the services start: until then what is queued waits.
+			ApplicationDelegate applicationDelegate = FindObjectOfType<ApplicationDelegate>();
+			if (applicationDelegate != null && !applicationDelegate.IsStarted)
+			{
+				return;
+			}
 			while (true)
 			{
 				Action action;

@@ -1,7 +1,11 @@
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Windows.Input;
+using Cirrious.MvvmCross.ViewModels;
 using EvdaFen;
+using EvdaFen.Quest;
+using LanteFen.Interactivity;
 using LanteFen.Messages;
 using LanteFen.Models;
 using LanteFen.Models.DB;
@@ -114,6 +118,183 @@ namespace LanteFen.ViewModels
 		private void EarnGem(int amount)
 		{
 			UserModel.EarnGem(amount, "MaxLevelBonus", string.Empty);
+		}
+
+		/// <summary>
+		/// The coins, gems and XP of a rewarded quest fly from the quest button to their counters
+		/// and are earned when they arrive. The income is recorded before each effect starts.
+		/// </summary>
+		private void RaiseQuestRewardEffects(int rewardXp, int rewardCoin, int rewardGem)
+		{
+			if (rewardXp > 0)
+			{
+				UserModel.UpdateUserIncomeRecord("xp", "quest_reward", rewardXp);
+				this.RaiseRequest(DisplayQuestXpRequest, new CollectEffect<int> { Value = rewardXp, OnAfterEffect = EarnQuestXp });
+			}
+			if (rewardCoin > 0)
+			{
+				UserModel.UpdateUserIncomeRecord("coin", "quest_reward", rewardCoin);
+				this.RaiseRequest(DisplayQuestCoinRequest, new CollectEffect<int> { Value = rewardCoin, OnAfterEffect = EarnQuestCoin });
+			}
+			if (rewardGem > 0)
+			{
+				UserModel.UpdateUserIncomeRecord("gem", "quest_reward", rewardGem);
+				this.RaiseRequest(DisplayQuestGemRequest, new CollectEffect<int> { Value = rewardGem, OnAfterEffect = EarnQuestGem });
+			}
+		}
+
+		private void EarnQuestXp(int amount)
+		{
+			UserModel.EarnXp(amount);
+		}
+
+		private void EarnQuestCoin(int amount)
+		{
+			UserModel.EarnCoin(amount, "QuestReward", string.Empty);
+		}
+
+		private void EarnQuestGem(int amount)
+		{
+			UserModel.EarnGem(amount, "QuestReward", string.Empty);
+		}
+
+		#endregion
+
+		#region Quest commands
+
+		public ICommand QuestCommand
+		{
+			get { return _questCommand ?? (_questCommand = new MvxCommand(DoQuest)); }
+		}
+
+		/// <summary>
+		/// The quest, new-quest and progress buttons all open the quest list.
+		/// </summary>
+		public void DoQuest()
+		{
+			Publish(new CameraTapMessage(this));
+			if (UserModel.UserData.IsUIPanelOpened)
+			{
+				return;
+			}
+			ShowViewModel<QuestPanelViewModel>(new QuestPanelViewModel.Parameters { AnimatePanel = true, UpdateUIProcess = true });
+		}
+
+		/// <summary>
+		/// Run by the view a second after the reward panel of a story quest closes.
+		/// </summary>
+		public ICommand QuestRewardCommand
+		{
+			get { return _questRewardCommand ?? (_questRewardCommand = new MvxCommand<QuestRewardMessage>(DoQuestReward)); }
+		}
+
+		public void DoQuestReward(QuestRewardMessage message)
+		{
+			UserModel.RewardUserQuest(message.QuestId);
+			RaiseQuestRewardEffects(message.RewardXp, message.RewardCoin, message.RewardGem);
+		}
+
+		/// <summary>
+		/// Run by the view a second after the reward panel of a cross-promotion quest closes.
+		/// </summary>
+		public ICommand InitialSelbeTiaQuestRewardCommand
+		{
+			get { return _initialSelbeTiaQuestRewardCommand ?? (_initialSelbeTiaQuestRewardCommand = new MvxCommand<InitialSelbeTiaQuestRewardMessage>(DoInitialSelbeTiaQuestReward)); }
+		}
+
+		public void DoInitialSelbeTiaQuestReward(InitialSelbeTiaQuestRewardMessage message)
+		{
+			UserModel.RewardInitialSelbeTiaQuest(message.InitialSelbeTiaQuestId);
+			RaiseQuestRewardEffects(message.RewardXp, message.RewardCoin, message.RewardGem);
+		}
+
+		public ICommand HideResortInfoButtonCommand
+		{
+			get { return _hideResortInfoButtonCommand ?? (_hideResortInfoButtonCommand = new MvxCommand(DoHideResortInfoButton)); }
+		}
+
+		public void DoHideResortInfoButton()
+		{
+			_resortInfoPanelCountDown = 0;
+			ResortInfoPanelText = string.Empty;
+		}
+
+		#endregion
+
+		#region Cheats
+
+		public ICommand CheatQuestCommand
+		{
+			get { return _cheatQuestCommand ?? (_cheatQuestCommand = new MvxCommand(DoCheatQuest)); }
+		}
+
+		/// <summary>
+		/// Finishes the quest the quest button shows, whatever its requirements.
+		/// </summary>
+		public void DoCheatQuest()
+		{
+			var userQuest = UserModel.VisibleUserQuestList.OrderBy(x => x.QuestId).FirstOrDefault(x => x.State == QuestState.started.ToString());
+			if (userQuest != null)
+			{
+				UserModel.FinishUserQuest(userQuest.QuestId);
+			}
+		}
+
+		public ICommand SkipAllQuestTutorialCommand
+		{
+			get { return _skipAllQuestTutorialCommand ?? (_skipAllQuestTutorialCommand = new MvxCommand(DoSkipAllQuestTutorial)); }
+		}
+
+		/// <summary>
+		/// Skips the story intro and every tutorial, as the skip-tutorial button does for the
+		/// tutorials after it.
+		/// </summary>
+		public void DoSkipAllQuestTutorial()
+		{
+			UserModel.SkipStoryIntro();
+			DoSkipTutorial();
+			CheckShowMainMenuItem();
+		}
+
+		public ICommand TestCrossPromoQuestCommand
+		{
+			get { return _testCrossPromoQuestCommand ?? (_testCrossPromoQuestCommand = new MvxCommand(DoTestCrossPromoQuest)); }
+		}
+
+		/// <summary>
+		/// Plays the greeting of the first cross-promotion quest that has one, read or not.
+		/// </summary>
+		public void DoTestCrossPromoQuest()
+		{
+			var quest = UserModel.TargetSelbeTiaQuestList.FirstOrDefault(q => q.GreetingSlideList.Count > 0);
+			if (quest == null)
+			{
+				return;
+			}
+
+			var p = new DialogPanelViewModel.Parameters();
+			p.SelbeTiaQuestId = quest.QuestId;
+			p.SelbeTiaDialogType = "greeting";
+			p.AnimatePanel = true;
+			p.UpdateUIProcess = true;
+
+			ShowViewModel<DialogPanelViewModel>(p);
+		}
+
+		public ICommand ResetCrossPromoCommand
+		{
+			get { return _resetCrossPromoCommand ?? (_resetCrossPromoCommand = new MvxCommand(DoResetCrossPromo)); }
+		}
+
+		/// <summary>
+		/// Drops this device's cross-promotion quest states and read marks.
+		/// </summary>
+		public void DoResetCrossPromo()
+		{
+			UserModel.CrossPromoService.ResetCrossPromoQuest(() =>
+			{
+				EvdaFenDebugTrace.TaggedTrace(GetType().Name, "Cross promotion quests reset");
+			});
 		}
 
 		#endregion

@@ -296,6 +296,24 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
             contextOwner.BindingContext.ClearAllBindings();
         }
 
+        /// <summary>
+        /// Binds each target by its binding text: the target property name, then the source
+        /// expression (e.g. "active If(Count < 5, true, false)").
+        /// </summary>
+        public static void AddBindings(this IMvxBindingContextOwner contextOwner, IDictionary<object, string> bindingMap, object clearKey = null)
+        {
+            foreach (var pair in bindingMap)
+            {
+                var text = pair.Value.Trim();
+                var split = 0;
+                while (split < text.Length && !char.IsWhiteSpace(text[split]))
+                    split++;
+                var description = new MvxBindingDescription { TargetName = text.Substring(0, split), SourceText = text.Substring(split).Trim() };
+                var binding = new MvxFullBinding(contextOwner.BindingContext.DataContext, pair.Key, description);
+                contextOwner.AddBinding(pair.Key, binding, clearKey);
+            }
+        }
+
         public static void AddBinding(this IMvxBindingContextOwner contextOwner, object target, IMvxUpdateableBinding binding, object clearKey = null)
         {
             if (clearKey == null)
@@ -328,7 +346,12 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
             return MvxPropertyPathExpressions.GetPath(sourceProperty);
         }
 
-        public void Apply()
+        public virtual void Apply()
+        {
+            ApplyBinding();
+        }
+
+        internal void ApplyBinding()
         {
             var binding = new MvxFullBinding(_bindingContextOwner.BindingContext.DataContext, _target, BindingDescription);
             _bindingContextOwner.AddBinding(_target, binding, ClearBindingKey);
@@ -402,9 +425,45 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 
     public class MvxFluentBindingDescription<TTarget, TSource> : MvxBaseFluentBindingDescription<TTarget> where TTarget : class
     {
+        private readonly IMvxFluentBindingDescriptionSet<TSource> _set;
+
         public MvxFluentBindingDescription(IMvxBindingContextOwner bindingContextOwner, TTarget target)
             : base(bindingContextOwner, target)
         {
+        }
+
+        internal MvxFluentBindingDescription(IMvxBindingContextOwner bindingContextOwner, TTarget target, IMvxFluentBindingDescriptionSet<TSource> set)
+            : base(bindingContextOwner, target)
+        {
+            _set = set;
+        }
+
+        /// <summary>
+        /// Starts the next binding of the set this binding belongs to.
+        /// </summary>
+        public MvxFluentBindingDescription<TChildTarget, TSource> Bind<TChildTarget>(TChildTarget childTarget)
+            where TChildTarget : class
+        {
+            return _set.Bind(childTarget);
+        }
+
+        /// <summary>
+        /// A binding of a set applies the whole set, so a chain of Bind calls can end in Apply.
+        /// </summary>
+        public override void Apply()
+        {
+            if (_set != null)
+                _set.Apply();
+            else
+                base.Apply();
+        }
+
+        /// <summary>
+        /// The bound command runs with this parameter.
+        /// </summary>
+        public MvxFluentBindingDescription<TTarget, TSource> CommandParameter(object parameter)
+        {
+            return WithConversion(new Cirrious.MvvmCross.Binding.ValueConverters.MvxCommandParameterValueConverter(), parameter);
         }
 
         public MvxFluentBindingDescription<TTarget, TSource> For(string targetPropertyName)
@@ -479,7 +538,13 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
         }
     }
 
-    public class MvxFluentBindingDescriptionSet<TOwningTarget, TSource>
+    internal interface IMvxFluentBindingDescriptionSet<TSource>
+    {
+        MvxFluentBindingDescription<TChildTarget, TSource> Bind<TChildTarget>(TChildTarget childTarget) where TChildTarget : class;
+        void Apply();
+    }
+
+    public class MvxFluentBindingDescriptionSet<TOwningTarget, TSource> : IMvxFluentBindingDescriptionSet<TSource>
         where TOwningTarget : class, IMvxBindingContextOwner
     {
         private readonly TOwningTarget _bindingContextOwner;
@@ -494,7 +559,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
         {
             private readonly MvxFluentBindingDescription<TTarget, TSource> _description;
             public Applicable(MvxFluentBindingDescription<TTarget, TSource> description) { _description = description; }
-            public void Apply() { _description.Apply(); }
+            public void Apply() { _description.ApplyBinding(); }
         }
 
         public MvxFluentBindingDescriptionSet(TOwningTarget bindingContextOwner)
@@ -510,7 +575,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
         public MvxFluentBindingDescription<TChildTarget, TSource> Bind<TChildTarget>(TChildTarget childTarget)
             where TChildTarget : class
         {
-            var description = new MvxFluentBindingDescription<TChildTarget, TSource>(_bindingContextOwner, childTarget);
+            var description = new MvxFluentBindingDescription<TChildTarget, TSource>(_bindingContextOwner, childTarget, this);
             _applicables.Add(new Applicable<TChildTarget>(description));
             return description;
         }

@@ -29,6 +29,7 @@ namespace Cirrious.MvvmCross.Binding.Unity
             registry.RegisterCustomBindingFactory<UIButton>("onPress", button => new MvxPressTargetBinding(button.gameObject));
             registry.RegisterCustomBindingFactory<GameObject>("onClick", target => new MvxUIEventListenerClickTargetBinding(target));
             registry.RegisterCustomBindingFactory<UIButtonMessage>("onClick", button => new MvxUIEventListenerClickTargetBinding(button.gameObject));
+            registry.RegisterCustomBindingFactory<UIToggle>("onClick", toggle => new MvxUIEventListenerClickTargetBinding(toggle.gameObject));
             registry.RegisterCustomBindingFactory<GameObject>("onPress", target => new MvxPressTargetBinding(target));
             registry.RegisterCustomBindingFactory<UITexture>("mainTexture", texture => new MvxUITextureResourceTargetBinding(texture));
         }
