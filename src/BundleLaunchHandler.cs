@@ -1,6 +1,7 @@
 #if !UNITY_EDITOR
 
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -153,6 +154,21 @@ public class BundleLaunchHandler : MonoBehaviour,
     
     void IParallelBundleUpdateServiceLaunchingHandler.OnNotEnoughContentToProceedAndNoInternetConnection()
     {
+        StartCoroutine(ShowNoConnection());
+    }
+
+    /// <summary>
+    /// The start screen's view model shows the no-connection panel and retries from there, once
+    /// the start view that loads it is up.
+    /// </summary>
+    IEnumerator ShowNoConnection()
+    {
+        StartView startView;
+        while ((startView = FindObjectOfType<StartView>()) == null)
+        {
+            yield return null;
+        }
+        ((IParallelBundleUpdateServiceLaunchingHandler)startView.ViewModel).OnNotEnoughContentToProceedAndNoInternetConnection();
     }
 	
 	void IParallelBundleUpdateServiceLaunchingHandler.OnEnterGame() {

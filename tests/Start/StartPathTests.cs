@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Cirrious.CrossCore;
+using Cirrious.CrossCore.Core;
 using Cirrious.MvvmCross.Platform;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;
@@ -59,8 +60,11 @@ namespace Tests.Start
 			return received;
 		}
 
-		[Fact]
-		public void TheStartRunsSetupShowsStartViewModelAndHandlesTheApplicationMessages()
+		/// <summary>
+		/// Runs the host's scene against the server's address as the engine's main thread, with a
+		/// storage of this test's own; what the scene started is stopped afterwards.
+		/// </summary>
+		void RunScene(Action body)
 		{
 			Exception error = null;
 			Thread main = new Thread(() =>
@@ -76,44 +80,7 @@ namespace Tests.Start
 					Preferences.Instantiate(StoragePath.Instance, null);
 					Program.ServerUrl = server.Url;
 					Engine.LoadScene(Program.BuildScene);
-					LanteFenAppDelegate first = UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>();
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
-					Assert.IsType<StartViewModel>(UnityEngine.Object.FindObjectOfType<StartView>().ViewModel);
-					Assert.Equal(MvxSetup.MvxSetupState.Initialized, Mvx.Resolve<MvxSetup>().State);
-					Assert.True(Mvx.CanResolve<IGameLogService>());
-					Assert.True(Mvx.CanResolve<MgrScheduledNotificationService>());
-					Assert.Equal(server.Url, HttpRequest.ServerUrl);
-
-					// The content is downloaded, the new player's save opens with the level 1 reward.
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserMainMenuView>() != null, 1800));
-					UserModel user = UnityEngine.Object.FindObjectOfType<UserMainMenuView>().ViewModel.UserModel;
-					Assert.Equal(1, user.UserData.UserLevel);
-					Assert.Equal(user.GetLevelConfig(1).RewardCoin, user.UserData.UserCoin);
-					Assert.Equal(user.GetLevelConfig(1).RewardGem, user.UserData.UserGem);
-					Assert.NotEmpty(user.UserStructureList);
-					Assert.True(Mvx.CanResolve<IParallelBundleUpdateService>());
-
-					IMvxMessenger messenger = Mvx.Resolve<IMvxMessenger>();
-					Assert.NotNull(Published<ApplicationPauseMessage>(messenger, () => Engine.SendApplicationPause(true)));
-					Assert.NotNull(Published<ApplicationResumeMessage>(messenger, () => Engine.SendApplicationPause(false)));
-
-					// Restart keeps the user's preferences; reset clears them. Both build the scene again.
-					Preferences.Instance.SetInt("kept", 1);
-					Preferences.Instance.Save();
-					messenger.Publish(new RestartGameMessage(this));
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>() != first && Mvx.CanResolve<IMvxMessenger>(), 20));
-					Assert.True(Preferences.Instance.HasKey("kept"));
-
-					LanteFenAppDelegate second = UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>();
-					Mvx.Resolve<IMvxMessenger>().Publish(new ResetGameMessage(this));
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>() != second && Mvx.CanResolve<IMvxMessenger>(), 20));
-					Assert.False(Preferences.Instance.HasKey("kept"));
-
-					// The new scene's setup ends with a thread that sizes the data folder: let it
-					// finish before the folder goes.
-					BundleLaunchHandler handler = GameObject.Find("AppDelegate").GetComponent<BundleLaunchHandler>();
-					Assert.True(Engine.RunUntil(() => handler.OnSetupComplete, 300));
-					Thread.Sleep(500);
+					body();
 				}
 				catch (Exception e)
 				{
@@ -121,10 +88,11 @@ namespace Tests.Start
 				}
 				finally
 				{
-					// The reset's new scene has started another service and opened the cross-promotion
-					// database: neither may outlive the test.
+					// The scene's service, cross-promotion database and singletons may not outlive
+					// the test.
 					BundleUpdateService<ParallelBundleUpdateService>.Reset();
 					global::EvdaFen.SelbeTia.CrossPromoService.DetachSelbeTiaDB();
+					MvxSingleton.ClearAllSingletons();
 					Engine.Reset();
 				}
 			});
@@ -135,6 +103,68 @@ namespace Tests.Start
 			{
 				ExceptionDispatchInfo.Capture(error).Throw();
 			}
+		}
+
+		[Fact]
+		public void TheStartRunsSetupShowsStartViewModelAndHandlesTheApplicationMessages()
+		{
+			RunScene(() =>
+			{
+				LanteFenAppDelegate first = UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>();
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
+				Assert.IsType<StartViewModel>(UnityEngine.Object.FindObjectOfType<StartView>().ViewModel);
+				Assert.Equal(MvxSetup.MvxSetupState.Initialized, Mvx.Resolve<MvxSetup>().State);
+				Assert.True(Mvx.CanResolve<IGameLogService>());
+				Assert.True(Mvx.CanResolve<MgrScheduledNotificationService>());
+				Assert.Equal(server.Url, HttpRequest.ServerUrl);
+
+				// The content is downloaded, the new player's save opens with the level 1 reward.
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserMainMenuView>() != null, 1800));
+				UserModel user = UnityEngine.Object.FindObjectOfType<UserMainMenuView>().ViewModel.UserModel;
+				Assert.Equal(1, user.UserData.UserLevel);
+				Assert.Equal(user.GetLevelConfig(1).RewardCoin, user.UserData.UserCoin);
+				Assert.Equal(user.GetLevelConfig(1).RewardGem, user.UserData.UserGem);
+				Assert.NotEmpty(user.UserStructureList);
+				Assert.True(Mvx.CanResolve<IParallelBundleUpdateService>());
+
+				IMvxMessenger messenger = Mvx.Resolve<IMvxMessenger>();
+				Assert.NotNull(Published<ApplicationPauseMessage>(messenger, () => Engine.SendApplicationPause(true)));
+				Assert.NotNull(Published<ApplicationResumeMessage>(messenger, () => Engine.SendApplicationPause(false)));
+
+				// Restart keeps the user's preferences; reset clears them. Both build the scene again.
+				Preferences.Instance.SetInt("kept", 1);
+				Preferences.Instance.Save();
+				messenger.Publish(new RestartGameMessage(this));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>() != first && Mvx.CanResolve<IMvxMessenger>(), 20));
+				Assert.True(Preferences.Instance.HasKey("kept"));
+				// The new scene's bundle service hands on to the new delegate once it is set up.
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
+
+				LanteFenAppDelegate second = UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>();
+				Mvx.Resolve<IMvxMessenger>().Publish(new ResetGameMessage(this));
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>() != second && Mvx.CanResolve<IMvxMessenger>(), 20));
+				Assert.False(Preferences.Instance.HasKey("kept"));
+
+				// The new scene's setup ends with a thread that sizes the data folder: let it
+				// finish before the folder goes.
+				BundleLaunchHandler handler = GameObject.Find("AppDelegate").GetComponent<BundleLaunchHandler>();
+				Assert.True(Engine.RunUntil(() => handler.OnSetupComplete, 300));
+				Thread.Sleep(500);
+			});
+		}
+
+		[Fact]
+		public void WithoutTheServerAFirstStartShowsTheNoConnectionPanel()
+		{
+			server.Stop();
+			RunScene(() =>
+			{
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
+				StartViewModel start = UnityEngine.Object.FindObjectOfType<StartView>().ViewModel;
+				Assert.True(Engine.RunUntil(() => start.ShowErrorPanel, 300));
+				Assert.Equal("Please check your internet connection.", start.ErrorText);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<UserMainMenuView>());
+			});
 		}
 	}
 }
