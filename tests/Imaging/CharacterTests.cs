@@ -33,16 +33,6 @@ namespace Tests.Imaging
             Directory.Delete(folder, true);
         }
 
-        static void Block(BinaryWriter file, ushort id, ushort type, Action<BinaryWriter> body)
-        {
-            var payload = new MemoryStream();
-            body(new BinaryWriter(payload));
-            file.Write(id);
-            file.Write(type);
-            file.Write((uint)payload.Length);
-            file.Write(payload.ToArray());
-        }
-
         // Version 1 transform: position then rotation, no scale.
         static void Transform(BinaryWriter w, float x, float y, float z)
         {
@@ -70,14 +60,14 @@ namespace Tests.Imaging
             // Body: Root with a Head bone 1.6 up. Item: a skin bound to Head.
             Package(Character.GetBodyPackageFileName("M"), "body.fob", w =>
             {
-                Block(w, 1, 8, b => { b.Write("Root"); Transform(b, 0, 0, 0); });
-                Block(w, 2, 8, b => { b.Write("Head"); Transform(b, 0, 1.6f, 0); });
-                Block(w, 3, 2, b => { b.Write("Body"); b.Write((ushort)1); b.Write((ushort)1); b.Write((ushort)2); b.Write((ushort)0); });
+                FobLoaderTests.Block(w, 1, 8, b => { b.Write("Root"); Transform(b, 0, 0, 0); });
+                FobLoaderTests.Block(w, 2, 8, b => { b.Write("Head"); Transform(b, 0, 1.6f, 0); });
+                FobLoaderTests.Block(w, 3, 2, b => { b.Write("Body"); b.Write((ushort)1); b.Write((ushort)1); b.Write((ushort)2); b.Write((ushort)0); });
             });
             Package("3DPackages/Template/template.1.efa", "hat.fob", w =>
             {
-                Block(w, 1, 5, b => { b.Write("Hat"); Transform(b, 0, 0, 0); b.Write((ushort)1); b.Write("Head"); Transform(b, 0, -1.6f, 0); });
-                Block(w, 2, 2, b => { b.Write("Item"); b.Write((ushort)1); b.Write((ushort)0); });
+                FobLoaderTests.Block(w, 1, 5, b => { b.Write("Hat"); Transform(b, 0, 0, 0); b.Write((ushort)1); b.Write("Head"); Transform(b, 0, -1.6f, 0); });
+                FobLoaderTests.Block(w, 2, 2, b => { b.Write("Item"); b.Write((ushort)1); b.Write((ushort)0); });
             });
 
             // No female body is in storage: nothing is preloaded for it, and no error. The male

@@ -7,7 +7,7 @@ namespace Tests.Imaging
 {
     public class FobLoaderTests
     {
-        private static void Block(BinaryWriter file, ushort id, ushort type, Action<BinaryWriter> body)
+        internal static void Block(BinaryWriter file, ushort id, ushort type, Action<BinaryWriter> body)
         {
             var payload = new MemoryStream();
             body(new BinaryWriter(payload));

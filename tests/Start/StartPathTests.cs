@@ -160,9 +160,13 @@ namespace Tests.Start
 			RunScene(() =>
 			{
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
-				StartViewModel start = UnityEngine.Object.FindObjectOfType<StartView>().ViewModel;
+				StartView view = UnityEngine.Object.FindObjectOfType<StartView>();
+				StartViewModel start = view.ViewModel;
 				Assert.True(Engine.RunUntil(() => start.ShowErrorPanel, 300));
-				Assert.Equal("Please check your internet connection.", start.ErrorText);
+				Assert.Equal("Please check your internet connection.", view.ErrorLabel.text);
+				Assert.True(view.ErrorPanel.gameObject.activeSelf);
+				// bound through To("VersionText")
+				Assert.Contains("Version 1.68.0", view.BuildVersionLabel.text);
 				Assert.Null(UnityEngine.Object.FindObjectOfType<UserMainMenuView>());
 			});
 		}
