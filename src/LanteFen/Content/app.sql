@@ -179,7 +179,7 @@ INSERT INTO "item_requirement" ("structure_id","rating","item_id","quantity") VA
 INSERT INTO "factory_slot" ("structure_id","slot","buy_gem") VALUES (7,1,0),(7,2,0),(7,3,5),(8,1,0),(8,2,0),(8,3,5);
 INSERT INTO "market_slot" ("structure_id","slot","buy_gem","slot_type") VALUES (19,1,0,'normal'),(19,2,0,'normal'),(19,3,5,'normal'),(20,1,0,'normal'),(20,2,0,'normal'),(20,3,5,'normal');
 INSERT INTO "market_hot_item" ("item_id","period","unlock_level","min_period","max_period","advertisement_min_period","advertisement_max_period","hot_item_description","xp_multiplier","coin_multiplier") VALUES
-(201,600,2,60,180,30,90,'Juice is in demand!',1.5,2.0),(203,600,2,60,180,30,90,'Fresh bread wanted!',1.5,2.0);
+(101,600,1,60,180,30,90,'Coconuts are in demand!',1.5,2.0),(201,600,2,60,180,30,90,'Juice is in demand!',1.5,2.0),(203,600,2,60,180,30,90,'Fresh bread wanted!',1.5,2.0);
 INSERT INTO "resource_item" ("structure_id","item_id","quantity") VALUES (3,101,2),(3,103,1),(4,104,2),(4,102,1);
 INSERT INTO "resource_rare_item" ("structure_id","item_id","quantity","chance") VALUES (3,301,1,0.05),(4,301,1,0.05);
 INSERT INTO "resource_drop_chance_zone" ("structure_id","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (3,3,5,2),(4,3,5,2);
