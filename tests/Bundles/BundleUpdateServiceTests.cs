@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using EvdaFen;
@@ -26,7 +25,7 @@ namespace Tests.Bundles
 	{
 		readonly string folder = Path.Combine(Path.GetTempPath(), "bundle-tests-" + Guid.NewGuid().ToString("N"));
 		readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
-		readonly Server.GameServer server = new Server.GameServer(null, null, ContentFolder());
+		readonly Server.GameServer server = new Server.GameServer(null, null, ContentFiles.PathOf(""));
 
 		/// <summary>
 		/// Records the callbacks and, as the game's handler does, checks for an update once setup
@@ -71,11 +70,6 @@ namespace Tests.Bundles
 		/// <summary>
 		/// The game's content, beside this file in the repository.
 		/// </summary>
-		static string ContentFolder([CallerFilePath] string thisFile = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "src", "LanteFen", "Content"));
-		}
-
 		/// <summary>
 		/// Starts the handler's service on a fresh engine main thread and runs frames until the
 		/// handler saw the last call, then runs the check on that thread.
