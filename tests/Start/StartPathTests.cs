@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Core;
@@ -66,12 +65,10 @@ namespace Tests.Start
 		/// </summary>
 		void RunScene(Action body)
 		{
-			Exception error = null;
-			Thread main = new Thread(() =>
+			StartTests.OnMainThread(() =>
 			{
 				try
 				{
-					Engine.Reset();
 					// Frames take real time, so the downloads finish within the frames given.
 					Engine.Paced = true;
 					// The service's setup may start before the delegate's: it finds this test's storage,
@@ -82,10 +79,6 @@ namespace Tests.Start
 					Engine.LoadScene(Program.BuildScene);
 					body();
 				}
-				catch (Exception e)
-				{
-					error = e;
-				}
 				finally
 				{
 					// The scene's service, cross-promotion database and singletons may not outlive
@@ -93,16 +86,8 @@ namespace Tests.Start
 					BundleUpdateService<ParallelBundleUpdateService>.Reset();
 					global::EvdaFen.SelbeTia.CrossPromoService.DetachSelbeTiaDB();
 					MvxSingleton.ClearAllSingletons();
-					Engine.Reset();
 				}
-			});
-			main.IsBackground = true;
-			main.Start();
-			Assert.True(main.Join(60000), "the start did not finish");
-			if (error != null)
-			{
-				ExceptionDispatchInfo.Capture(error).Throw();
-			}
+			}, 60000);
 		}
 
 		[Fact]

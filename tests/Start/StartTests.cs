@@ -53,7 +53,7 @@ namespace Tests.Start
 		/// Runs the body as the engine's main thread: a thread of its own, with a fresh scene and
 		/// UI thread dispatcher.
 		/// </summary>
-		static void OnMainThread(Action body)
+		internal static void OnMainThread(Action body, int timeoutMilliseconds = 30000)
 		{
 			Exception error = null;
 			Thread main = new Thread(() =>
@@ -78,7 +78,7 @@ namespace Tests.Start
 			});
 			main.IsBackground = true;
 			main.Start();
-			Assert.True(main.Join(30000), "the main thread did not finish");
+			Assert.True(main.Join(timeoutMilliseconds), "the main thread did not finish");
 			if (error != null)
 			{
 				ExceptionDispatchInfo.Capture(error).Throw();

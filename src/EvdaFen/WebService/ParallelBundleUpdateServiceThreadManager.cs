@@ -13,6 +13,7 @@ namespace EvdaFen.WebService
 	{
 		private static ParallelBundleUpdateServiceThreadManager instance;
 		private static readonly Queue<Action> queue = new Queue<Action>();
+		private bool applicationStarted;
 
 		public static void Instantiate()
 		{
@@ -35,10 +36,14 @@ namespace EvdaFen.WebService
 		{
 			// The handlers work with the application that the scene's delegate sets up once it is
 			// enabled, a few frames after the services start: until then what is queued waits.
-			ApplicationDelegate applicationDelegate = FindObjectOfType<ApplicationDelegate>();
-			if (applicationDelegate != null && !applicationDelegate.IsStarted)
+			if (!applicationStarted)
 			{
-				return;
+				ApplicationDelegate applicationDelegate = FindObjectOfType<ApplicationDelegate>();
+				if (applicationDelegate != null && !applicationDelegate.IsStarted)
+				{
+					return;
+				}
+				applicationStarted = true;
 			}
 			while (true)
 			{
