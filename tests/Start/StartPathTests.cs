@@ -29,24 +29,11 @@ namespace Tests.Start
 	[Collection("DataFolder")]
 	public class StartPathTests : IDisposable
 	{
-		readonly string folder = Path.Combine(Path.GetTempPath(), "start-path-" + Guid.NewGuid().ToString("N"));
-		readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
-		readonly Server.GameServer server = new Server.GameServer(null, null, ContentFiles.PathOf(""));
-
-		public StartPathTests()
-		{
-			Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
-			server.Start(0);
-		}
+		readonly GameScene scene = new GameScene();
 
 		public void Dispose()
 		{
-			server.Stop();
-			Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
-			if (Directory.Exists(folder))
-			{
-				Directory.Delete(folder, true);
-			}
+			scene.Dispose();
 		}
 
 		static T Published<T>(IMvxMessenger messenger, Action send) where T : MvxMessage
@@ -59,41 +46,10 @@ namespace Tests.Start
 			return received;
 		}
 
-		/// <summary>
-		/// Runs the host's scene against the server's address as the engine's main thread, with a
-		/// storage of this test's own; what the scene started is stopped afterwards.
-		/// </summary>
-		void RunScene(Action body)
-		{
-			StartTests.OnMainThread(() =>
-			{
-				try
-				{
-					// Frames take real time, so the downloads finish within the frames given.
-					Engine.Paced = true;
-					// The service's setup may start before the delegate's: it finds this test's storage,
-					// not the one another test left behind.
-					StoragePath.Instantiate(null);
-					Preferences.Instantiate(StoragePath.Instance, null);
-					Program.ServerUrl = server.Url;
-					Engine.LoadScene(Program.BuildScene);
-					body();
-				}
-				finally
-				{
-					// The scene's service, cross-promotion database and singletons may not outlive
-					// the test.
-					BundleUpdateService<ParallelBundleUpdateService>.Reset();
-					global::EvdaFen.SelbeTia.CrossPromoService.DetachSelbeTiaDB();
-					MvxSingleton.ClearAllSingletons();
-				}
-			}, 60000);
-		}
-
 		[Fact]
 		public void TheStartRunsSetupShowsStartViewModelAndHandlesTheApplicationMessages()
 		{
-			RunScene(() =>
+			scene.Run(() =>
 			{
 				LanteFenAppDelegate first = UnityEngine.Object.FindObjectOfType<LanteFenAppDelegate>();
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
@@ -101,7 +57,7 @@ namespace Tests.Start
 				Assert.Equal(MvxSetup.MvxSetupState.Initialized, Mvx.Resolve<MvxSetup>().State);
 				Assert.True(Mvx.CanResolve<IGameLogService>());
 				Assert.True(Mvx.CanResolve<MgrScheduledNotificationService>());
-				Assert.Equal(server.Url, HttpRequest.ServerUrl);
+				Assert.Equal(scene.Server.Url, HttpRequest.ServerUrl);
 
 				// The content is downloaded, the new player's save opens with the level 1 reward.
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserMainMenuView>() != null, 1800));
@@ -141,8 +97,8 @@ namespace Tests.Start
 		[Fact]
 		public void WithoutTheServerAFirstStartShowsTheNoConnectionPanel()
 		{
-			server.Stop();
-			RunScene(() =>
+			scene.Server.Stop();
+			scene.Run(() =>
 			{
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartView>() != null, 200));
 				StartView view = UnityEngine.Object.FindObjectOfType<StartView>();
