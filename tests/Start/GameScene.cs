@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Cirrious.CrossCore.Core;
 using EvdaFen;
 using EvdaFen.IO;
@@ -58,6 +59,11 @@ namespace Tests.Start
 				}
 				finally
 				{
+					// The main menu's tick runs on the thread pool: the pause stops it before the
+					// singletons it resolves go.
+					Engine.SendApplicationPause(true);
+					Engine.RunFrames(2);
+					Thread.Sleep(100);
 					// The scene's service, cross-promotion database and singletons may not outlive
 					// the test.
 					BundleUpdateService<ParallelBundleUpdateService>.Reset();
