@@ -1,6 +1,7 @@
 // Stand-in for the MvvmCross Unity port: default bindings of the NGUI widgets and the collection view's NGUI grid.
 using System;
 using System.Windows.Input;
+using Cirrious.MvvmCross.Binding;
 using Cirrious.MvvmCross.Binding.Bindings.Target;
 using Cirrious.MvvmCross.Binding.Bindings.Target.Construction;
 using UnityEngine;
@@ -30,6 +31,7 @@ namespace Cirrious.MvvmCross.Binding.Unity
             registry.RegisterCustomBindingFactory<GameObject>("onClick", target => new MvxUIEventListenerClickTargetBinding(target));
             registry.RegisterCustomBindingFactory<UIButtonMessage>("onClick", button => new MvxUIEventListenerClickTargetBinding(button.gameObject));
             registry.RegisterCustomBindingFactory<UIToggle>("onClick", toggle => new MvxUIEventListenerClickTargetBinding(toggle.gameObject));
+            registry.RegisterCustomBindingFactory<UIToggle>("value", toggle => new MvxUIToggleValueTargetBinding(toggle));
             registry.RegisterCustomBindingFactory<GameObject>("onPress", target => new MvxPressTargetBinding(target));
             registry.RegisterCustomBindingFactory<UITexture>("mainTexture", texture => new MvxUITextureResourceTargetBinding(texture));
         }
@@ -124,6 +126,53 @@ namespace Cirrious.MvvmCross.Binding.Unity
         {
             if (isDisposing && _listener != null)
                 _listener.onClick -= OnClick;
+            base.Dispose(isDisposing);
+        }
+    }
+
+    /// <summary>
+    /// Binds the toggle's value both ways: the bound value sets it, and a change of the toggle
+    /// (a click, through its onChange list) goes back to the bound property.
+    /// </summary>
+    public class MvxUIToggleValueTargetBinding : MvxTargetBinding
+    {
+        private readonly UIToggle _toggle;
+
+        public MvxUIToggleValueTargetBinding(UIToggle target)
+            : base(target)
+        {
+            _toggle = target;
+        }
+
+        public override Type TargetType
+        {
+            get { return typeof(bool); }
+        }
+
+        public override MvxBindingMode DefaultMode
+        {
+            get { return MvxBindingMode.TwoWay; }
+        }
+
+        public override void SubscribeToEvents()
+        {
+            EventDelegate.Add(_toggle.onChange, OnChange);
+        }
+
+        public override void SetValue(object value)
+        {
+            _toggle.value = (bool)typeof(bool).MakeSafeValue(value);
+        }
+
+        private void OnChange()
+        {
+            FireValueChanged(_toggle.value);
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing && _toggle != null)
+                EventDelegate.Remove(_toggle.onChange, OnChange);
             base.Dispose(isDisposing);
         }
     }
