@@ -232,18 +232,18 @@ namespace Cirrious.CrossCore.Unity.Views
 
         private void InsertCell(int index)
         {
-            var cell = _source.CreateCell(this, new IndexPath(index, 0));
-            if (cell == null)
-                return;
-            Cells.Insert(Math.Min(index, Cells.Count), cell);
+            _source.CreateCell(this, new IndexPath(index, 0));
         }
 
-        internal void Attach(UICollectionViewCell cell)
+        // The cell takes its place before its item is bound, so a cell whose bind throws is still
+        // the item's one cell.
+        internal void Attach(UICollectionViewCell cell, int index)
         {
             cell.CollectionView = this;
             var parent = transform;
             FindCellParent(ref parent);
             cell.transform.parent = parent;
+            Cells.Insert(Math.Min(index, Cells.Count), cell);
         }
 
         partial void FindCellParent(ref Transform parent);
@@ -263,8 +263,10 @@ namespace Cirrious.CrossCore.Unity.Views
             var count = _source.ItemCount;
             Raise(BeginAsyncPaging);
             var end = Math.Min(count, _pending + PageSize);
-            for (; _pending < end; _pending++)
-                InsertCell(_pending);
+            // The item is counted as made before its cell is bound: a bind that throws leaves
+            // that one cell and the next frame goes on with the next item.
+            while (_pending < end)
+                InsertCell(_pending++);
             Raise(EndAsyncPaging);
             var percent = count == 0 ? 100 : _pending * 100 / count;
             var progress = ProgressChanged;
@@ -384,7 +386,7 @@ namespace Cirrious.MvvmCross.Binding.Unity.Views
             var cell = GetOrCreateCellFor(collectionView, indexPath, item);
             if (cell == null)
                 return null;
-            collectionView.Attach(cell);
+            collectionView.Attach(cell, indexPath.Row);
             var bindable = cell as IMvxDataConsumer;
             if (bindable != null)
                 bindable.DataContext = item;
