@@ -1,4 +1,4 @@
-// Stand-in for the A* Pathfinding Project (AstarPath, Pathfinding.*): no graph is ever scanned, so every path comes back with an error.
+// Stand-in for the A* Pathfinding Project (AstarPath, Pathfinding.*): no graph, the whole ground is open: a path is the straight line from start to end.
 using System.Collections.Generic;
 using UnityEngine;
 using Pathfinding;
@@ -38,7 +38,9 @@ public class AstarPath : MonoBehaviour
 			Debug.LogError("There is no AstarPath object in the scene");
 			return;
 		}
-		p.Fail("No graphs have been scanned");
+		p.Calculate();
+		if (p.callback != null)
+			p.callback(p);
 	}
 
 	public void Scan()
@@ -73,6 +75,13 @@ namespace Pathfinding
 		public const int Precision = 1000;
 		public int x, y, z;
 
+		public Int3(Vector3 position)
+		{
+			x = (int)System.Math.Round(position.x * Precision);
+			y = (int)System.Math.Round(position.y * Precision);
+			z = (int)System.Math.Round(position.z * Precision);
+		}
+
 		public static explicit operator Vector3(Int3 ob)
 		{
 			return new Vector3(ob.x / (float)Precision, ob.y / (float)Precision, ob.z / (float)Precision);
@@ -93,12 +102,8 @@ namespace Pathfinding
 		public string errorLog = "";
 		public OnPathDelegate callback;
 
-		internal void Fail(string message)
+		internal virtual void Calculate()
 		{
-			error = true;
-			errorLog += message;
-			if (callback != null)
-				callback(this);
 		}
 
 		public void Claim(object o)
@@ -126,6 +131,14 @@ namespace Pathfinding
 		{
 			return new ABPath { startPoint = start, endPoint = end, callback = callback };
 		}
+
+		// The waypoints run from the start point to the end point.
+		internal override void Calculate()
+		{
+			vectorPath.Clear();
+			vectorPath.Add(startPoint);
+			vectorPath.Add(endPoint);
+		}
 	}
 
 	public class ConstantPath : Path
@@ -137,6 +150,13 @@ namespace Pathfinding
 		public static ConstantPath Construct(Vector3 start, int maxGScore, OnPathDelegate callback)
 		{
 			return new ConstantPath { originalStartPoint = start, maxGScore = maxGScore, callback = callback };
+		}
+
+		// Without a graph the only node known to be reachable is the start's own.
+		internal override void Calculate()
+		{
+			allNodes.Clear();
+			allNodes.Add(new GraphNode { position = new Int3(originalStartPoint) });
 		}
 	}
 
