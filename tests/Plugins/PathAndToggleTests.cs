@@ -88,7 +88,7 @@ namespace Tests.Plugins
 			});
 		}
 
-		[Fact(Skip = "needs the Animator placeholder")]
+		[Fact(Skip = "needs the Animator placeholder on character art and the scene's \"AI\" spawn pool of guest AI prefabs")]
 		public void ASpawnedGuestWalksAwayFromItsSpawnPoint()
 		{
 			RunToMainMenu(menu =>
