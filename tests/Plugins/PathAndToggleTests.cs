@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Cirrious.CrossCore;
 using Cirrious.MvvmCross.ViewModels;
 using Cirrious.MvvmCross.Views;
@@ -28,25 +27,6 @@ namespace Tests.Plugins
 			scene.Dispose();
 		}
 
-		// The main menu's tick timer runs on the thread pool: it is stopped, as a pause stops it,
-		// before the scene's singletons go.
-		void RunToMainMenu(Action<UserMainMenuView> body)
-		{
-			scene.RunToMainMenu(menu =>
-			{
-				try
-				{
-					body(menu);
-				}
-				finally
-				{
-					Engine.SendApplicationPause(true);
-					Engine.RunFrames(2);
-					Thread.Sleep(100);
-				}
-			});
-		}
-
 		// A new save's tutorial keeps the menu's panel commands shut, so the panel is shown as
 		// they show it: through the view dispatcher.
 		static T Show<T>(Type viewModel) where T : UnityEngine.Object
@@ -60,7 +40,7 @@ namespace Tests.Plugins
 		[Fact]
 		public void ASettingsToggleClickReachesTheViewModelAndThePreferences()
 		{
-			RunToMainMenu(menu =>
+			scene.RunToMainMenu(menu =>
 			{
 				SettingPanelView view = Show<SettingPanelView>(typeof(SettingPanelViewModel));
 				Assert.True(view.ViewModel.IsMusicEnabled);
@@ -77,7 +57,7 @@ namespace Tests.Plugins
 		[Fact]
 		public void TheOrderBoardShowsOneCellPerOrder()
 		{
-			RunToMainMenu(menu =>
+			scene.RunToMainMenu(menu =>
 			{
 				OrderBoardPanelView view = Show<OrderBoardPanelView>(typeof(OrderBoardPanelViewModel));
 				Engine.RunFrames(30);
@@ -91,7 +71,7 @@ namespace Tests.Plugins
 		[Fact(Skip = "needs the Animator placeholder on character art and the scene's \"AI\" spawn pool of guest AI prefabs")]
 		public void ASpawnedGuestWalksAwayFromItsSpawnPoint()
 		{
-			RunToMainMenu(menu =>
+			scene.RunToMainMenu(menu =>
 			{
 				menu.ViewModel.CheatSpawnGuestCommand.Execute(null);
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GuestView>() != null
