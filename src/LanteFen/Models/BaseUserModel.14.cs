@@ -255,10 +255,10 @@ namespace LanteFen.Models {
 		{
 			if (UserTutorialDictionary == null)
 			{
-				return UserTutorialList.FirstOrDefault(x => x.TutorialId == tutorialId.ToString("F"));
+				return UserTutorialList.FirstOrDefault(x => x.TutorialId == tutorialId.ToString());
 			}
 			UserTutorial userTutorial;
-			return UserTutorialDictionary.TryGetValue(tutorialId.ToString("F"), out userTutorial) ? userTutorial : null;
+			return UserTutorialDictionary.TryGetValue(tutorialId.ToString(), out userTutorial) ? userTutorial : null;
 		}
 		
 		public bool IsUserTutorialStarted(TutorialId tutorialId)
@@ -285,19 +285,16 @@ namespace LanteFen.Models {
 				// add all tutorials from enum
 				foreach (var item in (TutorialId[]) Enum.GetValues(typeof(TutorialId)))
 				{
-					if(item.ToString("F") == "TutorialEnd")
-						continue;
-					
 					if (GetUserTutorial(item) == null)
 					{
 						var userTutorial = new UserTutorial
 						{
-							TutorialId = item.ToString("F"),
+							TutorialId = item.ToString(),
 							State = "locked"
 						};
 						userTutorial.Create();
 						UserTutorialList.Add(userTutorial);
-						UserTutorialDictionary.Add(item.ToString("F"), userTutorial);
+						UserTutorialDictionary.Add(item.ToString(), userTutorial);
 					}
 				}
 			});
