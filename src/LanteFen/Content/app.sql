@@ -105,14 +105,14 @@ INSERT INTO "structure" ("structure_id","structure_type","structure_name","displ
 (5,'facility','Jacuzzi','Jacuzzi','Warm bubbles.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (6,'facility','Water Fountain','Water Fountain','Fresh water.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (7,'factory','Juice Bar','Juice Bar','Makes drinks.',2,2,1,0,0,0,'Juice Bar recipes',30,0,0,0,0,0,0,0,'land'),
-(8,'factory','Bakery','Bakery','Bakes bread.',2,2,1,0,0,0,'Bakery recipes',40,0,0,0,0,0,0,0,'land'),
+(15,'factory','Bakery','Bakery','Bakes bread.',2,2,1,0,0,0,'Bakery recipes',40,0,0,0,0,0,0,0,'land'),
 (9,'decoration','Flower Bed','Flower Bed','Pretty flowers.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (10,'decoration','Lamp Post','Lamp Post','Lights the path.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (11,'landmark','Lighthouse','Lighthouse','Seen from afar.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (12,'landmark','Statue','Statue','The island founder.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (13,'pier','Pier','Pier','Boats land here.',3,2,0,1,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
 (14,'pier','Dock','Dock','A second landing.',3,2,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
-(15,'obstacle','Bush','Bush','Blocks the way.',1,1,0,1,1,0,NULL,0,10,1,0,0,0,0,0,'land'),
+(8,'obstacle','Bush','Bush','Blocks the way.',1,1,0,1,1,0,NULL,0,10,1,0,0,0,0,0,'land'),
 (16,'obstacle','Boulder','Boulder','A big rock.',2,2,0,1,1,0,NULL,0,20,2,0,0,0,0,0,'land'),
 (17,'imo_structure','Tent','Tent','A traveller camps here.',2,2,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
 (18,'imo_structure','Campfire','Campfire','Stories at night.',1,1,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
@@ -120,8 +120,9 @@ INSERT INTO "structure" ("structure_id","structure_type","structure_name","displ
 (20,'market','Bazaar','Bazaar','A bigger market.',3,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
 (21,'casino','Casino','Casino','Try your luck.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
 (22,'casino','Arcade','Arcade','Games for all.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
-(23,'order_board','Order Board','Order Board','Orders from visitors.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
-(24,'order_board','Notice Board','Notice Board','More orders.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land');
+(52,'order_board','Order Board','Order Board','Orders from visitors.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(24,'order_board','Notice Board','Notice Board','More orders.',1,1,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
+(121,'factory','University','University','Teaches your factories to work faster.',3,3,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land');
 INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_coin","require_gem","require_period","rush_gem","collect_coin_max","collect_coin_max_period","collect_xp_max","serve_period","structure_spot_count","earn_coin","earn_xp","facility_event_reward_modifier","resource_path","icon_path","structure_sprite_name") VALUES
 (1,1,1,100,0,10,1,50,600,10,20,2,0,10,0,'Structure/BeachHut1','Icon/BeachHut1','BeachHut1'),
 (1,2,2,300,0,60,2,100,600,20,20,3,0,20,0,'Structure/BeachHut2','Icon/BeachHut2','BeachHut2'),
@@ -134,7 +135,7 @@ INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_
 (6,1,2,250,0,30,1,70,600,15,15,2,0,15,50,'Structure/WaterFountain1','Icon/WaterFountain1','WaterFountain1'),
 (7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/JuiceBar1','Icon/JuiceBar1','JuiceBar1'),
 (7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/JuiceBar2','Icon/JuiceBar2','JuiceBar2'),
-(8,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/Bakery1','Icon/Bakery1','Bakery1'),
+(15,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/Bakery1','Icon/Bakery1','Bakery1'),
 (9,1,1,20,0,0,0,0,0,0,0,0,0,2,0,'Structure/FlowerBed1','Icon/FlowerBed1','FlowerBed1'),
 (10,1,1,0,2,0,0,0,0,0,0,0,0,3,0,'Structure/LampPost1','Icon/LampPost1','LampPost1'),
 (11,1,2,400,0,60,2,0,0,0,0,0,0,20,0,'Structure/Lighthouse1','Icon/Lighthouse1','Lighthouse1'),
@@ -143,7 +144,7 @@ INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_
 (13,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/Pier1','Icon/Pier1','Pier1'),
 (13,2,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/Pier2','Icon/Pier2','Pier2'),
 (14,1,4,1500,0,600,6,0,0,0,0,0,0,60,0,'Structure/Dock1','Icon/Dock1','Dock1'),
-(15,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/Bush1','Icon/Bush1','Bush1'),
+(8,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/Bush1','Icon/Bush1','Bush1'),
 (16,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/Boulder1','Icon/Boulder1','Boulder1'),
 (17,1,1,0,0,0,0,0,0,0,0,1,0,0,0,'Structure/Tent1','Icon/Tent1','Tent1'),
 (18,1,1,0,0,0,0,0,0,0,0,1,0,0,0,'Structure/Campfire1','Icon/Campfire1','Campfire1'),
@@ -151,16 +152,18 @@ INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_
 (20,1,4,900,0,300,4,0,0,0,0,0,0,30,0,'Structure/Bazaar1','Icon/Bazaar1','Bazaar1'),
 (21,1,3,600,0,120,3,0,0,0,0,0,0,20,0,'Structure/Casino1','Icon/Casino1','Casino1'),
 (22,1,4,0,15,0,0,0,0,0,0,0,0,25,0,'Structure/Arcade1','Icon/Arcade1','Arcade1'),
-(23,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/OrderBoard1','Icon/OrderBoard1','OrderBoard1'),
-(24,1,3,400,0,60,2,0,0,0,0,0,0,10,0,'Structure/NoticeBoard1','Icon/NoticeBoard1','NoticeBoard1');
+(52,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/OrderBoard1','Icon/OrderBoard1','OrderBoard1'),
+(24,1,3,400,0,60,2,0,0,0,0,0,0,10,0,'Structure/NoticeBoard1','Icon/NoticeBoard1','NoticeBoard1'),
+(121,1,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University1','Icon/University1','University1');
 INSERT INTO "structure_build_cost" ("structure_id","count","require_coin","require_gem") VALUES (1,1,100,0),(1,2,150,0),(1,3,250,0),(3,1,50,0),(3,2,120,0);
 INSERT INTO "structure_max_count" ("structure_id","user_level","count") VALUES
+(2,1,0),(4,1,0),(6,1,0),(15,1,0),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
 (1,1,2),(1,2,3),(1,3,4),(1,4,5),(2,2,1),(2,3,2),(2,4,2),(3,1,1),(3,2,2),(3,3,2),(3,4,3),(4,2,1),(4,3,1),(4,4,2),
-(5,1,1),(5,2,1),(5,3,2),(5,4,2),(6,2,1),(6,3,1),(6,4,2),(7,1,1),(7,2,1),(7,3,1),(7,4,1),(8,2,1),(8,3,1),(8,4,1),
+(5,1,1),(5,2,1),(5,3,2),(5,4,2),(6,2,1),(6,3,1),(6,4,2),(7,1,1),(7,2,1),(7,3,1),(7,4,1),(15,2,1),(15,3,1),(15,4,1),
 (9,1,5),(9,2,10),(9,3,10),(9,4,15),(10,1,5),(10,2,5),(10,3,10),(10,4,10),(11,2,1),(11,3,1),(11,4,1),(12,3,1),(12,4,1),
-(19,2,1),(19,3,1),(19,4,1),(20,4,1),(21,3,1),(21,4,1),(22,4,1),(24,3,1),(24,4,1);
+(19,2,1),(19,3,1),(19,4,1),(20,4,1),(21,3,1),(21,4,1),(22,4,1),(24,3,1),(24,4,1),(121,3,1);
 INSERT INTO "structure_boost" ("structure_id","structure_boost_type","start_boost_rating","boost_count","boost_multiplier") VALUES
-(7,'speed_up',1,3,0.1),(7,'coin',4,3,0.1),(7,'xp',7,3,0.1),(8,'speed_up',1,3,0.1),(8,'coin',4,3,0.1),(8,'xp',7,3,0.1);
+(7,'speed_up',1,3,0.1),(7,'coin',4,3,0.1),(7,'xp',7,3,0.1),(15,'speed_up',1,3,0.1),(15,'coin',4,3,0.1),(15,'xp',7,3,0.1);
 INSERT INTO "structure_boost_item" ("boost_rating","item_id","item_quantity") VALUES (1,101,2),(2,101,4),(3,201,2),(4,103,2),(5,103,4),(6,202,2),(7,104,2),(8,104,4),(9,203,2);
 INSERT INTO "item" ("item_id","item_type","edible","servable","order_noun_1","order_noun_2","buy_gem","sell_coin","unlock_level","item_name","item_description","item_time_needed","plural_name","item_sprite_name","item_icon_path","structure_hint_buy_gem","item_order_skip_gem","item_order_structure_id","item_order_coin","item_order_gem","item_order_xp","effort_value") VALUES
 (101,'raw',1,1,'fresh','ripe',1,5,1,'Coconut','From the palm grove.',0,'Coconuts','Coconut','Item/Coconut',1,1,0,10,0,2,1),
@@ -169,14 +172,14 @@ INSERT INTO "item" ("item_id","item_type","edible","servable","order_noun_1","or
 (104,'raw',0,0,'golden','dry',1,6,2,'Wheat','From the wheat field.',0,'Wheat','Wheat','Item/Wheat',1,1,0,12,0,2,1),
 (201,'crafted',1,1,'cold','fresh',2,25,1,'Coconut Juice','Made at the juice bar.',30,'Coconut Juices','CoconutJuice','Item/CoconutJuice',2,2,7,40,0,8,2),
 (202,'crafted',1,1,'cold','thick',3,35,2,'Berry Smoothie','Made at the juice bar.',60,'Berry Smoothies','BerrySmoothie','Item/BerrySmoothie',2,2,7,55,0,10,3),
-(203,'crafted',1,1,'warm','crusty',3,30,2,'Bread','Baked at the bakery.',60,'Breads','Bread','Item/Bread',2,2,8,50,0,10,3),
-(204,'crafted',1,1,'sweet','big',4,60,3,'Cake','Baked at the bakery.',120,'Cakes','Cake','Item/Cake',3,3,8,90,1,18,4),
+(203,'crafted',1,1,'warm','crusty',3,30,2,'Bread','Baked at the bakery.',60,'Breads','Bread','Item/Bread',2,2,15,50,0,10,3),
+(204,'crafted',1,1,'sweet','big',4,60,3,'Cake','Baked at the bakery.',120,'Cakes','Cake','Item/Cake',3,3,15,90,1,18,4),
 (301,'nonrecycle',0,0,'shiny','rare',5,0,1,'Pearl','A rare find.',0,'Pearls','Pearl','Item/Pearl',0,0,0,0,0,0,5),
 (302,'nonrecycle',0,0,'old','torn',5,0,1,'Map Piece','Opens new land.',0,'Map Pieces','MapPiece','Item/MapPiece',0,0,0,0,0,0,5);
-INSERT INTO "item_craft_recipe" VALUES (201,7,1,1,30,1,5,'Coconut Juice'),(202,7,1,2,60,2,8,'Berry Smoothie'),(203,8,1,2,60,2,8,'Bread'),(204,8,1,3,120,3,15,'Cake');
+INSERT INTO "item_craft_recipe" VALUES (201,7,1,1,30,1,5,'Coconut Juice'),(202,7,1,2,60,2,8,'Berry Smoothie'),(203,15,1,2,60,2,8,'Bread'),(204,15,1,3,120,3,15,'Cake');
 INSERT INTO "item_craft_material" ("item_id","material_item_id","quantity") VALUES (201,101,2),(202,103,2),(202,101,1),(203,104,2),(204,104,1),(204,102,2),(204,103,1);
 INSERT INTO "item_requirement" ("structure_id","rating","item_id","quantity") VALUES (1,2,101,2),(5,2,201,2),(7,2,103,3),(11,2,203,2);
-INSERT INTO "factory_slot" ("structure_id","slot","buy_gem") VALUES (7,1,0),(7,2,0),(7,3,5),(8,1,0),(8,2,0),(8,3,5);
+INSERT INTO "factory_slot" ("structure_id","slot","buy_gem") VALUES (7,1,0),(7,2,0),(7,3,5),(15,1,0),(15,2,0),(15,3,5);
 INSERT INTO "market_slot" ("structure_id","slot","buy_gem","slot_type") VALUES (19,1,0,'normal'),(19,2,0,'normal'),(19,3,5,'normal'),(20,1,0,'normal'),(20,2,0,'normal'),(20,3,5,'normal');
 INSERT INTO "market_hot_item" ("item_id","period","unlock_level","min_period","max_period","advertisement_min_period","advertisement_max_period","hot_item_description","xp_multiplier","coin_multiplier") VALUES
 (101,600,1,60,180,30,90,'Coconuts are in demand!',1.5,2.0),(201,600,2,60,180,30,90,'Juice is in demand!',1.5,2.0),(203,600,2,60,180,30,90,'Fresh bread wanted!',1.5,2.0);
@@ -184,19 +187,20 @@ INSERT INTO "resource_item" ("structure_id","item_id","quantity") VALUES (3,101,
 INSERT INTO "resource_rare_item" ("structure_id","item_id","quantity","chance") VALUES (3,301,1,0.05),(4,301,1,0.05);
 INSERT INTO "resource_drop_chance_zone" ("structure_id","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (3,3,5,2),(4,3,5,2);
 INSERT INTO "resource_drop_sequence" ("item_id") VALUES (101),(103),(101),(104);
-INSERT INTO "obstacle_drop_chance_zone" ("structure_id","tier","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (15,1,2,4,2);
+INSERT INTO "obstacle_drop_chance_zone" ("structure_id","tier","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (8,1,2,4,2);
 INSERT INTO "obstacle_drop_sequence" ("item_id") VALUES (302),(101);
-INSERT INTO "obstacle_expansion_item" ("structure_id","item_id","tier","chance") VALUES (15,302,1,0.3),(16,302,1,0.5);
+INSERT INTO "obstacle_expansion_item" ("structure_id","item_id","tier","chance") VALUES (8,302,1,0.3),(16,302,1,0.5);
 INSERT INTO "storage_capacity_rating" ("rating","unlock_level","require_coin","earn_xp","capacity") VALUES (1,1,0,0,50),(2,2,500,20,75),(3,3,1000,40,100);
 INSERT INTO "storage_item_requirement" ("rating","item_id","quantity") VALUES (2,104,2),(3,203,2);
 INSERT INTO "character" ("character_id","character_type","character_name","display_name","character_gender","character_sprite_name","character_speed","bundle_name","resource_path","icon_path","tier","staying_time","is_unique","unlock_level") VALUES
-(1,'staff','Sam','Sam','male','Sam',1.5,NULL,'Character/Sam','Icon/Sam',0,0,0,1),
-(2,'staff','Mia','Mia','female','Mia',1.5,NULL,'Character/Mia','Icon/Mia',0,0,0,2),
-(101,'guest','Tom','Tom','male','Tom',1.0,NULL,'Character/Tom','Icon/Tom',1,300,0,1),
-(102,'guest','Ann','Ann','female','Ann',1.0,NULL,'Character/Ann','Icon/Ann',1,300,0,1),
-(103,'guest','Leo','Leo','male','Leo',1.0,NULL,'Character/Leo','Icon/Leo',2,400,0,2),
-(104,'guest','Captain Jo','Captain Jo','female','CaptainJo',1.0,NULL,'Character/CaptainJo','Icon/CaptainJo',2,600,1,2),
-(301,'imo_character','Traveller','Traveller','male','Traveller',1.0,NULL,'Character/Traveller','Icon/Traveller',0,0,0,1);
+(1,'staff','Sam','Sam','M','Sam',1.5,NULL,'Character/Sam','Icon/Sam',0,0,0,1),
+(9,'staff','You','You','M','You',1.5,NULL,'Character/You','Icon/You',0,0,0,1),
+(2,'staff','Mia','Mia','F','Mia',1.5,NULL,'Character/Mia','Icon/Mia',0,0,0,2),
+(101,'guest','Tom','Tom','M','Tom',1.0,NULL,'Character/Tom','Icon/Tom',1,300,0,1),
+(102,'guest','Ann','Ann','F','Ann',1.0,NULL,'Character/Ann','Icon/Ann',1,300,0,1),
+(103,'guest','Leo','Leo','M','Leo',1.0,NULL,'Character/Leo','Icon/Leo',2,400,0,2),
+(104,'guest','Captain Jo','Captain Jo','F','CaptainJo',1.0,NULL,'Character/CaptainJo','Icon/CaptainJo',2,600,1,2),
+(301,'imo_character','Traveller','Traveller','M','Traveller',1.0,NULL,'Character/Traveller','Icon/Traveller',0,0,0,1);
 INSERT INTO "guest_budget" ("character_id","budget_house_coin","budget_house_xp","budget_facility_coin","budget_facility_xp","budget_order_coin","budget_tips_coin","budget_tips_xp","budget_tips_gem","budget_tips_gem_chance") VALUES
 (101,20,4,15,3,30,5,1,1,0.05),(102,20,4,15,3,30,5,1,1,0.05),(103,30,6,25,5,45,8,2,1,0.05),(104,50,10,40,8,80,15,3,2,0.1);
 INSERT INTO "guest_drop_chance_zone" ("tier","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (1,3,5,2),(2,3,5,2);
@@ -209,8 +213,9 @@ INSERT INTO "unique_guest_desire" ("character_id","desire_house_structure_id","d
 INSERT INTO "unique_guest_drop_chance_zone" ("character_id","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (104,2,4,2);
 INSERT INTO "unique_guest_trigger" ("quest_id","character_id","trigger_type") VALUES (6,104,'appear'),(10,104,'disappear');
 INSERT INTO "vehicle" ("vehicle_name","tier","spawn_period","tween_in_period","stay_period","tween_out_period","rush_gem","vehicle_sprite_name","bundle_name","resource_path","icon_path","unlock_level") VALUES
-('Boat',1,120,5,10,5,2,'Boat1',NULL,'Vehicle/Boat1','Icon/Boat1',1),('Boat',2,90,5,10,5,2,'Boat2',NULL,'Vehicle/Boat2','Icon/Boat2',3);
-INSERT INTO "order_boat" ("unlock_level","boat_min_time","boat_max_time","boat_raw_item_effort_value","boat_raw_item_max_quantity","boat_raw_item_cart","boat_craft_item_effort_value","boat_craft_item_max_quantity","boat_craft_item_cart","boat_session_reset_time") VALUES (2,300,900,4,5,2,6,3,1,3600);
+('Boat',1,120,5,10,5,2,'Boat1',NULL,'Vehicle/Boat1','Icon/Boat1',1),('Boat',2,90,5,10,5,2,'Boat2',NULL,'Vehicle/Boat2','Icon/Boat2',3),
+('OrderBoat',1,0,5,0,5,2,'OrderBoat1',NULL,'Vehicle/OrderBoat1','Icon/OrderBoat1',1);
+INSERT INTO "order_boat" ("unlock_level","boat_min_time","boat_max_time","boat_raw_item_effort_value","boat_raw_item_max_quantity","boat_raw_item_cart","boat_craft_item_effort_value","boat_craft_item_max_quantity","boat_craft_item_cart","boat_session_reset_time") VALUES (1,300,900,4,5,2,6,3,1,3600),(2,300,900,4,5,2,6,3,1,3600),(3,300,900,5,6,2,7,4,1,3600),(4,300,900,6,8,2,8,5,1,3600);
 INSERT INTO "session_config" VALUES (1,4,6,2,6,1,4);
 INSERT INTO "fetcher_reward_chance" ("structure_id","total_cart","cart","item_id","item_quantity","item_chance") VALUES (13,3,1,301,1,0.1),(13,3,2,302,1,0.2),(13,3,3,204,1,0.3);
 INSERT INTO "time_limit_orders_noun" ("npc","level_show_from","adjective_1","adjective_2","adjective_3","adjective_4") VALUES ('Tom',1,'Quick','Tasty','Fresh','Big'),('Ann',2,'Sweet','Cold','Fine','Grand');
@@ -233,7 +238,7 @@ INSERT INTO "quest_prerequisite" ("quest_id","required_quest_id") VALUES (2,1),(
 INSERT INTO "quest_read_requirement" ("quest_id","task_text") VALUES (1,'Talk to the traveller');
 INSERT INTO "quest_structure_requirement" ("quest_id","structure_id","rating","quantity") VALUES (2,1,1,2);
 INSERT INTO "quest_item_requirement" ("quest_id","item_id","quantity","consume") VALUES (3,201,2,1);
-INSERT INTO "quest_remove_requirement" ("quest_id","structure_id","rating","quantity") VALUES (4,15,1,1);
+INSERT INTO "quest_remove_requirement" ("quest_id","structure_id","rating","quantity") VALUES (4,8,1,1);
 INSERT INTO "quest_currency_requirement" ("quest_id","require_coin","require_gem") VALUES (5,500,0);
 INSERT INTO "quest_event_requirement" ("quest_id","structure_id","facility_event_id","count") VALUES (6,5,1,1);
 INSERT INTO "quest_move_requirement" ("quest_id","structure_id") VALUES (7,9);
@@ -242,20 +247,23 @@ INSERT INTO "quest_storage_requirement" ("quest_id","storage_count") VALUES (9,7
 INSERT INTO "quest_tile_group_requirement" ("quest_id","tile_group_id") VALUES (10,14);
 INSERT INTO "quest_item_reward" ("quest_id","item_id","quantity") VALUES (3,202,1),(10,301,1);
 INSERT INTO "quest_requirement" ("structure_id","quest_id") VALUES (2,2);
-INSERT INTO "dialog_group" VALUES (1,0),(2,0),(3,0);
+INSERT INTO "dialog_group" VALUES (1,0),(2,0),(3,0),(100001,3);
 INSERT INTO "dialog" ("dialog_group_id","character_id","dialog_order","dialog_text") VALUES
 (1,301,1,'Welcome, friend! This island needs a caretaker.'),(1,301,2,'Build huts and the guests will come.'),
 (2,301,1,'Your first guests are arriving!'),(3,301,1,'Look, the boat is here.'),(3,101,2,'What a lovely island!');
-INSERT INTO "map_cutscene" ("map_cutscene_name","map_cutscene_order","dialog_group_id") VALUES ('Arrival',1,3),('Camp',2,1);
-INSERT INTO "imo_spot" ("imo_spot_name","position_x","position_z") VALUES ('TentStart',22.0,26.0),('TentFinish',24.0,26.0);
-INSERT INTO "imo_trigger" ("structure_id","character_id","imo_animation_name","start_imo_spot_name","finish_imo_spot_name","rotation","camera_focus_type","bubble_sprite_name","bubble_quest_id","dialog_group_id","appear_quest_id","disappear_quest_id") VALUES
-(17,301,'Wave','TentStart','TentFinish',180.0,'structure','QuestBubble',8,1,8,9);
+INSERT INTO "map_cutscene" ("map_cutscene_name","map_cutscene_order","dialog_group_id") VALUES ('Arrival',1,100001),('Camp',1,1);
+INSERT INTO "imo_spot" ("imo_spot_name","position_x","position_z") VALUES ('TentStart',22.0,26.0),('TentFinish',24.0,26.0),('PierStart',20.0,22.0),('PierFinish',22.0,22.0);
+INSERT INTO "imo_trigger" ("structure_id","character_id","imo_animation_name","start_imo_spot_name","finish_imo_spot_name","rotation","camera_focus_type","bubble_sprite_name","bubble_quest_id","dialog_group_id","appear_quest_id","disappear_quest_id","appear_map_cutscene_name","disappear_map_cutscene_name","disappear_tutorial_id") VALUES
+(17,301,'Wave','TentStart','TentFinish',180.0,'structure','QuestBubble',8,1,8,9,'','',''),
+(0,9,'Wave','PierStart','PierFinish',90.0,'character','',0,0,0,0,'Arrival','','StoryIntroYouArrival');
 INSERT INTO "animation" ("animation_name","particle_effect_name","asset_library_animation_id") VALUES ('Idle',NULL,1),('Wave',NULL,2),('Cheer','Sparkle',3);
-INSERT INTO "panel_animation" ("animation_type","character_id","face_animation","body_animation") VALUES ('idle',301,1,1),('action',301,2,2);
+INSERT INTO "panel_animation" ("animation_type","character_id","face_animation","body_animation") VALUES ('idle',301,1,1),('action',301,2,2),('idle',9,1,1),('action',9,2,2);
 INSERT INTO "asset" ("asset_name","asset_type","json_data","json_type") VALUES ('TravellerLook','json','{}','character');
 INSERT INTO "character_asset" ("character_id","asset_id") VALUES (301,1);
 INSERT INTO "achievement" ("achievement_type","reference_id","title","description","google_id","icon") VALUES ('structure',1,'Host','Build a Beach Hut.','host','Icon/Host'),('level',2,'Growing','Reach level 2.','growing','Icon/Growing');
-INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest_id") VALUES ('StartTutorial','StoryIntroCheer',0),('BuildHouse','RemoveObstacle',0),('StartCraftTutorial','BuildRecource',0),('StartEventTutorial','BuildRecource',0);
+INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest_id") VALUES ('StoryIntroYouArrival','StoryIntro',0),('StoryIntroCheer','StoryIntroYouArrival',0),('StartTutorial','StoryIntroCheer',0),('RemoveObstacle','StartTutorial',0),
+('GuestArrival','BuildHouse',0),('GuestHouseDesire','BuildHouse',0),('SecondGuestZoom','GuestHouseDesire',0),('Searching','SecondGuestZoom',0),('GuestItemOrderDesire','Searching',0),
+('GuestArrival2','GuestItemOrderDesire',0),('BuildRecource','GuestItemOrderDesire',0),('FactoryCrafting','StartCraftTutorial',0),('BuildHouse','RemoveObstacle',0),('StartCraftTutorial','BuildRecource',0),('StartEventTutorial','BuildRecource',0);
 INSERT INTO "tutorial_dialog" ("tutorial_dialog_name","next_tutorial_dialog_name","character_id","face_animation","body_animation","dialog_text") VALUES
 ('StartTutorial1','StartTutorial2',301,1,1,'Let me show you around.'),('StartTutorial2','StartTutorial3',301,1,1,'First, clear that bush.'),
 ('StartTutorial3','StartTutorial4',301,1,1,'Now build a Beach Hut.'),('StartTutorial4',NULL,301,1,1,'Guests will come by boat.'),
@@ -282,4 +290,4 @@ INSERT INTO "adjacent_tile_group" ("tile_group_1_id","tile_group_2_id") VALUES
 INSERT INTO "user_tile" ("map_id","row","column","tile_type_id","variation_index","tile_group_id")
 WITH RECURSIVE n(i) AS (SELECT 0 UNION ALL SELECT i + 1 FROM n WHERE i < 49)
 SELECT 1, r.i, c.i, 2, 0, (r.i / 10) * 5 + c.i / 10 + 1 FROM n AS r, n AS c;
-INSERT INTO "locked_user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_invisible") VALUES (16,1,1,34.0,24.0,0,0),(15,1,1,36.0,28.0,0,0),(16,1,1,44.0,24.0,0,0);
+INSERT INTO "locked_user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_invisible") VALUES (16,1,1,34.0,24.0,0,0),(8,1,1,36.0,28.0,0,0),(16,1,1,44.0,24.0,0,0);
