@@ -1,0 +1,138 @@
+using System.Linq;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using LanteFen.Messages;
+using LanteFen.Models;
+using LanteFen.Models.DB;
+using LanteFen.ViewModels;
+using Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Models
+{
+	/// <summary>
+	/// A new player's save from the host's start: the tutorial from the story intro to its end, and
+	/// taps on the structures of the save and on one just built.
+	/// </summary>
+	[Collection("DataFolder")]
+	public class TutorialTests
+	{
+		static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		[Fact]
+		public void TheTutorialRunsFromTheStoryIntroToItsEndAndThenTheMenuButtonsOpenTheirPanels()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					UserMainMenuViewModel vm = menu.ViewModel;
+					UserModel user = vm.UserModel;
+					try
+					{
+						Assert.True(vm.ShowStoryIntro);
+						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntro));
+
+						// The intro's sequence ends with this call (its close fails on the blank
+						// atlas of the placeholder prefab), and the boat's view starts the arrival.
+						user.FinishUserTutorial(TutorialId.StoryIntro);
+						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntroYouArrival));
+						user.StartMapCutsceneByDialogGroupId(100001);
+						Engine.RunFrames(10);
+						Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival));
+						Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
+
+						// The arrival's dialog, read to its end, ends the story intro.
+						DialogPanelViewModel dialog = Find<DialogPanelView>().ViewModel;
+						dialog.GoCommand.Execute(null);
+						dialog.GoCommand.Execute(null);
+						Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroCheer));
+						Assert.True(user.IsUserTutorialStarted(TutorialId.StartTutorial));
+
+						// Nothing in the code names the first dialog of the start tutorial.
+						Mvx.Resolve<IMvxMessenger>().Publish(new TutorialDialogMessage(this) { TutorialDialogName = "StartTutorial1" });
+						for (int i = 2; i <= 4; i++)
+						{
+							vm.TutorialContinueCommand.Execute(null);
+							Assert.Equal("StartTutorial" + i, vm.TutorialDialog.TutorialDialogName);
+						}
+						Assert.False(vm.ShowTutorialContinueButton);
+
+						vm.IsCheatEnabled = true;
+						vm.SkipTutorialCommand.Execute(null);
+						Assert.True(user.IsTutorialEnded());
+						int coins = user.UserData.UserCoin;
+						vm.AddCoinCommand.Execute(null);
+						Assert.True(user.UserData.UserCoin > coins);
+
+						vm.OpenStorageCommand.Execute(null);
+						Find<StoragePanelView>().ViewModel.CloseCommand.Execute(null);
+						vm.ShowSettingPanelCommand.Execute(null);
+						Find<SettingPanelView>().ViewModel.CloseCommand.Execute(null);
+						Engine.RunFrames(10);
+						vm.OpenOrderBoardCommand.Execute(null);
+						Assert.NotNull(Find<OrderBoardPanelView>().ViewModel.PanelAnimation);
+						Find<OrderBoardPanelView>().ViewModel.CloseCommand.Execute(null);
+						Engine.RunFrames(10);
+						vm.OpenBuildCommand.Execute(null);
+						Assert.NotNull(Find<BuildStructurePanelView>());
+					}
+					finally
+					{
+						vm.IsCheatEnabled = false;
+						vm.DisposeAllTimer();
+					}
+				});
+		}
+
+		[Fact]
+		public void EachStructureOfTheNewSaveAndOneJustBuiltAnswerATapAndAFinishedBuildCompletesOnIt()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					UserMainMenuViewModel vm = menu.ViewModel;
+					UserModel user = vm.UserModel;
+					try
+					{
+						UserStructureListViewModel structures = Find<UserStructureListView>().ViewModel;
+						foreach (UserStructureViewModel structure in structures.List.ToList())
+						{
+							structure.StructureClickCommand.Execute(null);
+						}
+
+						vm.SkipAllQuestTutorialCommand.Execute(null);
+						Assert.True(user.IsTutorialEnded());
+
+						// The build panel's prefab holds the drag panel its close reads.
+						new GameObject("BuildPanelDragPanel").tag = "BuildPanelDragPanel";
+						vm.OpenBuildCommand.Execute(null);
+						Engine.RunFrames(2);
+						Find<BuildStructurePanelView>().ViewModel.StructureList.First(x => x.Structure.StructureName == "Beach Hut").PlaceStructureCommand.Execute(false);
+						UserStructureViewModel built = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
+						Engine.RunFrames(2);
+						built.BuildCommand.Execute(null);
+						Engine.RunFrames(2);
+						built.RushCommand.Execute(null);
+						Assert.Equal("build", built.UserStructure.ProcessType);
+						built.StructureClickCommand.Execute(null);
+						Assert.Equal("none", built.UserStructure.ProcessType);
+						Assert.Equal(2, user.GetUserStructureCount(built.UserStructure.StructureId));
+
+						foreach (UserStructureViewModel structure in structures.List.ToList())
+						{
+							structure.StructureClickCommand.Execute(null);
+							Engine.RunFrames(2);
+						}
+					}
+					finally
+					{
+						vm.DisposeAllTimer();
+					}
+				});
+		}
+	}
+}
