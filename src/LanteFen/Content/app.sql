@@ -101,11 +101,11 @@ INSERT INTO "structure" ("structure_id","structure_type","structure_name","displ
 (1,'house','Beach Hut','Beach Hut','A hut by the sea.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (2,'house','Villa','Villa','A roomy villa.',3,3,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (3,'resource','Palm Grove','Palm Grove','Coconuts and berries.',2,2,0,0,0,0,NULL,0,0,0,120,30,1,2,2,'land'),
-(4,'resource','Wheat Field','Wheat Field','Wheat and eggs.',2,2,0,0,0,0,NULL,0,0,0,180,30,1,3,2,'land'),
+(4,'resource','Water Fountain','Water Fountain','Water for wheat and eggs.',2,2,0,0,0,0,NULL,0,0,0,180,30,1,3,2,'land'),
 (5,'facility','Jacuzzi','Jacuzzi','Warm bubbles.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
-(6,'facility','Water Fountain','Water Fountain','Fresh water.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
-(7,'factory','Juice Bar','Juice Bar','Makes drinks.',2,2,1,0,0,0,'Juice Bar recipes',30,0,0,0,0,0,0,0,'land'),
-(15,'factory','Bakery','Bakery','Bakes bread.',2,2,1,0,0,0,'Bakery recipes',40,0,0,0,0,0,0,0,'land'),
+(6,'facility','Pool','Pool','A cool swim.',2,2,1,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
+(7,'factory','Cafe','Cafe','Makes drinks and ice.',2,2,1,0,0,0,'Cafe recipes',30,0,0,0,0,0,0,0,'land'),
+(15,'factory','Ice Cream Parlor','Ice Cream Parlor','Sweets and bread.',2,2,1,0,0,0,'Ice Cream Parlor recipes',40,0,0,0,0,0,0,0,'land'),
 (9,'decoration','Flower Bed','Flower Bed','Pretty flowers.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (10,'decoration','Lamp Post','Lamp Post','Lights the path.',1,1,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (11,'landmark','Lighthouse','Lighthouse','Seen from afar.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
@@ -129,13 +129,13 @@ INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_
 (2,1,2,500,0,120,3,120,900,25,30,3,0,25,0,'Structure/Villa1','Icon/Villa1','Villa1'),
 (2,2,3,900,0,300,5,200,900,40,30,4,0,40,0,'Structure/Villa2','Icon/Villa2','Villa2'),
 (3,1,1,50,0,5,1,0,0,0,0,2,0,5,0,'Structure/PalmGrove1','Icon/PalmGrove1','PalmGrove1'),
-(4,1,2,150,0,30,1,0,0,0,0,2,0,10,0,'Structure/WheatField1','Icon/WheatField1','WheatField1'),
+(4,1,1,150,0,30,1,0,0,0,0,2,0,10,0,'Structure/WaterFountain1','Icon/WaterFountain1','WaterFountain1'),
 (5,1,1,200,0,20,1,60,600,15,15,2,0,15,50,'Structure/Jacuzzi1','Icon/Jacuzzi1','Jacuzzi1'),
 (5,2,3,600,0,120,3,120,600,30,15,3,0,30,60,'Structure/Jacuzzi2','Icon/Jacuzzi2','Jacuzzi2'),
-(6,1,2,250,0,30,1,70,600,15,15,2,0,15,50,'Structure/WaterFountain1','Icon/WaterFountain1','WaterFountain1'),
-(7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/JuiceBar1','Icon/JuiceBar1','JuiceBar1'),
-(7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/JuiceBar2','Icon/JuiceBar2','JuiceBar2'),
-(15,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/Bakery1','Icon/Bakery1','Bakery1'),
+(6,1,2,250,0,30,1,70,600,15,15,2,0,15,50,'Structure/Pool1','Icon/Pool1','Pool1'),
+(7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/Cafe1','Icon/Cafe1','Cafe1'),
+(7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/Cafe2','Icon/Cafe2','Cafe2'),
+(15,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/IceCreamParlor1','Icon/IceCreamParlor1','IceCreamParlor1'),
 (9,1,1,20,0,0,0,0,0,0,0,0,0,2,0,'Structure/FlowerBed1','Icon/FlowerBed1','FlowerBed1'),
 (10,1,1,0,2,0,0,0,0,0,0,0,0,3,0,'Structure/LampPost1','Icon/LampPost1','LampPost1'),
 (11,1,2,400,0,60,2,0,0,0,0,0,0,20,0,'Structure/Lighthouse1','Icon/Lighthouse1','Lighthouse1'),
@@ -157,8 +157,8 @@ INSERT INTO "structure_rating" ("structure_id","rating","unlock_level","require_
 (121,1,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University1','Icon/University1','University1');
 INSERT INTO "structure_build_cost" ("structure_id","count","require_coin","require_gem") VALUES (1,1,100,0),(1,2,150,0),(1,3,250,0),(3,1,50,0),(3,2,120,0);
 INSERT INTO "structure_max_count" ("structure_id","user_level","count") VALUES
-(2,1,0),(4,1,0),(6,1,0),(15,1,0),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
-(1,1,2),(1,2,3),(1,3,4),(1,4,5),(2,2,1),(2,3,2),(2,4,2),(3,1,1),(3,2,2),(3,3,2),(3,4,3),(4,2,1),(4,3,1),(4,4,2),
+(2,1,0),(4,1,3),(6,1,0),(15,1,0),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
+(1,1,2),(1,2,3),(1,3,4),(1,4,5),(2,2,1),(2,3,2),(2,4,2),(3,1,1),(3,2,2),(3,3,2),(3,4,3),(4,2,3),(4,3,3),(4,4,4),
 (5,1,1),(5,2,1),(5,3,2),(5,4,2),(6,2,1),(6,3,1),(6,4,2),(7,1,1),(7,2,1),(7,3,1),(7,4,1),(15,2,1),(15,3,1),(15,4,1),
 (9,1,5),(9,2,10),(9,3,10),(9,4,15),(10,1,5),(10,2,5),(10,3,10),(10,4,10),(11,2,1),(11,3,1),(11,4,1),(12,3,1),(12,4,1),
 (19,2,1),(19,3,1),(19,4,1),(20,4,1),(21,3,1),(21,4,1),(22,4,1),(24,3,1),(24,4,1),(121,3,1);
@@ -170,19 +170,19 @@ INSERT INTO "item" ("item_id","item_type","edible","servable","order_noun_1","or
 (102,'raw',1,0,'fresh','brown',1,5,2,'Egg','From the wheat field.',0,'Eggs','Egg','Item/Egg',1,1,0,10,0,2,1),
 (103,'raw',1,1,'sweet','wild',1,6,1,'Berry','From the palm grove.',0,'Berries','Berry','Item/Berry',1,1,0,12,0,2,1),
 (104,'raw',0,0,'golden','dry',1,6,2,'Wheat','From the wheat field.',0,'Wheat','Wheat','Item/Wheat',1,1,0,12,0,2,1),
-(201,'crafted',1,1,'cold','fresh',2,25,1,'Coconut Juice','Made at the juice bar.',30,'Coconut Juices','CoconutJuice','Item/CoconutJuice',2,2,7,40,0,8,2),
+(201,'crafted',1,1,'cold','fresh',2,25,1,'Ice','Made at the cafe.',30,'Ice','Ice','Item/Ice',2,2,7,40,0,8,2),
 (202,'crafted',1,1,'cold','thick',3,35,2,'Berry Smoothie','Made at the juice bar.',60,'Berry Smoothies','BerrySmoothie','Item/BerrySmoothie',2,2,7,55,0,10,3),
 (203,'crafted',1,1,'warm','crusty',3,30,2,'Bread','Baked at the bakery.',60,'Breads','Bread','Item/Bread',2,2,15,50,0,10,3),
 (204,'crafted',1,1,'sweet','big',4,60,3,'Cake','Baked at the bakery.',120,'Cakes','Cake','Item/Cake',3,3,15,90,1,18,4),
 (301,'nonrecycle',0,0,'shiny','rare',5,0,1,'Pearl','A rare find.',0,'Pearls','Pearl','Item/Pearl',0,0,0,0,0,0,5),
 (302,'nonrecycle',0,0,'old','torn',5,0,1,'Map Piece','Opens new land.',0,'Map Pieces','MapPiece','Item/MapPiece',0,0,0,0,0,0,5);
-INSERT INTO "item_craft_recipe" VALUES (201,7,1,1,30,1,5,'Coconut Juice'),(202,7,1,2,60,2,8,'Berry Smoothie'),(203,15,1,2,60,2,8,'Bread'),(204,15,1,3,120,3,15,'Cake');
+INSERT INTO "item_craft_recipe" VALUES (201,7,1,1,30,1,5,'Ice'),(202,7,1,2,60,2,8,'Berry Smoothie'),(203,15,1,2,60,2,8,'Bread'),(204,15,1,3,120,3,15,'Cake');
 INSERT INTO "item_craft_material" ("item_id","material_item_id","quantity") VALUES (201,101,2),(202,103,2),(202,101,1),(203,104,2),(204,104,1),(204,102,2),(204,103,1);
 INSERT INTO "item_requirement" ("structure_id","rating","item_id","quantity") VALUES (1,2,101,2),(5,2,201,2),(7,2,103,3),(11,2,203,2);
 INSERT INTO "factory_slot" ("structure_id","slot","buy_gem") VALUES (7,1,0),(7,2,0),(7,3,5),(15,1,0),(15,2,0),(15,3,5);
 INSERT INTO "market_slot" ("structure_id","slot","buy_gem","slot_type") VALUES (19,1,0,'normal'),(19,2,0,'normal'),(19,3,5,'normal'),(20,1,0,'normal'),(20,2,0,'normal'),(20,3,5,'normal');
 INSERT INTO "market_hot_item" ("item_id","period","unlock_level","min_period","max_period","advertisement_min_period","advertisement_max_period","hot_item_description","xp_multiplier","coin_multiplier") VALUES
-(101,600,1,60,180,30,90,'Coconuts are in demand!',1.5,2.0),(201,600,2,60,180,30,90,'Juice is in demand!',1.5,2.0),(203,600,2,60,180,30,90,'Fresh bread wanted!',1.5,2.0);
+(101,600,1,60,180,30,90,'Coconuts are in demand!',1.5,2.0),(201,600,2,60,180,30,90,'Ice is in demand!',1.5,2.0),(203,600,2,60,180,30,90,'Fresh bread wanted!',1.5,2.0);
 INSERT INTO "resource_item" ("structure_id","item_id","quantity") VALUES (3,101,2),(3,103,1),(4,104,2),(4,102,1);
 INSERT INTO "resource_rare_item" ("structure_id","item_id","quantity","chance") VALUES (3,301,1,0.05),(4,301,1,0.05);
 INSERT INTO "resource_drop_chance_zone" ("structure_id","start_chance_zone","high_chance_zone","no_chance_zone") VALUES (3,3,5,2),(4,3,5,2);
@@ -226,7 +226,7 @@ INSERT INTO "facility_event" ("structure_id","event_name","icon_path","unlock_le
 INSERT INTO "quest" ("quest_id","quest_title","quest_order","quest_description","quest_finish_description","auto_start","is_visible","quest_character_id","unlock_level","time_limited","quest_period","reward_coin","reward_gem","reward_xp","start_dialog_group_id","finish_dialog_group_id") VALUES
 (1,'Welcome',1,'Hear the traveller out.','Welcome to the island!',1,1,301,1,0,0,50,0,10,1,0),
 (2,'A Roof for Guests',2,'Build two Beach Huts.','Guests have a place to stay.',1,1,301,1,0,0,100,1,20,0,2),
-(3,'Fresh Juice',3,'Hand in two Coconut Juices.','Delicious!',1,1,101,1,0,0,120,0,25,0,0),
+(3,'Cool Treat',3,'Hand in two Ice.','Delicious!',1,1,101,1,0,0,120,0,25,0,0),
 (4,'Clear the Path',4,'Remove a Bush.','The way is clear.',1,1,301,1,0,0,60,0,10,0,0),
 (5,'Savings',5,'Have 500 coins.','Well saved.',1,1,102,1,0,0,0,2,15,0,0),
 (6,'Relax',6,'Hold a Bubble Party at the Jacuzzi.','What a party!',1,1,102,2,0,0,150,0,30,0,0),
@@ -267,8 +267,9 @@ INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest
 INSERT INTO "tutorial_dialog" ("tutorial_dialog_name","next_tutorial_dialog_name","character_id","face_animation","body_animation","dialog_text") VALUES
 ('StartTutorial1','StartTutorial2',301,1,1,'Let me show you around.'),('StartTutorial2','StartTutorial3',301,1,1,'First, clear that bush.'),
 ('StartTutorial3','StartTutorial4',301,1,1,'Now build a Beach Hut.'),('StartTutorial4',NULL,301,1,1,'Guests will come by boat.'),
-('StartCraftTutorial1',NULL,301,1,1,'The Juice Bar turns coconuts into juice.'),('RushTutorial',NULL,301,1,1,'Gems finish the work at once.'),
-('TutorialEnd',NULL,301,1,2,'You are ready. Enjoy your island!');
+('StartCraftTutorial1',NULL,301,1,1,'The Cafe turns coconuts into Ice.'),('RushTutorial',NULL,301,1,1,'Gems finish the work at once.'),
+('TutorialEnd',NULL,301,1,2,'You are ready. Enjoy your island!'),
+('BuildHouse1','BuildHouse2',301,1,1,'A hut gives the guests a place to stay.'),('BuildHouse2','BuildHouseAdd1',301,1,1,'You have coins enough for one.'),('BuildHouseAdd1','BuildHouseAdd2',301,1,1,'Guests pay for a good night.'),('BuildHouseAdd2',NULL,301,1,1,'Tap the build button.'),('BuildHousePanel',NULL,301,1,1,'Pick the Beach Hut.'),('BuildHouse3',NULL,301,1,1,'Place it and confirm.'),('BuildHouse4',NULL,301,1,1,'Tap the hut when it is done.'),('GuestArrival1',NULL,301,1,1,'Here come the guests!'),('GuestArrival2',NULL,301,1,1,'More guests are on the way.'),('GuestHouseDesire1',NULL,301,1,1,'This guest wants a room.'),('GuestHouseDesire2',NULL,301,1,1,'Tap the guest.'),('GuestHouseDesire3',NULL,301,1,1,'Show the guest to the hut.'),('GuestHouseDesire4',NULL,301,1,1,'The guest is happy.'),('SecondGuestZoom1',NULL,301,1,1,'This guest would like a coconut.'),('Searching1','Searching2',301,1,1,'The palm grove has coconuts.'),('Searching2',NULL,301,1,1,'Search it for coconuts.'),('GuestItemOrderDesire1',NULL,301,1,1,'Tap the guest who is hungry.'),('GuestItemOrderDesire2',NULL,301,1,1,'Give the coconut.'),('GuestItemOrderDesire3','GuestItemOrderDesire4',301,1,1,'Well served!'),('GuestItemOrderDesire4',NULL,301,1,1,'Guests pay for what they get.'),('BuildRecource1','BuildRecourceZoom1',301,1,1,'We need more to offer.'),('BuildRecourceZoom1','BuildRecourceZoom2',301,1,1,'Let us build a resource.'),('BuildRecourceZoom2','BuildRecourcePanel3',301,1,1,'Build 3 Water Fountains.'),('BuildRecourcePanel3',NULL,301,1,1,'Pick the Water Fountain.'),('BuildRecourceZoom4','BuildRecourceZoom5',301,1,1,'One is done.'),('BuildRecourceZoom5','BuildRecourcePanel6',301,1,1,'Build another.'),('BuildRecourcePanel6',NULL,301,1,1,'Pick the Water Fountain.'),('BuildRecourceZoom7','BuildRecourceZoom8',301,1,1,'Two are done.'),('BuildRecourceZoom8','BuildRecourcePanel9',301,1,1,'One more.'),('BuildRecourcePanel9',NULL,301,1,1,'Pick the Water Fountain.'),('BuildRecource2','BuildRecource3',301,1,1,'All built!'),('BuildRecource3',NULL,301,1,1,'This guest wants Ice.'),('BuildFactory1','BuildFactoryZoom1',301,1,1,'Time for a factory.'),('BuildFactoryZoom1','BuildFactoryZoom2',301,1,1,'Tap the build button.'),('BuildFactoryZoom2','BuildFactoryPanel',301,1,1,'Factories make goods.'),('BuildFactoryPanel',NULL,301,1,1,'Pick the Ice Cream Parlor.'),('BuildFactory2',NULL,301,1,1,'Close the panel when you are done.'),('FactoryCrafting1',NULL,301,1,1,'Let us make Ice at the Cafe.'),('FactoryCrafting2',NULL,301,1,1,'Pick the recipe.'),('FactoryCrafting3',NULL,301,1,1,'Start crafting.'),('FactoryCrafting4',NULL,301,1,1,'Gems finish it at once.'),('FactoryCrafting5',NULL,301,1,1,'Tap the Cafe to collect.'),('FactoryCrafting6',NULL,301,1,1,'Now give the Ice to the guest.'),('FacilityEvent1',NULL,301,1,1,'The Jacuzzi can hold a party.'),('FacilityEvent2','FacilityEvent3',301,1,1,'Tap the Jacuzzi.'),('FacilityEvent3',NULL,301,1,1,'Start the Bubble Party.'),('FacilityEvent4',NULL,301,1,1,'Tap the Jacuzzi again.'),('FacilityEvent5',NULL,301,1,1,'Collect the reward.');
 INSERT INTO "slot_machine_buyin" ("spin_type","buyin_type","buyin_amount","user_level") VALUES ('left','coin',50,1),('center','coin',100,1),('right','gem',1,1),('left','coin',80,3),('center','coin',150,3),('right','gem',2,3);
 INSERT INTO "slot_machine_multiplier" ("buyin_multiplier","payout_multiplier","spin_type","multiplier_chance","name","image_path","max_win_prize","special_item_id") VALUES
 (1.0,1.0,'left',0.8,'x1','Slot/x1','100',0),(2.0,2.0,'left',0.2,'x2','Slot/x2','200',0),(1.0,1.0,'center',0.8,'x1','Slot/x1','200',0),(3.0,3.0,'center',0.2,'x3','Slot/x3','600',301),(1.0,1.0,'right',1.0,'x1','Slot/x1','10',0);
