@@ -63,8 +63,19 @@ public static class Program
         // The objects the start and the main menu look up by tag or type.
         Tagged("IntermediateSplashScreen");
         Tagged("WorldBounds").AddComponent<BoxCollider>();
-        Tagged("UICamera").AddComponent<Camera>();
-        Tagged("OverlayCamera").AddComponent<Camera>();
+        GameObject uiCamera = Tagged("UICamera");
+        uiCamera.AddComponent<Camera>();
+        GameObject overlayCamera = Tagged("OverlayCamera");
+        overlayCamera.AddComponent<Camera>();
+        overlayCamera.AddComponent<UICamera>();
+        // The main menu's coin and XP icons, to which the collect effects fly; they sit in an
+        // anchor under the UI camera, whose object holds the effects.
+        GameObject menuAnchor = new GameObject("MainMenuAnchor");
+        menuAnchor.transform.parent = uiCamera.transform;
+        Tagged("MainMenuCoinIcon").transform.parent = menuAnchor.transform;
+        Tagged("MainMenuXpIcon").transform.parent = menuAnchor.transform;
+        // The build panel's scroll panel, whose height the panel keeps when it closes.
+        Tagged("BuildPanelDragPanel");
         new GameObject("AstarPath").AddComponent<AstarPath>();
         new GameObject("DevManager").AddComponent<DevManager>();
         GameObject structureGrid = new GameObject("StructureGrid");
@@ -82,6 +93,7 @@ public static class Program
         mainCamera.transform.parent = cameraPivot.transform;
         mainCamera.transform.localEulerAngles = new Vector3(30f, 0f, 0f);
         cameraPivot.AddComponent<CameraController>().cameras = new[] { mainCamera.AddComponent<Camera>() };
+        mainCamera.AddComponent<ScreenCapturer>();
     }
 
     /// <summary>
