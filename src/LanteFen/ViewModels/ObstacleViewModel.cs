@@ -217,7 +217,6 @@ namespace LanteFen.ViewModels
             // Rewards are given only when progress has reached exactly 1.
             if (ProcessProgress == 1)
             {// completed
-                UserModel.RemoveUserStructure(this.UserStructure.UserStructureId);
                 // ItemIdList and QuantityList are read in parallel by index, so they must be the
                 // same length.
                 for (int i = 0; i < e.SearchItemPackage.ItemIdList.Count; i++)
@@ -262,6 +261,8 @@ namespace LanteFen.ViewModels
                         break;
                     }
                 }
+                // Removed after the staff is released, since the removal takes the spots with it.
+                UserModel.RemoveUserStructureImpl(this.UserStructure, false);
             }
             else
             {
