@@ -77,6 +77,7 @@ namespace LanteFen.ViewModels
 		private void PrepareForIap()
 		{
 			InvokeOnMainThread(delegate {
+				InitIap();
 			});
 		}
 		
