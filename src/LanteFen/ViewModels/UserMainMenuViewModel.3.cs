@@ -187,6 +187,8 @@ namespace LanteFen.ViewModels
 			AddDisposable(LanteFen.Models.EventObjectExtensionMethods.WeakSubscribe<NewQuestImoTriggeredEventArgs>(UserModel.NewQuestImoTriggered, OnNewQuestImoTriggered));
 			AddDisposable(LanteFen.Models.EventObjectExtensionMethods.WeakSubscribe<MapCutsceneGroupFinishedEventArgs>(UserModel.MapCutsceneGroupFinished, OnMapCutsceneGroupFinished));
 			AddDisposable(LanteFen.Models.EventObjectExtensionMethods.WeakSubscribe<NewUserItemAddedEventArgs>(UserModel.NewUserItemAdded, OnNewUserItemAdded));
+			var announcementService = Mvx.Resolve<AnnouncementService>();
+			AddDisposable(announcementService.WeakSubscribe(()=> announcementService.AnnouncementData, OnAnnouncementDataChanged));
 
 			UpdateResortCapacityText();
 
