@@ -96,5 +96,46 @@ namespace Tests.Views
 					Assert.True(Engine.RunUntil(() => !menu.ViewModel.UserModel.UserData.IsUIPanelOpened, 100));
 				});
 		}
+
+		[Fact]
+		public void TheShopOpenedByTooFewGemsHasItsViewModelAGemPurchaseGivesNothingAndTheShopCloses()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					var data = menu.ViewModel.UserModel.UserData;
+					// The storage upgrade's missing item is bought one gem at a time until the gems
+					// run out; the next buy opens the gem shop.
+					menu.ViewModel.StorageFullButtonCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoragePanelView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<StoragePanelView>().ToggleUpgradeButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemRequirementView>() != null, 100));
+					ItemRequirementView missingItem = UnityEngine.Object.FindObjectOfType<ItemRequirementView>();
+					while (UnityEngine.Object.FindObjectOfType<IapProductPanelView>() == null)
+					{
+						Click(missingItem.ItemButton);
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() != null, 100));
+						Click(UnityEngine.Object.FindObjectOfType<BuyItemPanelView>().BuyItemButton);
+						Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() == null, 100);
+						Assert.True(data.UserGem >= 0);
+					}
+					int coins = data.UserCoin, gems = data.UserGem;
+					IapProductPanelView shop = UnityEngine.Object.FindObjectOfType<IapProductPanelView>();
+					Assert.NotNull(shop.ViewModel);
+					Assert.Equal("gem", shop.ViewModel.SelectedProductType);
+
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<IapProductElementView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<IapProductElementView>().PurchaseButton);
+					AlertView alert = WaitForAlert();
+					Assert.Equal("There's an error, please retry.", alert.MessageLabel.text);
+					Click(alert.ButtonGrid.transform.GetChild(0));
+					Engine.RunFrames(60);
+					Assert.Equal(coins, data.UserCoin);
+					Assert.Equal(gems, data.UserGem);
+
+					Click(shop.CloseButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<IapProductPanelView>() == null, 100));
+				});
+		}
 	}
 }
