@@ -189,6 +189,9 @@ namespace LanteFen.ViewModels
 			AddDisposable(LanteFen.Models.EventObjectExtensionMethods.WeakSubscribe<NewUserItemAddedEventArgs>(UserModel.NewUserItemAdded, OnNewUserItemAdded));
 			var announcementService = Mvx.Resolve<AnnouncementService>();
 			AddDisposable(announcementService.WeakSubscribe(()=> announcementService.AnnouncementData, OnAnnouncementDataChanged));
+			// The start asks for the announcement before the main menu exists, so one already held
+			// is read once here as well.
+			OnAnnouncementDataChanged();
 
 			UpdateResortCapacityText();
 
