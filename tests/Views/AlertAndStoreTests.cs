@@ -46,7 +46,7 @@ namespace Tests.Views
 		}
 
 		[Fact]
-		public void ExitConfirmKeepsTheGameOnCancelAndSavesAndQuitsOnOk()
+		public void ExitConfirmKeepsTheGameOnCancelAndQuitsOnOk()
 		{
 			using (var scene = new GameScene())
 				Play(scene, menu =>
