@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Linq;
+using LanteFen.ViewModels;
+using Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Views
+{
+	/// <summary>
+	/// The alert box, the store, announcements, obstacle removal and the main menu's panels, from
+	/// the host's start to the main menu of a new player's save.
+	/// </summary>
+	[Collection("DataFolder")]
+	public class AlertAndStoreTests
+	{
+		/// <summary>
+		/// Plays from the start to the main menu, then quits the game, which stops the main
+		/// menu's tick timer.
+		/// </summary>
+		static void Play(GameScene scene, Action<UserMainMenuView> body)
+		{
+			scene.RunToMainMenu(menu =>
+			{
+				try
+				{
+					body(menu);
+				}
+				finally
+				{
+					Engine.Quit();
+				}
+			});
+		}
+
+		static AlertView WaitForAlert()
+		{
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, 200));
+			return UnityEngine.Object.FindObjectOfType<AlertView>();
+		}
+
+		static void Click(Component widget)
+		{
+			UICamera.Notify(widget.gameObject, "OnClick", null);
+		}
+
+		[Fact]
+		public void ExitConfirmKeepsTheGameOnCancelAndQuitsOnOk()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					menu.ViewModel.ExitGameCommand.Execute(null);
+					AlertView alert = WaitForAlert();
+					Assert.Equal("Confirm exit game?", alert.MessageLabel.text);
+					Click(alert.ButtonGrid.transform.GetChild(0));
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() == null, 100));
+					Engine.RunFrames(10);
+					Assert.False(Engine.HasQuit);
+					Assert.False(menu.ViewModel.UserModel.UserData.IsUIPanelOpened);
+
+					menu.ViewModel.ExitGameCommand.Execute(null);
+					Click(WaitForAlert().ButtonGrid.transform.GetChild(1));
+					Engine.RunFrames(1);
+					Assert.True(Engine.HasQuit);
+				});
+		}
+
+		[Fact]
+		public void ClearAllObstacleRemovesTheObstacleAndPaysItsReward()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					var model = menu.ViewModel.UserModel;
+					Assert.NotEmpty(model.GetUserStructureListOfType("obstacle"));
+					menu.ViewModel.ClearAllObstacle.Execute(null);
+					Assert.True(Engine.RunUntil(() => !model.GetUserStructureListOfType("obstacle").Any(), 600));
+					Assert.True(model.GetUserIncomeRecord("xp", "remove_obstacle").Amount > 0);
+				});
+		}
+
+		[Fact]
+		public void TheScreenshotPanelSavesLastScreenshot()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					menu.ViewModel.ShowScreenShotPanelCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScreenShotPanelView>() != null, 100));
+					ScreenShotPanelView panel = UnityEngine.Object.FindObjectOfType<ScreenShotPanelView>();
+					Assert.True(Engine.RunUntil(() => panel.Preview.mainTexture != null, 200));
+					Click(panel.SaveButton);
+					Assert.True(File.Exists(global::EvdaFen.IO.StoragePath.Instance.GetSecureDocumentPath("LastScreenshot.jpg")));
+					Assert.True(Engine.RunUntil(() => !menu.ViewModel.UserModel.UserData.IsUIPanelOpened, 100));
+				});
+		}
+
+		[Fact]
+		public void TheShopOpenedByTooFewGemsHasItsViewModelAGemPurchaseGivesNothingAndTheShopCloses()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					var data = menu.ViewModel.UserModel.UserData;
+					// The storage upgrade's missing item is bought one gem at a time until the gems
+					// run out; the next buy opens the gem shop.
+					menu.ViewModel.StorageFullButtonCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoragePanelView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<StoragePanelView>().ToggleUpgradeButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemRequirementView>() != null, 100));
+					ItemRequirementView missingItem = UnityEngine.Object.FindObjectOfType<ItemRequirementView>();
+					while (UnityEngine.Object.FindObjectOfType<IapProductPanelView>() == null)
+					{
+						Click(missingItem.ItemButton);
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() != null, 100));
+						Click(UnityEngine.Object.FindObjectOfType<BuyItemPanelView>().BuyItemButton);
+						Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() == null, 100);
+						Assert.True(data.UserGem >= 0);
+					}
+					int coins = data.UserCoin, gems = data.UserGem;
+					IapProductPanelView shop = UnityEngine.Object.FindObjectOfType<IapProductPanelView>();
+					Assert.NotNull(shop.ViewModel);
+					Assert.Equal("gem", shop.ViewModel.SelectedProductType);
+
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<IapProductElementView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<IapProductElementView>().PurchaseButton);
+					AlertView alert = WaitForAlert();
+					Assert.Equal("There's an error, please retry.", alert.MessageLabel.text);
+					Click(alert.ButtonGrid.transform.GetChild(0));
+					Engine.RunFrames(60);
+					Assert.Equal(coins, data.UserCoin);
+					Assert.Equal(gems, data.UserGem);
+
+					Click(shop.CloseButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<IapProductPanelView>() == null, 100));
+				});
+		}
+
+		[Fact]
+		public void TheBuildPanelClosesAndOpensAgain()
+		{
+			using (var scene = new GameScene())
+				Play(scene, menu =>
+				{
+					// With the tutorial running the build button stays shut; the build panel opens
+					// from a stored item's "go" for a structure the player lacks (Wheat, from the
+					// wheat field), the item bought with a gem from the storage upgrade's list.
+					menu.ViewModel.StorageFullButtonCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoragePanelView>() != null, 100));
+					StoragePanelView storage = UnityEngine.Object.FindObjectOfType<StoragePanelView>();
+					Click(storage.ToggleUpgradeButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemRequirementView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<ItemRequirementView>().ItemButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<BuyItemPanelView>().BuyItemButton);
+					Click(storage.CloseUpgradeButton);
+					for (int open = 0; open < 2; open++)
+					{
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StorageItemElementView>() != null, 100));
+						Click(UnityEngine.Object.FindObjectOfType<StorageItemElementView>().ItemButton);
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DiscardItemPanelView>() != null, 100));
+						Click(UnityEngine.Object.FindObjectOfType<DiscardItemPanelView>().GoButton);
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>() != null, 100));
+						UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>().ViewModel.CloseCommand.Execute(null);
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>() == null, 100));
+					}
+				});
+		}
+	}
+}
