@@ -15,25 +15,6 @@ namespace Tests.Views
 	[Collection("DataFolder")]
 	public class AlertAndStoreTests
 	{
-		/// <summary>
-		/// Plays from the start to the main menu, then quits the game, which stops the main
-		/// menu's tick timer.
-		/// </summary>
-		static void Play(GameScene scene, Action<UserMainMenuView> body)
-		{
-			scene.RunToMainMenu(menu =>
-			{
-				try
-				{
-					body(menu);
-				}
-				finally
-				{
-					Engine.Quit();
-				}
-			});
-		}
-
 		static AlertView WaitForAlert()
 		{
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, 200));
@@ -49,7 +30,7 @@ namespace Tests.Views
 		public void ExitConfirmKeepsTheGameOnCancelAndQuitsOnOk()
 		{
 			using (var scene = new GameScene())
-				Play(scene, menu =>
+				scene.RunToMainMenu(menu =>
 				{
 					menu.ViewModel.ExitGameCommand.Execute(null);
 					AlertView alert = WaitForAlert();
@@ -71,7 +52,7 @@ namespace Tests.Views
 		public void ClearAllObstacleRemovesTheObstacleAndPaysItsReward()
 		{
 			using (var scene = new GameScene())
-				Play(scene, menu =>
+				scene.RunToMainMenu(menu =>
 				{
 					var model = menu.ViewModel.UserModel;
 					Assert.NotEmpty(model.GetUserStructureListOfType("obstacle"));
@@ -85,7 +66,7 @@ namespace Tests.Views
 		public void TheScreenshotPanelSavesLastScreenshot()
 		{
 			using (var scene = new GameScene())
-				Play(scene, menu =>
+				scene.RunToMainMenu(menu =>
 				{
 					menu.ViewModel.ShowScreenShotPanelCommand.Execute(null);
 					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScreenShotPanelView>() != null, 100));
@@ -101,7 +82,7 @@ namespace Tests.Views
 		public void TheShopOpenedByTooFewGemsHasItsViewModelAGemPurchaseGivesNothingAndTheShopCloses()
 		{
 			using (var scene = new GameScene())
-				Play(scene, menu =>
+				scene.RunToMainMenu(menu =>
 				{
 					var data = menu.ViewModel.UserModel.UserData;
 					// The storage upgrade's missing item is bought one gem at a time until the gems
@@ -142,7 +123,7 @@ namespace Tests.Views
 		public void TheBuildPanelClosesAndOpensAgain()
 		{
 			using (var scene = new GameScene())
-				Play(scene, menu =>
+				scene.RunToMainMenu(menu =>
 				{
 					// With the tutorial running the build button stays shut; the build panel opens
 					// from a stored item's "go" for a structure the player lacks (Wheat, from the
