@@ -76,6 +76,9 @@ public static class Program
         Tagged("MainMenuXpIcon").transform.parent = menuAnchor.transform;
         // The build panel's scroll panel, whose height the panel keeps when it closes.
         Tagged("BuildPanelDragPanel");
+        // The boats' routes from the sea to the pier and back.
+        Route("Boat");
+        Route("OrderBoat");
         new GameObject("AstarPath").AddComponent<AstarPath>();
         new GameObject("DevManager").AddComponent<DevManager>();
         GameObject structureGrid = new GameObject("StructureGrid");
@@ -122,6 +125,25 @@ public static class Program
             };
         }
         return details;
+    }
+
+    static void Route(string vehicleName)
+    {
+        GameObject route = new GameObject("Route_" + vehicleName);
+        Vector3[][] legs = { new[] { new Vector3(40f, 0f, 3f), new Vector3(32f, 0f, 4f), new Vector3(24f, 0f, 3f) },
+                             new[] { new Vector3(24f, 0f, 3f), new Vector3(32f, 0f, 2f), new Vector3(40f, 0f, 3f) } };
+        string[] names = { "RouteIn", "RouteOut" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            Transform leg = new GameObject(names[i]).transform;
+            leg.parent = route.transform;
+            foreach (Vector3 point in legs[i])
+            {
+                Transform waypoint = new GameObject("Point").transform;
+                waypoint.parent = leg;
+                waypoint.position = point;
+            }
+        }
     }
 
     static GameObject Tagged(string tag)

@@ -1,7 +1,4 @@
 using System.Linq;
-using Cirrious.CrossCore;
-using Cirrious.MvvmCross.Plugins.Messenger;
-using LanteFen.Messages;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.ViewModels;
@@ -37,12 +34,10 @@ namespace Tests.Models
 						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntro));
 
 						// The intro's sequence ends with this call (its close fails on the blank
-						// atlas of the placeholder prefab), and the boat's view starts the arrival.
+						// atlas of the placeholder prefab); the arrival's boat starts the cutscene.
 						user.FinishUserTutorial(TutorialId.StoryIntro);
 						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntroYouArrival));
-						user.StartMapCutsceneByDialogGroupId(100001);
-						Engine.RunFrames(10);
-						Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival));
+						Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 600));
 						Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
 
 						// The arrival's dialog, read to its end, ends the story intro.
@@ -52,8 +47,7 @@ namespace Tests.Models
 						Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroCheer));
 						Assert.True(user.IsUserTutorialStarted(TutorialId.StartTutorial));
 
-						// Nothing in the code names the first dialog of the start tutorial.
-						Mvx.Resolve<IMvxMessenger>().Publish(new TutorialDialogMessage(this) { TutorialDialogName = "StartTutorial1" });
+						Assert.Equal("StartTutorial1", vm.TutorialDialog.TutorialDialogName);
 						for (int i = 2; i <= 4; i++)
 						{
 							vm.TutorialContinueCommand.Execute(null);
@@ -107,8 +101,6 @@ namespace Tests.Models
 						vm.SkipAllQuestTutorialCommand.Execute(null);
 						Assert.True(user.IsTutorialEnded());
 
-						// The build panel's prefab holds the drag panel its close reads.
-						new GameObject("BuildPanelDragPanel").tag = "BuildPanelDragPanel";
 						vm.OpenBuildCommand.Execute(null);
 						Engine.RunFrames(2);
 						Find<BuildStructurePanelView>().ViewModel.StructureList.First(x => x.Structure.StructureName == "Beach Hut").PlaceStructureCommand.Execute(false);

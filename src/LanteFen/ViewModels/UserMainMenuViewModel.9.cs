@@ -80,9 +80,24 @@ namespace LanteFen.ViewModels
 			UpdateOrderBoardStatus();
 		}
 
+		/// <summary>
+		/// A started tutorial brings what it waits for: the start tutorial its first dialog, an
+		/// arrival its boat.
+		/// </summary>
 		private void OnUserTutorialStateChanged(object sender, UserTutorialStateChangedEventArgs e)
 		{
 			CheckShowMainMenuItem();
+			if (e.State == "started")
+			{
+				if (e.TutorialId == TutorialId.StartTutorial)
+				{
+					Publish(new TutorialDialogMessage(this) { TutorialDialogName = "StartTutorial1" });
+				}
+				else if (e.TutorialId == TutorialId.StoryIntroYouArrival || e.TutorialId == TutorialId.GuestArrival || e.TutorialId == TutorialId.GuestArrival2)
+				{
+					UserModel.SpawnGuestProcess(e.TutorialId);
+				}
+			}
 		}
 
 		/// <summary>
