@@ -59,6 +59,7 @@ namespace UnityEngine
             GameObject clone = new GameObject(source.name);
             clone.tag = source.tag;
             clone.layer = source.layer;
+            clone.placeholder = source.placeholder;
             clone.activeSelfValue = source.activeSelfValue;
             map[source] = clone;
             map[source.transform] = clone.transform;

@@ -18,6 +18,10 @@ namespace UnityEngine
         // A prefab or bundle asset: not in the scene, its behaviours get no messages.
         internal readonly bool isAsset;
 
+        // Made as a blank placeholder (or copied from one): lookups its prefab would answer give
+        // blank children and components.
+        internal bool placeholder;
+
         internal bool activeSelfValue = true;
         internal bool dontDestroyOnLoad;
 
@@ -101,7 +105,7 @@ namespace UnityEngine
             {
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
                 {
-                    if (required != null && GetComponent(required) == null)
+                    if (required != null && FindComponent(required) == null)
                         AddComponent(required);
                 }
             }
@@ -123,7 +127,16 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
+        // A placeholder lacking a concrete component asked of it gets a blank one.
         public Component GetComponent(Type type)
+        {
+            Component found = FindComponent(type);
+            if (found == null && placeholder && Placeholders.CanBlank(type))
+                found = Placeholders.AddBlank(this, type);
+            return found;
+        }
+
+        internal Component FindComponent(Type type)
         {
             foreach (Component c in components)
             {
@@ -136,7 +149,19 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             List<Component> found = Collect(typeof(T), true, false, true);
-            return found.Count > 0 ? (T)(object)found[0] : default(T);
+            if (found.Count > 0)
+                return (T)(object)found[0];
+            // An engine or plug-in part (renderer, collider, widget, animator) that a placeholder's
+            // tree lacks is a blank one on the placeholder; the game's own behaviours are only
+            // there when the code puts them there.
+            if (placeholder && activeInHierarchy && Placeholders.CanBlank(typeof(T)) && Placeholders.IsStandIn(typeof(T)))
+                return (T)(object)Placeholders.AddBlank(this, typeof(T));
+            return default(T);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return Cast<T>(Collect(typeof(T), false, true, false));
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -160,7 +185,7 @@ namespace UnityEngine
             {
                 if (!t.gameObject.activeInHierarchy)
                     continue;
-                Component c = t.gameObject.GetComponent(typeof(T));
+                Component c = t.gameObject.FindComponent(typeof(T));
                 if (c != null)
                     return (T)(object)c;
             }
@@ -232,7 +257,7 @@ namespace UnityEngine
                 {
                     if (go.transform.parent != null || go.name != rootName)
                         continue;
-                    Transform found = slash < 0 ? go.transform : go.transform.FindChild(path.Substring(slash + 1));
+                    Transform found = slash < 0 ? go.transform : go.transform.FindChild(path.Substring(slash + 1), false);
                     if (found != null && found.gameObject.activeInHierarchy)
                         return found.gameObject;
                 }

@@ -9,13 +9,25 @@ namespace UnityEngine
 {
     // A prefab is a GameObject named after the path's last segment carrying the MonoBehaviour of
     // that class name (from any loaded assembly), with a blank child (and its component) for each
-    // public Component or GameObject field, and empty arrays, lists and strings as Unity would
-    // deserialize them. A texture, sound or other asset is an empty object of the type asked for.
+    // public Component or GameObject field, a filled instance for each [Serializable] plain-class
+    // field, and empty arrays, lists and strings as Unity would deserialize them; the engine's and
+    // plug-ins' components get a blank asset for each asset they serialize (a sprite's atlas, the
+    // atlas's material, a texture). A texture, sound or other asset is an empty object of the type
+    // asked for. The placeholder and its copies answer the lookups its prefab would: a child found
+    // by name is a blank child of that name, a concrete component asked of it a blank one.
     internal static class Placeholders
     {
         const int MaxDepth = 3;
 
         static readonly ConcurrentDictionary<string, Type> behaviourTypes = new ConcurrentDictionary<string, Type>();
+
+        // Children the game's code picks out by name from all of a behaviour's descendants rather
+        // than through FindChild, so no lookup can answer for them: TileGroupView's land "Sign"
+        // (src/TileGroupView.cs:129).
+        static readonly Dictionary<string, string[]> namedChildren = new Dictionary<string, string[]>
+        {
+            { "TileGroupView", new[] { "Sign" } }
+        };
 
         public static Object Make(string path, Type type)
         {
@@ -28,12 +40,9 @@ namespace UnityEngine
                 GameObject prefab = MakePrefab(name);
                 if (!component)
                     return prefab;
-                Component found = prefab.GetComponent(type);
+                Component found = prefab.FindComponent(type);
                 if (found == null && !type.IsAbstract)
-                {
-                    found = prefab.AddComponent(type);
-                    Fill(found, prefab, new HashSet<Type> { type }, 0);
-                }
+                    found = AddBlank(prefab, type);
                 return found;
             }
             return MakeAsset(name, type);
@@ -41,40 +50,87 @@ namespace UnityEngine
 
         static GameObject MakePrefab(string name)
         {
-            GameObject prefab = new GameObject(name, true);
+            GameObject prefab = NewObject(name, true);
             Type type = FindBehaviourType(name);
             if (type != null)
-            {
-                Component c = prefab.AddComponent(type);
-                Fill(c, prefab, new HashSet<Type> { type }, 0);
-            }
+                AddBlank(prefab, type);
             return prefab;
         }
 
-        static void Fill(Component component, GameObject owner, HashSet<Type> path, int depth)
+        static GameObject NewObject(string name, bool asset)
         {
-            foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            GameObject go = new GameObject(name, asset);
+            go.placeholder = true;
+            return go;
+        }
+
+        // A blank child of that name under a placeholder.
+        internal static Transform AddChild(Transform parent, string name)
+        {
+            GameObject child = NewObject(name, parent.gameObject.isAsset);
+            child.transform.SetParent(parent, false);
+            return child.transform;
+        }
+
+        // Whether a placeholder answers a lookup of the type with a blank component.
+        internal static bool CanBlank(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters && type != typeof(Transform);
+        }
+
+        // A blank component of the type, filled before it wakes.
+        internal static Component AddBlank(GameObject owner, Type type)
+        {
+            World world = Engine.World;
+            world.BeginDefer();
+            try
+            {
+                Component c = owner.AddComponent(type);
+                Fill(c, owner, new HashSet<Type> { type }, 0);
+                string[] names;
+                if (namedChildren.TryGetValue(type.Name, out names))
+                {
+                    foreach (string name in names)
+                        AddChild(owner.transform, name);
+                }
+                return c;
+            }
+            finally
+            {
+                world.EndDefer();
+            }
+        }
+
+        static void Fill(object target, GameObject owner, HashSet<Type> path, int depth)
+        {
+            if (IsStandIn(target.GetType()))
+            {
+                FillAssets(target);
+                return;
+            }
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), true) || IsStandIn(f.DeclaringType))
                     continue;
-                if (f.GetValue(component) != null)
+                if (f.GetValue(target) != null)
                     continue;
                 Type type = f.FieldType;
                 object value = null;
                 if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                 {
-                    GameObject child = new GameObject(f.Name, true);
-                    child.transform.SetParent(owner.transform, false);
+                    Transform child = AddChild(owner.transform, f.Name);
                     if (type == typeof(GameObject))
-                        value = child;
+                        value = child.gameObject;
                     else if (type == typeof(Transform))
-                        value = child.transform;
+                        value = child;
                     else
                     {
-                        Component c = child.AddComponent(type);
-                        if (!IsStandIn(type) && depth < MaxDepth && path.Add(type))
+                        Component c = child.gameObject.AddComponent(type);
+                        if (IsStandIn(type))
+                            FillAssets(c);
+                        else if (depth < MaxDepth && path.Add(type))
                         {
-                            Fill(c, child, path, depth + 1);
+                            Fill(c, child.gameObject, path, depth + 1);
                             path.Remove(type);
                         }
                         value = c;
@@ -86,12 +142,44 @@ namespace UnityEngine
                     value = Activator.CreateInstance(type);
                 else if (type == typeof(string))
                     value = "";
+                else if (IsPlainSerializable(type) && depth < MaxDepth && path.Add(type))
+                {
+                    value = New(type);
+                    Fill(value, owner, path, depth + 1);
+                    path.Remove(type);
+                }
                 if (value != null)
-                    f.SetValue(component, value);
+                    f.SetValue(target, value);
             }
         }
 
-        static bool IsStandIn(Type type)
+        // A class Unity deserializes into a field: [Serializable], not an engine object, from the
+        // game, its plug-ins or the engine.
+        static bool IsPlainSerializable(Type type)
+        {
+            return type.IsClass && !type.IsAbstract && !type.IsGenericType && !typeof(Object).IsAssignableFrom(type)
+                && type.IsDefined(typeof(SerializableAttribute), false) && Rank(type.Assembly) < 3;
+        }
+
+        // The assets a stand-in component serializes ([SerializeField] references to engine
+        // objects) as blank ones: an atlas prefab (with its blank material), a material, a texture.
+        static void FillAssets(object target)
+        {
+            for (Type level = target.GetType(); level != null && IsStandIn(level); level = level.BaseType)
+            {
+                foreach (FieldInfo f in level.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(target) != null || !Cloner.HasAttribute(f, "SerializeField"))
+                        continue;
+                    if (CanBlank(f.FieldType))
+                        f.SetValue(target, AddBlank(NewObject(f.Name, true), f.FieldType));
+                    else if (!typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(GameObject))
+                        f.SetValue(target, MakeAsset(f.Name, f.FieldType));
+                }
+            }
+        }
+
+        internal static bool IsStandIn(Type type)
         {
             string assembly = type.Assembly.GetName().Name;
             return assembly == "UnityEngine" || assembly == "Assembly-CSharp-firstpass";

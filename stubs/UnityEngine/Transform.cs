@@ -74,8 +74,14 @@ namespace UnityEngine
             return children[index];
         }
 
-        // Finds a child by name, or by a path of names ("A/B"), inactive ones included.
+        // Finds a child by name, or by a path of names ("A/B"), inactive ones included; a
+        // placeholder lacking one gets a blank child of that name.
         public Transform FindChild(string name)
+        {
+            return FindChild(name, true);
+        }
+
+        internal Transform FindChild(string name, bool blank)
         {
             Transform current = this;
             foreach (string part in name.Split('/'))
@@ -91,6 +97,8 @@ namespace UnityEngine
                         break;
                     }
                 }
+                if (next == null && blank && current.gameObject.placeholder)
+                    next = Placeholders.AddChild(current, part);
                 if (next == null)
                     return null;
                 current = next;

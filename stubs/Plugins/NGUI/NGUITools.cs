@@ -55,9 +55,10 @@ public static class NGUITools
 			return null;
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
-			T comp = t.GetComponent<T>();
-			if (comp != null)
-				return comp;
+			// Only what each object holds: a placeholder on the way up has none of its own to give.
+			T[] comps = t.gameObject.GetComponents<T>();
+			if (comps.Length > 0)
+				return comps[0];
 		}
 		return null;
 	}
