@@ -33,11 +33,9 @@ namespace Tests.Models
 						Assert.True(vm.ShowStoryIntro);
 						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntro));
 
-						// The intro's sequence ends with this call (its close fails on the blank
-						// atlas of the placeholder prefab); the arrival's boat starts the cutscene.
-						user.FinishUserTutorial(TutorialId.StoryIntro);
-						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntroYouArrival));
-						Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 600));
+						// The intro's sequence ends the intro; the arrival's boat brings the cutscene.
+						Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntro)
+							&& user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
 						Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
 
 						// The arrival's dialog, read to its end, ends the story intro.
@@ -92,6 +90,7 @@ namespace Tests.Models
 					UserModel user = vm.UserModel;
 					try
 					{
+						Assert.True(Engine.RunUntil(() => Find<UserStructureListView>() != null, 100));
 						UserStructureListViewModel structures = Find<UserStructureListView>().ViewModel;
 						foreach (UserStructureViewModel structure in structures.List.ToList())
 						{

@@ -71,7 +71,7 @@ namespace Tests.Views
 					menu.ViewModel.ShowScreenShotPanelCommand.Execute(null);
 					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ScreenShotPanelView>() != null, 100));
 					ScreenShotPanelView panel = UnityEngine.Object.FindObjectOfType<ScreenShotPanelView>();
-					Assert.True(Engine.RunUntil(() => panel.Preview.mainTexture != null, 200));
+					Assert.True(Engine.RunUntil(() => panel.ViewModel.Screenshot != null, 200));
 					Click(panel.SaveButton);
 					Assert.True(File.Exists(global::EvdaFen.IO.StoragePath.Instance.GetSecureDocumentPath("LastScreenshot.jpg")));
 					Assert.True(Engine.RunUntil(() => !menu.ViewModel.UserModel.UserData.IsUIPanelOpened, 100));
