@@ -66,6 +66,7 @@ public static class Program
         Tagged("UICamera").AddComponent<Camera>();
         Tagged("OverlayCamera").AddComponent<Camera>();
         new GameObject("AstarPath").AddComponent<AstarPath>();
+        AIPool.Build();
         new GameObject("DevManager").AddComponent<DevManager>();
         GameObject structureGrid = new GameObject("StructureGrid");
         structureGrid.AddComponent<StructureGrid>().Grid = structureGrid.AddComponent<GFRectGrid>();

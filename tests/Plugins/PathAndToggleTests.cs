@@ -68,7 +68,7 @@ namespace Tests.Plugins
 			});
 		}
 
-		[Fact(Skip = "needs the Animator placeholder on character art and the scene's \"AI\" spawn pool of guest AI prefabs")]
+		[Fact(Skip = "needs the Animator placeholder on character art and the UIOverlay child with its CameraFacing")]
 		public void ASpawnedGuestWalksAwayFromItsSpawnPoint()
 		{
 			scene.RunToMainMenu(menu =>

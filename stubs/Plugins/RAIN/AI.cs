@@ -9,12 +9,24 @@ namespace RAIN.Core
 {
 	public class AI
 	{
-		public GameObject Body { get; set; }
+		private GameObject _body;
 		private RAINMind _mind;
 		private RAINMotor _motor;
 		private RAINNavigator _navigator;
 
 		public RAINMemory WorkingMemory { get; set; }
+
+		// A new body hands its transform to the kinematic state at once.
+		public GameObject Body
+		{
+			get { return _body; }
+			set
+			{
+				bool changed = value != _body;
+				_body = value;
+				if (changed && value != null) BodyInit();
+			}
+		}
 
 		// A part set on the AI is handed the AI at once.
 		public RAINMind Mind
@@ -42,6 +54,18 @@ namespace RAIN.Core
 			WorkingMemory = new BasicMemory();
 			Mind = new BasicMind();
 			Kinematic = new Kinematic();
+		}
+
+		// A copy as a copied rig deserializes it: its own memory, mind, motor and navigator, set up
+		// alike, with no body.
+		internal AI Copy()
+		{
+			AI copy = new AI();
+			copy.WorkingMemory = WorkingMemory.Copy();
+			copy.Mind = Mind == null ? null : Mind.Copy();
+			copy.Motor = Motor == null ? null : Motor.Copy();
+			copy.Navigator = Navigator == null ? null : Navigator.Copy();
+			return copy;
 		}
 
 		// Hands this AI to each of its parts.

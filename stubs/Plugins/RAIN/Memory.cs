@@ -12,6 +12,7 @@ namespace RAIN.Memory
 		public abstract bool ItemExists(string name);
 		public abstract void Clear();
 		public abstract List<string> GetItems();
+		internal abstract RAINMemory Copy();
 	}
 
 	public class BasicMemory : RAINMemory
@@ -55,6 +56,14 @@ namespace RAIN.Memory
 		public override List<string> GetItems()
 		{
 			return new List<string>(_items.Keys);
+		}
+
+		internal override RAINMemory Copy()
+		{
+			BasicMemory copy = new BasicMemory();
+			foreach (KeyValuePair<string, object> item in _items)
+				copy._items[item.Key] = item.Value;
+			return copy;
 		}
 	}
 }

@@ -1,5 +1,7 @@
 // Stand-in for RAIN's minds (RAIN.Minds): BasicMind runs its behaviour, a sequence of actions, each through Start, Execute and Stop.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using RAIN.Action;
 
 namespace RAIN.Minds
@@ -18,6 +20,8 @@ namespace RAIN.Minds
 		public virtual void ResetBehavior()
 		{
 		}
+
+		internal abstract RAINMind Copy();
 	}
 
 	// The behaviour is a repeating sequence: an action that is RUNNING is executed again on the next
@@ -59,6 +63,21 @@ namespace RAIN.Minds
 				_behavior[_current].Stop(AI);
 			_started = false;
 			_current = 0;
+		}
+
+		// A copied rig's mind builds its own actions from the behaviour, each with the parameters
+		// given to it (its public fields), as a behaviour tree's actions are made per mind.
+		internal override RAINMind Copy()
+		{
+			BasicMind copy = new BasicMind();
+			foreach (RAINAction action in _behavior)
+			{
+				RAINAction made = (RAINAction)Activator.CreateInstance(action.GetType());
+				foreach (FieldInfo field in action.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+					field.SetValue(made, field.GetValue(action));
+				copy._behavior.Add(made);
+			}
+			return copy;
 		}
 	}
 }

@@ -16,6 +16,12 @@ namespace RAIN.Motion
 		{
 		}
 
+		// A copy with the same settings, for a copied rig.
+		internal RAINMotor Copy()
+		{
+			return (RAINMotor)MemberwiseClone();
+		}
+
 		public virtual void UpdateAnimation()
 		{
 		}

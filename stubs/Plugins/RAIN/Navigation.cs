@@ -13,5 +13,11 @@ namespace RAIN.Navigation
 		public virtual void BodyInit()
 		{
 		}
+
+		// A copy with the same settings, for a copied rig.
+		internal RAINNavigator Copy()
+		{
+			return (RAINNavigator)MemberwiseClone();
+		}
 	}
 }
