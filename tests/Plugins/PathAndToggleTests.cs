@@ -68,7 +68,7 @@ namespace Tests.Plugins
 			});
 		}
 
-		[Fact(Skip = "needs the Animator placeholder on character art and the UIOverlay child with its CameraFacing")]
+		[Fact]
 		public void ASpawnedGuestWalksAwayFromItsSpawnPoint()
 		{
 			scene.RunToMainMenu(menu =>
