@@ -47,12 +47,13 @@ namespace PathologicalGames
 		{
 			Transform instance = null;
 			List<Transform> free;
-			if (mDespawned.TryGetValue(prefabName, out free) && free.Count > 0)
+			// A despawned instance destroyed since (with the object that held it) is dropped.
+			while (instance == null && mDespawned.TryGetValue(prefabName, out free) && free.Count > 0)
 			{
 				instance = free[free.Count - 1];
 				free.RemoveAt(free.Count - 1);
 			}
-			else
+			if (instance == null)
 			{
 				Transform prefab = prefabs[prefabName];
 				instance = (Transform)Object.Instantiate(prefab);

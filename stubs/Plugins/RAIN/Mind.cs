@@ -57,27 +57,35 @@ namespace RAIN.Minds
 			_current = result == ActionResult.SUCCESS ? (_current + 1) % _behavior.Count : 0;
 		}
 
+		// The behaviour starts again from the top with its actions made anew, so nothing an action
+		// held (a body, a view) carries over.
 		public override void ResetBehavior()
 		{
 			if (_started && _current < _behavior.Count)
 				_behavior[_current].Stop(AI);
 			_started = false;
 			_current = 0;
+			for (int i = 0; i < _behavior.Count; i++)
+				_behavior[i] = MadeAnew(_behavior[i]);
 		}
 
-		// A copied rig's mind builds its own actions from the behaviour, each with the parameters
-		// given to it (its public fields), as a behaviour tree's actions are made per mind.
+		// A copied rig's mind has its own actions, made as the behaviour's are.
 		internal override RAINMind Copy()
 		{
 			BasicMind copy = new BasicMind();
 			foreach (RAINAction action in _behavior)
-			{
-				RAINAction made = (RAINAction)Activator.CreateInstance(action.GetType());
-				foreach (FieldInfo field in action.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-					field.SetValue(made, field.GetValue(action));
-				copy._behavior.Add(made);
-			}
+				copy._behavior.Add(MadeAnew(action));
 			return copy;
+		}
+
+		// An action is made from the behaviour with the parameters given to it (its public fields),
+		// as a behaviour tree's actions are made per mind.
+		static RAINAction MadeAnew(RAINAction action)
+		{
+			RAINAction made = (RAINAction)Activator.CreateInstance(action.GetType());
+			foreach (FieldInfo field in action.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				field.SetValue(made, field.GetValue(action));
+			return made;
 		}
 	}
 }
