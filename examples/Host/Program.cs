@@ -80,6 +80,7 @@ public static class Program
         Route("Boat");
         Route("OrderBoat");
         new GameObject("AstarPath").AddComponent<AstarPath>();
+        AIPool.Build();
         new GameObject("DevManager").AddComponent<DevManager>();
         GameObject structureGrid = new GameObject("StructureGrid");
         structureGrid.AddComponent<StructureGrid>().Grid = structureGrid.AddComponent<GFRectGrid>();

@@ -1,5 +1,7 @@
 // Stand-in for RAIN's minds (RAIN.Minds): BasicMind runs its behaviour, a sequence of actions, each through Start, Execute and Stop.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using RAIN.Action;
 
 namespace RAIN.Minds
@@ -18,6 +20,8 @@ namespace RAIN.Minds
 		public virtual void ResetBehavior()
 		{
 		}
+
+		internal abstract RAINMind Copy();
 	}
 
 	// The behaviour is a repeating sequence: an action that is RUNNING is executed again on the next
@@ -53,12 +57,35 @@ namespace RAIN.Minds
 			_current = result == ActionResult.SUCCESS ? (_current + 1) % _behavior.Count : 0;
 		}
 
+		// The behaviour starts again from the top with its actions made anew, so nothing an action
+		// held (a body, a view) carries over.
 		public override void ResetBehavior()
 		{
 			if (_started && _current < _behavior.Count)
 				_behavior[_current].Stop(AI);
 			_started = false;
 			_current = 0;
+			for (int i = 0; i < _behavior.Count; i++)
+				_behavior[i] = MadeAnew(_behavior[i]);
+		}
+
+		// A copied rig's mind has its own actions, made as the behaviour's are.
+		internal override RAINMind Copy()
+		{
+			BasicMind copy = new BasicMind();
+			foreach (RAINAction action in _behavior)
+				copy._behavior.Add(MadeAnew(action));
+			return copy;
+		}
+
+		// An action is made from the behaviour with the parameters given to it (its public fields),
+		// as a behaviour tree's actions are made per mind.
+		static RAINAction MadeAnew(RAINAction action)
+		{
+			RAINAction made = (RAINAction)Activator.CreateInstance(action.GetType());
+			foreach (FieldInfo field in action.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				field.SetValue(made, field.GetValue(action));
+			return made;
 		}
 	}
 }
