@@ -9,8 +9,10 @@ namespace UnityEngine
 {
     // A prefab is a GameObject named after the path's last segment carrying the MonoBehaviour of
     // that class name (from any loaded assembly), with a blank child (and its component) for each
-    // public Component or GameObject field, a filled instance for each [Serializable] plain-class
-    // field, and empty arrays, lists and strings as Unity would deserialize them; the engine's and
+    // public Component or GameObject field (a blank prefab asset, not a child, for a field named
+    // "...Prefab"), a blank asset for each public field of another engine object type (a
+    // ScriptableObject, texture, material, sound), a filled instance for each [Serializable]
+    // plain-class field, and empty arrays, lists and strings as Unity would deserialize them; the engine's and
     // plug-ins' components get a blank asset for each asset they serialize (a sprite's atlas, the
     // atlas's material, a texture). A texture, sound or other asset is an empty object of the type
     // asked for. The placeholder and its copies answer the lookups its prefab would: a child found
@@ -118,7 +120,8 @@ namespace UnityEngine
                 object value = null;
                 if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                 {
-                    Transform child = AddChild(owner.transform, f.Name);
+                    // A field named as a prefab holds a prefab asset, which the code copies.
+                    Transform child = f.Name.EndsWith("Prefab", StringComparison.Ordinal) ? NewObject(f.Name, true).transform : AddChild(owner.transform, f.Name);
                     if (type == typeof(GameObject))
                         value = child.gameObject;
                     else if (type == typeof(Transform))
@@ -142,6 +145,8 @@ namespace UnityEngine
                     value = Activator.CreateInstance(type);
                 else if (type == typeof(string))
                     value = "";
+                else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+                    value = MakeAsset(f.Name, type);
                 else if (IsPlainSerializable(type) && depth < MaxDepth && path.Add(type))
                 {
                     value = New(type);
