@@ -258,7 +258,7 @@ INSERT INTO "imo_trigger" ("structure_id","character_id","imo_animation_name","s
 (0,9,'Wave','PierStart','PierFinish',90.0,'character','',0,0,0,0,'Arrival','','StoryIntroYouArrival');
 INSERT INTO "animation" ("animation_name","particle_effect_name","asset_library_animation_id") VALUES ('Idle',NULL,1),('Wave',NULL,2),('Cheer','Sparkle',3);
 INSERT INTO "panel_animation" ("animation_type","character_id","face_animation","body_animation") VALUES ('idle',301,1,1),('action',301,2,2),('idle',9,1,1),('action',9,2,2);
-INSERT INTO "asset" ("asset_name","asset_type","json_data","json_type") VALUES ('TravellerLook','json','{}','character');
+INSERT INTO "asset" ("asset_name","asset_type","json_data","json_type") VALUES ('TravellerLook','json','{"template":"3DPackages/Template/template.1.efa","material":"3DPackages/Material/texture_c_hd.1.efa"}','character');
 INSERT INTO "character_asset" ("character_id","asset_id") VALUES (301,1);
 INSERT INTO "achievement" ("achievement_type","reference_id","title","description","google_id","icon") VALUES ('structure',1,'Host','Build a Beach Hut.','host','Icon/Host'),('level',2,'Growing','Reach level 2.','growing','Icon/Growing');
 INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest_id") VALUES ('StoryIntroYouArrival','StoryIntro',0),('StoryIntroCheer','StoryIntroYouArrival',0),('StartTutorial','StoryIntroCheer',0),('RemoveObstacle','StartTutorial',0),
