@@ -48,6 +48,34 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void ARegionNotYetOwnedJoinsItsBindingThroughTheLockedLandItsMapPaints()
+		{
+			using (var scene = new GameScene())
+			{
+				scene.RunToMainMenu(menu =>
+				{
+					try
+					{
+						// The map's view copies its locked-land prefab and paints it with its brush,
+						// then the region's binding goes on to its lock and unlock signs.
+						Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType(typeof(TileGroupView)).Length > 0, 300));
+						Engine.RunFrames(2);
+						var region = Object.FindObjectsOfType(typeof(TileGroupView)).Cast<TileGroupView>().First(v => v.ViewModel.UserTileGroup == null);
+						Transform[] parts = region.GetComponentsInChildren<Transform>(true);
+
+						Assert.Equal(!region.ViewModel.CanUnlock, parts.Single(t => t.name == "Sign_L01").gameObject.activeSelf);
+						Assert.Equal(region.ViewModel.CanUnlock, parts.Single(t => t.name == "LandUnlockSign_L01").gameObject.activeSelf);
+					}
+					finally
+					{
+						Application.Quit();
+						Engine.RunFrames(1);
+					}
+				});
+			}
+		}
+
+		[Fact]
 		public void APlaceholderCopyAnswersTheLookupsItsPrefabWouldAndNoMore()
 		{
 			Engine.Reset();
