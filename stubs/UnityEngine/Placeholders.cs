@@ -12,9 +12,9 @@ namespace UnityEngine
     // public Component or GameObject field (a blank prefab asset, not a child, for a field named
     // "...Prefab"), a blank asset for each public field of another engine object type (a
     // ScriptableObject, texture, material, sound), a filled instance for each [Serializable]
-    // plain-class field, and empty arrays, lists and strings as Unity would deserialize them; the engine's and
-    // plug-ins' components get a blank asset for each asset they serialize (a sprite's atlas, the
-    // atlas's material, a texture). A texture, sound or other asset is an empty object of the type
+    // plain-class field, and empty arrays, lists and strings as Unity would deserialize them; the
+    // engine's and plug-ins' components get a blank asset for each asset they serialize (a
+    // sprite's atlas, the atlas's material, a texture). A texture, sound or other asset is an empty object of the type
     // asked for. The placeholder and its copies answer the lookups its prefab would: a child found
     // by name is a blank child of that name, a concrete component asked of it a blank one.
     internal static class Placeholders
