@@ -31,6 +31,8 @@ public static class Program
             server = "127.0.0.1:8080";
         ServerUrl = (server.Contains("://") ? server : "http://" + server).TrimEnd('/') + "/";
 
+        // Frames take real time, as on a device.
+        Engine.Paced = true;
         Engine.LoadScene(BuildScene);
         Engine.RunUntil(() => Engine.HasQuit, frames);
 
