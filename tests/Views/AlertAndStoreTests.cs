@@ -15,9 +15,9 @@ namespace Tests.Views
 	[Collection("DataFolder")]
 	public class AlertAndStoreTests
 	{
-		static AlertView WaitForAlert()
+		static AlertView WaitForAlert(int maxFrames = 200)
 		{
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, 200));
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, maxFrames));
 			return UnityEngine.Object.FindObjectOfType<AlertView>();
 		}
 
@@ -45,6 +45,35 @@ namespace Tests.Views
 					Click(WaitForAlert().ButtonGrid.transform.GetChild(1));
 					Engine.RunFrames(1);
 					Assert.True(Engine.HasQuit);
+				});
+		}
+
+		[Fact]
+		public void AnAnnouncementHeldByTheServerShowsOnTheNextStart()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					// A first start asks for no announcement and the menu shows none before the
+					// tutorial's end; the next start asks a server that holds one.
+					menu.ViewModel.SkipTutorialCommand.Execute(null);
+					string serverData = Directory.CreateDirectory(Path.Combine(scene.DataFolder, "server")).FullName;
+					File.WriteAllText(Path.Combine(serverData, "announcements.json"),
+						"[{\"announcement_id\": 1, \"title\": \"News\", \"message\": \"Server maintenance tonight\", \"has_close_button\": 1, \"buttons\": \"[{\\\"title\\\": \\\"OK\\\"}]\"}]");
+					var server = new Server.GameServer(null, serverData, ContentFiles.PathOf(""));
+					server.Start(0);
+					try
+					{
+						Program.ServerUrl = server.Url;
+						Cirrious.CrossCore.Mvx.Resolve<Cirrious.MvvmCross.Plugins.Messenger.IMvxMessenger>().Publish(new LanteFen.Messages.RestartGameMessage(this));
+						AlertView alert = WaitForAlert(2400);
+						Assert.Equal("News", alert.TitleLabel.text);
+						Assert.Equal("Server maintenance tonight", alert.MessageLabel.text);
+					}
+					finally
+					{
+						server.Stop();
+					}
 				});
 		}
 
