@@ -85,9 +85,15 @@ namespace Tests.Views
 				{
 					var model = menu.ViewModel.UserModel;
 					Assert.NotEmpty(model.GetUserStructureListOfType("obstacle"));
+					int xp = model.UserData.UserXp;
 					menu.ViewModel.ClearAllObstacle.Execute(null);
 					Assert.True(Engine.RunUntil(() => !model.GetUserStructureListOfType("obstacle").Any(), 600));
-					Assert.True(model.GetUserIncomeRecord("xp", "remove_obstacle").Amount > 0);
+					Assert.Null(UnityEngine.Object.FindObjectOfType<ObstacleView>());
+					// The XP is paid when its effect, dropped at the obstacle, reaches the menu's XP
+					// icon (a new save has no rare item due, so no item drops).
+					int earned = model.GetUserIncomeRecord("xp", "remove_obstacle").Amount;
+					Assert.True(earned > 0);
+					Assert.True(Engine.RunUntil(() => model.UserData.UserXp == xp + earned, 300));
 				});
 		}
 
