@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using LanteFen.Messages;
 using LanteFen.ViewModels;
 using Tests.Start;
 using UnityEngine;
@@ -65,7 +68,7 @@ namespace Tests.Views
 					try
 					{
 						Program.ServerUrl = server.Url;
-						Cirrious.CrossCore.Mvx.Resolve<Cirrious.MvvmCross.Plugins.Messenger.IMvxMessenger>().Publish(new LanteFen.Messages.RestartGameMessage(this));
+						Mvx.Resolve<IMvxMessenger>().Publish(new RestartGameMessage(this));
 						AlertView alert = WaitForAlert(2400);
 						Assert.Equal("News", alert.TitleLabel.text);
 						Assert.Equal("Server maintenance tonight", alert.MessageLabel.text);
