@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cirrious.CrossCore;
+using Cirrious.MvvmCross.Plugins.Messenger;
+using LanteFen.Messages;
 using LanteFen.ViewModels;
 using Tests.Start;
 using UnityEngine;
@@ -15,9 +18,9 @@ namespace Tests.Views
 	[Collection("DataFolder")]
 	public class AlertAndStoreTests
 	{
-		static AlertView WaitForAlert()
+		static AlertView WaitForAlert(int maxFrames = 200)
 		{
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, 200));
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertView>() != null, maxFrames));
 			return UnityEngine.Object.FindObjectOfType<AlertView>();
 		}
 
@@ -49,6 +52,35 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void AnAnnouncementHeldByTheServerShowsOnTheNextStart()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					// A first start asks for no announcement and the menu shows none before the
+					// tutorial's end; the next start asks a server that holds one.
+					menu.ViewModel.SkipTutorialCommand.Execute(null);
+					string serverData = Directory.CreateDirectory(Path.Combine(scene.DataFolder, "server")).FullName;
+					File.WriteAllText(Path.Combine(serverData, "announcements.json"),
+						"[{\"announcement_id\": 1, \"title\": \"News\", \"message\": \"Server maintenance tonight\", \"has_close_button\": 1, \"buttons\": \"[{\\\"title\\\": \\\"OK\\\"}]\"}]");
+					var server = new Server.GameServer(null, serverData, ContentFiles.PathOf(""));
+					server.Start(0);
+					try
+					{
+						Program.ServerUrl = server.Url;
+						Mvx.Resolve<IMvxMessenger>().Publish(new RestartGameMessage(this));
+						AlertView alert = WaitForAlert(2400);
+						Assert.Equal("News", alert.TitleLabel.text);
+						Assert.Equal("Server maintenance tonight", alert.MessageLabel.text);
+					}
+					finally
+					{
+						server.Stop();
+					}
+				});
+		}
+
+		[Fact]
 		public void ClearAllObstacleRemovesTheObstacleAndPaysItsReward()
 		{
 			using (var scene = new GameScene())
@@ -56,9 +88,15 @@ namespace Tests.Views
 				{
 					var model = menu.ViewModel.UserModel;
 					Assert.NotEmpty(model.GetUserStructureListOfType("obstacle"));
+					int xp = model.UserData.UserXp;
 					menu.ViewModel.ClearAllObstacle.Execute(null);
 					Assert.True(Engine.RunUntil(() => !model.GetUserStructureListOfType("obstacle").Any(), 600));
-					Assert.True(model.GetUserIncomeRecord("xp", "remove_obstacle").Amount > 0);
+					Assert.Null(UnityEngine.Object.FindObjectOfType<ObstacleView>());
+					// The XP is paid when its effect, dropped at the obstacle, reaches the menu's XP
+					// icon (a new save has no rare item due, so no item drops).
+					int earned = model.GetUserIncomeRecord("xp", "remove_obstacle").Amount;
+					Assert.True(earned > 0);
+					Assert.True(Engine.RunUntil(() => model.UserData.UserXp == xp + earned, 300));
 				});
 		}
 
