@@ -87,8 +87,8 @@ public static class Program
         GameObject structureGrid = new GameObject("StructureGrid");
         structureGrid.AddComponent<StructureGrid>().Grid = structureGrid.AddComponent<GFRectGrid>();
 
-        // The camera rig: the pivot carries the controller and its gesture recognizers, the main
-        // camera hangs below it.
+        // The camera rig: the pivot carries the controller, its gesture recognizers and their
+        // raycaster, the main camera hangs below it.
         GameObject cameraPivot = Tagged("CameraPivot");
         cameraPivot.AddComponent<TapRecognizer>();
         cameraPivot.AddComponent<HoldPressRecognizer>();
@@ -100,6 +100,10 @@ public static class Program
         mainCamera.transform.localEulerAngles = new Vector3(30f, 0f, 0f);
         cameraPivot.AddComponent<CameraController>().cameras = new[] { mainCamera.AddComponent<Camera>() };
         mainCamera.AddComponent<ScreenCapturer>();
+        // The recognizers share the pivot's raycaster.
+        ScreenRaycaster raycaster = cameraPivot.AddComponent<ScreenRaycaster>();
+        foreach (GestureRecognizer recognizer in cameraPivot.GetComponents<GestureRecognizer>())
+            recognizer.Raycaster = raycaster;
     }
 
     /// <summary>
