@@ -87,11 +87,14 @@ namespace Tests.Views
 				scene.RunToMainMenu(menu =>
 				{
 					var model = menu.ViewModel.UserModel;
-					Assert.NotEmpty(model.GetUserStructureListOfType("obstacle"));
+					int obstacles = model.GetUserStructureListOfType("obstacle").Count();
+					Assert.True(obstacles > 0);
+					// The obstacles on land not yet owned keep their views.
+					int views = UnityEngine.Object.FindObjectsOfType(typeof(ObstacleView)).Length;
 					int xp = model.UserData.UserXp;
 					menu.ViewModel.ClearAllObstacle.Execute(null);
 					Assert.True(Engine.RunUntil(() => !model.GetUserStructureListOfType("obstacle").Any(), 600));
-					Assert.Null(UnityEngine.Object.FindObjectOfType<ObstacleView>());
+					Assert.Equal(views - obstacles, UnityEngine.Object.FindObjectsOfType(typeof(ObstacleView)).Length);
 					// The XP is paid when its effect, dropped at the obstacle, reaches the menu's XP
 					// icon (a new save has no rare item due, so no item drops).
 					int earned = model.GetUserIncomeRecord("xp", "remove_obstacle").Amount;
