@@ -80,7 +80,7 @@ public class StartView : BaseViewController, IMvxModalUnityView
 		if( ViewModel.AutoStart ) {
 			StartButtonClick(null);
 		} else if( ViewModel.ProgressReport.Progress >= 1.0f ) {
-			if( ViewModel.UserModel.UserTutorialList.Where (x => x.TutorialId == TutorialId.BuildRecource.ToString("F")).FirstOrDefault () == null ) {
+			if( ViewModel.UserModel.UserTutorialList.Where (x => x.TutorialId == TutorialId.BuildRecource.ToString()).FirstOrDefault () == null ) {
 				Debug.Log ("Does not exist yet!!!!");
 			}
 			// The button is shown only while the tutorial is unfinished; otherwise the view starts
