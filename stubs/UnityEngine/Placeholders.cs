@@ -7,16 +7,18 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    // A prefab is a GameObject named after the path's last segment carrying the MonoBehaviour of
-    // that class name (from any loaded assembly), with a blank child (and its component) for each
-    // public Component or GameObject field (a blank prefab asset, not a child, for a field named
-    // "...Prefab"), a blank asset for each public field of another engine object type (a
-    // ScriptableObject, texture, material, sound), a filled instance for each [Serializable]
-    // plain-class field, and empty arrays, lists and strings as Unity would deserialize them; the
-    // engine's and plug-ins' components get a blank asset for each asset they serialize (a
-    // sprite's atlas, the atlas's material, a texture). A texture, sound or other asset is an empty object of the type
-    // asked for. The placeholder and its copies answer the lookups its prefab would: a child found
-    // by name is a blank child of that name, a concrete component asked of it a blank one.
+    // A prefab is a GameObject named after the path's last segment carrying the MonoBehaviour of that
+    // class name (from any loaded assembly), with a blank child (and its component, of its concrete
+    // kind where an engine or plug-in class is abstract) for each public Component or GameObject field
+    // (a blank prefab asset, not a child, for a field named "...Prefab"), a blank asset for each
+    // public field of another engine object type (a ScriptableObject, texture, material, sound), a
+    // filled instance for each [Serializable] plain-class field, and empty arrays, lists and strings
+    // as Unity would deserialize them; the engine's and plug-ins' components get a blank asset for
+    // each asset they serialize (a sprite's atlas, the atlas's material, a texture) and a blank child
+    // for each part of their own tree they link (a progress bar's thumb). A texture, sound or other
+    // asset is an empty object of the type asked for. The placeholder and its copies answer the
+    // lookups its prefab would: a child found by name is a blank child of that name, a concrete
+    // component asked of it a blank one.
     internal static class Placeholders
     {
         const int MaxDepth = 3;
@@ -107,7 +109,7 @@ namespace UnityEngine
         {
             if (IsStandIn(target.GetType()))
             {
-                FillAssets(target);
+                FillAssets(target, owner);
                 return;
             }
             foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -118,6 +120,9 @@ namespace UnityEngine
                     continue;
                 Type type = f.FieldType;
                 object value = null;
+                // An engine or plug-in component class left abstract is held as its concrete kind.
+                if (typeof(Component).IsAssignableFrom(type) && type.IsAbstract && IsStandIn(type))
+                    type = Concrete(type) ?? type;
                 if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
                 {
                     // A field named as a prefab holds a prefab asset, which the code copies.
@@ -130,7 +135,7 @@ namespace UnityEngine
                     {
                         Component c = child.gameObject.AddComponent(type);
                         if (IsStandIn(type))
-                            FillAssets(c);
+                            FillAssets(c, child.gameObject);
                         else if (depth < MaxDepth && path.Add(type))
                         {
                             Fill(c, child.gameObject, path, depth + 1);
@@ -167,11 +172,18 @@ namespace UnityEngine
         }
 
         // The assets a stand-in component serializes ([SerializeField] references to engine
-        // objects) as blank ones: an atlas prefab (with its blank material), a material, a texture.
-        static void FillAssets(object target)
+        // objects) as blank ones: an atlas prefab (with its blank material), a material, a texture;
+        // and a blank child for each public Transform field, the part of its own tree the widget
+        // links (a progress bar's thumb).
+        static void FillAssets(object target, GameObject owner)
         {
             for (Type level = target.GetType(); level != null && IsStandIn(level); level = level.BaseType)
             {
+                foreach (FieldInfo f in level.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (f.FieldType == typeof(Transform) && f.GetValue(target) == null && !f.IsDefined(typeof(NonSerializedAttribute), true))
+                        f.SetValue(target, AddChild(owner.transform, f.Name));
+                }
                 foreach (FieldInfo f in level.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(target) != null || !Cloner.HasAttribute(f, "SerializeField"))
@@ -232,21 +244,24 @@ namespace UnityEngine
             }
         }
 
+        // The first concrete subclass of an abstract type, from its own assembly.
+        static Type Concrete(Type type)
+        {
+            Type concrete = null;
+            foreach (Type t in TypesOf(type.Assembly))
+            {
+                if (t != null && !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t) && (concrete == null || t.Name.Length < concrete.Name.Length))
+                    concrete = t;
+            }
+            return concrete;
+        }
+
         // An empty object of the type (or, for an abstract type, of its first concrete subclass).
         static Object MakeAsset(string name, Type type)
         {
-            Type concrete = type;
-            if (type.IsAbstract)
-            {
-                concrete = null;
-                foreach (Type t in TypesOf(type.Assembly))
-                {
-                    if (t != null && !t.IsAbstract && type.IsAssignableFrom(t) && (concrete == null || t.Name.Length < concrete.Name.Length))
-                        concrete = t;
-                }
-                if (concrete == null)
-                    return null;
-            }
+            Type concrete = type.IsAbstract ? Concrete(type) : type;
+            if (concrete == null)
+                return null;
             Object asset = New(concrete) as Object;
             if (asset != null)
                 asset.name = name;
