@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using Cirrious.CrossCore;
-using Cirrious.MvvmCross.ViewModels;
-using Cirrious.MvvmCross.Views;
 using EvdaFen.IO;
 using LanteFen.ViewModels;
 using Newtonsoft.Json.Linq;
@@ -27,12 +23,11 @@ namespace Tests.Plugins
 			scene.Dispose();
 		}
 
-		// A new save's tutorial keeps the menu's panel commands shut, so the panel is shown as
-		// they show it: through the view dispatcher.
-		static T Show<T>(Type viewModel) where T : UnityEngine.Object
+		// The menu's panel commands open once the tutorial has ended.
+		static T Open<T>(UserMainMenuView menu, System.Windows.Input.ICommand command) where T : UnityEngine.Object
 		{
-			var parameters = new Dictionary<string, string> { { "UpdateUIProcess", "True" } };
-			Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(new MvxViewModelRequest(viewModel, new MvxBundle(parameters), null, null));
+			menu.ViewModel.SkipTutorialCommand.Execute(null);
+			command.Execute(null);
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 100));
 			return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 		}
@@ -42,7 +37,7 @@ namespace Tests.Plugins
 		{
 			scene.RunToMainMenu(menu =>
 			{
-				SettingPanelView view = Show<SettingPanelView>(typeof(SettingPanelViewModel));
+				SettingPanelView view = Open<SettingPanelView>(menu, menu.ViewModel.ShowSettingPanelCommand);
 				Assert.True(view.ViewModel.IsMusicEnabled);
 
 				UICamera.Notify(view.MusicButton.gameObject, "OnClick", null);
@@ -59,7 +54,7 @@ namespace Tests.Plugins
 		{
 			scene.RunToMainMenu(menu =>
 			{
-				OrderBoardPanelView view = Show<OrderBoardPanelView>(typeof(OrderBoardPanelViewModel));
+				OrderBoardPanelView view = Open<OrderBoardPanelView>(menu, menu.ViewModel.OpenOrderBoardCommand);
 				Engine.RunFrames(30);
 
 				Assert.NotEmpty(view.ViewModel.List);
