@@ -166,27 +166,15 @@ namespace Tests.Views
 			using (var scene = new GameScene())
 				scene.RunToMainMenu(menu =>
 				{
-					// With the tutorial running the build button stays shut; the build panel opens
-					// from a stored item's "go" for a structure the player lacks (Wheat, from the
-					// wheat field), the item bought with a gem from the storage upgrade's list.
-					menu.ViewModel.StorageFullButtonCommand.Execute(null);
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoragePanelView>() != null, 100));
-					StoragePanelView storage = UnityEngine.Object.FindObjectOfType<StoragePanelView>();
-					Click(storage.ToggleUpgradeButton);
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemRequirementView>() != null, 100));
-					Click(UnityEngine.Object.FindObjectOfType<ItemRequirementView>().ItemButton);
-					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() != null, 100));
-					Click(UnityEngine.Object.FindObjectOfType<BuyItemPanelView>().BuyItemButton);
-					Click(storage.CloseUpgradeButton);
+					// The build button opens the panel once the tutorial has ended.
+					menu.ViewModel.SkipTutorialCommand.Execute(null);
 					for (int open = 0; open < 2; open++)
 					{
-						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StorageItemElementView>() != null, 100));
-						Click(UnityEngine.Object.FindObjectOfType<StorageItemElementView>().ItemButton);
-						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DiscardItemPanelView>() != null, 100));
-						Click(UnityEngine.Object.FindObjectOfType<DiscardItemPanelView>().GoButton);
+						menu.ViewModel.OpenBuildCommand.Execute(null);
 						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>() != null, 100));
 						UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>().ViewModel.CloseCommand.Execute(null);
 						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>() == null, 100));
+						Assert.False(menu.ViewModel.UserModel.UserData.IsUIPanelOpened);
 					}
 				});
 		}
