@@ -1,47 +1,11 @@
 namespace EvdaFen.WebService
 {
 	/// <summary>
-	/// The update check's state and progress. The service updates this same object, so it may be polled.
+	/// The update check's state and progress, kept as the setup's are. The service updates this same
+	/// object, so it may be polled; the check only asks for the latest version, and the downloads
+	/// report their own needs.
 	/// </summary>
-	public class BundleUpdateServiceCheckForUpdateProgress : IStateAndProgress
+	public class BundleUpdateServiceCheckForUpdateProgress : BundleUpdateServiceSetupProgress
 	{
-		private volatile string errorMessage;
-
-		public ProgressState State { get; private set; }
-		public float Progress { get; private set; }
-		public BundleErrorType ErrorType { get; private set; }
-
-		public string GetErrorMessage()
-		{
-			return errorMessage;
-		}
-
-		/// <summary>
-		/// The check only asks for the latest version; the downloads report their own needs.
-		/// </summary>
-		public long GetDiskSpaceRequired()
-		{
-			return 0;
-		}
-
-		public bool IsSpaceAvailableEnough
-		{
-			get { return ErrorType != BundleErrorType.NotEnoughDiskSpace; }
-		}
-
-		internal void Set(ProgressState state, float progress)
-		{
-			ErrorType = BundleErrorType.None;
-			errorMessage = null;
-			Progress = progress;
-			State = state;
-		}
-
-		internal void Fail(BundleErrorType errorType, string message)
-		{
-			ErrorType = errorType;
-			errorMessage = message;
-			State = ProgressState.Error;
-		}
 	}
 }

@@ -17,7 +17,7 @@ namespace EvdaFen.WebService
 		}
 
 		/// <summary>
-		/// The setup only unpacks what is already on the device.
+		/// The setup only unpacks what is already on the device; the update check only asks.
 		/// </summary>
 		public long GetDiskSpaceRequired()
 		{
