@@ -12,6 +12,7 @@ using EvdaFen.Threading;
 using EvdaFen.WebService;
 using LanteFen.Models.DB;
 using UnityEngine;
+using Tests.Start;
 using Xunit;
 
 namespace Tests.Bundles
@@ -68,57 +69,31 @@ namespace Tests.Bundles
 		}
 
 		/// <summary>
-		/// The game's content, beside this file in the repository.
-		/// </summary>
-		/// <summary>
 		/// Starts the handler's service on a fresh engine main thread and runs frames until the
 		/// handler saw the last call, then runs the check on that thread.
 		/// </summary>
 		static void Start(Handler handler, string lastCall, Action check)
 		{
-			Exception error = null;
-			Thread main = new Thread(() =>
+			StartTests.OnMainThread(() =>
 			{
-				Engine.Reset();
-				UnityEngine.Object.DestroyImmediate(UIThreadDispatcher.Instance.gameObject);
-				UIThreadDispatcher.Instantiate();
-				try
+				ParallelBundleUpdateServiceThreadManager.Instantiate();
+				if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
 				{
-					ParallelBundleUpdateServiceThreadManager.Instantiate();
-					if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
-					{
-						ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
-					}
-					StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-					Preferences.Instantiate(StoragePath.Instance, ApplicationDetails.CurrentDetails);
-					handler.Init();
-					handler.ParallelBundleUpdateService.SetupAsync();
-					Stopwatch watch = Stopwatch.StartNew();
-					while (!handler.Calls.Contains(lastCall) && watch.Elapsed < TimeSpan.FromSeconds(20))
-					{
-						Engine.Frame();
-						Thread.Sleep(2);
-					}
-					Engine.RunFrames(3);
-					check();
+					ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
 				}
-				catch (Exception e)
+				StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
+				Preferences.Instantiate(StoragePath.Instance, ApplicationDetails.CurrentDetails);
+				handler.Init();
+				handler.ParallelBundleUpdateService.SetupAsync();
+				Stopwatch watch = Stopwatch.StartNew();
+				while (!handler.Calls.Contains(lastCall) && watch.Elapsed < TimeSpan.FromSeconds(20))
 				{
-					error = e;
+					Engine.Frame();
+					Thread.Sleep(2);
 				}
-				finally
-				{
-					UnityEngine.Object.DestroyImmediate(UIThreadDispatcher.Instance.gameObject);
-					Engine.Reset();
-				}
-			});
-			main.IsBackground = true;
-			main.Start();
-			Assert.True(main.Join(40000), "the main thread did not finish");
-			if (error != null)
-			{
-				ExceptionDispatchInfo.Capture(error).Throw();
-			}
+				Engine.RunFrames(3);
+				check();
+			}, 40000);
 		}
 
 		[Fact]

@@ -31,29 +31,15 @@ namespace Tests.Models
             public void LogEvent(string eventName, Dictionary<string, object> parameters) { Names.Add(eventName); }
         }
 
-        readonly string folder = Path.Combine(Path.GetTempPath(), "model-tests-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
-        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly NewSave save = new NewSave();
         readonly Events events = new Events();
         readonly UserModel model;
 
         public UserModelTests()
         {
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
-            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
-            {
-                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
-            }
-            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
-
             MvxSingleton.ClearAllSingletons();
             MvxSimpleIoCContainer.Initialize();
-            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
-            database.Connect();
-            database.Upgrade(new List<int> { 1, 60 });
-            Mvx.RegisterSingleton(database);
+            save.Connect();
             new Cirrious.MvvmCross.Plugins.Sound.Unity.Plugin().Load();
             Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], events));
             model = new UserModel();
@@ -64,11 +50,7 @@ namespace Tests.Models
 
         public void Dispose()
         {
-            database.Disconnect();
-            SqliteConnection.ClearAllPools();
-            MvxSingleton.ClearAllSingletons();
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
-            Directory.Delete(folder, true);
+            save.Dispose();
         }
 
         [Fact]
@@ -96,7 +78,7 @@ namespace Tests.Models
             Assert.True(placeholder.UserStructureId > 0);
             Assert.Same(placeholder, model.GetUserStructure(placeholder.UserStructureId));
             Assert.Equal(2, model.GetUserStructureCount(1));
-            Assert.Equal(850, database.Connection.Table<UserData>().First().UserCoin);
+            Assert.Equal(850, save.Database.Connection.Table<UserData>().First().UserCoin);
         }
         [Fact]
         public void CollectingPaysOutTheWholeCoinsAndKeepsTheFraction()

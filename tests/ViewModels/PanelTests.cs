@@ -25,35 +25,15 @@ namespace Tests.ViewModels
     /// </summary>
     public class PanelTests : IDisposable
     {
-        class NoEvents : IEventLoggable
-        {
-            public bool IsThreadable { get { return true; } }
-            public void LogEvent(string eventName, Dictionary<string, object> parameters) { }
-        }
-
-        readonly string folder = Path.Combine(Path.GetTempPath(), "panel-tests-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
-        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly NewSave save = new NewSave();
         readonly MvxMessenger messenger = new MvxMessenger();
         readonly UserModel model;
 
         public PanelTests()
         {
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
-            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
-            {
-                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
-            }
-            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
-
             MvxSingleton.ClearAllSingletons();
             MvxSimpleIoCContainer.Initialize();
-            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
-            database.Connect();
-            database.Upgrade(new List<int> { 1, 60 });
-            Mvx.RegisterSingleton(database);
+            save.Connect();
             Mvx.RegisterSingleton<IMvxMessenger>(messenger);
             new Cirrious.MvvmCross.Plugins.Sound.Unity.Plugin().Load();
             Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], new NoEvents()));
@@ -63,11 +43,7 @@ namespace Tests.ViewModels
 
         public void Dispose()
         {
-            database.Disconnect();
-            SqliteConnection.ClearAllPools();
-            MvxSingleton.ClearAllSingletons();
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
-            Directory.Delete(folder, true);
+            save.Dispose();
         }
 
         [Fact]

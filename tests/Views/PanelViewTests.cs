@@ -42,36 +42,17 @@ namespace Tests.Views
             protected override Assembly[] GetViewModelAssemblies() { return new[] { typeof(EarnGemPanelViewModel).Assembly }; }
         }
 
-        class NoEvents : IEventLoggable
-        {
-            public bool IsThreadable { get { return true; } }
-            public void LogEvent(string eventName, Dictionary<string, object> parameters) { }
-        }
-
-        readonly string folder = Path.Combine(Path.GetTempPath(), "views-tests-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("LANTEFEN_DATA");
-        readonly Database database = new Database { From = LoadDatabaseFrom.StreamingAssets, Name = "user.db", AttachmentNames = new[] { "app.db" } };
+        readonly NewSave save = new NewSave();
         readonly UserModel model;
 
         public PanelViewTests()
         {
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", folder);
             Engine.Reset();
-            if (!ApplicationDetails.Has(ApplicationDetails.CurrentSkin))
-            {
-                ApplicationDetails.Add(ApplicationDetails.CurrentSkin, new ApplicationDetails { ApplicationVersion = "1.60" });
-            }
-            StoragePath.Instantiate(ApplicationDetails.CurrentDetails);
-            ContentFiles.Load(Path.Combine(StoragePath.Instance.GetStreamingAssetsPath(), "app.db"), "app.sql");
-            ContentFiles.Load(StoragePath.Instance.GetSecureDocumentPath("user.db"), "user.sql");
 
             MvxSingleton.ClearAllSingletons();
             new ViewsSetup().Initialize();
             Cirrious.MvvmCross.Plugins.Messenger.PluginLoader.Instance.EnsureLoaded();
-            database.Connected += connection => IDataAccessObjectExtensionMethods.Connection = connection;
-            database.Connect();
-            database.Upgrade(new List<int> { 1, 60 });
-            Mvx.RegisterSingleton(database);
+            save.Connect();
             Mvx.RegisterSingleton<IStatisticsService>(new StatisticsService(new IStatisticsCollectable[0], new NoEvents()));
             model = new UserModel();
             var questSystem = new QuestSystem();
@@ -83,11 +64,7 @@ namespace Tests.Views
         public void Dispose()
         {
             Engine.Reset();
-            database.Disconnect();
-            SqliteConnection.ClearAllPools();
-            MvxSingleton.ClearAllSingletons();
-            Environment.SetEnvironmentVariable("LANTEFEN_DATA", previousFolder);
-            try { Directory.Delete(folder, true); } catch (IOException) { }
+            save.Dispose();
         }
 
         [Fact]
