@@ -28,55 +28,47 @@ namespace Tests.Models
 				{
 					UserMainMenuViewModel vm = menu.ViewModel;
 					UserModel user = vm.UserModel;
-					try
+					Assert.True(vm.ShowStoryIntro);
+					Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntro));
+
+					// The intro's sequence ends the intro; the arrival's boat brings the cutscene.
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntro)
+						&& user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
+					Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
+
+					// The arrival's dialog, read to its end, ends the story intro.
+					DialogPanelViewModel dialog = Find<DialogPanelView>().ViewModel;
+					dialog.GoCommand.Execute(null);
+					dialog.GoCommand.Execute(null);
+					Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroCheer));
+					Assert.True(user.IsUserTutorialStarted(TutorialId.StartTutorial));
+
+					Assert.Equal("StartTutorial1", vm.TutorialDialog.TutorialDialogName);
+					for (int i = 2; i <= 4; i++)
 					{
-						Assert.True(vm.ShowStoryIntro);
-						Assert.True(user.IsUserTutorialStarted(TutorialId.StoryIntro));
-
-						// The intro's sequence ends the intro; the arrival's boat brings the cutscene.
-						Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntro)
-							&& user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
-						Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
-
-						// The arrival's dialog, read to its end, ends the story intro.
-						DialogPanelViewModel dialog = Find<DialogPanelView>().ViewModel;
-						dialog.GoCommand.Execute(null);
-						dialog.GoCommand.Execute(null);
-						Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroCheer));
-						Assert.True(user.IsUserTutorialStarted(TutorialId.StartTutorial));
-
-						Assert.Equal("StartTutorial1", vm.TutorialDialog.TutorialDialogName);
-						for (int i = 2; i <= 4; i++)
-						{
-							vm.TutorialContinueCommand.Execute(null);
-							Assert.Equal("StartTutorial" + i, vm.TutorialDialog.TutorialDialogName);
-						}
-						Assert.False(vm.ShowTutorialContinueButton);
-
-						vm.IsCheatEnabled = true;
-						vm.SkipTutorialCommand.Execute(null);
-						Assert.True(user.IsTutorialEnded());
-						int coins = user.UserData.UserCoin;
-						vm.AddCoinCommand.Execute(null);
-						Assert.True(user.UserData.UserCoin > coins);
-
-						vm.OpenStorageCommand.Execute(null);
-						Find<StoragePanelView>().ViewModel.CloseCommand.Execute(null);
-						vm.ShowSettingPanelCommand.Execute(null);
-						Find<SettingPanelView>().ViewModel.CloseCommand.Execute(null);
-						Engine.RunFrames(10);
-						vm.OpenOrderBoardCommand.Execute(null);
-						Assert.NotNull(Find<OrderBoardPanelView>().ViewModel.PanelAnimation);
-						Find<OrderBoardPanelView>().ViewModel.CloseCommand.Execute(null);
-						Engine.RunFrames(10);
-						vm.OpenBuildCommand.Execute(null);
-						Assert.NotNull(Find<BuildStructurePanelView>());
+						vm.TutorialContinueCommand.Execute(null);
+						Assert.Equal("StartTutorial" + i, vm.TutorialDialog.TutorialDialogName);
 					}
-					finally
-					{
-						vm.IsCheatEnabled = false;
-						vm.DisposeAllTimer();
-					}
+					Assert.False(vm.ShowTutorialContinueButton);
+
+					vm.IsCheatEnabled = true;
+					vm.SkipTutorialCommand.Execute(null);
+					Assert.True(user.IsTutorialEnded());
+					int coins = user.UserData.UserCoin;
+					vm.AddCoinCommand.Execute(null);
+					Assert.True(user.UserData.UserCoin > coins);
+
+					vm.OpenStorageCommand.Execute(null);
+					Find<StoragePanelView>().ViewModel.CloseCommand.Execute(null);
+					vm.ShowSettingPanelCommand.Execute(null);
+					Find<SettingPanelView>().ViewModel.CloseCommand.Execute(null);
+					Engine.RunFrames(10);
+					vm.OpenOrderBoardCommand.Execute(null);
+					Assert.NotNull(Find<OrderBoardPanelView>().ViewModel.PanelAnimation);
+					Find<OrderBoardPanelView>().ViewModel.CloseCommand.Execute(null);
+					Engine.RunFrames(10);
+					vm.OpenBuildCommand.Execute(null);
+					Assert.NotNull(Find<BuildStructurePanelView>());
 				});
 		}
 
@@ -88,40 +80,33 @@ namespace Tests.Models
 				{
 					UserMainMenuViewModel vm = menu.ViewModel;
 					UserModel user = vm.UserModel;
-					try
+					Assert.True(Engine.RunUntil(() => Find<UserStructureListView>() != null, 100));
+					UserStructureListViewModel structures = Find<UserStructureListView>().ViewModel;
+					foreach (UserStructureViewModel structure in structures.List.ToList())
 					{
-						Assert.True(Engine.RunUntil(() => Find<UserStructureListView>() != null, 100));
-						UserStructureListViewModel structures = Find<UserStructureListView>().ViewModel;
-						foreach (UserStructureViewModel structure in structures.List.ToList())
-						{
-							structure.StructureClickCommand.Execute(null);
-						}
-
-						vm.SkipAllQuestTutorialCommand.Execute(null);
-						Assert.True(user.IsTutorialEnded());
-
-						vm.OpenBuildCommand.Execute(null);
-						Engine.RunFrames(2);
-						Find<BuildStructurePanelView>().ViewModel.StructureList.First(x => x.Structure.StructureName == "Beach Hut").PlaceStructureCommand.Execute(false);
-						UserStructureViewModel built = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
-						Engine.RunFrames(2);
-						built.BuildCommand.Execute(null);
-						Engine.RunFrames(2);
-						built.RushCommand.Execute(null);
-						Assert.Equal("build", built.UserStructure.ProcessType);
-						built.StructureClickCommand.Execute(null);
-						Assert.Equal("none", built.UserStructure.ProcessType);
-						Assert.Equal(2, user.GetUserStructureCount(built.UserStructure.StructureId));
-
-						foreach (UserStructureViewModel structure in structures.List.ToList())
-						{
-							structure.StructureClickCommand.Execute(null);
-							Engine.RunFrames(2);
-						}
+						structure.StructureClickCommand.Execute(null);
 					}
-					finally
+
+					vm.SkipAllQuestTutorialCommand.Execute(null);
+					Assert.True(user.IsTutorialEnded());
+
+					vm.OpenBuildCommand.Execute(null);
+					Engine.RunFrames(2);
+					Find<BuildStructurePanelView>().ViewModel.StructureList.First(x => x.Structure.StructureName == "Beach Hut").PlaceStructureCommand.Execute(false);
+					UserStructureViewModel built = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
+					Engine.RunFrames(2);
+					built.BuildCommand.Execute(null);
+					Engine.RunFrames(2);
+					built.RushCommand.Execute(null);
+					Assert.Equal("build", built.UserStructure.ProcessType);
+					built.StructureClickCommand.Execute(null);
+					Assert.Equal("none", built.UserStructure.ProcessType);
+					Assert.Equal(2, user.GetUserStructureCount(built.UserStructure.StructureId));
+
+					foreach (UserStructureViewModel structure in structures.List.ToList())
 					{
-						vm.DisposeAllTimer();
+						structure.StructureClickCommand.Execute(null);
+						Engine.RunFrames(2);
 					}
 				});
 		}

@@ -22,59 +22,51 @@ namespace Tests.Views
 				{
 					UserMainMenuViewModel vm = menu.ViewModel;
 					UserModel user = vm.UserModel;
-					try
+					vm.IsCheatEnabled = true;
+					vm.SkipTutorialCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserStructureListView>() != null, 100));
+					UserStructureListViewModel structures = Object.FindObjectOfType<UserStructureListView>().ViewModel;
+					// The casino opens at level 3.
+					for (int i = 0; i < 4 && user.UserData.UserLevel < 3; i++)
 					{
-						vm.IsCheatEnabled = true;
-						vm.SkipTutorialCommand.Execute(null);
-						Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserStructureListView>() != null, 100));
-						UserStructureListViewModel structures = Object.FindObjectOfType<UserStructureListView>().ViewModel;
-						// The casino opens at level 3.
-						for (int i = 0; i < 4 && user.UserData.UserLevel < 3; i++)
-						{
-							vm.AddXpCommand.Execute(null);
-							Engine.RunFrames(5);
-						}
-						vm.AddCoinCommand.Execute(null);
-
-						// A casino built, rushed and tapped opens the slot machine.
-						vm.OpenBuildCommand.Execute(null);
-						Engine.RunFrames(2);
-						BuildStructurePanelViewModel build = Object.FindObjectOfType<BuildStructurePanelView>().ViewModel;
-						build.ShowStructureListCommand.Execute("facility");
-						build.StructureList.First(x => x.Structure.StructureName == "Casino").PlaceStructureCommand.Execute(false);
-						UserStructureViewModel casino = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
-						Engine.RunFrames(2);
-						casino.BuildCommand.Execute(null);
-						Engine.RunFrames(2);
-						casino.RushCommand.Execute(null);
-						casino.StructureClickCommand.Execute(null);
+						vm.AddXpCommand.Execute(null);
 						Engine.RunFrames(5);
-						casino.StructureClickCommand.Execute(null);
-						Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SlotMachinePanelView>() != null, 30));
-						Engine.RunFrames(10);
-						SlotMachinePanelView panel = Object.FindObjectOfType<SlotMachinePanelView>();
-						SlotMachinePanelViewModel slot = panel.ViewModel;
-
-						int coins = user.UserData.UserCoin;
-						UICamera.Notify(panel.SlotLeft.Button.gameObject, "OnClick", null);
-						SlotMachinePanelViewModel.SlotItemData prize = slot.GetSelectedWinPrize("left");
-						int items = user.GetUserItem(prize.PayoutItemID) == null ? 0 : user.GetUserItem(prize.PayoutItemID).Quantity;
-						Assert.True(slot.SpinLockValue);
-						Assert.Equal(coins - slot.SlotLeft.BuyinAmount, user.UserData.UserCoin);
-
-						// The reel stops, the prize is paid and the lock is released; nothing is downloaded
-						// meanwhile, so the frames need not take real time.
-						Engine.Paced = false;
-						Assert.True(Engine.RunUntil(() => !slot.SpinLockValue, 600));
-						Assert.Equal(coins - slot.SlotLeft.BuyinAmount + (prize.PayoutType == "coin" ? prize.PayoutAmount : 0), user.UserData.UserCoin);
-						if (prize.PayoutType == "item")
-							Assert.Equal(items + prize.PayoutAmount, user.GetUserItem(prize.PayoutItemID).Quantity);
 					}
-					finally
-					{
-						vm.IsCheatEnabled = false;
-						vm.DisposeAllTimer();
-					}
+					vm.AddCoinCommand.Execute(null);
+
+					// A casino built, rushed and tapped opens the slot machine.
+					vm.OpenBuildCommand.Execute(null);
+					Engine.RunFrames(2);
+					BuildStructurePanelViewModel build = Object.FindObjectOfType<BuildStructurePanelView>().ViewModel;
+					build.ShowStructureListCommand.Execute("facility");
+					build.StructureList.First(x => x.Structure.StructureName == "Casino").PlaceStructureCommand.Execute(false);
+					UserStructureViewModel casino = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
+					Engine.RunFrames(2);
+					casino.BuildCommand.Execute(null);
+					Engine.RunFrames(2);
+					casino.RushCommand.Execute(null);
+					casino.StructureClickCommand.Execute(null);
+					Engine.RunFrames(5);
+					casino.StructureClickCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SlotMachinePanelView>() != null, 30));
+					Engine.RunFrames(10);
+					SlotMachinePanelView panel = Object.FindObjectOfType<SlotMachinePanelView>();
+					SlotMachinePanelViewModel slot = panel.ViewModel;
+
+					int coins = user.UserData.UserCoin;
+					UICamera.Notify(panel.SlotLeft.Button.gameObject, "OnClick", null);
+					SlotMachinePanelViewModel.SlotItemData prize = slot.GetSelectedWinPrize("left");
+					int items = user.GetUserItem(prize.PayoutItemID) == null ? 0 : user.GetUserItem(prize.PayoutItemID).Quantity;
+					Assert.True(slot.SpinLockValue);
+					Assert.Equal(coins - slot.SlotLeft.BuyinAmount, user.UserData.UserCoin);
+
+					// The reel stops, the prize is paid and the lock is released; nothing is downloaded
+					// meanwhile, so the frames need not take real time.
+					Engine.Paced = false;
+					Assert.True(Engine.RunUntil(() => !slot.SpinLockValue, 600));
+					Assert.Equal(coins - slot.SlotLeft.BuyinAmount + (prize.PayoutType == "coin" ? prize.PayoutAmount : 0), user.UserData.UserCoin);
+					if (prize.PayoutType == "item")
+						Assert.Equal(items + prize.PayoutAmount, user.GetUserItem(prize.PayoutItemID).Quantity);
 				});
 		}
 	}
