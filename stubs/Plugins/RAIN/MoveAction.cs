@@ -18,8 +18,11 @@ namespace RAIN.Action
 		public Expression MoveTarget;
 
 		// The walker belongs to the game's navigator, a class the plug-in cannot name, so it is
-		// reached by the names the navigator and walker give it.
+		// reached by the names the navigator and walker give it, looked up once a start.
 		private Behaviour _walker;
+		private FieldInfo _targetPosition;
+		private PropertyInfo _targetPoint;
+		private MethodInfo _reset;
 
 		public override void Start(RAIN.Core.AI ai)
 		{
@@ -28,6 +31,13 @@ namespace RAIN.Action
 			{
 				FieldInfo pathFinder = ai.Navigator.GetType().GetField("pathFinder", Members);
 				_walker = pathFinder == null ? null : pathFinder.GetValue(ai.Navigator) as Behaviour;
+			}
+			if (_walker != null)
+			{
+				System.Type walkerType = _walker.GetType();
+				_targetPosition = walkerType.GetField("TargetPosition", Members);
+				_targetPoint = walkerType.GetProperty("TargetPoint", Members);
+				_reset = walkerType.GetMethod("Reset", Members, null, System.Type.EmptyTypes, null);
 			}
 			base.Start(ai);
 		}
@@ -49,15 +59,15 @@ namespace RAIN.Action
 
 			// A new target is handed to the walker, which paths again on its next update; until then
 			// the AI stands.
-			if ((Vector3)WalkerMember("TargetPosition") != target)
+			if ((Vector3)_targetPosition.GetValue(_walker) != target)
 			{
-				_walker.GetType().GetMethod("Reset", Members, null, System.Type.EmptyTypes, null).Invoke(_walker, null);
-				_walker.GetType().GetField("TargetPosition", Members).SetValue(_walker, target);
+				_reset.Invoke(_walker, null);
+				_targetPosition.SetValue(_walker, target);
 				ai.Kinematic.Velocity = Vector3.zero;
 				return ActionResult.RUNNING;
 			}
 
-			Vector3 toPoint = (Vector3)WalkerMember("TargetPoint") - ai.Kinematic.Position;
+			Vector3 toPoint = (Vector3)_targetPoint.GetValue(_walker, null) - ai.Kinematic.Position;
 			toPoint.y = 0f;
 			if (toPoint.magnitude <= ai.Motor.Speed * ai.DeltaTime && ai.DeltaTime > 0f)
 				ai.Kinematic.Velocity = toPoint / ai.DeltaTime;
@@ -72,12 +82,6 @@ namespace RAIN.Action
 		{
 			ai.Kinematic.Velocity = Vector3.zero;
 			base.Stop(ai);
-		}
-
-		private object WalkerMember(string name)
-		{
-			FieldInfo field = _walker.GetType().GetField(name, Members);
-			return field != null ? field.GetValue(_walker) : _walker.GetType().GetProperty(name, Members).GetValue(_walker, null);
 		}
 	}
 }
