@@ -64,7 +64,13 @@ public static class Program
 
         // The objects the start and the main menu look up by tag or type.
         Tagged("IntermediateSplashScreen");
-        Tagged("WorldBounds").AddComponent<BoxCollider>();
+        // The island: 50 by 50 cells from the origin, as the map's tiles lie. The camera's bounds
+        // are on the layer the gestures' raycaster ignores.
+        GameObject worldBoundsObject = Tagged("WorldBounds");
+        worldBoundsObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        BoxCollider worldBounds = worldBoundsObject.AddComponent<BoxCollider>();
+        worldBounds.center = new Vector3(IslandSize / 2f, 0f, IslandSize / 2f);
+        worldBounds.size = new Vector3(IslandSize, 0f, IslandSize);
         GameObject uiCamera = Tagged("UICamera");
         uiCamera.AddComponent<Camera>();
         GameObject overlayCamera = Tagged("OverlayCamera");
@@ -84,24 +90,43 @@ public static class Program
         new GameObject("AstarPath").AddComponent<AstarPath>();
         AIPool.Build();
         new GameObject("DevManager").AddComponent<DevManager>();
+        // The structure grid lies on the island's ground, which rays of the "Grid" layer hit; its
+        // tile type matrix is painted as land, its occupied matrix starts empty.
         GameObject structureGrid = new GameObject("StructureGrid");
-        structureGrid.AddComponent<StructureGrid>().Grid = structureGrid.AddComponent<GFRectGrid>();
+        structureGrid.layer = LayerMask.NameToLayer("Grid");
+        BoxCollider ground = structureGrid.AddComponent<BoxCollider>();
+        ground.center = worldBounds.center;
+        ground.size = worldBounds.size;
+        StructureGrid grid = structureGrid.AddComponent<StructureGrid>();
+        grid.Grid = structureGrid.AddComponent<GFRectGrid>();
+        grid.OccupiedMatrix = TileMatrix("OccupiedMatrix", structureGrid);
+        grid.TileTypeMatrix = TileMatrix("TileTypeMatrix", structureGrid);
+        Rotorz.Tile.Brush land = ScriptableObject.CreateInstance<Rotorz.Tile.Brush>();
+        land.name = "TileType_2";
+        for (int row = 0; row < IslandSize; row++)
+            for (int column = 0; column < IslandSize; column++)
+                land.Paint(grid.TileTypeMatrix, row, column);
 
         // The camera rig: the pivot carries the controller, its gesture recognizers and their
         // raycaster, the main camera hangs below it.
         GameObject cameraPivot = Tagged("CameraPivot");
-        cameraPivot.AddComponent<TapRecognizer>();
-        cameraPivot.AddComponent<HoldPressRecognizer>();
+        cameraPivot.transform.position = new Vector3(24f, 0f, 24f);
+        // A tap is at most 0.2 s long, a hold 0.5 s (the cheat's time scale slider scales both).
+        cameraPivot.AddComponent<TapRecognizer>().MaxDuration = 0.2f;
+        cameraPivot.AddComponent<HoldPressRecognizer>().Duration = 0.5f;
         cameraPivot.AddComponent<PinchRecognizer>();
         cameraPivot.AddComponent<TwistRecognizer>();
         cameraPivot.AddComponent<DragRecognizer>();
         GameObject mainCamera = Tagged("MainCamera");
         mainCamera.transform.parent = cameraPivot.transform;
+        // It looks down at 30 degrees onto the pivot, 20 units away.
+        mainCamera.transform.localPosition = new Vector3(0f, 10f, -17.32f);
         mainCamera.transform.localEulerAngles = new Vector3(30f, 0f, 0f);
         cameraPivot.AddComponent<CameraController>().cameras = new[] { mainCamera.AddComponent<Camera>() };
         mainCamera.AddComponent<ScreenCapturer>();
         // The recognizers share the pivot's raycaster.
         ScreenRaycaster raycaster = cameraPivot.AddComponent<ScreenRaycaster>();
+        raycaster.IgnoreLayerMask = 1 << worldBoundsObject.layer;
         foreach (GestureRecognizer recognizer in cameraPivot.GetComponents<GestureRecognizer>())
             recognizer.Raycaster = raycaster;
     }
@@ -132,6 +157,17 @@ public static class Program
             };
         }
         return details;
+    }
+
+    const int IslandSize = 50;
+
+    static Rotorz.Tile.TileSystem TileMatrix(string name, GameObject parent)
+    {
+        GameObject matrix = new GameObject(name);
+        matrix.transform.parent = parent.transform;
+        Rotorz.Tile.TileSystem system = matrix.AddComponent<Rotorz.Tile.TileSystem>();
+        system.CreateSystem(1f, 1f, 1f, IslandSize, IslandSize, IslandSize, IslandSize);
+        return system;
     }
 
     static void Route(string vehicleName)

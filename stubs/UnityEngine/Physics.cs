@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: physics (colliders and bodies hold their values and give their bounds; nothing collides, casts find nothing).
+// Stand-in for the Unity engine: physics (colliders and bodies hold their values and give their bounds; rays hit the colliders' boxes on the layers asked; nothing collides).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,10 +21,38 @@ namespace UnityEngine
             }
         }
 
+        // The ray against the collider's box in its own space; the distance is along the world ray.
+        // A ray that starts inside the box does not hit it, as in the engine.
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            return false;
+            if (!enabled || gameObject == null || !gameObject.activeInHierarchy) return false;
+            Matrix4x4 toWorld = Renderer.LocalToWorld(transform), toLocal = toWorld.inverse;
+            Vector3 origin = toLocal.MultiplyPoint3x4(ray.origin), direction = toLocal.MultiplyVector(ray.direction);
+            Bounds box = localBounds;
+            float near = 0f, far = maxDistance;
+            int axis = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(direction[i]) < 1e-8f)
+                {
+                    if (origin[i] < box.min[i] || origin[i] > box.max[i]) return false;
+                    continue;
+                }
+                float t1 = (box.min[i] - origin[i]) / direction[i], t2 = (box.max[i] - origin[i]) / direction[i];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                if (t1 > near) { near = t1; axis = i; }
+                if (t2 < far) far = t2;
+                if (near > far) return false;
+            }
+            if (axis < 0) return false;
+            Vector3 normal = Vector3.zero;
+            normal[axis] = direction[axis] > 0f ? -1f : 1f;
+            hitInfo.point = ray.GetPoint(near);
+            hitInfo.normal = toWorld.MultiplyVector(normal).normalized;
+            hitInfo.distance = near;
+            hitInfo.collider = this;
+            return true;
         }
 
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
@@ -157,21 +185,43 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray) { return false; }
-        public static bool Raycast(Ray ray, float distance) { return false; }
-        public static bool Raycast(Ray ray, float distance, int layerMask) { return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return new RaycastHit[0]; }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
+        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit hit; return Raycast(new Ray(origin, direction), out hit, distance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(new Ray(origin, direction), out hitInfo); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(new Ray(origin, direction), out hitInfo, distance); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
+        public static bool Raycast(Ray ray) { RaycastHit hit; return Raycast(ray, out hit); }
+        public static bool Raycast(Ray ray, float distance) { RaycastHit hit; return Raycast(ray, out hit, distance); }
+        public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit hit; return Raycast(ray, out hit, distance, layerMask); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
+
+        // The nearest hit among the colliders on the mask's layers (triggers included).
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
+            hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+            return hits.Length > 0;
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity); }
+        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
+
+        // Every hit on the mask's layers, nearest first.
+        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider)))
+            {
+                RaycastHit hit;
+                if ((layerMask & (1 << collider.gameObject.layer)) != 0 && collider.Raycast(ray, out hit, distance))
+                    hits.Add(hit);
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+
         public static bool Linecast(Vector3 start, Vector3 end) { return false; }
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }

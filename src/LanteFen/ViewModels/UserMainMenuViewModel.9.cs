@@ -68,11 +68,12 @@ namespace LanteFen.ViewModels
 		}
 
 		/// <summary>
-		/// The menu buttons follow the tutorial: storage after the guest house desire step, zoom
-		/// and screenshot once it has ended.
+		/// The menu buttons follow the tutorial: build from the build house step on, storage after
+		/// the guest house desire step, zoom and screenshot once it has ended.
 		/// </summary>
 		private void CheckShowMainMenuItem()
 		{
+			ShowBuildButton = UserModel.IsUserTutorialStarted(TutorialId.BuildHouse) || UserModel.IsUserTutorialFinished(TutorialId.BuildHouse);
 			ShowStorageButton = UserModel.IsUserTutorialFinished(TutorialId.GuestHouseDesire) && ShowUserMainMenu;
 			ShowZoomButton = UserModel.IsTutorialEnded() && ShowUserMainMenu;
 			ShowScreenshotButton = ShowZoomButton;

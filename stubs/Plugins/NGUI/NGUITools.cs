@@ -122,10 +122,12 @@ public class UICamera : MonoBehaviour
 		return null;
 	}
 
-	// Delivers an event (OnClick, OnPress...) to the object's scripts, as a touch on it would.
+	// Delivers an event (OnClick, OnPress...) to the object's scripts, as a touch on it would; a
+	// disabled button's collider is off, so it hears nothing.
 	public static void Notify(GameObject go, string funcName, object obj)
 	{
-		if (go != null && go.activeInHierarchy)
+		UIButton button = go != null ? go.GetComponent<UIButton>() : null;
+		if (go != null && go.activeInHierarchy && (button == null || button.isEnabled))
 			go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 }

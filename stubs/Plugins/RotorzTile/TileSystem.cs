@@ -87,6 +87,15 @@ namespace Rotorz.Tile
 			}
 		}
 
+		// Makes the system rows by columns of tiles of the given size; the chunks are not kept apart.
+		public void CreateSystem(float tileWidth, float tileHeight, float tileDepth, int rows, int columns, int chunkWidth, int chunkHeight)
+		{
+			this.rows = rows;
+			this.columns = columns;
+			cellSize = new Vector3(tileWidth, tileHeight, tileDepth);
+			mTiles = null;
+		}
+
 		internal bool InBounds(TileIndex index)
 		{
 			return index.row >= 0 && index.row < rows && index.column >= 0 && index.column < columns;

@@ -1,0 +1,170 @@
+using System.Linq;
+using LanteFen.Models;
+using LanteFen.Models.DB;
+using LanteFen.ViewModels;
+using Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Views
+{
+	/// <summary>
+	/// A player's touches on the map (through the touch screen's finger) and clicks on the build and
+	/// edit buttons, from the host's start with the tutorial over.
+	/// </summary>
+	[Collection("DataFolder")]
+	public class TouchTests
+	{
+		static T Find<T>() where T : Object
+		{
+			return Object.FindObjectOfType<T>();
+		}
+
+		static void Click(Component widget)
+		{
+			UICamera.Notify(widget.gameObject, "OnClick", null);
+		}
+
+		static Vector2 ScreenPointOf(Vector3 world)
+		{
+			Vector3 point = Camera.main.WorldToScreenPoint(world);
+			return new Vector2(point.x, point.y);
+		}
+
+		// Where the structure stands on the grid.
+		static Vector2 ScreenPointOf(UserStructure structure)
+		{
+			return ScreenPointOf(ControllerOf(structure).transform.position);
+		}
+
+		static StructureController ControllerOf(UserStructure structure)
+		{
+			return Object.FindObjectsOfType(typeof(StructureView)).Cast<StructureView>()
+				.Single(x => x.ViewModel.UserStructure == structure).GetComponentInChildren<StructureController>();
+		}
+
+		// Lifts the finger and lets the camera settle.
+		static void Lift()
+		{
+			Assert.True(Engine.RunUntil(() => !FingerGestures.Touching, 200));
+			Engine.RunFrames(60);
+		}
+
+		static void RunAfterTheTutorial(System.Action<UserMainMenuView, UserModel, UserStructureListViewModel> body)
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					menu.ViewModel.SkipAllQuestTutorialCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => Find<UserStructureListView>() != null, 100));
+					Engine.RunFrames(10);
+					body(menu, menu.ViewModel.UserModel, Find<UserStructureListView>().ViewModel);
+				});
+		}
+
+		// Opens the build panel with the menu's button, picks the tab and the structure's cell.
+		static UserStructure PreBuild(UserMainMenuView menu, UserStructureListViewModel structures, string tab, string name)
+		{
+			Click(menu.BulidButton);
+			Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
+			Engine.RunFrames(2);
+			BuildStructurePanelView panel = Find<BuildStructurePanelView>();
+			Click(tab == "house" ? panel.HouseToggle : panel.DecorationToggle);
+			System.Func<BuildStructureElementView> cell = () => Object.FindObjectsOfType(typeof(BuildStructureElementView)).Cast<BuildStructureElementView>()
+				.FirstOrDefault(x => x.ViewModel != null && x.ViewModel.Structure.StructureName == name);
+			Assert.True(Engine.RunUntil(() => cell() != null, 30));
+			Click(cell().StructureButton);
+			Engine.RunFrames(60);
+			return structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing).UserStructure;
+		}
+
+		[Fact]
+		public void ANewStructureStartsOnFreeLandAndOkBuildsItThereButNotOnATakenTile()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				Assert.True(menu.BulidButton.gameObject.activeSelf);
+				UserStructure hut = null;
+				foreach (string[] pick in new[] { new[] { "house", "Beach Hut" }, new[] { "decoration", "Lamp Post" } })
+				{
+					int coins = user.UserData.UserCoin, gems = user.UserData.UserGem, count = user.UserStructureList.Count;
+					UserStructure built = PreBuild(menu, structures, pick[0], pick[1]);
+					StructureEditView edit = Find<StructureEditView>();
+					Assert.True(edit.OkButton.isEnabled);
+					Vector3 place = ControllerOf(built).transform.position;
+					Click(edit.OkButton);
+					Engine.RunFrames(5);
+					Assert.Equal(count + 1, user.UserStructureList.Count);
+					Assert.True(built.UserStructureId > 0);
+					Assert.Equal(new Vector2(place.x, place.z), new Vector2(built.PositionX, built.PositionZ));
+					Assert.True(user.UserData.UserCoin < coins || user.UserData.UserGem < gems);
+					hut = hut ?? built;
+				}
+
+				// A lamp post dragged onto the hut cannot be built there.
+				UserStructure lamp = PreBuild(menu, structures, "decoration", "Lamp Post");
+				int gemsBefore = user.UserData.UserGem;
+				FingerGestures.Drag(ScreenPointOf(lamp), ScreenPointOf(hut), 0.5f);
+				Lift();
+				StructureEditView editView = Find<StructureEditView>();
+				Assert.False(editView.OkButton.isEnabled);
+				Click(editView.OkButton);
+				Engine.RunFrames(5);
+				Assert.Equal(-1, lamp.UserStructureId);
+				Assert.Equal(gemsBefore, user.UserData.UserGem);
+			});
+		}
+
+		[Fact]
+		public void ATapOnAStructureOpensItsPanelAndADragOnTheGroundPansTheCamera()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				FingerGestures.Tap(ScreenPointOf(user.UserStructureList.Single(x => x.StructureId == 52)));
+				Assert.True(Engine.RunUntil(() => Find<OrderBoardPanelView>() != null, 30));
+				Find<OrderBoardPanelView>().ViewModel.CloseCommand.Execute(null);
+				Engine.RunFrames(10);
+
+				Transform pivot = GameObject.FindGameObjectWithTag("CameraPivot").transform;
+				Vector3 before = pivot.position;
+				FingerGestures.Drag(new Vector2(100f, 100f), new Vector2(300f, 300f), 0.5f);
+				Lift();
+				Assert.True((pivot.position - before).magnitude > 1f);
+			});
+		}
+
+		[Fact]
+		public void AHoldOpensTheEditViewWhereADragMovesRotateTurnsOkSavesAndRemoveAsksAndRemoves()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				UserStructure grove = user.UserStructureList.Single(x => x.StructureId == 3);
+				FingerGestures.Hold(ScreenPointOf(grove), 0.7f);
+				Lift();
+				Assert.True(user.UserData.IsEditMode);
+				StructureEditView edit = Find<StructureEditView>();
+
+				// Two cells towards the camera is free land.
+				Vector3 to = ControllerOf(grove).transform.position - new Vector3(0f, 0f, 3f);
+				FingerGestures.Drag(ScreenPointOf(grove), ScreenPointOf(to), 0.5f);
+				Lift();
+				Click(edit.RotateButton);
+				Assert.True(edit.OkButton.isEnabled);
+				Click(edit.OkButton);
+				Engine.RunFrames(5);
+				Assert.False(user.UserData.IsEditMode);
+				Assert.Equal(to.z, grove.PositionZ);
+				Assert.Equal(90, grove.Rotation);
+
+				FingerGestures.Hold(ScreenPointOf(grove), 0.7f);
+				Lift();
+				Click(edit.RemoveButton);
+				Assert.True(Engine.RunUntil(() => Find<AlertView>() != null, 100));
+				Assert.Equal("Confirm remove structure?", Find<AlertView>().MessageLabel.text);
+				Click(Find<AlertView>().ButtonGrid.transform.GetChild(1));
+				Engine.RunFrames(10);
+				Assert.DoesNotContain(grove, user.UserStructureList);
+			});
+		}
+	}
+}
