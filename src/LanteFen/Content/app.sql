@@ -112,8 +112,8 @@ INSERT INTO "structure" ("structure_id","structure_type","structure_name","displ
 (12,'landmark','Statue','Statue','The island founder.',2,2,0,0,0,0,NULL,0,0,0,0,0,0,0,0,'land'),
 (13,'pier','Pier','Pier','Boats land here.',3,2,0,1,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
 (14,'pier','Dock','Dock','A second landing.',3,2,0,0,0,1,NULL,0,0,0,0,0,0,0,0,'both'),
-(8,'obstacle','Bush','Bush','Blocks the way.',1,1,0,1,1,0,NULL,0,10,1,0,0,0,0,0,'land'),
-(16,'obstacle','Boulder','Boulder','A big rock.',2,2,0,1,1,0,NULL,0,20,2,0,0,0,0,0,'land'),
+(8,'obstacle','Bush','Bush','Blocks the way.',1,1,1,1,1,0,NULL,0,10,1,0,0,0,0,0,'land'),
+(16,'obstacle','Boulder','Boulder','A big rock.',2,2,1,1,1,0,NULL,0,20,2,0,0,0,0,0,'land'),
 (17,'imo_structure','Tent','Tent','A traveller camps here.',2,2,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
 (18,'imo_structure','Campfire','Campfire','Stories at night.',1,1,0,1,1,1,NULL,0,0,0,0,0,0,0,0,'land'),
 (19,'market','Market','Market','Sells your goods.',2,2,1,0,0,1,NULL,0,0,0,0,0,0,0,0,'land'),
@@ -134,9 +134,11 @@ INSERT INTO "structure_rating" ("structure_rating_id","structure_id","rating","u
 (5,5,1,1,200,0,20,1,60,600,15,15,2,0,15,50,'Structure/Jacuzzi1','Icon/Jacuzzi1','Jacuzzi1'),
 (2005,5,2,3,600,0,120,3,120,600,30,15,3,0,30,60,'Structure/Jacuzzi2','Icon/Jacuzzi2','Jacuzzi2'),
 (6,6,1,2,250,0,30,1,70,600,15,15,2,0,15,50,'Structure/Pool1','Icon/Pool1','Pool1'),
+(2006,6,2,3,700,0,120,3,140,600,30,15,3,0,30,60,'Structure/Pool2','Icon/Pool2','Pool2'),
 (7,7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/Cafe1','Icon/Cafe1','Cafe1'),
 (2007,7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/Cafe2','Icon/Cafe2','Cafe2'),
 (15,15,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/IceCreamParlor1','Icon/IceCreamParlor1','IceCreamParlor1'),
+(2015,15,2,3,600,0,120,3,0,0,0,10,3,0,30,0,'Structure/IceCreamParlor2','Icon/IceCreamParlor2','IceCreamParlor2'),
 (9,9,1,1,20,0,0,0,0,0,0,0,0,0,2,0,'Structure/FlowerBed1','Icon/FlowerBed1','FlowerBed1'),
 (10,10,1,1,0,2,0,0,0,0,0,0,0,0,3,0,'Structure/LampPost1','Icon/LampPost1','LampPost1'),
 (11,11,1,2,400,0,60,2,0,0,0,0,0,0,20,0,'Structure/Lighthouse1','Icon/Lighthouse1','Lighthouse1'),
@@ -155,7 +157,8 @@ INSERT INTO "structure_rating" ("structure_rating_id","structure_id","rating","u
 (22,22,1,4,0,15,0,0,0,0,0,0,0,0,25,0,'Structure/Arcade1','Icon/Arcade1','Arcade1'),
 (52,52,1,1,0,0,0,0,0,0,0,0,0,0,0,0,'Structure/OrderBoard1','Icon/OrderBoard1','OrderBoard1'),
 (24,24,1,3,400,0,60,2,0,0,0,0,0,0,10,0,'Structure/NoticeBoard1','Icon/NoticeBoard1','NoticeBoard1'),
-(121,121,1,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University1','Icon/University1','University1');
+(121,121,1,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University1','Icon/University1','University1'),
+(2121,121,2,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University2','Icon/University2','University2');
 INSERT INTO "structure_build_cost" ("structure_id","count","require_coin","require_gem") VALUES (1,1,100,0),(1,2,150,0),(1,3,250,0),(3,1,50,0),(3,2,120,0);
 INSERT INTO "structure_max_count" ("structure_id","user_level","count") VALUES
 (2,1,0),(4,1,3),(6,1,0),(15,1,0),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
@@ -218,7 +221,7 @@ INSERT INTO "vehicle" ("vehicle_name","tier","spawn_period","tween_in_period","s
 ('OrderBoat',1,0,5,0,5,2,'OrderBoat1',NULL,'Vehicle/OrderBoat1','Icon/OrderBoat1',1);
 INSERT INTO "order_boat" ("unlock_level","boat_min_time","boat_max_time","boat_raw_item_effort_value","boat_raw_item_max_quantity","boat_raw_item_cart","boat_craft_item_effort_value","boat_craft_item_max_quantity","boat_craft_item_cart","boat_session_reset_time") VALUES (1,300,900,4,5,2,6,3,1,3600),(2,300,900,4,5,2,6,3,1,3600),(3,300,900,5,6,2,7,4,1,3600),(4,300,900,6,8,2,8,5,1,3600);
 INSERT INTO "session_config" VALUES (1,4,6,2,6,1,4);
-INSERT INTO "fetcher_reward_chance" ("structure_id","total_cart","cart","item_id","item_quantity","item_chance") VALUES (13,3,1,301,1,0.1),(13,3,2,302,1,0.2),(13,3,3,204,1,0.3);
+INSERT INTO "fetcher_reward_chance" ("structure_id","total_cart","cart","item_id","item_quantity","item_chance") VALUES (13,3,1,301,1,0.5),(13,3,1,302,1,0.5),(13,3,2,302,1,1.0),(13,3,3,204,1,1.0);
 INSERT INTO "time_limit_orders_noun" ("npc","level_show_from","adjective_1","adjective_2","adjective_3","adjective_4") VALUES ('Tom',1,'Quick','Tasty','Fresh','Big'),('Ann',2,'Sweet','Cold','Fine','Grand');
 INSERT INTO "dynamic_quest_template" ("quest_type","quest_character_id","quest_title") VALUES ('give',101,'A Gift for Tom'),('serve',102,'Serve Ann'),('satisfy',103,'Make Leo Happy');
 INSERT INTO "dynamic_quest" ("quest_type","user_level","quantity","time_limited_chance","quest_period","give_quest_reward_coin_multiplier","reward_coin","reward_gem","reward_xp") VALUES
