@@ -13,7 +13,7 @@ namespace UnityEngine
     // (a blank prefab asset, not a child, for a field named "...Prefab"), a blank asset for each
     // public field of another engine object type (a ScriptableObject, texture, material, sound), a
     // filled instance for each [Serializable] plain-class field, and empty arrays, lists and strings
-    // as Unity would deserialize them; the engine's and plug-ins' components get a blank asset for
+    // as Unity would deserialize them (an array the class sizes itself gets each entry filled); the engine's and plug-ins' components get a blank asset for
     // each asset they serialize (a sprite's atlas, the atlas's material, a texture) and a blank child
     // for each part of their own tree they link (a progress bar's thumb). A texture, sound or other
     // asset is an empty object of the type asked for. The placeholder and its copies answer the
@@ -116,51 +116,70 @@ namespace UnityEngine
             {
                 if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), true) || IsStandIn(f.DeclaringType))
                     continue;
-                if (f.GetValue(target) != null)
-                    continue;
-                Type type = f.FieldType;
-                object value = null;
-                // An engine or plug-in component class left abstract is held as its concrete kind.
-                if (typeof(Component).IsAssignableFrom(type) && type.IsAbstract && IsStandIn(type))
-                    type = Concrete(type) ?? type;
-                if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
+                object current = f.GetValue(target);
+                if (current == null)
                 {
-                    // A field named as a prefab holds a prefab asset, which the code copies.
-                    Transform child = f.Name.EndsWith("Prefab", StringComparison.Ordinal) ? NewObject(f.Name, true).transform : AddChild(owner.transform, f.Name);
-                    if (type == typeof(GameObject))
-                        value = child.gameObject;
-                    else if (type == typeof(Transform))
-                        value = child;
-                    else
+                    object value = Blank(f.FieldType, f.Name, owner, path, depth);
+                    if (value != null)
+                        f.SetValue(target, value);
+                }
+                else if (current is Array && f.FieldType.GetArrayRank() == 1)
+                {
+                    // An array the class sizes itself holds what the prefab gives each entry: a
+                    // blank child named after the field and index, a filled instance.
+                    Array entries = (Array)current;
+                    for (int i = 0; i < entries.Length; i++)
                     {
-                        Component c = child.gameObject.AddComponent(type);
-                        if (IsStandIn(type))
-                            FillAssets(c, child.gameObject);
-                        else if (depth < MaxDepth && path.Add(type))
-                        {
-                            Fill(c, child.gameObject, path, depth + 1);
-                            path.Remove(type);
-                        }
-                        value = c;
+                        if (entries.GetValue(i) == null)
+                            entries.SetValue(Blank(f.FieldType.GetElementType(), f.Name + i, owner, path, depth), i);
                     }
                 }
-                else if (type.IsArray && type.GetArrayRank() == 1)
-                    value = Array.CreateInstance(type.GetElementType(), 0);
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                    value = Activator.CreateInstance(type);
-                else if (type == typeof(string))
-                    value = "";
-                else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
-                    value = MakeAsset(f.Name, type);
-                else if (IsPlainSerializable(type) && depth < MaxDepth && path.Add(type))
-                {
-                    value = New(type);
-                    Fill(value, owner, path, depth + 1);
-                    path.Remove(type);
-                }
-                if (value != null)
-                    f.SetValue(target, value);
             }
+        }
+
+        // The blank value of a field or array entry of the type.
+        static object Blank(Type type, string name, GameObject owner, HashSet<Type> path, int depth)
+        {
+            object value = null;
+            // An engine or plug-in component class left abstract is held as its concrete kind.
+            if (typeof(Component).IsAssignableFrom(type) && type.IsAbstract && IsStandIn(type))
+                type = Concrete(type) ?? type;
+            if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
+            {
+                // A field named as a prefab holds a prefab asset, which the code copies.
+                Transform child = name.EndsWith("Prefab", StringComparison.Ordinal) ? NewObject(name, true).transform : AddChild(owner.transform, name);
+                if (type == typeof(GameObject))
+                    value = child.gameObject;
+                else if (type == typeof(Transform))
+                    value = child;
+                else
+                {
+                    Component c = child.gameObject.AddComponent(type);
+                    if (IsStandIn(type))
+                        FillAssets(c, child.gameObject);
+                    else if (depth < MaxDepth && path.Add(type))
+                    {
+                        Fill(c, child.gameObject, path, depth + 1);
+                        path.Remove(type);
+                    }
+                    value = c;
+                }
+            }
+            else if (type.IsArray && type.GetArrayRank() == 1)
+                value = Array.CreateInstance(type.GetElementType(), 0);
+            else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                value = Activator.CreateInstance(type);
+            else if (type == typeof(string))
+                value = "";
+            else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+                value = MakeAsset(name, type);
+            else if (IsPlainSerializable(type) && depth < MaxDepth && path.Add(type))
+            {
+                value = New(type);
+                Fill(value, owner, path, depth + 1);
+                path.Remove(type);
+            }
+            return value;
         }
 
         // A class Unity deserializes into a field: [Serializable], not an engine object, from the
