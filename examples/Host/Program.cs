@@ -76,6 +76,12 @@ public static class Program
         menuAnchor.transform.parent = uiCamera.transform;
         Tagged("MainMenuCoinIcon").transform.parent = menuAnchor.transform;
         Tagged("MainMenuXpIcon").transform.parent = menuAnchor.transform;
+        // The main menu's storage button, to which dropped and collected items fly, in a panel of
+        // its own under the UI camera.
+        GameObject storageContainer = Tagged("StorageButtonContainer");
+        storageContainer.AddComponent<UIPanel>();
+        storageContainer.transform.parent = uiCamera.transform;
+        Tagged("StorageButton").transform.parent = storageContainer.transform;
         // The build panel's scroll panel, whose height the panel keeps when it closes.
         Tagged("BuildPanelDragPanel");
         // The boats' routes from the sea to the pier and back.
