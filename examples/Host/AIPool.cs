@@ -20,9 +20,19 @@ public static class AIPool
         GameObject poolObject = new GameObject("AIPool");
         SpawnPool pool = poolObject.AddComponent<SpawnPool>();
 
-        // A guest comes off the pier into the resort, then walks to the structure it desires and
-        // goes in.
-        Add(pool, "GuestAI", Arrival("house"));
+        // A guest stays in the structure it went into until it is served, then leaves it; once its
+        // stay is over it walks to the pier and leaves the resort (tipping if it was satisfied);
+        // otherwise it goes to the house or facility it desires, to the market when sent there, or
+        // strolls about. One branch is taken a pass.
+        Add(pool, "GuestAI",
+            new InitGuestContextAction(), new UpdateGuestContextAction(),
+            new Branch { When = ai => InStructure(ai) && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new LeaveStructureAction() } },
+            new Branch { When = InStructure, Steps = () => new RAINAction[0] },
+            new Branch { When = ai => Memory<int>(ai, "remain_staying_time") == 0, Steps = () => new RAINAction[] { new GetExitPositionAction(), Move("exit_position"), new LeaveResortAction() } },
+            new Branch { When = ai => Desires(ai, "house"), Steps = () => Visit("house", true) },
+            new Branch { When = ai => Desires(ai, "facility"), Steps = () => Visit("facility", true) },
+            new Branch { When = ai => !Memory<bool>(ai, "market_visited"), Steps = () => Visit("market", false) },
+            new ChooseRandomAreaAction(), Move("random_position"), new RandomIdleAction());
         Add(pool, "TutorialHouseGuestAI",
             new InitGuestContextAction(), new UpdateGuestContextAction(),
             Find("house"), new FindSpotAction(), new FindEntranceAction(), Move("entrance_position"),
@@ -46,6 +56,30 @@ public static class AIPool
             Find(structureType), new FindSpotAction(), new FindEntranceAction(), Move("entrance_position"),
             new EnterStructureAction()
         };
+    }
+
+    // Walks to the structure of that type the guest desires and goes in, on a spot of its own
+    // unless the structure serves at the door (the market).
+    static RAINAction[] Visit(string structureType, bool takesSpot)
+    {
+        RAINAction[] steps = { Find(structureType), new FindSpotAction(), new FindEntranceAction(), Move("entrance_position"), new EnterStructureAction() };
+        return takesSpot ? steps : new[] { steps[0], steps[2], steps[3], steps[4] };
+    }
+
+    static T Memory<T>(RAIN.Core.AI ai, string variable)
+    {
+        return ai.WorkingMemory.ItemExists(variable) ? ai.WorkingMemory.GetItem<T>(variable) : default(T);
+    }
+
+    static bool InStructure(RAIN.Core.AI ai)
+    {
+        string type = Memory<string>(ai, "action_structure_type");
+        return type == "house" || type == "facility" || type == "decoration";
+    }
+
+    static bool Desires(RAIN.Core.AI ai, string structureType)
+    {
+        return Memory<int>(ai, "desire_" + structureType + "_structure_id") > 0 && Memory<string>(ai, "desire_" + structureType + "_state") == "present";
     }
 
     static FindTargetStructureAction Find(string structureType)
@@ -75,5 +109,53 @@ public static class AIPool
         rig.AI.Navigator = new AstarNavigator();
 
         pool.prefabs[name] = prefab.transform;
+    }
+}
+
+// A behaviour tree's decision on the AI's memory: when its condition holds, its steps run in turn
+// and the tree starts again from the top (one branch a pass); otherwise the tree goes on past it.
+public class Branch : RAINAction
+{
+    public System.Func<RAIN.Core.AI, bool> When;
+    public System.Func<RAINAction[]> Steps;
+
+    RAINAction[] steps;
+    int current = -1;
+    bool stepStarted;
+
+    public override ActionResult Execute(RAIN.Core.AI ai)
+    {
+        if (current < 0)
+        {
+            if (!When(ai))
+                return ActionResult.SUCCESS;
+            steps = steps ?? Steps();
+            current = 0;
+        }
+        while (current < steps.Length)
+        {
+            RAINAction step = steps[current];
+            if (!stepStarted)
+            {
+                step.Start(ai);
+                stepStarted = true;
+            }
+            ActionResult result = step.Execute(ai);
+            if (result == ActionResult.RUNNING)
+                return result;
+            step.Stop(ai);
+            stepStarted = false;
+            current = result == ActionResult.SUCCESS ? current + 1 : steps.Length;
+        }
+        current = -1;
+        return ActionResult.FAILURE;
+    }
+
+    public override void Stop(RAIN.Core.AI ai)
+    {
+        if (stepStarted)
+            steps[current].Stop(ai);
+        stepStarted = false;
+        current = -1;
     }
 }
