@@ -22,16 +22,16 @@ public static class AIPool
 
         // A guest stays in the structure it went into until it is served, then leaves it; once its
         // stay is over it walks to the pier and leaves the resort (tipping if it was satisfied);
-        // otherwise it goes to the house or facility it desires, to the market when sent there, or
-        // strolls about. One branch is taken a pass.
+        // otherwise it goes to the market when sent there, to the house or facility it desires,
+        // or, when none has room, strolls about.
         Add(pool, "GuestAI",
             new InitGuestContextAction(), new UpdateGuestContextAction(),
             new Branch { When = ai => InStructure(ai) && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new LeaveStructureAction() } },
             new Branch { When = InStructure, Steps = () => new RAINAction[0] },
             new Branch { When = ai => Memory<int>(ai, "remain_staying_time") == 0, Steps = () => new RAINAction[] { new GetExitPositionAction(), Move("exit_position"), new LeaveResortAction() } },
+            new Branch { When = ai => !Memory<bool>(ai, "market_visited"), Steps = () => Visit("market", false) },
             new Branch { When = ai => Desires(ai, "house"), Steps = () => Visit("house", true) },
             new Branch { When = ai => Desires(ai, "facility"), Steps = () => Visit("facility", true) },
-            new Branch { When = ai => !Memory<bool>(ai, "market_visited"), Steps = () => Visit("market", false) },
             new ChooseRandomAreaAction(), Move("random_position"), new RandomIdleAction());
         Add(pool, "TutorialHouseGuestAI",
             new InitGuestContextAction(), new UpdateGuestContextAction(),
@@ -113,7 +113,8 @@ public static class AIPool
 }
 
 // A behaviour tree's decision on the AI's memory: when its condition holds, its steps run in turn
-// and the tree starts again from the top (one branch a pass); otherwise the tree goes on past it.
+// and, once they all succeed, the tree starts again from the top (one branch a pass); when the
+// condition does not hold or a step fails, the tree goes on past it.
 public class Branch : RAINAction
 {
     public System.Func<RAIN.Core.AI, bool> When;
@@ -145,7 +146,12 @@ public class Branch : RAINAction
                 return result;
             step.Stop(ai);
             stepStarted = false;
-            current = result == ActionResult.SUCCESS ? current + 1 : steps.Length;
+            if (result == ActionResult.FAILURE)
+            {
+                current = -1;
+                return ActionResult.SUCCESS;
+            }
+            current++;
         }
         current = -1;
         return ActionResult.FAILURE;
