@@ -62,6 +62,73 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void AGuestSentToTheMarketBuysFromAListedSlotWhoseCoinsAreCollected()
+		{
+			Play((vm, user) =>
+			{
+				vm.LevelMaxCommand.Execute(null);
+				vm.AddCoinCommand.Execute(null);
+				vm.AddAllItemCommand.Execute(null);
+				Engine.RunFrames(5);
+				UserStructureViewModel market = Build(vm, "market", "Market");
+				// A first tap selects the market, the next opens it.
+				market.StructureClickCommand.Execute(null);
+				Engine.RunFrames(5);
+				market.StructureClickCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserMarketSlotView>() != null, 100));
+				Engine.RunFrames(5);
+				UserMarketSlotView slot = Object.FindObjectsOfType(typeof(UserMarketSlotView)).Cast<UserMarketSlotView>().First(s => s.ViewModel.UserMarketSlot.Status == "empty");
+				UICamera.Notify(slot.SellItemButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<MarketSellItemElementView>() != null, 100));
+				Engine.RunFrames(5);
+				UICamera.Notify(Object.FindObjectOfType<MarketSellItemElementView>().ItemButton.gameObject, "OnClick", null);
+				UICamera.Notify(Object.FindObjectOfType<MarketSellItemPanelView>().SellItemButton.gameObject, "OnClick", null);
+				UserMarketSlot listed = user.UserMarketSlotList.Single(s => s.Status == "occupied");
+
+				// One guest in every twenty is sent to the market.
+				for (int i = 0; i < 60 && user.UserCharacterList.All(c => c.MarketVisited || user.GetCharacter(c.CharacterId).CharacterType != "guest"); i++)
+					vm.CheatSpawnGuestCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => listed.Status == "collectable", 100000));
+				int coins = user.UserData.UserCoin, earned = listed.CollectCoin;
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserMarketSlotView>() != null, 100));
+				Engine.RunFrames(5);
+				slot = Object.FindObjectsOfType(typeof(UserMarketSlotView)).Cast<UserMarketSlotView>().Single(s => s.ViewModel.UserMarketSlot.UserMarketSlotId == listed.UserMarketSlotId);
+				UICamera.Notify(slot.CollectButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin == coins + earned, 300));
+			});
+		}
+
+		[Fact]
+		public void AnOrderBoatLoadedAndRushedPaysItsCoinsAndXpWhenItsRewardCartIsTappedAndANewOneComes()
+		{
+			Play((vm, user) =>
+			{
+				for (int i = 0; i < 10; i++)
+					vm.AddAllItemCommand.Execute(null);
+				vm.OpenOrderBoatPanelCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<OrderBoatPanelView>() != null, 100));
+				Engine.RunFrames(5);
+				OrderBoatPanelView panel = Object.FindObjectOfType<OrderBoatPanelView>();
+				UserFetcher boat = panel.ViewModel.UserFetcher;
+				OrderBoatSlotView[] carts = Object.FindObjectsOfType(typeof(OrderBoatSlotView)).Cast<OrderBoatSlotView>().ToArray();
+				foreach (OrderBoatSlotView cart in carts)
+					UICamera.Notify(cart.LoadButton.gameObject, "OnClick", null);
+				Assert.Equal("sent", boat.State);
+
+				UICamera.Notify(panel.RushButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => boat.State == "reward", 1000));
+				int coins = user.UserData.UserCoin, xp = user.UserData.UserXp, rewardCoin = boat.RewardCoin;
+				Assert.True(rewardCoin > 0);
+				UICamera.Notify(carts.First(c => c.ViewModel.FetcherItemObject.SlotState == "reward").FunctionButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => boat.State == "idle", 100));
+				Assert.Equal(coins + rewardCoin, user.UserData.UserCoin);
+				Assert.True(user.UserData.UserXp > xp || user.UserData.UserLevel > 1);
+				// The boat turns and a new one comes with new carts to load.
+				Assert.True(Engine.RunUntil(() => panel.ViewModel.Collection.All(c => c.FetcherItemObject.SlotState == "idle"), 1000));
+			});
+		}
+
+		[Fact]
 		public void TheUniversityBuildsAtItsLevel()
 		{
 			Play((vm, user) =>
