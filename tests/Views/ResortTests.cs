@@ -30,8 +30,9 @@ namespace Tests.Views
 		}
 
 		// Builds the structure of that name from the build panel's list of its type and rushes it.
-		static UserStructureViewModel Build(UserMainMenuViewModel vm, string type, string name)
+		internal static UserStructureViewModel Build(UserMainMenuViewModel vm, string type, string name)
 		{
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserStructureListView>() != null, 100));
 			UserStructureListViewModel structures = Object.FindObjectOfType<UserStructureListView>().ViewModel;
 			vm.OpenBuildCommand.Execute(null);
 			Engine.RunFrames(2);

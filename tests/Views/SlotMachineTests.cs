@@ -24,8 +24,6 @@ namespace Tests.Views
 					UserModel user = vm.UserModel;
 					vm.IsCheatEnabled = true;
 					vm.SkipTutorialCommand.Execute(null);
-					Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserStructureListView>() != null, 100));
-					UserStructureListViewModel structures = Object.FindObjectOfType<UserStructureListView>().ViewModel;
 					// The casino opens at level 3.
 					for (int i = 0; i < 4 && user.UserData.UserLevel < 3; i++)
 					{
@@ -35,16 +33,7 @@ namespace Tests.Views
 					vm.AddCoinCommand.Execute(null);
 
 					// A casino built, rushed and tapped opens the slot machine.
-					vm.OpenBuildCommand.Execute(null);
-					Engine.RunFrames(2);
-					BuildStructurePanelViewModel build = Object.FindObjectOfType<BuildStructurePanelView>().ViewModel;
-					build.ShowStructureListCommand.Execute("facility");
-					build.StructureList.First(x => x.Structure.StructureName == "Casino").PlaceStructureCommand.Execute(false);
-					UserStructureViewModel casino = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
-					Engine.RunFrames(2);
-					casino.BuildCommand.Execute(null);
-					Engine.RunFrames(2);
-					casino.RushCommand.Execute(null);
+					UserStructureViewModel casino = ResortTests.Build(vm, "facility", "Casino");
 					casino.StructureClickCommand.Execute(null);
 					Engine.RunFrames(5);
 					casino.StructureClickCommand.Execute(null);
