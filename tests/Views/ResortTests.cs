@@ -1,0 +1,146 @@
+using System.Linq;
+using LanteFen.Models;
+using LanteFen.Models.DB;
+using LanteFen.ViewModels;
+using Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Views
+{
+	/// <summary>
+	/// The resort at play from the host's start, the tutorial skipped: guests served and paying, the
+	/// market's sale, the order boat's pay-out and the University's build.
+	/// </summary>
+	[Collection("DataFolder")]
+	public class ResortTests
+	{
+		// Runs the menu with the tutorial skipped and the cheat build's buttons shown; frames need
+		// not take real time.
+		static void Play(System.Action<UserMainMenuViewModel, UserModel> body)
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					menu.ViewModel.IsCheatEnabled = true;
+					menu.ViewModel.SkipTutorialCommand.Execute(null);
+					Engine.Paced = false;
+					body(menu.ViewModel, menu.ViewModel.UserModel);
+				});
+		}
+
+		// Builds the structure of that name from the build panel's list of its type and rushes it.
+		internal static UserStructureViewModel Build(UserMainMenuViewModel vm, string type, string name)
+		{
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserStructureListView>() != null, 100));
+			UserStructureListViewModel structures = Object.FindObjectOfType<UserStructureListView>().ViewModel;
+			vm.OpenBuildCommand.Execute(null);
+			Engine.RunFrames(2);
+			BuildStructurePanelViewModel build = Object.FindObjectOfType<BuildStructurePanelView>().ViewModel;
+			build.ShowStructureListCommand.Execute(type);
+			build.StructureList.First(x => x.Structure.StructureName == name).PlaceStructureCommand.Execute(false);
+			UserStructureViewModel built = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
+			Engine.RunFrames(2);
+			built.BuildCommand.Execute(null);
+			Engine.RunFrames(2);
+			built.RushCommand.Execute(null);
+			Engine.RunFrames(5);
+			return built;
+		}
+
+		[Fact]
+		public void ASpawnedGuestIsServedInItsHouseAndTipsWhenItLeaves()
+		{
+			Play((vm, user) =>
+			{
+				int coins = user.UserData.UserCoin;
+				vm.CheatSpawnGuestCommand.Execute(null);
+				UserCharacter guest = user.UserCharacterList.Last();
+				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
+				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins, 1000000));
+				Assert.Equal("served", guest.DesireHouseState);
+			});
+		}
+
+		[Fact]
+		public void AGuestSentToTheMarketBuysFromAListedSlotWhoseCoinsAreCollected()
+		{
+			Play((vm, user) =>
+			{
+				vm.LevelMaxCommand.Execute(null);
+				vm.AddCoinCommand.Execute(null);
+				vm.AddAllItemCommand.Execute(null);
+				Engine.RunFrames(5);
+				UserStructureViewModel market = Build(vm, "market", "Market");
+				// A first tap selects the market, the next opens it.
+				market.StructureClickCommand.Execute(null);
+				Engine.RunFrames(5);
+				market.StructureClickCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserMarketSlotView>() != null, 100));
+				Engine.RunFrames(5);
+				UserMarketSlotView slot = Object.FindObjectsOfType(typeof(UserMarketSlotView)).Cast<UserMarketSlotView>().First(s => s.ViewModel.UserMarketSlot.Status == "empty");
+				UICamera.Notify(slot.SellItemButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<MarketSellItemElementView>() != null, 100));
+				Engine.RunFrames(5);
+				UICamera.Notify(Object.FindObjectOfType<MarketSellItemElementView>().ItemButton.gameObject, "OnClick", null);
+				UICamera.Notify(Object.FindObjectOfType<MarketSellItemPanelView>().SellItemButton.gameObject, "OnClick", null);
+				UserMarketSlot listed = user.UserMarketSlotList.Single(s => s.Status == "occupied");
+
+				// One guest in every twenty is sent to the market.
+				for (int i = 0; i < 60 && user.UserCharacterList.All(c => c.MarketVisited || user.GetCharacter(c.CharacterId).CharacterType != "guest"); i++)
+					vm.CheatSpawnGuestCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => listed.Status == "collectable", 100000));
+				int coins = user.UserData.UserCoin, earned = listed.CollectCoin;
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UserMarketSlotView>() != null, 100));
+				Engine.RunFrames(5);
+				slot = Object.FindObjectsOfType(typeof(UserMarketSlotView)).Cast<UserMarketSlotView>().Single(s => s.ViewModel.UserMarketSlot.UserMarketSlotId == listed.UserMarketSlotId);
+				UICamera.Notify(slot.CollectButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin == coins + earned, 300));
+			});
+		}
+
+		[Fact]
+		public void AnOrderBoatLoadedAndRushedPaysItsCoinsAndXpWhenItsRewardCartIsTappedAndANewOneComes()
+		{
+			Play((vm, user) =>
+			{
+				for (int i = 0; i < 10; i++)
+					vm.AddAllItemCommand.Execute(null);
+				vm.OpenOrderBoatPanelCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<OrderBoatPanelView>() != null, 100));
+				Engine.RunFrames(5);
+				OrderBoatPanelView panel = Object.FindObjectOfType<OrderBoatPanelView>();
+				UserFetcher boat = panel.ViewModel.UserFetcher;
+				OrderBoatSlotView[] carts = Object.FindObjectsOfType(typeof(OrderBoatSlotView)).Cast<OrderBoatSlotView>().ToArray();
+				foreach (OrderBoatSlotView cart in carts)
+					UICamera.Notify(cart.LoadButton.gameObject, "OnClick", null);
+				Assert.Equal("sent", boat.State);
+
+				UICamera.Notify(panel.RushButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => boat.State == "reward", 1000));
+				int coins = user.UserData.UserCoin, xp = user.UserData.UserXp, rewardCoin = boat.RewardCoin;
+				Assert.True(rewardCoin > 0);
+				UICamera.Notify(carts.First(c => c.ViewModel.FetcherItemObject.SlotState == "reward").FunctionButton.gameObject, "OnClick", null);
+				Assert.True(Engine.RunUntil(() => boat.State == "idle", 100));
+				Assert.Equal(coins + rewardCoin, user.UserData.UserCoin);
+				Assert.True(user.UserData.UserXp > xp || user.UserData.UserLevel > 1);
+				// The boat turns and a new one comes with new carts to load.
+				Assert.True(Engine.RunUntil(() => panel.ViewModel.Collection.All(c => c.FetcherItemObject.SlotState == "idle"), 1000));
+			});
+		}
+
+		[Fact]
+		public void TheUniversityBuildsAtItsLevel()
+		{
+			Play((vm, user) =>
+			{
+				vm.LevelMaxCommand.Execute(null);
+				vm.AddCoinCommand.Execute(null);
+				Engine.RunFrames(5);
+				UserStructureViewModel university = Build(vm, "factory", "University");
+				Assert.True(Engine.RunUntil(() => !university.UserStructure.IsConstructing && university.UserStructure.UserStructureId > 0, 100));
+				Assert.Equal(121, university.UserStructure.StructureId);
+			});
+		}
+	}
+}
