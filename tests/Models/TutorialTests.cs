@@ -2,6 +2,7 @@ using System.Linq;
 using LanteFen.Models;
 using LanteFen.Models.DB;
 using LanteFen.ViewModels;
+using LanteFen.Views.UserInterfaces;
 using Tests.Start;
 using UnityEngine;
 using Xunit;
@@ -9,8 +10,8 @@ using Xunit;
 namespace Tests.Models
 {
 	/// <summary>
-	/// A new player's save from the host's start: the tutorial from the story intro to its end, and
-	/// taps on the structures of the save and on one just built.
+	/// A new player's save from the host's start: the tutorial from the story intro to its end, taps
+	/// on the structures of the save and on one just built, and a finished quest's closing dialog.
 	/// </summary>
 	[Collection("DataFolder")]
 	public class TutorialTests
@@ -108,6 +109,47 @@ namespace Tests.Models
 						structure.StructureClickCommand.Execute(null);
 						Engine.RunFrames(2);
 					}
+				});
+		}
+
+		[Fact]
+		public void AFinishedQuestsClosingDialogOpensOnceAndItsRewardIsPaidOnce()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					UserMainMenuViewModel vm = menu.ViewModel;
+					UserModel user = vm.UserModel;
+					// The story intro's arrival dialog read, the rest of the tutorial is skipped.
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
+					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+					vm.IsCheatEnabled = true;
+					vm.SkipAllQuestTutorialCommand.Execute(null);
+					int coins = user.UserData.UserCoin, gems = user.UserData.UserGem;
+					// Level 2 starts the first quest (50 coins); its reward taken, the second starts.
+					vm.AddXpCommand.Execute(null);
+					vm.AddXpCommand.Execute(null);
+					vm.CheatQuestCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => Find<QuestRewardPanelView>() != null, 300));
+					Engine.RunFrames(30);
+					UICamera.Notify(Find<QuestRewardPanelView>().DoneButton.gameObject, "OnClick", null);
+					Assert.True(Engine.RunUntil(() => user.GetUserQuest(2) != null, 300));
+
+					// The second quest's closing dialog stays the only one while it is up.
+					vm.CheatQuestCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => Find<DialogPanelView>() != null, 300));
+					Engine.RunFrames(300);
+					Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(DialogPanelView)));
+					UICamera.Notify(Find<DialogPanelView>().ContinueButton.gameObject, "OnClick", null);
+					Assert.True(Engine.RunUntil(() => Find<QuestRewardPanelView>() != null, 300));
+					Engine.RunFrames(30);
+					UICamera.Notify(Find<QuestRewardPanelView>().DoneButton.gameObject, "OnClick", null);
+					Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins + 50, 300));
+					Engine.RunFrames(300);
+					Assert.Equal(coins + 50 + 100, user.UserData.UserCoin);
+					Assert.Equal(gems + 1, user.UserData.UserGem);
+					Assert.Null(Find<DialogPanelView>());
 				});
 		}
 	}

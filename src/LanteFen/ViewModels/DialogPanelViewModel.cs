@@ -101,9 +101,10 @@ namespace LanteFen.ViewModels
 
         public void Init(Parameters parameters)
         {
-            // Announces the panel and hides the main menu before any early return below, so
-            // DoClose can undo both even when the panel closes at once.
+            // Announces the panel, marks it open and hides the main menu before any early return
+            // below, so DoClose can undo both even when the panel closes at once.
             this.Publish(new AutoPopUpPanelMessage(this));
+            UpdateUIPanelOpened(true);
             UpdatePanelHideMainMenu(true);
 
             AnimatePanel = parameters.AnimatePanel;
