@@ -102,7 +102,7 @@ namespace Tests.Models
 					Assert.Equal("build", built.UserStructure.ProcessType);
 					built.StructureClickCommand.Execute(null);
 					Assert.Equal("none", built.UserStructure.ProcessType);
-					Assert.Equal(2, user.GetUserStructureCount(built.UserStructure.StructureId));
+					Assert.Equal(1, user.GetUserStructureCount(built.UserStructure.StructureId));
 
 					foreach (UserStructureViewModel structure in structures.List.ToList())
 					{

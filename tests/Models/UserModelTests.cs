@@ -68,28 +68,30 @@ namespace Tests.Models
         {
             model.EarnCoin(1000);
             Assert.True(model.CanBuildStructure(1));
+            model.PreBuildStructure(1);
+            model.BuildUserStructure(model.GetUserStructure(-1));
 
             model.PreBuildStructure(1);
             var placeholder = model.GetUserStructure(-1);
             model.BuildUserStructure(placeholder);
 
             // The rating's price is 100; the second Beach Hut costs its own 150.
-            Assert.Equal(850, model.UserData.UserCoin);
+            Assert.Equal(750, model.UserData.UserCoin);
             Assert.True(placeholder.UserStructureId > 0);
             Assert.Same(placeholder, model.GetUserStructure(placeholder.UserStructureId));
             Assert.Equal(2, model.GetUserStructureCount(1));
-            Assert.Equal(850, save.Database.Connection.Table<UserData>().First().UserCoin);
+            Assert.Equal(750, save.Database.Connection.Table<UserData>().First().UserCoin);
         }
         [Fact]
         public void CollectingPaysOutTheWholeCoinsAndKeepsTheFraction()
         {
-            var beachHut = model.GetUserStructure(3);
-            beachHut.CurrentCollectCoin = 12.5f;
+            var palmGrove = model.GetUserStructure(3);
+            palmGrove.CurrentCollectCoin = 12.5f;
 
             model.CollectUserStructure(3);
 
             Assert.Equal(12, model.GetUserIncomeRecord("coin", "collect_structure").Amount);
-            Assert.Equal(0.5f, beachHut.CurrentCollectCoin);
+            Assert.Equal(0.5f, palmGrove.CurrentCollectCoin);
         }
 
         [Fact]

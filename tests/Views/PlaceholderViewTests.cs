@@ -24,13 +24,13 @@ namespace Tests.Views
 				{
 					try
 					{
-						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(HouseView)) != null, 300));
+						Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(PierView)) != null, 300));
 						Engine.RunFrames(2);
-						var house = (HouseView)UnityEngine.Object.FindObjectOfType(typeof(HouseView));
+						var pier = (PierView)UnityEngine.Object.FindObjectOfType(typeof(PierView));
 						bool clicked = false;
-						house.ViewModel.CloseInfoViewRequest.Raised += (sender, e) => clicked = true;
+						pier.ViewModel.CloseInfoViewRequest.Raised += (sender, e) => clicked = true;
 						// The finger collider the view's binding made forwards the tap to the view.
-						GestureForwardEvents touch = house.GetComponentsInChildren<GestureForwardEvents>().Single(g => g.target == house.gameObject);
+						GestureForwardEvents touch = pier.GetComponentsInChildren<GestureForwardEvents>().Single(g => g.target == pier.gameObject);
 
 						touch.SendMessage("OnFingerTap", new TapGesture(), SendMessageOptions.DontRequireReceiver);
 						Engine.RunFrames(2);

@@ -81,21 +81,27 @@ namespace LanteFen.ViewModels
 		}
 
 		/// <summary>
-		/// A started tutorial brings what it waits for: the start tutorial its first dialog, an
-		/// arrival its boat.
+		/// A started tutorial brings what it waits for: an arrival its boat, the event tutorial
+		/// "FacilityEvent1", every other tutorial from the start tutorial on its first dialog
+		/// ("StartTutorial1", "BuildHouse1"...) but removing the obstacle, which goes on from the
+		/// start tutorial's last.
 		/// </summary>
 		private void OnUserTutorialStateChanged(object sender, UserTutorialStateChangedEventArgs e)
 		{
 			CheckShowMainMenuItem();
 			if (e.State == "started")
 			{
-				if (e.TutorialId == TutorialId.StartTutorial)
-				{
-					Publish(new TutorialDialogMessage(this) { TutorialDialogName = "StartTutorial1" });
-				}
-				else if (e.TutorialId == TutorialId.StoryIntroYouArrival || e.TutorialId == TutorialId.GuestArrival || e.TutorialId == TutorialId.GuestArrival2)
+				if (e.TutorialId == TutorialId.StoryIntroYouArrival || e.TutorialId == TutorialId.GuestArrival || e.TutorialId == TutorialId.GuestArrival2)
 				{
 					UserModel.SpawnGuestProcess(e.TutorialId);
+				}
+				else if (e.TutorialId == TutorialId.StartEventTutorial)
+				{
+					Publish(new TutorialDialogMessage(this) { TutorialDialogName = "FacilityEvent1" });
+				}
+				else if (e.TutorialId >= TutorialId.StartTutorial && e.TutorialId != TutorialId.RemoveObstacle)
+				{
+					Publish(new TutorialDialogMessage(this) { TutorialDialogName = e.TutorialId + "1" });
 				}
 			}
 		}
