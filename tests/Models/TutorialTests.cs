@@ -90,6 +90,10 @@ namespace Tests.Models
 
 					vm.SkipAllQuestTutorialCommand.Execute(null);
 					Assert.True(user.IsTutorialEnded());
+					// The Jacuzzi's tap opened its event panel, which closes once the tutorial is over.
+					Engine.RunFrames(30);
+					UICamera.Notify(Find<FacilityEventPanelView>().CloseCollider, "OnClick", null);
+					Assert.True(Engine.RunUntil(() => Find<FacilityEventPanelView>() == null, 100));
 
 					vm.OpenBuildCommand.Execute(null);
 					Engine.RunFrames(2);

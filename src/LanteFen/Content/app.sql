@@ -264,7 +264,7 @@ INSERT INTO "character_asset" ("character_id","asset_id") VALUES (301,1);
 INSERT INTO "achievement" ("achievement_type","reference_id","title","description","google_id","icon") VALUES ('structure',1,'Host','Build a Beach Hut.','host','Icon/Host'),('level',2,'Growing','Reach level 2.','growing','Icon/Growing');
 INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest_id") VALUES ('StoryIntroYouArrival','StoryIntro',0),('StoryIntroCheer','StoryIntroYouArrival',0),('StartTutorial','StoryIntroCheer',0),('RemoveObstacle','StartTutorial',0),
 ('GuestArrival','BuildHouse',0),('GuestHouseDesire','BuildHouse',0),('SecondGuestZoom','GuestHouseDesire',0),('Searching','SecondGuestZoom',0),('GuestItemOrderDesire','Searching',0),
-('GuestArrival2','GuestItemOrderDesire',0),('BuildRecource','GuestItemOrderDesire',0),('FactoryCrafting','StartCraftTutorial',0),('BuildHouse','RemoveObstacle',0),('StartCraftTutorial','BuildRecource',0),('StartEventTutorial','BuildRecource',0);
+('GuestArrival2','GuestItemOrderDesire',0),('BuildRecource','GuestItemOrderDesire',0),('FactoryCrafting','StartCraftTutorial',0),('BuildHouse','RemoveObstacle',0),('StartCraftTutorial','BuildRecource',0),('StartEventTutorial','BuildFactory',0);
 INSERT INTO "tutorial_dialog" ("tutorial_dialog_name","next_tutorial_dialog_name","character_id","face_animation","body_animation","dialog_text") VALUES
 ('StartTutorial1','StartTutorial2',301,1,1,'Let me show you around.'),('StartTutorial2','StartTutorial3',301,1,1,'First, clear that bush.'),
 ('StartTutorial3','StartTutorial4',301,1,1,'Now build a Beach Hut.'),('StartTutorial4',NULL,301,1,1,'Guests will come by boat.'),
