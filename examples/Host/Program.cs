@@ -82,6 +82,10 @@ public static class Program
         menuAnchor.transform.parent = uiCamera.transform;
         Tagged("MainMenuCoinIcon").transform.parent = menuAnchor.transform;
         Tagged("MainMenuXpIcon").transform.parent = menuAnchor.transform;
+        // The buttons the tutorial's mask points at: the main menu's build button, the build
+        // panel's structure icon and the factory panel's craft and rush buttons.
+        foreach (string button in new[] { "BuildButton", "BuildStructureIcon", "CraftButton", "CraftRushButton" })
+            Tagged(button).transform.parent = menuAnchor.transform;
         // The build panel's scroll panel, whose height the panel keeps when it closes.
         Tagged("BuildPanelDragPanel");
         // The boats' routes from the sea to the pier and back.
