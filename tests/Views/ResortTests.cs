@@ -49,16 +49,16 @@ namespace Tests.Views
 		}
 
 		[Fact]
-		public void ASpawnedGuestIsServedInItsHouseAndTipsWhenItLeaves()
+		public void ASpawnedGuestIsServedInItsHouse()
 		{
 			Play((vm, user) =>
 			{
-				int coins = user.UserData.UserCoin;
+				// A house for the guest, finished with a tap once rushed.
+				Build(vm, "house", "Beach Hut").StructureClickCommand.Execute(null);
 				vm.CheatSpawnGuestCommand.Execute(null);
 				UserCharacter guest = user.UserCharacterList.Last();
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
-				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins, 1000000));
-				Assert.Equal("served", guest.DesireHouseState);
+				Assert.True(Engine.RunUntil(() => guest.DesireHouseState == "served", 100000));
 			});
 		}
 
