@@ -20,13 +20,14 @@ public static class AIPool
         GameObject poolObject = new GameObject("AIPool");
         SpawnPool pool = poolObject.AddComponent<SpawnPool>();
 
-        // A guest stays in the structure it went into until it is served, then leaves it; once its
-        // stay is over it walks to the pier and leaves the resort (tipping if it was satisfied);
+        // A guest stays in the structure it went into until it is served, then gives its spot up
+        // and leaves it; once its stay is over it walks to the pier and leaves the resort (tipping
+        // if it was satisfied);
         // otherwise it goes to the market when sent there, to the house or facility it desires,
         // or, when none has room, strolls about.
         Add(pool, "GuestAI",
             new InitGuestContextAction(), new UpdateGuestContextAction(),
-            new Branch { When = ai => InStructure(ai) && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new LeaveStructureAction() } },
+            new Branch { When = ai => InStructure(ai) && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new ReleaseSpotPositionAction(), new LeaveStructureAction() } },
             new Branch { When = InStructure, Steps = () => new RAINAction[0] },
             new Branch { When = ai => Memory<int>(ai, "remain_staying_time") == 0, Steps = () => new RAINAction[] { new GetExitPositionAction(), Move("exit_position"), new LeaveResortAction() } },
             new Branch { When = ai => !Memory<bool>(ai, "market_visited"), Steps = () => Visit("market", false) },

@@ -57,6 +57,11 @@ namespace Tests.Views
 				vm.CheatSpawnGuestCommand.Execute(null);
 				UserCharacter guest = user.UserCharacterList.Last();
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
+				Harness house = Object.FindObjectsOfType(typeof(Harness)).Cast<Harness>().Single(h => h.UserStructureId == guest.ActionUserStructureId);
+				GameObject body = house.Spots.Single(s => s != null && NGUITools.FindInParents<GuestView>(s).ViewModel.UserCharacter == guest);
+				// Served, it gives its spot up for the next guest while it is still in the resort.
+				Assert.True(Engine.RunUntil(() => !house.Spots.Contains(body), 100000));
+				Assert.True(body != null);
 				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins, 1000000));
 				Assert.Equal("served", guest.DesireHouseState);
 			});
