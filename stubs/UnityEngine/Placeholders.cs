@@ -33,6 +33,14 @@ namespace UnityEngine
             { "TileGroupView", new[] { "Sign" } }
         };
 
+        // Arrays and lists the prefab's inspector sizes and the game's code indexes without a
+        // length check, by class: the University panels' three requirement rows and three bonus
+        // buttons (src/UniversityElementView.cs:122, src/UniversityStructureBoostPanelView.cs:104).
+        static readonly Dictionary<string, int> inspectorSizes = new Dictionary<string, int>
+        {
+            { "UniversityElementView", 3 }, { "UniversityStructureBoostPanelView", 3 }
+        };
+
         public static Object Make(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
@@ -117,7 +125,20 @@ namespace UnityEngine
                 if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), true) || IsStandIn(f.DeclaringType))
                     continue;
                 object current = f.GetValue(target);
-                if (current == null)
+                bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                int size;
+                if (current == null && (f.FieldType.IsArray || list) && inspectorSizes.TryGetValue(target.GetType().Name, out size))
+                {
+                    // Each entry is a blank in a holder child named after the field, as the
+                    // prefab's entries sit in slots of their own.
+                    Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
+                    GameObject holder = AddChild(owner.transform, f.Name).gameObject;
+                    Array entries = Array.CreateInstance(element, size);
+                    for (int i = 0; i < size; i++)
+                        entries.SetValue(Blank(element, f.Name + i, holder, path, depth), i);
+                    f.SetValue(target, list ? Activator.CreateInstance(f.FieldType, entries) : entries);
+                }
+                else if (current == null)
                 {
                     object value = Blank(f.FieldType, f.Name, owner, path, depth);
                     if (value != null)
