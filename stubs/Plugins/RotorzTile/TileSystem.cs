@@ -1,4 +1,4 @@
-// Stand-in for Rotorz Tile System (Rotorz.Tile): a grid of tile data painted with brushes; no tile art is made.
+// Stand-in for Rotorz Tile System (Rotorz.Tile): a grid of tile data painted with brushes; a tile's object holds no art.
 using UnityEngine;
 
 namespace Rotorz.Tile
@@ -40,7 +40,25 @@ namespace Rotorz.Tile
 		public Brush brush;
 		public int tilesetIndex = -1;
 		public int variationIndex;
-		public GameObject gameObject;
+
+		internal TileSystem system;
+		internal TileIndex index;
+		internal GameObject made;
+
+		// The painted tile's object, under its system at its place; made when first asked for.
+		public GameObject gameObject
+		{
+			get
+			{
+				if (made == null && system != null)
+				{
+					made = new GameObject("Tile");
+					made.transform.parent = system.transform;
+					made.transform.position = system.WorldPositionFromTileIndex(index.row, index.column, true);
+				}
+				return made;
+			}
+		}
 
 		public bool Empty { get; set; }
 	}
@@ -54,9 +72,9 @@ namespace Rotorz.Tile
 
 		public TileData Paint(TileSystem system, TileIndex index, int variation)
 		{
-			if (!system.InBounds(index))
+			if (!system.Holds(index))
 				return null;
-			var tile = new TileData { brush = this, variationIndex = variation };
+			var tile = new TileData { brush = this, variationIndex = variation, system = system, index = index };
 			system.SetTile(index.row, index.column, tile);
 			return tile;
 		}
@@ -71,6 +89,9 @@ namespace Rotorz.Tile
 
 		// Row-major, RowCount * ColumnCount.
 		TileData[] mTiles;
+		// A system never made with CreateSystem (a blank placeholder of a prefab's system) grows to
+		// hold each tile painted on it, as the scene's system, which covers the map, holds them all.
+		bool created;
 
 		public int RowCount { get { return rows; } }
 		public int ColumnCount { get { return columns; } }
@@ -94,6 +115,21 @@ namespace Rotorz.Tile
 			this.columns = columns;
 			cellSize = new Vector3(tileWidth, tileHeight, tileDepth);
 			mTiles = null;
+			created = true;
+		}
+
+		internal bool Holds(TileIndex index)
+		{
+			if (!created && index.row >= 0 && index.column >= 0 && !InBounds(index))
+			{
+				TileData[] old = Tiles;
+				int oldRows = rows, oldColumns = columns;
+				rows = Mathf.Max(rows, index.row + 1);
+				columns = Mathf.Max(columns, index.column + 1);
+				for (int row = 0; row < oldRows; row++)
+					System.Array.Copy(old, row * oldColumns, Tiles, row * columns, oldColumns);
+			}
+			return InBounds(index);
 		}
 
 		internal bool InBounds(TileIndex index)
@@ -129,12 +165,15 @@ namespace Rotorz.Tile
 
 		public void EraseTile(int row, int column)
 		{
+			TileData tile = GetTile(row, column);
+			if (tile != null && tile.made != null)
+				Object.Destroy(tile.made);
 			SetTile(row, column, null);
 		}
 
 		public void EraseTile(TileIndex index)
 		{
-			SetTile(index.row, index.column, null);
+			EraseTile(index.row, index.column);
 		}
 
 		public void RefreshSurroundingTiles(int row, int column)
