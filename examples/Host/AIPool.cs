@@ -33,14 +33,16 @@ public static class AIPool
             new Branch { When = ai => Desires(ai, "house"), Steps = () => Visit("house", true) },
             new Branch { When = ai => Desires(ai, "facility"), Steps = () => Visit("facility", true) },
             new ChooseRandomAreaAction(), Move("random_position"), new RandomIdleAction());
-        Add(pool, "TutorialHouseGuestAI",
-            new InitGuestContextAction(), new UpdateGuestContextAction(),
-            Find("house"), new FindSpotAction(), new FindEntranceAction(), Move("entrance_position"),
-            new EnterStructureAction());
+        // The tutorial's house guest goes into the house it desires, stays until served and leaves
+        // the resort as a guest does.
+        pool.prefabs["TutorialHouseGuestAI"] = pool.prefabs["GuestAI"];
         Add(pool, "TutorialItemOrderGuestAI", Arrival("factory"));
-        // Staff wait for a job (StaffView sets its target), walk to it and start it.
+        // Staff wait for a job (StaffView sets its target), walk to it and start it, stay until it
+        // is done and leave it: a resource searched, or an obstacle removed.
         Add(pool, "StaffAI",
             new InitStaffContextAction(), new UpdateStaffContextAction(),
+            new Branch { When = ai => ai.WorkingMemory.ItemExists("target_harness_spot") && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new LeaveStructureAction() } },
+            new Branch { When = ai => Memory<int>(ai, "action_user_structure_id") > 0, Steps = () => new RAINAction[0] },
             new FindEntranceAction(), Move("entrance_position"), new EnterStructureAction());
         // An Imo stands where it is, or walks to its spot (ImoCharacterView sets it).
         Add(pool, "ImoCharacterAI");

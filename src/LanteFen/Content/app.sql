@@ -86,7 +86,7 @@ CREATE TABLE "vehicle" ("vehicle_id" integer primary key autoincrement, "vehicle
 -- Rows: levels 1-4, two structures of each type, items and recipes, quests with each requirement kind.
 INSERT INTO "general_config" ("user_id","max_level_bonus_gem","order_board_multiplier","reward_multiplier","time_multiplier_min","time_multiplier_max","boat_reward_coin_multiplier","boat_reward_xp_multiplier","rush_boat_time_to_one_gem_ratio","market_advertisement_sell_cool_down_time") VALUES
 (1,5,1.5,1.0,0.8,1.2,1.0,1.0,600,300);
-INSERT INTO "structure_config" VALUES (1,300,60);
+INSERT INTO "structure_config" VALUES (1,30,60);
 INSERT INTO "level_config" ("user_level","require_xp","max_energy","reward_coin","reward_gem","guest_per_boat","dynamic_quest_count","unique_guest_chance","tier_1_guest_portion","tier_2_guest_portion","guest_item_order_chance","order_board_recharge_period","order_board_rush_gem","order_board_max_item","complete_order_count","partial_complete_order_count","far_from_complete_order_count","time_limit_orders_count","resort_capacity","storage_raw_item_chance","storage_craft_item_chance","storage_ingredients_item_chance","storage_random_item_chance","guest_interaction_recharge_period") VALUES
 (1,100,20,1000,20,2,1,0.0,100,0,0.5,300,2,2,1,1,1,0,6,0.4,0.3,0.2,0.1,120),
 (2,300,22,500,3,3,2,0.1,80,20,0.5,300,3,3,1,1,1,1,8,0.4,0.3,0.2,0.1,120),
@@ -170,9 +170,9 @@ INSERT INTO "structure_boost" ("structure_id","structure_boost_type","start_boos
 (7,'speed_up',1,3,0.1),(7,'coin',4,3,0.1),(7,'xp',7,3,0.1),(15,'speed_up',1,3,0.1),(15,'coin',4,3,0.1),(15,'xp',7,3,0.1);
 INSERT INTO "structure_boost_item" ("boost_rating","item_id","item_quantity") VALUES (1,101,2),(2,101,4),(3,201,2),(4,103,2),(5,103,4),(6,202,2),(7,104,2),(8,104,4),(9,203,2);
 INSERT INTO "item" ("item_id","item_type","edible","servable","order_noun_1","order_noun_2","buy_gem","sell_coin","unlock_level","item_name","item_description","item_time_needed","plural_name","item_sprite_name","item_icon_path","structure_hint_buy_gem","item_order_skip_gem","item_order_structure_id","item_order_coin","item_order_gem","item_order_xp","effort_value") VALUES
-(101,'raw',1,1,'fresh','ripe',1,5,1,'Coconut','From the palm grove.',0,'Coconuts','Coconut','Item/Coconut',1,1,0,10,0,2,1),
+(101,'raw',1,1,'fresh','ripe',1,5,1,'Coconut','From the palm grove.',0,'Coconuts','Coconut','Item/Coconut',1,1,7,10,0,2,1),
 (102,'raw',1,0,'fresh','brown',1,5,2,'Egg','From the wheat field.',0,'Eggs','Egg','Item/Egg',1,1,0,10,0,2,1),
-(103,'raw',1,1,'sweet','wild',1,6,1,'Berry','From the palm grove.',0,'Berries','Berry','Item/Berry',1,1,0,12,0,2,1),
+(103,'raw',1,1,'sweet','wild',1,6,1,'Berry','From the palm grove.',0,'Berries','Berry','Item/Berry',1,1,7,12,0,2,1),
 (104,'raw',0,0,'golden','dry',1,6,2,'Wheat','From the wheat field.',0,'Wheat','Wheat','Item/Wheat',1,1,0,12,0,2,1),
 (201,'crafted',1,1,'cold','fresh',2,25,1,'Ice','Made at the cafe.',30,'Ice','Ice','Item/Ice',2,2,7,40,0,8,2),
 (202,'crafted',1,1,'cold','thick',3,35,2,'Berry Smoothie','Made at the juice bar.',60,'Berry Smoothies','BerrySmoothie','Item/BerrySmoothie',2,2,7,55,0,10,3),
@@ -266,7 +266,7 @@ INSERT INTO "asset" ("asset_name","asset_type","json_data","json_type") VALUES (
 INSERT INTO "character_asset" ("character_id","asset_id") VALUES (301,1);
 INSERT INTO "achievement" ("achievement_type","reference_id","title","description","google_id","icon") VALUES ('structure',1,'Host','Build a Beach Hut.','host','Icon/Host'),('level',2,'Growing','Reach level 2.','growing','Icon/Growing');
 INSERT INTO "tutorial_prerequisite" ("tutorial_id","required_tutorial_id","quest_id") VALUES ('StoryIntroYouArrival','StoryIntro',0),('StoryIntroCheer','StoryIntroYouArrival',0),('StartTutorial','StoryIntroCheer',0),('RemoveObstacle','StartTutorial',0),
-('GuestArrival','BuildHouse',0),('GuestHouseDesire','BuildHouse',0),('SecondGuestZoom','GuestHouseDesire',0),('Searching','SecondGuestZoom',0),('GuestItemOrderDesire','Searching',0),
+('GuestHouseDesire','BuildHouse',0),('GuestArrival','BuildHouse',0),('SecondGuestZoom','GuestHouseDesire',0),('Searching','SecondGuestZoom',0),('GuestItemOrderDesire','Searching',0),
 ('GuestArrival2','GuestItemOrderDesire',0),('BuildRecource','GuestItemOrderDesire',0),('FactoryCrafting','StartCraftTutorial',0),('BuildHouse','RemoveObstacle',0),('StartCraftTutorial','BuildRecource',0),('StartEventTutorial','BuildFactory',0);
 INSERT INTO "tutorial_dialog" ("tutorial_dialog_name","next_tutorial_dialog_name","character_id","face_animation","body_animation","dialog_text") VALUES
 ('StartTutorial1','StartTutorial2',301,1,1,'Let me show you around.'),('StartTutorial2','StartTutorial3',301,1,1,'First, clear that bush.'),

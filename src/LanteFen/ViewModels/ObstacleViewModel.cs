@@ -252,17 +252,23 @@ namespace LanteFen.ViewModels
                 var userStructureSpotList = UserModel.GetUserStructureSpotListForUserStructure(this.UserStructure.UserStructureId);
                 // Only the first spot that has a staff member assigned is told the removal
                 // finished.
+                bool staffReleased = false;
                 foreach (var userStructureSpot in userStructureSpotList)
                 {
                     if (userStructureSpot.UserCharacterId > 0)
                     {
                         EvdaFen.EvdaFenDebugTrace.TaggedTrace("RemoveObstacle", "UserCharacterId {0} remove finished.", userStructureSpot.UserCharacterId);
                         UserModel.StaffRemovedObstacle(userStructureSpot.UserCharacterId);
+                        staffReleased = true;
                         break;
                     }
                 }
-                // Removed after the staff is released, since the removal takes the spots with it.
-                UserModel.RemoveUserStructureImpl(this.UserStructure, false);
+                // A released staff takes the obstacle off the map as it leaves (StaffViewModel), so
+                // its spot is still there to leave; one cleared without staff goes now.
+                if (!staffReleased)
+                {
+                    UserModel.RemoveUserStructureImpl(this.UserStructure, false);
+                }
             }
             else
             {
