@@ -4,6 +4,7 @@ using LanteFen.Models.DB;
 using LanteFen.ViewModels;
 using LanteFen.Views.UserInterfaces;
 using Tests.Start;
+using Tests.Views;
 using UnityEngine;
 using Xunit;
 
@@ -51,6 +52,34 @@ namespace Tests.Models
 						Assert.Equal("StartTutorial" + i, vm.TutorialDialog.TutorialDialogName);
 					}
 					Assert.False(vm.ShowTutorialContinueButton);
+
+					// A tap on the bush sends the staff to clear it; its XP starts BuildHouse, whose
+					// dialogs lead to the build button.
+					Engine.Paced = false;
+					FingerGestures.Tap(TouchTests.ScreenPointOf(user.UserStructureList.Single(x => x.StructureId == 8)));
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialStarted(TutorialId.BuildHouse), 30000));
+					for (int i = 0; i < 3; i++)
+					{
+						TouchTests.Click(menu.TutorialContinueButton);
+					}
+					Assert.Equal("BuildHouseAdd2", vm.TutorialDialog.TutorialDialogName);
+
+					// The Beach Hut picked, placed, rushed and tapped ends BuildHouse.
+					UserStructure hut = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, "house", "Beach Hut");
+					TouchTests.Click(Find<StructureEditView>().OkButton);
+					Assert.Equal("BuildHouse3", vm.TutorialDialog.TutorialDialogName);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(hut));
+					TouchTests.Lift();
+					TouchTests.Click(Find<StructureInfoView>().RushButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "BuildHouse4", 300));
+					FingerGestures.Tap(TouchTests.ScreenPointOf(hut));
+
+					// The boat's first guest goes into the hut, is served and tips; the second orders a
+					// coconut at the Cafe, which the palm grove's search is for.
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.GuestHouseDesire), 60000));
+					Assert.Equal("SecondGuestZoom1", vm.TutorialDialog.TutorialDialogName);
+					TouchTests.Click(menu.TutorialContinueButton);
+					Assert.Equal("Searching1", vm.TutorialDialog.TutorialDialogName);
 
 					vm.IsCheatEnabled = true;
 					vm.SkipTutorialCommand.Execute(null);

@@ -20,31 +20,31 @@ namespace Tests.Views
 			return Object.FindObjectOfType<T>();
 		}
 
-		static void Click(Component widget)
+		internal static void Click(Component widget)
 		{
 			UICamera.Notify(widget.gameObject, "OnClick", null);
 		}
 
-		static Vector2 ScreenPointOf(Vector3 world)
+		internal static Vector2 ScreenPointOf(Vector3 world)
 		{
 			Vector3 point = Camera.main.WorldToScreenPoint(world);
 			return new Vector2(point.x, point.y);
 		}
 
 		// Where the structure stands on the grid.
-		static Vector2 ScreenPointOf(UserStructure structure)
+		internal static Vector2 ScreenPointOf(UserStructure structure)
 		{
 			return ScreenPointOf(ControllerOf(structure).transform.position);
 		}
 
-		static StructureController ControllerOf(UserStructure structure)
+		internal static StructureController ControllerOf(UserStructure structure)
 		{
 			return Object.FindObjectsOfType(typeof(StructureView)).Cast<StructureView>()
 				.Single(x => x.ViewModel.UserStructure == structure).GetComponentInChildren<StructureController>();
 		}
 
 		// Lifts the finger and lets the camera settle.
-		static void Lift()
+		internal static void Lift()
 		{
 			Assert.True(Engine.RunUntil(() => !FingerGestures.Touching, 200));
 			Engine.RunFrames(60);
@@ -63,7 +63,7 @@ namespace Tests.Views
 		}
 
 		// Opens the build panel with the menu's button, picks the tab and the structure's cell.
-		static UserStructure PreBuild(UserMainMenuView menu, UserStructureListViewModel structures, string tab, string name)
+		internal static UserStructure PreBuild(UserMainMenuView menu, UserStructureListViewModel structures, string tab, string name)
 		{
 			Click(menu.BulidButton);
 			Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
