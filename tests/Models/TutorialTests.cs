@@ -81,6 +81,33 @@ namespace Tests.Models
 					TouchTests.Click(menu.TutorialContinueButton);
 					Assert.Equal("Searching1", vm.TutorialDialog.TutorialDialogName);
 
+					// A tap on the palm grove searches it; its coconut's drop, tapped, ends Searching.
+					FingerGestures.Tap(TouchTests.ScreenPointOf(user.GetUserStructureOfType("resource")));
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "Searching2", 60000));
+					UICamera.Notify(GameObject.Find("PickUpItemButtonPrefab(Clone)"), "OnClick", null);
+					Assert.Equal("GuestItemOrderDesire1", vm.TutorialDialog.TutorialDialogName);
+
+					// The guest's order button serves the coconut; the dialogs read on lead to the
+					// build button for the Water Fountain.
+					UserCharacter guest = user.GetUserCharacterByItemDesire(user.GetItem("Coconut").ItemId);
+					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "GuestItemOrderDesire3", 300));
+					for (int i = 0; i < 4; i++)
+					{
+						TouchTests.Click(menu.TutorialContinueButton);
+					}
+					Assert.True(user.IsUserTutorialFinished(TutorialId.GuestItemOrderDesire));
+					Assert.Equal("BuildRecourceZoom2", vm.TutorialDialog.TutorialDialogName);
+
+					// The Water Fountain picked on the panel's resource tab, placed, rushed and tapped.
+					UserStructure fountain = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Water Fountain");
+					TouchTests.Click(Find<StructureEditView>().OkButton);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(fountain));
+					TouchTests.Lift();
+					TouchTests.Click(Find<StructureInfoView>().RushButton);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(fountain));
+					Assert.True(Engine.RunUntil(() => fountain.ProcessType == "none", 300));
+
 					vm.IsCheatEnabled = true;
 					vm.SkipTutorialCommand.Execute(null);
 					Assert.True(user.IsTutorialEnded());

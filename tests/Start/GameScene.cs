@@ -70,7 +70,7 @@ namespace Tests.Start
 					global::EvdaFen.SelbeTia.CrossPromoService.DetachSelbeTiaDB();
 					MvxSingleton.ClearAllSingletons();
 				}
-			}, 60000);
+			}, 180000);
 		}
 
 		/// <summary>

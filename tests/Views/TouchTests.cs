@@ -69,7 +69,8 @@ namespace Tests.Views
 			Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
 			Engine.RunFrames(2);
 			BuildStructurePanelView panel = Find<BuildStructurePanelView>();
-			Click(tab == "house" ? panel.HouseToggle : panel.DecorationToggle);
+			if (tab != null)
+				Click(tab == "house" ? panel.HouseToggle : panel.DecorationToggle);
 			System.Func<BuildStructureElementView> cell = () => Object.FindObjectsOfType(typeof(BuildStructureElementView)).Cast<BuildStructureElementView>()
 				.FirstOrDefault(x => x.ViewModel != null && x.ViewModel.Structure.StructureName == name);
 			Assert.True(Engine.RunUntil(() => cell() != null, 30));

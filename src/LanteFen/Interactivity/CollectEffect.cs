@@ -97,7 +97,7 @@ namespace LanteFen.Interactivity
 		public Action<GameObject, CollectEffect<T>> OnTextAfterEffectCreated { get; set; }
 
 		/// <summary>
-		/// A tutorial dialog to open once the drop button is collected; empty for none.
+		/// A tutorial dialog to open once the drop button is dropped; empty for none.
 		/// </summary>
 		public string TutorialDialogName { get; set; }
 	}
@@ -148,6 +148,11 @@ namespace LanteFen.Interactivity
 				settings.OnEffectButtonCreated(button, this);
 			}
 
+			if (!string.IsNullOrEmpty(settings.TutorialDialogName))
+			{
+				Mvx.Resolve<IMvxMessenger>().Publish(new TutorialDialogMessage(this) { TutorialDialogName = settings.TutorialDialogName });
+			}
+
 			UIEventListener.Get(button).onClick += go => Collect(settings, button, true);
 			UIThreadDispatcher.Instance.EnqueueOnMainThread(CollectLater(settings, button));
 		}
@@ -186,11 +191,6 @@ namespace LanteFen.Interactivity
 				return;
 			}
 			_collected = true;
-
-			if (!string.IsNullOrEmpty(settings.TutorialDialogName))
-			{
-				Mvx.Resolve<IMvxMessenger>().Publish(new TutorialDialogMessage(this) { TutorialDialogName = settings.TutorialDialogName });
-			}
 
 			Fly(settings, button ?? settings.Source);
 			if (button != null)
