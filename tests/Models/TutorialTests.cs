@@ -108,6 +108,35 @@ namespace Tests.Models
 					FingerGestures.Tap(TouchTests.ScreenPointOf(fountain));
 					Assert.True(Engine.RunUntil(() => fountain.ProcessType == "none", 300));
 
+					// The second arrival's guest orders Ice at the Cafe; its order button ends
+					// BuildRecource, and the crafting tutorial opens the Cafe's panel.
+					int ice = user.GetItem("Ice").ItemId;
+					Assert.True(Engine.RunUntil(() => user.GetUserCharacterByItemDesire(ice) != null, 3000));
+					UserCharacter iceGuest = user.GetUserCharacterByItemDesire(ice);
+					System.Func<UIButton> orderButton = () => UnityEngine.Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == iceGuest).ItemOrderButton;
+					Engine.RunFrames(60);
+					TouchTests.Click(orderButton());
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting1", 60));
+					TouchTests.Click(menu.TutorialContinueButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting2", 300));
+
+					// Ice picked, crafted and rushed; the Cafe's Ice collected is served to the guest.
+					FactoryPanelView cafe = Find<FactoryPanelView>();
+					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(ItemCraftRecipeView)).Cast<ItemCraftRecipeView>().First(x => x.ViewModel != null && x.ViewModel.Item.ItemId == ice).CraftItemButton);
+					Engine.RunFrames(30);
+					TouchTests.Click(cafe.CraftButton);
+					Engine.RunFrames(30);
+					Assert.Equal("FactoryCrafting4", vm.TutorialDialog.TutorialDialogName);
+					TouchTests.Click(cafe.FactorySlotRushButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting5", 120));
+					TouchTests.Click(menu.TutorialContinueButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting6", 120));
+					TouchTests.Click(menu.TutorialContinueButton);
+					Assert.True(Engine.RunUntil(() => user.GetUserItem(ice) != null && user.GetUserItem(ice).Quantity > 0, 300));
+					TouchTests.Click(orderButton());
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.FactoryCrafting), 300));
+					Assert.True(user.IsUserTutorialStarted(TutorialId.BuildFactory));
+
 					vm.IsCheatEnabled = true;
 					vm.SkipTutorialCommand.Execute(null);
 					Assert.True(user.IsTutorialEnded());
