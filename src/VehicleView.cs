@@ -126,6 +126,7 @@ public class VehicleView : BaseCollectionViewCell
 				var seq = new Sequence ();
 				seq.AppendInterval (10.0f);
 				seq.AppendCallback (() => {
+					ViewModel.UserModel.FinishUserTutorial (LanteFen.Models.DB.TutorialId.GuestArrival);
 				});
 				seq.Play ();
 			}

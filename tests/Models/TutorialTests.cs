@@ -137,9 +137,44 @@ namespace Tests.Models
 					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.FactoryCrafting), 300));
 					Assert.True(user.IsUserTutorialStarted(TutorialId.BuildFactory));
 
-					vm.IsCheatEnabled = true;
-					vm.SkipTutorialCommand.Execute(null);
+					// The arrivals are over, so the next boat brings no dialog over the factory's. The
+					// Ice Cream Parlor picked on the panel's factory tab, placed, rushed and tapped.
+					Engine.RunFrames(600);
+					Assert.Equal("BuildFactory1", vm.TutorialDialog.TutorialDialogName);
+					TouchTests.Click(menu.TutorialContinueButton);
+					UserStructure parlor = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Ice Cream Parlor");
+					TouchTests.Click(Find<StructureEditView>().OkButton);
+					Engine.RunFrames(30);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(parlor));
+					TouchTests.Lift();
+					TouchTests.Click(Find<StructureInfoView>().RushButton);
+					Engine.RunFrames(30);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(parlor));
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.BuildFactory), 300));
+					Assert.Equal("FacilityEvent1", vm.TutorialDialog.TutorialDialogName);
+
+					// The Jacuzzi's party started from its panel, rushed and collected ends the last.
+					UserStructure jacuzzi = user.GetUserStructureByName("Jacuzzi");
+					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					TouchTests.Lift();
+					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(FacilityEventElementView)).Cast<FacilityEventElementView>().Single(x => x.ViewModel != null).ActiveButton);
+					Engine.RunFrames(30);
+					Assert.Equal("FacilityEvent2", vm.TutorialDialog.TutorialDialogName);
+					TouchTests.Click(menu.TutorialContinueButton);
+					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					TouchTests.Lift();
+					Assert.Equal("FacilityEvent4", vm.TutorialDialog.TutorialDialogName);
+					TouchTests.Click(Find<StructureInfoView>().RushButton);
+					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FacilityEvent5", 60));
+					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					TouchTests.Lift();
+					Assert.True(user.IsUserTutorialFinished(TutorialId.StartEventTutorial));
 					Assert.True(user.IsTutorialEnded());
+					Assert.Null(vm.TutorialDialog);
+					Assert.True(vm.ShowStorageButton && vm.ShowZoomButton);
+					Assert.Equal("started", user.GetUserQuest(1).State);
+
+					vm.IsCheatEnabled = true;
 					int coins = user.UserData.UserCoin;
 					vm.AddCoinCommand.Execute(null);
 					Assert.True(user.UserData.UserCoin > coins);

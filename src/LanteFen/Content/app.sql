@@ -137,7 +137,7 @@ INSERT INTO "structure_rating" ("structure_rating_id","structure_id","rating","u
 (2006,6,2,3,700,0,120,3,140,600,30,15,3,0,30,60,'Structure/Pool2','Icon/Pool2','Pool2'),
 (7,7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/Cafe1','Icon/Cafe1','Cafe1'),
 (2007,7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/Cafe2','Icon/Cafe2','Cafe2'),
-(15,15,1,2,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/IceCreamParlor1','Icon/IceCreamParlor1','IceCreamParlor1'),
+(15,15,1,1,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/IceCreamParlor1','Icon/IceCreamParlor1','IceCreamParlor1'),
 (2015,15,2,3,600,0,120,3,0,0,0,10,3,0,30,0,'Structure/IceCreamParlor2','Icon/IceCreamParlor2','IceCreamParlor2'),
 (9,9,1,1,20,0,0,0,0,0,0,0,0,0,2,0,'Structure/FlowerBed1','Icon/FlowerBed1','FlowerBed1'),
 (10,10,1,1,0,2,0,0,0,0,0,0,0,0,3,0,'Structure/LampPost1','Icon/LampPost1','LampPost1'),
@@ -161,7 +161,7 @@ INSERT INTO "structure_rating" ("structure_rating_id","structure_id","rating","u
 (2121,121,2,3,1000,0,300,5,0,0,0,0,0,0,50,0,'Structure/University2','Icon/University2','University2');
 INSERT INTO "structure_build_cost" ("structure_id","count","require_coin","require_gem") VALUES (1,1,100,0),(1,2,150,0),(1,3,250,0),(3,1,50,0),(3,2,120,0);
 INSERT INTO "structure_max_count" ("structure_id","user_level","count") VALUES
-(2,1,0),(4,1,3),(6,1,0),(15,1,0),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
+(2,1,0),(4,1,3),(6,1,0),(15,1,1),(11,1,0),(12,1,0),(13,1,1),(14,1,0),(19,1,0),(20,1,0),(21,1,0),(22,1,0),(52,1,1),(24,1,0),(121,1,0),
 (1,1,2),(1,2,3),(1,3,4),(1,4,5),(2,2,1),(2,3,2),(2,4,2),(3,1,1),(3,2,2),(3,3,2),(3,4,3),(4,2,3),(4,3,3),(4,4,4),
 (5,1,1),(5,2,1),(5,3,2),(5,4,2),(6,2,1),(6,3,1),(6,4,2),(7,1,1),(7,2,1),(7,3,1),(7,4,1),(15,2,1),(15,3,1),(15,4,1),
 (9,1,5),(9,2,10),(9,3,10),(9,4,15),(10,1,5),(10,2,5),(10,3,10),(10,4,10),(11,2,1),(11,3,1),(11,4,1),(12,3,1),(12,4,1),

@@ -62,7 +62,7 @@ namespace LanteFen.ViewModels
 				return;
 			}
 			// Only the first started tutorial in this order applies. Tutorial arrivals focus the
-			// camera. The GuestArrival2 branch only shows a dialog and adds no vehicle.
+			// camera. The GuestArrival2 branch only shows a dialog, adds no vehicle and ends that arrival.
 			if (UserModel.IsUserTutorialStarted(TutorialId.StoryIntroYouArrival)) {
 				UpdateMapCutsceneStarted(true);
 				List.Add(CreateViewModel(e.VehicleName, e.BeginPlayTime, e.Tier, true));
@@ -75,6 +75,7 @@ namespace LanteFen.ViewModels
 				var message = new TutorialDialogMessage(this);
 				message.TutorialDialogName = "GuestArrival2";
 				Publish(message);
+				UserModel.FinishUserTutorial(TutorialId.GuestArrival2);
 			} else {
 				List.Add(CreateViewModel(e.VehicleName, e.BeginPlayTime, e.Tier, false));
 			}
