@@ -1,4 +1,5 @@
 using UnityEngine;
+using EvdaFen.IO;
 
 namespace EvdaFen
 {
@@ -10,13 +11,20 @@ namespace EvdaFen
 		}
 
 		/// <summary>
-		/// The platform removes the application; without one that can, the application quits
-		/// with its data already purged.
+		/// Hands the application to the platform to be removed. On Android the package installer
+		/// removes it; elsewhere the process ends at once, as the platform ends a removed
+		/// application, so no quit path runs over the purged data.
 		/// </summary>
 		public static void Uninstall()
 		{
-			EvdaFenDebugTrace.TaggedWarning("ApplicationUtils", "Uninstall is not available on {0}", Application.platform);
-			Application.Quit();
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				((AndroidPlatformFileUtilities)PlatformFileUtilities.Instance).UninstallPackage(Application.bundleIdentifier);
+			}
+			else
+			{
+				System.Diagnostics.Process.GetCurrentProcess().Kill();
+			}
 		}
 	}
 }

@@ -69,6 +69,11 @@ namespace UnityEngine
             get { return RuntimePlatform.LinuxPlayer; }
         }
 
+        public static string bundleIdentifier
+        {
+            get { return "LanteFen"; }
+        }
+
         public static bool isEditor
         {
             get { return false; }
