@@ -20,17 +20,23 @@ public static class AIPool
         GameObject poolObject = new GameObject("AIPool");
         SpawnPool pool = poolObject.AddComponent<SpawnPool>();
 
+        // A guest reads its context from the model once, as it is spawned; read on each pass, it
+        // would mark a guest served at a factory (whose spot the model frees at once) out of the
+        // structure before it had left it, and the guest stood there with its walker off.
         // A guest stays in the structure it went into until it is served, then gives its spot up
         // and leaves it; once its stay is over it walks to the pier and leaves the resort (tipping
         // if it was satisfied);
-        // otherwise it goes to the market when sent there, to the house or facility it desires,
-        // or, when none has room, strolls about.
+        // otherwise it goes to the market when sent there, to the factory its item order is made
+        // at (where it waits, its stay held, until the order is served), to the house or facility
+        // it desires, or, when none has room, strolls about.
         Add(pool, "GuestAI",
-            new InitGuestContextAction(), new UpdateGuestContextAction(),
+            new Branch { When = ai => !ai.WorkingMemory.ItemExists("user_character_id"), Steps = () => new RAINAction[] { new InitGuestContextAction() } },
+            new UpdateGuestContextAction(),
             new Branch { When = ai => InStructure(ai) && Memory<int>(ai, "action_user_structure_id") == 0, Steps = () => new RAINAction[] { new ReleaseSpotPositionAction(), new LeaveStructureAction() } },
             new Branch { When = InStructure, Steps = () => new RAINAction[0] },
             new Branch { When = ai => Memory<int>(ai, "remain_staying_time") == 0, Steps = () => new RAINAction[] { new GetExitPositionAction(), Move("exit_position"), new LeaveResortAction() } },
             new Branch { When = ai => !Memory<bool>(ai, "market_visited"), Steps = () => Visit("market", false) },
+            new Branch { When = ai => Memory<int>(ai, "desire_item_order_id") > 0 && Memory<string>(ai, "desire_item_order_state") == "present", Steps = () => Visit("factory", true) },
             new Branch { When = ai => Desires(ai, "house"), Steps = () => Visit("house", true) },
             new Branch { When = ai => Desires(ai, "facility"), Steps = () => Visit("facility", true) },
             new ChooseRandomAreaAction(), Move("random_position"), new RandomIdleAction());
@@ -77,7 +83,7 @@ public static class AIPool
     static bool InStructure(RAIN.Core.AI ai)
     {
         string type = Memory<string>(ai, "action_structure_type");
-        return type == "house" || type == "facility" || type == "decoration";
+        return type == "house" || type == "facility" || type == "factory" || type == "decoration";
     }
 
     static bool Desires(RAIN.Core.AI ai, string structureType)
