@@ -41,7 +41,7 @@ namespace Tests.Views
 			build.StructureList.First(x => x.Structure.StructureName == name).PlaceStructureCommand.Execute(false);
 			UserStructureViewModel built = structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing);
 			Engine.RunFrames(2);
-			built.BuildCommand.Execute(null);
+			TouchTests.Click(Object.FindObjectOfType<StructureEditView>().OkButton);
 			Engine.RunFrames(2);
 			built.RushCommand.Execute(null);
 			Engine.RunFrames(5);
@@ -49,21 +49,37 @@ namespace Tests.Views
 		}
 
 		[Fact]
-		public void ASpawnedGuestIsServedInItsHouse()
+		public void AGuestTheBoatBringsIsServedItsOrderInItsHouseAndAFacilityAndTips()
 		{
 			Play((vm, user) =>
 			{
-				// A house for the guest, finished with a tap once rushed.
+				vm.AddAllItemCommand.Execute(null);
+				// A house for the guests, finished with a tap once rushed; the Jacuzzi takes guests
+				// while its event, started from the panel a tap on it opens, runs.
 				Build(vm, "house", "Beach Hut").StructureClickCommand.Execute(null);
-				vm.CheatSpawnGuestCommand.Execute(null);
-				UserCharacter guest = user.UserCharacterList.Last();
+				UserStructure jacuzzi = user.UserStructureList.Single(x => x.StructureId == 5);
+				FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+				TouchTests.Lift();
+				TouchTests.Click(Object.FindObjectOfType<FacilityEventElementView>().ActiveButton);
+				Assert.Equal("event", jacuzzi.ProcessType);
+
+				// The boat's guests order an item at the Cafe and wait there, their stay held, until
+				// the order button serves it from storage; the one asking for a chat is left waiting.
+				UserCharacter guest = null;
+				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 100000));
+				TouchTests.Click(Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
 				Harness house = Object.FindObjectsOfType(typeof(Harness)).Cast<Harness>().Single(h => h.UserStructureId == guest.ActionUserStructureId);
 				GameObject body = house.Spots.Single(s => s != null && NGUITools.FindInParents<GuestView>(s).ViewModel.UserCharacter == guest);
 				// Served, it gives its spot up for the next guest while it is still in the resort.
 				Assert.True(Engine.RunUntil(() => !house.Spots.Contains(body), 100000));
 				Assert.True(body != null);
-				Assert.Equal("served", guest.DesireHouseState);
+
+				// Served in the house, the facility and its order, it tips as it leaves.
+				Assert.True(Engine.RunUntil(() => guest.ActionType == "leaving", 100000));
+				Assert.Equal(new[] { "served", "served", "served" }, new[] { guest.DesireHouseState, guest.DesireFacilityState, guest.DesireItemOrderState });
+				int coins = user.UserData.UserCoin;
+				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins, 100000));
 			});
 		}
 
