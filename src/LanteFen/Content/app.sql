@@ -136,9 +136,9 @@ INSERT INTO "structure_rating" ("structure_rating_id","structure_id","rating","u
 (6,6,1,2,250,0,30,1,70,600,15,15,2,0,15,50,'Structure/Pool1','Icon/Pool1','Pool1'),
 (2006,6,2,3,700,0,120,3,140,600,30,15,3,0,30,60,'Structure/Pool2','Icon/Pool2','Pool2'),
 (7,7,1,1,150,0,15,1,0,0,0,10,2,0,10,0,'Structure/Cafe1','Icon/Cafe1','Cafe1'),
-(2007,7,2,3,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/Cafe2','Icon/Cafe2','Cafe2'),
+(2007,7,2,1,500,0,120,3,0,0,0,10,3,0,25,0,'Structure/Cafe2','Icon/Cafe2','Cafe2'),
 (15,15,1,1,300,0,60,2,0,0,0,10,2,0,15,0,'Structure/IceCreamParlor1','Icon/IceCreamParlor1','IceCreamParlor1'),
-(2015,15,2,3,600,0,120,3,0,0,0,10,3,0,30,0,'Structure/IceCreamParlor2','Icon/IceCreamParlor2','IceCreamParlor2'),
+(2015,15,2,1,600,0,120,3,0,0,0,10,3,0,30,0,'Structure/IceCreamParlor2','Icon/IceCreamParlor2','IceCreamParlor2'),
 (9,9,1,1,20,0,0,0,0,0,0,0,0,0,2,0,'Structure/FlowerBed1','Icon/FlowerBed1','FlowerBed1'),
 (10,10,1,1,0,2,0,0,0,0,0,0,0,0,3,0,'Structure/LampPost1','Icon/LampPost1','LampPost1'),
 (11,11,1,2,400,0,60,2,0,0,0,0,0,0,20,0,'Structure/Lighthouse1','Icon/Lighthouse1','Lighthouse1'),
@@ -261,6 +261,7 @@ INSERT INTO "imo_trigger" ("structure_id","character_id","imo_animation_name","s
 (17,301,'Wave','TentStart','TentFinish',180.0,'structure','QuestBubble',8,1,8,9,'','',''),
 (0,9,'Wave','PierStart','PierFinish',90.0,'character','',0,0,0,0,'Arrival','','StoryIntroYouArrival');
 INSERT INTO "animation" ("animation_name","particle_effect_name","asset_library_animation_id") VALUES ('Idle',NULL,1),('Wave',NULL,2),('Cheer','Sparkle',3);
+INSERT INTO "animation" ("animation_id","animation_name","particle_effect_name","asset_library_animation_id") VALUES (10,'Smile',NULL,10),(187,'Clap','Sparkle',187);
 INSERT INTO "panel_animation" ("animation_type","character_id","face_animation","body_animation") VALUES ('idle',301,1,1),('action',301,2,2),('idle',9,1,1),('action',9,2,2);
 INSERT INTO "asset" ("asset_name","asset_type","json_data","json_type") VALUES ('TravellerLook','json','{"template":"3DPackages/Template/template.1.efa","material":"3DPackages/Material/texture_c_hd.1.efa"}','character');
 INSERT INTO "character_asset" ("character_id","asset_id") VALUES (301,1);

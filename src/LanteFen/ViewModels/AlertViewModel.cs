@@ -154,7 +154,8 @@ namespace LanteFen.ViewModels
                 return list;
             }
 
-            foreach (var text in texts.Split(','))
+            // Item lists end each entry with a comma, which leaves no entry after it.
+            foreach (var text in texts.TrimEnd(',').Split(','))
             {
                 list.Add(text);
             }

@@ -316,13 +316,12 @@ namespace LanteFen.ViewModels
 				Debug.Log ("Slot loaded");
 				break;
 			case "reward":
-				// An item is earned right away when it fits. The collect action set below earns
-				// from the same slot again.
+				// An item is earned right away when it fits; the collect action set below pays the
+				// boat once every slot is collected.
 				if (UserModel.CanEarnItem(vm.FetcherItemObject.RewardItemId, vm.FetcherItemObject.RewardItemQuantity)) {
 					UserModel.EarnRewardItemBySlot(vm.FetcherItemObject, vm.FetcherItemObject.Slot);
 				}
 				vm.OnCollectItemAction = () => {
-					UserModel.EarnRewardItemBySlot(vm.FetcherItemObject, vm.FetcherItemObject.Slot);
 					// The boat's XP and coin are paid out only after the last slot has been
 					// collected. After that the boat goes back to idle and can be renewed.
 					if (UserModel.IsAllSlotRewardCollected())

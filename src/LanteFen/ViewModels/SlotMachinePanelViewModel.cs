@@ -421,13 +421,12 @@ namespace LanteFen.ViewModels
 				return true;
 			}
 
-			// When funds run short the gem shop opens, asking for the gem shortfall. For a coin
-			// buy-in this subtracts the gem balance from a coin amount, and the result can be zero
-			// or negative.
+			// When funds run short the shop opens on the buy-in's currency, asking for its shortfall.
 			var parameters = new IapProductPanelViewModel.Parameters
 			{
-				GemAmount = amount - UserModel.UserData.UserGem,
-				SelectedProductType = "gem",
+				CoinAmount = type == "coin" ? amount - UserModel.UserData.UserCoin : 0,
+				GemAmount = type == "gem" ? amount - UserModel.UserData.UserGem : 0,
+				SelectedProductType = type,
 				UpdateUIProcess = false
 			};
 			ShowViewModel<IapProductPanelViewModel>(parameters, false);
