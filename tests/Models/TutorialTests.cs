@@ -174,6 +174,14 @@ namespace Tests.Models
 					Assert.True(vm.ShowStorageButton && vm.ShowZoomButton);
 					Assert.Equal("started", user.GetUserQuest(1).State);
 
+					// The first quest's opening has had its turn: the zoom button zooms out and back in.
+					Engine.Paced = true;
+					Engine.RunFrames(120);
+					TouchTests.Click(menu.ZoomButton);
+					Assert.True(vm.IsCameraZoomed);
+					TouchTests.Click(menu.ZoomButton);
+					Assert.False(vm.IsCameraZoomed);
+
 					vm.IsCheatEnabled = true;
 					int coins = user.UserData.UserCoin;
 					vm.AddCoinCommand.Execute(null);
@@ -274,6 +282,39 @@ namespace Tests.Models
 					Assert.Equal(coins + 50 + 100, user.UserData.UserCoin);
 					Assert.Equal(gems + 1, user.UserData.UserGem);
 					Assert.Null(Find<DialogPanelView>());
+				});
+		}
+
+		[Fact]
+		public void TheZoomButtonZoomsOutAndInWhileAQuestWithAnOpeningRuns()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					UserMainMenuViewModel vm = menu.ViewModel;
+					UserModel user = vm.UserModel;
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
+					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+					vm.IsCheatEnabled = true;
+					vm.SkipAllQuestTutorialCommand.Execute(null);
+					// Level 2 starts the first quest, whose start dialog waits in the quest list.
+					vm.AddXpCommand.Execute(null);
+					vm.AddXpCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => user.GetUserQuest(1) != null, 300));
+					Assert.True(Engine.RunUntil(() => Find<DailyBonusPanelView>() != null, 300));
+					TouchTests.Click(Find<DailyBonusPanelView>().CollectButton);
+					Assert.True(Engine.RunUntil(() => Find<LevelUpPanelView>() != null, 300));
+					TouchTests.Click(Find<LevelUpPanelView>().DoneButton);
+					Assert.True(Engine.RunUntil(() => !user.UserData.IsUIPanelOpened, 300));
+					Engine.RunFrames(120);
+					TouchTests.Click(menu.ZoomButton);
+					Assert.True(vm.IsCameraZoomed);
+					Engine.RunFrames(30);
+					TouchTests.Click(menu.ZoomButton);
+					Assert.False(vm.IsCameraZoomed);
+					Assert.Equal("started", user.GetUserQuest(1).State);
+					Assert.True(user.GetUserQuest(1).NewQuest);
 				});
 		}
 	}

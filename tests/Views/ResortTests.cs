@@ -141,8 +141,12 @@ namespace Tests.Views
 				Assert.True(Engine.RunUntil(() => boat.State == "reward", 1000));
 				int coins = user.UserData.UserCoin, xp = user.UserData.UserXp, rewardCoin = boat.RewardCoin;
 				Assert.True(rewardCoin > 0);
-				UICamera.Notify(carts.First(c => c.ViewModel.FetcherItemObject.SlotState == "reward").FunctionButton.gameObject, "OnClick", null);
+				FetcherItemObject reward = carts.Single(c => c.ViewModel.FetcherItemObject.SlotState == "reward").ViewModel.FetcherItemObject;
+				int held = user.GetUserItem(reward.RewardItemId).Quantity;
+				UICamera.Notify(carts.Single(c => c.ViewModel.FetcherItemObject == reward).FunctionButton.gameObject, "OnClick", null);
 				Assert.True(Engine.RunUntil(() => boat.State == "idle", 100));
+				// The cart's item is paid once.
+				Assert.Equal(held + reward.RewardItemQuantity, user.GetUserItem(reward.RewardItemId).Quantity);
 				Assert.Equal(coins + rewardCoin, user.UserData.UserCoin);
 				Assert.True(user.UserData.UserXp > xp || user.UserData.UserLevel > 1);
 				// The boat turns and a new one comes with new carts to load.

@@ -135,6 +135,37 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void ATapOnTheCafeAtLevelOneOpensItsFactoryPanelWhereIceIsCrafted()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				Assert.Equal(1, user.UserData.UserLevel);
+				int ice = user.GetItem("Ice").ItemId;
+				int held = user.GetUserItem(ice) == null ? 0 : user.GetUserItem(ice).Quantity;
+				FingerGestures.Tap(ScreenPointOf(user.GetUserStructureByName("Cafe")));
+				Assert.True(Engine.RunUntil(() => Find<FactoryPanelView>() != null, 60));
+				Engine.RunFrames(10);
+				FactoryPanelView cafe = Find<FactoryPanelView>();
+				Click(Object.FindObjectsOfType(typeof(ItemCraftRecipeView)).Cast<ItemCraftRecipeView>().First(x => x.ViewModel != null && x.ViewModel.Item.ItemId == ice).CraftItemButton);
+				Engine.RunFrames(10);
+				Click(cafe.CraftButton);
+				Engine.RunFrames(10);
+				// The water it lacks is listed alone and bought with gems for the craft; the Ice is
+				// rushed and collected by a tap on the Cafe.
+				AlertView missing = Find<AlertView>();
+				Assert.Equal(1, missing.ItemGrid.transform.childCount);
+				Click(missing.ConfirmButton);
+				Engine.RunFrames(30);
+				Click(cafe.FactorySlotRushButton);
+				Engine.RunFrames(10);
+				Click(cafe.CloseButton);
+				Assert.True(Engine.RunUntil(() => Find<FactoryPanelView>() == null, 100));
+				FingerGestures.Tap(ScreenPointOf(user.GetUserStructureByName("Cafe")));
+				Assert.True(Engine.RunUntil(() => user.GetUserItem(ice) != null && user.GetUserItem(ice).Quantity > held, 100));
+			});
+		}
+
+		[Fact]
 		public void AHoldOpensTheEditViewWhereADragMovesRotateTurnsOkSavesAndRemoveAsksAndRemoves()
 		{
 			RunAfterTheTutorial((menu, user, structures) =>

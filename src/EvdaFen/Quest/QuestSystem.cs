@@ -63,11 +63,17 @@ namespace EvdaFen.Quest
 		}
 
 		/// <summary>
-		/// The first dialog still to be shown, or null when none is.
+		/// The first dialog still to be shown, or null when none is. An opening is handed out once:
+		/// its turn taken, the new quest's start dialog waits for the player in the quest list.
 		/// </summary>
 		public QuestFlow GetQuestFlow()
 		{
-			return _flows.FirstOrDefault();
+			var flow = _flows.FirstOrDefault();
+			if (flow != null && flow.IsOpening)
+			{
+				_flows.Remove(flow);
+			}
+			return flow;
 		}
 	}
 }

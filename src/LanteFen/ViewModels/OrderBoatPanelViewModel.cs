@@ -316,12 +316,9 @@ namespace LanteFen.ViewModels
 				Debug.Log ("Slot loaded");
 				break;
 			case "reward":
-				// An item is earned right away when it fits; the collect action set below pays the
-				// boat once every slot is collected.
-				if (UserModel.CanEarnItem(vm.FetcherItemObject.RewardItemId, vm.FetcherItemObject.RewardItemQuantity)) {
-					UserModel.EarnRewardItemBySlot(vm.FetcherItemObject, vm.FetcherItemObject.Slot);
-				}
+				// The collect action set below earns the slot's item, once.
 				vm.OnCollectItemAction = () => {
+					UserModel.EarnRewardItemBySlot(vm.FetcherItemObject, vm.FetcherItemObject.Slot);
 					// The boat's XP and coin are paid out only after the last slot has been
 					// collected. After that the boat goes back to idle and can be renewed.
 					if (UserModel.IsAllSlotRewardCollected())
