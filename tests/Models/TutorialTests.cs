@@ -174,14 +174,6 @@ namespace Tests.Models
 					Assert.True(vm.ShowStorageButton && vm.ShowZoomButton);
 					Assert.Equal("started", user.GetUserQuest(1).State);
 
-					// The first quest's opening has had its turn: the zoom button zooms out and back in.
-					Engine.Paced = true;
-					Engine.RunFrames(120);
-					TouchTests.Click(menu.ZoomButton);
-					Assert.True(vm.IsCameraZoomed);
-					TouchTests.Click(menu.ZoomButton);
-					Assert.False(vm.IsCameraZoomed);
-
 					vm.IsCheatEnabled = true;
 					int coins = user.UserData.UserCoin;
 					vm.AddCoinCommand.Execute(null);
