@@ -295,5 +295,5 @@ INSERT INTO "adjacent_tile_group" ("tile_group_1_id","tile_group_2_id") VALUES
 (1,6),(6,11),(11,16),(16,21),(2,7),(7,12),(12,17),(17,22),(3,8),(8,13),(13,18),(18,23),(4,9),(9,14),(14,19),(19,24),(5,10),(10,15),(15,20),(20,25);
 INSERT INTO "user_tile" ("map_id","row","column","tile_type_id","variation_index","tile_group_id")
 WITH RECURSIVE n(i) AS (SELECT 0 UNION ALL SELECT i + 1 FROM n WHERE i < 49)
-SELECT 1, r.i, c.i, 2, 0, (r.i / 10) * 5 + c.i / 10 + 1 FROM n AS r, n AS c;
+SELECT 1, r.i, c.i, 2, 0, (c.i / 10) * 5 + r.i / 10 + 1 FROM n AS r, n AS c;
 INSERT INTO "locked_user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_invisible") VALUES (16,1,1,34.0,24.0,0,0),(8,1,1,36.0,28.0,0,0),(16,1,1,44.0,24.0,0,0);
