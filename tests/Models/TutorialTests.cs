@@ -22,6 +22,10 @@ namespace Tests.Models
 			return UnityEngine.Object.FindObjectOfType<T>();
 		}
 
+		// Frames a player waits for the camera's flight to the tutorial's spot: it eases a sixth of
+		// the way there each frame.
+		const int CameraFlight = 90;
+
 		[Fact]
 		public void TheTutorialRunsFromTheStoryIntroToItsEndAndThenTheMenuButtonsOpenTheirPanels()
 		{
@@ -64,10 +68,15 @@ namespace Tests.Models
 					}
 					Assert.Equal("BuildHouseAdd2", vm.TutorialDialog.TutorialDialogName);
 
-					// The Beach Hut picked, placed, rushed and tapped ends BuildHouse.
-					UserStructure hut = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, "house", "Beach Hut");
+					// The Beach Hut picked once the camera has flown to the tutorial's spot starts on
+					// free land, is built there with OK, rushed and tapped, which ends BuildHouse.
+					UserStructure hut = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, "house", "Beach Hut", CameraFlight);
+					Vector3 hutStart = TouchTests.ControllerOf(hut).transform.position;
+					Assert.True(Vector2.Distance(new Vector2(hutStart.x, hutStart.z), new Vector2(21f, 4.5f)) <= 1f);
+					Assert.True(Find<StructureEditView>().OkButton.isEnabled);
 					TouchTests.Click(Find<StructureEditView>().OkButton);
 					Assert.Equal("BuildHouse3", vm.TutorialDialog.TutorialDialogName);
+					Assert.Equal(new Vector2(hutStart.x, hutStart.z), new Vector2(hut.PositionX, hut.PositionZ));
 					FingerGestures.Tap(TouchTests.ScreenPointOf(hut));
 					TouchTests.Lift();
 					TouchTests.Click(Find<StructureInfoView>().RushButton);
@@ -142,9 +151,14 @@ namespace Tests.Models
 					Engine.RunFrames(600);
 					Assert.Equal("BuildFactory1", vm.TutorialDialog.TutorialDialogName);
 					TouchTests.Click(menu.TutorialContinueButton);
-					UserStructure parlor = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Ice Cream Parlor");
+					UserStructure parlor = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Ice Cream Parlor", CameraFlight);
+					Vector3 parlorStart = TouchTests.ControllerOf(parlor).transform.position;
+					Assert.True(Vector2.Distance(new Vector2(parlorStart.x, parlorStart.z), new Vector2(8f, 8f)) <= 1f);
+					Assert.True(Find<StructureEditView>().OkButton.isEnabled);
 					TouchTests.Click(Find<StructureEditView>().OkButton);
 					Engine.RunFrames(30);
+					Assert.True(parlor.UserStructureId > 0);
+					Assert.Equal(new Vector2(parlorStart.x, parlorStart.z), new Vector2(parlor.PositionX, parlor.PositionZ));
 					FingerGestures.Tap(TouchTests.ScreenPointOf(parlor));
 					TouchTests.Lift();
 					TouchTests.Click(Find<StructureInfoView>().RushButton);

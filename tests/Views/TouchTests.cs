@@ -62,8 +62,9 @@ namespace Tests.Views
 				});
 		}
 
-		// Opens the build panel with the menu's button, picks the tab and the structure's cell.
-		internal static UserStructure PreBuild(UserMainMenuView menu, UserStructureListViewModel structures, string tab, string name)
+		// Opens the build panel with the menu's button, picks the tab and the structure's cell, after
+		// waiting that many frames as a player waits for the camera's flight.
+		internal static UserStructure PreBuild(UserMainMenuView menu, UserStructureListViewModel structures, string tab, string name, int wait = 0)
 		{
 			Click(menu.BulidButton);
 			Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
@@ -74,6 +75,7 @@ namespace Tests.Views
 			System.Func<BuildStructureElementView> cell = () => Object.FindObjectsOfType(typeof(BuildStructureElementView)).Cast<BuildStructureElementView>()
 				.FirstOrDefault(x => x.ViewModel != null && x.ViewModel.Structure.StructureName == name);
 			Assert.True(Engine.RunUntil(() => cell() != null, 30));
+			Engine.RunFrames(wait);
 			Click(cell().StructureButton);
 			Engine.RunFrames(60);
 			return structures.List.Single(x => x.UserStructure != null && x.UserStructure.IsConstructing).UserStructure;
