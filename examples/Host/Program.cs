@@ -117,10 +117,11 @@ public static class Program
             for (int column = 0; column < IslandSize; column++)
                 land.Paint(grid.TileTypeMatrix, row, column);
 
-        // The camera rig: the pivot carries the controller, its gesture recognizers and their
-        // raycaster, the main camera hangs below it.
+        // The camera rig: the pivot carries the controller, the camera view that publishes its
+        // taps and holds, its gesture recognizers and their raycaster, the main camera hangs below it.
         GameObject cameraPivot = Tagged("CameraPivot");
         cameraPivot.transform.position = new Vector3(24f, 0f, 24f);
+        cameraPivot.AddComponent<CameraView>();
         // A tap is at most 0.2 s long, a hold 0.5 s (the cheat's time scale slider scales both).
         cameraPivot.AddComponent<TapRecognizer>().MaxDuration = 0.2f;
         cameraPivot.AddComponent<HoldPressRecognizer>().Duration = 0.5f;

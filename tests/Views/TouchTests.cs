@@ -135,6 +135,27 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void ATapOnEmptyGroundClosesTheBuildPanelAndTheStructureInfoView()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				// Owned land between the pier, the palm grove and the bush.
+				Vector2 ground = ScreenPointOf(new Vector3(24f, 0f, 23f));
+				Click(menu.BulidButton);
+				Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
+				Engine.RunFrames(10);
+				FingerGestures.Tap(ground);
+				Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() == null, 100));
+
+				FingerGestures.Tap(ScreenPointOf(user.UserStructureList.Single(x => x.StructureId == 13)));
+				Assert.True(Engine.RunUntil(() => Find<StructureInfoView>() != null, 30));
+				Engine.RunFrames(10);
+				FingerGestures.Tap(ground);
+				Assert.True(Engine.RunUntil(() => Find<StructureInfoView>() == null, 30));
+			});
+		}
+
+		[Fact]
 		public void AHoldOpensTheEditViewWhereADragMovesRotateTurnsOkSavesAndRemoveAsksAndRemoves()
 		{
 			RunAfterTheTutorial((menu, user, structures) =>
