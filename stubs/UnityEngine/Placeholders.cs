@@ -33,6 +33,16 @@ namespace UnityEngine
             { "TileGroupView", new[] { "Sign" } }
         };
 
+        // Touch colliders the game's code picks out by name ("Touch") from all of a prefab's
+        // descendants (GetTouchColliders, src/StructureViewExtensions.cs:81), so no lookup can answer
+        // for them, by prefab, with their box on the layer the rig's raycaster hits: the tile
+        // group's land art, its ten by ten tiles from the corner where TileGroupView puts the art
+        // (src/TileGroupView.cs:168).
+        static readonly Dictionary<string, KeyValuePair<string, Bounds>> touchColliders = new Dictionary<string, KeyValuePair<string, Bounds>>
+        {
+            { "TileGroupPrefab", new KeyValuePair<string, Bounds>("Art/Touch", new Bounds(new Vector3(5f, 0f, 5f), new Vector3(10f, 0f, 10f))) }
+        };
+
         // Arrays and lists the prefab's inspector sizes and the game's code indexes without a
         // length check, by class: the University panels' three requirement rows and three bonus
         // buttons (src/UniversityElementView.cs:122, src/UniversityStructureBoostPanelView.cs:104).
@@ -62,10 +72,24 @@ namespace UnityEngine
 
         static GameObject MakePrefab(string name)
         {
-            GameObject prefab = NewObject(name, true);
+            GameObject prefab = NewPrefab(name);
             Type type = FindBehaviourType(name);
             if (type != null)
                 AddBlank(prefab, type);
+            return prefab;
+        }
+
+        // A blank prefab asset, holding the touch colliders its prefab would.
+        static GameObject NewPrefab(string name)
+        {
+            GameObject prefab = NewObject(name, true);
+            KeyValuePair<string, Bounds> touch;
+            if (touchColliders.TryGetValue(name, out touch))
+            {
+                BoxCollider box = prefab.transform.FindChild(touch.Key).gameObject.AddComponent<BoxCollider>();
+                box.center = touch.Value.center;
+                box.size = touch.Value.size;
+            }
             return prefab;
         }
 
@@ -168,7 +192,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
             {
                 // A field named as a prefab holds a prefab asset, which the code copies.
-                Transform child = name.EndsWith("Prefab", StringComparison.Ordinal) ? NewObject(name, true).transform : AddChild(owner.transform, name);
+                Transform child = name.EndsWith("Prefab", StringComparison.Ordinal) ? NewPrefab(name).transform : AddChild(owner.transform, name);
                 if (type == typeof(GameObject))
                     value = child.gameObject;
                 else if (type == typeof(Transform))

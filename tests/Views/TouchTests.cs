@@ -156,6 +156,41 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void LockedLandTappedIsRefusedBelowItsLevelAndBoughtAtItForItsPrice()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				// Land 18, beside the starting land, opens at level 2 for 800 coins and asks no items.
+				System.Func<TileGroupPanelView> tapLand = () =>
+				{
+					FingerGestures.Tap(ScreenPointOf(new Vector3(25f, 0f, 35f)));
+					Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() != null, 100));
+					Engine.RunFrames(30);
+					Assert.Equal(18, Find<TileGroupPanelView>().ViewModel.TileGroup.TileGroupId);
+					return Find<TileGroupPanelView>();
+				};
+				TileGroupPanelView panel = tapLand();
+				Assert.False(panel.BuyButton.gameObject.activeSelf);
+				Click(panel.BuyButton);
+				Engine.RunFrames(10);
+				Assert.Null(user.GetUserTileGroup(18));
+				Click(panel.CloseButton);
+				Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() == null, 100));
+
+				menu.ViewModel.IsCheatEnabled = true;
+				menu.ViewModel.AddXpCommand.Execute(null);
+				menu.ViewModel.AddXpCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => user.UserData.UserLevel == 2, 100));
+				Engine.RunFrames(60);
+				int coins = user.UserData.UserCoin;
+				Click(tapLand().BuyButton);
+				Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() == null, 100));
+				Assert.NotNull(user.GetUserTileGroup(18));
+				Assert.Equal(coins - 800, user.UserData.UserCoin);
+			});
+		}
+
+		[Fact]
 		public void AHoldOpensTheEditViewWhereADragMovesRotateTurnsOkSavesAndRemoveAsksAndRemoves()
 		{
 			RunAfterTheTutorial((menu, user, structures) =>
