@@ -64,11 +64,12 @@ namespace Tests.Start
 					Engine.SendApplicationPause(true);
 					Engine.RunFrames(2);
 					Thread.Sleep(100);
-					// The scene's service, cross-promotion database and singletons may not outlive
-					// the test.
+					// The scene's service, cross-promotion database, singletons and harnesses may not
+					// outlive the test (the engine abandons the scene's objects unannounced).
 					BundleUpdateService<ParallelBundleUpdateService>.Reset();
 					global::EvdaFen.SelbeTia.CrossPromoService.DetachSelbeTiaDB();
 					MvxSingleton.ClearAllSingletons();
+					Harness.InstanceList.Clear();
 				}
 			}, 180000);
 		}

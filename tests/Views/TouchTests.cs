@@ -168,6 +168,72 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void ATapOnEmptyGroundClosesTheBuildPanelAndTheStructureInfoView()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				// Owned land between the pier, the palm grove and the bush.
+				Vector2 ground = ScreenPointOf(new Vector3(24f, 0f, 23f));
+				Click(menu.BulidButton);
+				Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
+				Engine.RunFrames(10);
+				FingerGestures.Tap(ground);
+				Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() == null, 100));
+
+				FingerGestures.Tap(ScreenPointOf(user.UserStructureList.Single(x => x.StructureId == 13)));
+				Assert.True(Engine.RunUntil(() => Find<StructureInfoView>() != null, 30));
+				Engine.RunFrames(10);
+				FingerGestures.Tap(ground);
+				Assert.True(Engine.RunUntil(() => Find<StructureInfoView>() == null, 30));
+			});
+		}
+
+		[Fact]
+		public void LockedLandTappedIsRefusedBelowItsLevelAndBoughtAtItForItsPrice()
+		{
+			RunAfterTheTutorial((menu, user, structures) =>
+			{
+				// Land 8, beside the starting land, opens at level 2 for 800 coins and two Map Pieces.
+				System.Func<bool> tileFree = () =>
+				{
+					Rotorz.Tile.TileData tile = StructureGrid.Instance.OccupiedMatrix.GetTile(25, 15);
+					return tile == null || tile.Empty;
+				};
+				System.Func<TileGroupPanelView> tapLand = () =>
+				{
+					FingerGestures.Tap(ScreenPointOf(new Vector3(25f, 0f, 15f)));
+					Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() != null, 100));
+					Engine.RunFrames(30);
+					Assert.Equal(8, Find<TileGroupPanelView>().ViewModel.TileGroup.TileGroupId);
+					return Find<TileGroupPanelView>();
+				};
+				TileGroupPanelView panel = tapLand();
+				Assert.False(panel.BuyButton.gameObject.activeSelf);
+				Click(panel.BuyButton);
+				Engine.RunFrames(10);
+				Assert.Null(user.GetUserTileGroup(8));
+				Assert.False(tileFree());
+				Click(panel.CloseButton);
+				Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() == null, 100));
+
+				menu.ViewModel.IsCheatEnabled = true;
+				menu.ViewModel.AddXpCommand.Execute(null);
+				menu.ViewModel.AddXpCommand.Execute(null);
+				menu.ViewModel.AddAllItemCommand.Execute(null);
+				menu.ViewModel.AddAllItemCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => user.UserData.UserLevel == 2, 100));
+				Engine.RunFrames(60);
+				int coins = user.UserData.UserCoin, pieces = user.GetUserItem(302).Quantity;
+				Click(tapLand().BuyButton);
+				Assert.True(Engine.RunUntil(() => Find<TileGroupPanelView>() == null, 100));
+				Assert.NotNull(user.GetUserTileGroup(8));
+				Assert.Equal(coins - 800, user.UserData.UserCoin);
+				Assert.Equal(pieces - 2, user.GetUserItem(302).Quantity);
+				Assert.True(tileFree());
+			});
+		}
+
+		[Fact]
 		public void AHoldOpensTheEditViewWhereADragMovesRotateTurnsOkSavesAndRemoveAsksAndRemoves()
 		{
 			RunAfterTheTutorial((menu, user, structures) =>
