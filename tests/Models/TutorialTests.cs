@@ -320,7 +320,14 @@ namespace Tests.Models
 					TouchTests.Click(menu.ZoomButton);
 					Assert.False(vm.IsCameraZoomed);
 					Assert.Equal("started", user.GetUserQuest(1).State);
-					Assert.True(user.GetUserQuest(1).NewQuest);
+
+					// The quest list still offers the new quest's start dialog.
+					TouchTests.Click(menu.NewQuestButton);
+					Assert.True(Engine.RunUntil(() => Find<QuestElementView>() != null, 100));
+					Engine.RunFrames(30);
+					TouchTests.Click(Find<QuestElementView>().GoButton);
+					Assert.True(Engine.RunUntil(() => Find<DialogPanelView>() != null, 100));
+					Assert.Equal(1, Find<DialogPanelView>().ViewModel.DialogGroup.DialogGroupId);
 				});
 		}
 	}
