@@ -250,6 +250,17 @@ namespace Tests.Models
 				});
 		}
 
+		// The story intro's arrival dialog read, the rest of the tutorial is skipped with the cheat
+		// build's buttons shown.
+		static void SkipAfterTheArrival(UserMainMenuViewModel vm)
+		{
+			Assert.True(Engine.RunUntil(() => vm.UserModel.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
+			Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+			Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
+			vm.IsCheatEnabled = true;
+			vm.SkipAllQuestTutorialCommand.Execute(null);
+		}
+
 		[Fact]
 		public void AFinishedQuestsClosingDialogOpensOnceAndItsRewardIsPaidOnce()
 		{
@@ -258,12 +269,7 @@ namespace Tests.Models
 				{
 					UserMainMenuViewModel vm = menu.ViewModel;
 					UserModel user = vm.UserModel;
-					// The story intro's arrival dialog read, the rest of the tutorial is skipped.
-					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
-					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
-					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
-					vm.IsCheatEnabled = true;
-					vm.SkipAllQuestTutorialCommand.Execute(null);
+					SkipAfterTheArrival(vm);
 					int coins = user.UserData.UserCoin, gems = user.UserData.UserGem;
 					// Level 2 starts the first quest (50 coins); its reward taken, the second starts.
 					vm.AddXpCommand.Execute(null);
@@ -299,11 +305,7 @@ namespace Tests.Models
 				{
 					UserMainMenuViewModel vm = menu.ViewModel;
 					UserModel user = vm.UserModel;
-					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroYouArrival), 900));
-					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
-					Find<DialogPanelView>().ViewModel.GoCommand.Execute(null);
-					vm.IsCheatEnabled = true;
-					vm.SkipAllQuestTutorialCommand.Execute(null);
+					SkipAfterTheArrival(vm);
 					// Level 2 starts the first quest, whose start dialog waits in the quest list.
 					vm.AddXpCommand.Execute(null);
 					vm.AddXpCommand.Execute(null);
