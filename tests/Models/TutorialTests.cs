@@ -26,6 +26,56 @@ namespace Tests.Models
 		// the way there each frame.
 		const int CameraFlight = 90;
 
+		// Frames a player takes to read a dialog or to look where the camera went before touching.
+		const int PlayerWait = 30;
+
+		// Clicks the button after a player's wait.
+		static void Click(Component button)
+		{
+			Engine.RunFrames(PlayerWait);
+			TouchTests.Click(button);
+		}
+
+		// Taps the structure where the screen shows it after a player's wait: a finger goes down only
+		// on the screen.
+		static void Tap(UserStructure structure)
+		{
+			Engine.RunFrames(PlayerWait);
+			FingerGestures.Tap(TouchTests.ScreenPointOf(structure));
+			Assert.True(FingerGestures.Touching);
+		}
+
+		// Picks the structure on the build panel once the camera has flown to the tutorial's spot;
+		// it starts there on free land with OK enabled, and OK builds it where it started.
+		static UserStructure Build(UserMainMenuView menu, string tab, string name, Vector2 spot)
+		{
+			Engine.RunFrames(PlayerWait);
+			UserStructure structure = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, tab, name, CameraFlight);
+			Vector3 start = TouchTests.ControllerOf(structure).transform.position;
+			Assert.True(Vector2.Distance(new Vector2(start.x, start.z), spot) <= 1f);
+			Assert.True(Find<StructureEditView>().OkButton.isEnabled);
+			Click(Find<StructureEditView>().OkButton);
+			Assert.True(structure.UserStructureId > 0);
+			Assert.Equal(new Vector2(start.x, start.z), new Vector2(structure.PositionX, structure.PositionZ));
+			return structure;
+		}
+
+		// Taps the structure built, rushes it on its info view and taps it finished.
+		static void RushAndTap(UserStructure structure)
+		{
+			Tap(structure);
+			TouchTests.Lift();
+			Click(Find<StructureInfoView>().RushButton);
+			Tap(structure);
+			TouchTests.Lift();
+		}
+
+		// Whether the tutorial shows that dialog.
+		static System.Func<bool> Shows(UserMainMenuViewModel vm, string dialog)
+		{
+			return () => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == dialog;
+		}
+
 		[Fact]
 		public void TheTutorialRunsFromTheStoryIntroToItsEndAndThenTheMenuButtonsOpenTheirPanels()
 		{
@@ -43,16 +93,15 @@ namespace Tests.Models
 					Assert.False(user.GetUserCharacterByName("You").HiddenByImo);
 
 					// The arrival's dialog, read to its end, ends the story intro.
-					DialogPanelViewModel dialog = Find<DialogPanelView>().ViewModel;
-					dialog.GoCommand.Execute(null);
-					dialog.GoCommand.Execute(null);
-					Assert.True(user.IsUserTutorialFinished(TutorialId.StoryIntroCheer));
+					Click(Find<DialogPanelView>().ContinueButton);
+					Click(Find<DialogPanelView>().ContinueButton);
+					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.StoryIntroCheer), 300));
 					Assert.True(user.IsUserTutorialStarted(TutorialId.StartTutorial));
 
-					Assert.Equal("StartTutorial1", vm.TutorialDialog.TutorialDialogName);
+					Assert.True(Engine.RunUntil(Shows(vm, "StartTutorial1"), 300));
 					for (int i = 2; i <= 4; i++)
 					{
-						vm.TutorialContinueCommand.Execute(null);
+						Click(menu.TutorialContinueButton);
 						Assert.Equal("StartTutorial" + i, vm.TutorialDialog.TutorialDialogName);
 					}
 					Assert.False(vm.ShowTutorialContinueButton);
@@ -60,61 +109,53 @@ namespace Tests.Models
 					// A tap on the bush sends the staff to clear it; its XP starts BuildHouse, whose
 					// dialogs lead to the build button.
 					Engine.Paced = false;
-					FingerGestures.Tap(TouchTests.ScreenPointOf(user.UserStructureList.Single(x => x.StructureId == 8)));
+					Tap(user.UserStructureList.Single(x => x.StructureId == 8));
 					Assert.True(Engine.RunUntil(() => user.IsUserTutorialStarted(TutorialId.BuildHouse), 30000));
 					for (int i = 0; i < 3; i++)
 					{
-						TouchTests.Click(menu.TutorialContinueButton);
+						Click(menu.TutorialContinueButton);
 					}
 					Assert.Equal("BuildHouseAdd2", vm.TutorialDialog.TutorialDialogName);
 
-					// The Beach Hut picked once the camera has flown to the tutorial's spot starts on
-					// free land, is built there with OK, rushed and tapped, which ends BuildHouse.
-					UserStructure hut = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, "house", "Beach Hut", CameraFlight);
-					Vector3 hutStart = TouchTests.ControllerOf(hut).transform.position;
-					Assert.True(Vector2.Distance(new Vector2(hutStart.x, hutStart.z), new Vector2(21f, 4.5f)) <= 1f);
-					Assert.True(Find<StructureEditView>().OkButton.isEnabled);
-					TouchTests.Click(Find<StructureEditView>().OkButton);
+					// The Beach Hut built at the tutorial's spot, rushed and tapped, ends BuildHouse.
+					UserStructure hut = Build(menu, "house", "Beach Hut", new Vector2(21f, 4.5f));
 					Assert.Equal("BuildHouse3", vm.TutorialDialog.TutorialDialogName);
-					Assert.Equal(new Vector2(hutStart.x, hutStart.z), new Vector2(hut.PositionX, hut.PositionZ));
-					FingerGestures.Tap(TouchTests.ScreenPointOf(hut));
+					Tap(hut);
 					TouchTests.Lift();
-					TouchTests.Click(Find<StructureInfoView>().RushButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "BuildHouse4", 300));
-					FingerGestures.Tap(TouchTests.ScreenPointOf(hut));
+					Click(Find<StructureInfoView>().RushButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "BuildHouse4"), 300));
+					Tap(hut);
 
 					// The boat's first guest goes into the hut, is served and tips; the second orders a
 					// coconut at the Cafe, which the palm grove's search is for.
 					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.GuestHouseDesire), 60000));
 					Assert.Equal("SecondGuestZoom1", vm.TutorialDialog.TutorialDialogName);
-					TouchTests.Click(menu.TutorialContinueButton);
+					Click(menu.TutorialContinueButton);
 					Assert.Equal("Searching1", vm.TutorialDialog.TutorialDialogName);
 
 					// A tap on the palm grove searches it; its coconut's drop, tapped, ends Searching.
-					FingerGestures.Tap(TouchTests.ScreenPointOf(user.GetUserStructureOfType("resource")));
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "Searching2", 60000));
-					UICamera.Notify(GameObject.Find("PickUpItemButtonPrefab(Clone)"), "OnClick", null);
+					Tap(user.GetUserStructureOfType("resource"));
+					Assert.True(Engine.RunUntil(Shows(vm, "Searching2"), 60000));
+					Click(GameObject.Find("PickUpItemButtonPrefab(Clone)").transform);
 					Assert.Equal("GuestItemOrderDesire1", vm.TutorialDialog.TutorialDialogName);
 
 					// The guest's order button serves the coconut; the dialogs read on lead to the
 					// build button for the Water Fountain.
 					UserCharacter guest = user.GetUserCharacterByItemDesire(user.GetItem("Coconut").ItemId);
-					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "GuestItemOrderDesire3", 300));
+					Click(UnityEngine.Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "GuestItemOrderDesire3"), 300));
 					for (int i = 0; i < 4; i++)
 					{
-						TouchTests.Click(menu.TutorialContinueButton);
+						Click(menu.TutorialContinueButton);
 					}
 					Assert.True(user.IsUserTutorialFinished(TutorialId.GuestItemOrderDesire));
 					Assert.Equal("BuildRecourceZoom2", vm.TutorialDialog.TutorialDialogName);
 
-					// The Water Fountain picked on the panel's resource tab, placed, rushed and tapped.
-					UserStructure fountain = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Water Fountain");
-					TouchTests.Click(Find<StructureEditView>().OkButton);
-					FingerGestures.Tap(TouchTests.ScreenPointOf(fountain));
-					TouchTests.Lift();
-					TouchTests.Click(Find<StructureInfoView>().RushButton);
-					FingerGestures.Tap(TouchTests.ScreenPointOf(fountain));
+					// The Water Fountain built on the panel's resource tab at the tutorial's spot; the
+					// camera then shows the save's other resource beside it, where it is rushed and
+					// tapped.
+					UserStructure fountain = Build(menu, null, "Water Fountain", new Vector2(12f, 2f));
+					RushAndTap(fountain);
 					Assert.True(Engine.RunUntil(() => fountain.ProcessType == "none", 300));
 
 					// The second arrival's guest orders Ice at the Cafe; its order button ends
@@ -124,63 +165,50 @@ namespace Tests.Models
 					UserCharacter iceGuest = user.GetUserCharacterByItemDesire(ice);
 					System.Func<UIButton> orderButton = () => UnityEngine.Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == iceGuest).ItemOrderButton;
 					Engine.RunFrames(60);
-					TouchTests.Click(orderButton());
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting1", 60));
-					TouchTests.Click(menu.TutorialContinueButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting2", 300));
+					Click(orderButton());
+					Assert.True(Engine.RunUntil(Shows(vm, "FactoryCrafting1"), 60));
+					Click(menu.TutorialContinueButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "FactoryCrafting2"), 300));
 
 					// Ice picked, crafted and rushed; the Cafe's Ice collected is served to the guest.
 					FactoryPanelView cafe = Find<FactoryPanelView>();
-					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(ItemCraftRecipeView)).Cast<ItemCraftRecipeView>().First(x => x.ViewModel != null && x.ViewModel.Item.ItemId == ice).CraftItemButton);
-					Engine.RunFrames(30);
-					TouchTests.Click(cafe.CraftButton);
-					Engine.RunFrames(30);
+					Click(UnityEngine.Object.FindObjectsOfType(typeof(ItemCraftRecipeView)).Cast<ItemCraftRecipeView>().First(x => x.ViewModel != null && x.ViewModel.Item.ItemId == ice).CraftItemButton);
+					Click(cafe.CraftButton);
+					Engine.RunFrames(PlayerWait);
 					Assert.Equal("FactoryCrafting4", vm.TutorialDialog.TutorialDialogName);
-					TouchTests.Click(cafe.FactorySlotRushButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting5", 120));
-					TouchTests.Click(menu.TutorialContinueButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FactoryCrafting6", 120));
-					TouchTests.Click(menu.TutorialContinueButton);
+					Click(cafe.FactorySlotRushButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "FactoryCrafting5"), 120));
+					Click(menu.TutorialContinueButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "FactoryCrafting6"), 120));
+					Click(menu.TutorialContinueButton);
 					Assert.True(Engine.RunUntil(() => user.GetUserItem(ice) != null && user.GetUserItem(ice).Quantity > 0, 300));
-					TouchTests.Click(orderButton());
+					Click(orderButton());
 					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.FactoryCrafting), 300));
 					Assert.True(user.IsUserTutorialStarted(TutorialId.BuildFactory));
 
 					// The arrivals are over, so the next boat brings no dialog over the factory's. The
-					// Ice Cream Parlor picked on the panel's factory tab, placed, rushed and tapped.
+					// Ice Cream Parlor built on the panel's factory tab, rushed and tapped.
 					Engine.RunFrames(600);
 					Assert.Equal("BuildFactory1", vm.TutorialDialog.TutorialDialogName);
-					TouchTests.Click(menu.TutorialContinueButton);
-					UserStructure parlor = TouchTests.PreBuild(menu, Find<UserStructureListView>().ViewModel, null, "Ice Cream Parlor", CameraFlight);
-					Vector3 parlorStart = TouchTests.ControllerOf(parlor).transform.position;
-					Assert.True(Vector2.Distance(new Vector2(parlorStart.x, parlorStart.z), new Vector2(8f, 8f)) <= 1f);
-					Assert.True(Find<StructureEditView>().OkButton.isEnabled);
-					TouchTests.Click(Find<StructureEditView>().OkButton);
-					Engine.RunFrames(30);
-					Assert.True(parlor.UserStructureId > 0);
-					Assert.Equal(new Vector2(parlorStart.x, parlorStart.z), new Vector2(parlor.PositionX, parlor.PositionZ));
-					FingerGestures.Tap(TouchTests.ScreenPointOf(parlor));
-					TouchTests.Lift();
-					TouchTests.Click(Find<StructureInfoView>().RushButton);
-					Engine.RunFrames(30);
-					FingerGestures.Tap(TouchTests.ScreenPointOf(parlor));
+					Click(menu.TutorialContinueButton);
+					UserStructure parlor = Build(menu, null, "Ice Cream Parlor", new Vector2(8f, 8f));
+					RushAndTap(parlor);
 					Assert.True(Engine.RunUntil(() => user.IsUserTutorialFinished(TutorialId.BuildFactory), 300));
 					Assert.Equal("FacilityEvent1", vm.TutorialDialog.TutorialDialogName);
 
 					// The Jacuzzi's party started from its panel, rushed and collected ends the last.
 					UserStructure jacuzzi = user.GetUserStructureByName("Jacuzzi");
-					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					Tap(jacuzzi);
 					TouchTests.Lift();
-					TouchTests.Click(UnityEngine.Object.FindObjectsOfType(typeof(FacilityEventElementView)).Cast<FacilityEventElementView>().Single(x => x.ViewModel != null).ActiveButton);
-					Engine.RunFrames(30);
-					Assert.Equal("FacilityEvent2", vm.TutorialDialog.TutorialDialogName);
-					TouchTests.Click(menu.TutorialContinueButton);
-					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					Click(UnityEngine.Object.FindObjectsOfType(typeof(FacilityEventElementView)).Cast<FacilityEventElementView>().Single(x => x.ViewModel != null).ActiveButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "FacilityEvent2"), 60));
+					Click(menu.TutorialContinueButton);
+					Tap(jacuzzi);
 					TouchTests.Lift();
 					Assert.Equal("FacilityEvent4", vm.TutorialDialog.TutorialDialogName);
-					TouchTests.Click(Find<StructureInfoView>().RushButton);
-					Assert.True(Engine.RunUntil(() => vm.TutorialDialog != null && vm.TutorialDialog.TutorialDialogName == "FacilityEvent5", 60));
-					FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
+					Click(Find<StructureInfoView>().RushButton);
+					Assert.True(Engine.RunUntil(Shows(vm, "FacilityEvent5"), 60));
+					Tap(jacuzzi);
 					TouchTests.Lift();
 					Assert.True(user.IsUserTutorialFinished(TutorialId.StartEventTutorial));
 					Assert.True(user.IsTutorialEnded());

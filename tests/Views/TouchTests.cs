@@ -43,6 +43,28 @@ namespace Tests.Views
 				.Single(x => x.ViewModel.UserStructure == structure).GetComponentInChildren<StructureController>();
 		}
 
+		// Drags the ground until the point shows in the middle of the screen, as a player pans there.
+		internal static void PanTo(Vector3 world)
+		{
+			Transform pivot = GameObject.FindGameObjectWithTag("CameraPivot").transform;
+			Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			System.Func<bool> shown = () =>
+			{
+				Vector3 point = Camera.main.WorldToScreenPoint(world);
+				return point.z > 0f && Mathf.Abs(point.x - middle.x) < middle.x / 2f && Mathf.Abs(point.y - middle.y) < middle.y / 2f;
+			};
+			for (int i = 0; i < 10 && !shown(); i++)
+			{
+				// The ground follows the finger, so the finger moves away from where the camera goes.
+				Vector3 toward = world - pivot.position;
+				Vector2 move = -new Vector2(Vector3.Dot(toward, pivot.right), Vector3.Dot(toward, pivot.forward));
+				move = move.normalized * Mathf.Min(600f, move.magnitude * 40f);
+				FingerGestures.Drag(middle - move / 2f, middle + move / 2f, 0.5f);
+				Lift();
+			}
+			Assert.True(shown());
+		}
+
 		// Lifts the finger and lets the camera settle.
 		internal static void Lift()
 		{
@@ -172,7 +194,7 @@ namespace Tests.Views
 		{
 			RunAfterTheTutorial((menu, user, structures) =>
 			{
-				// Owned land between the pier, the palm grove and the bush.
+				// Owned land between the pier, the Jacuzzi and the bush.
 				Vector2 ground = ScreenPointOf(new Vector3(24f, 0f, 23f));
 				Click(menu.BulidButton);
 				Assert.True(Engine.RunUntil(() => Find<BuildStructurePanelView>() != null, 100));
@@ -239,13 +261,14 @@ namespace Tests.Views
 			RunAfterTheTutorial((menu, user, structures) =>
 			{
 				UserStructure grove = user.UserStructureList.Single(x => x.StructureId == 3);
+				PanTo(ControllerOf(grove).transform.position);
 				FingerGestures.Hold(ScreenPointOf(grove), 0.7f);
 				Lift();
 				Assert.True(user.UserData.IsEditMode);
 				StructureEditView edit = Find<StructureEditView>();
 
-				// Two cells towards the camera is free land.
-				Vector3 to = ControllerOf(grove).transform.position - new Vector3(0f, 0f, 3f);
+				// Three cells along z is free land.
+				Vector3 to = ControllerOf(grove).transform.position + new Vector3(0f, 0f, 3f);
 				FingerGestures.Drag(ScreenPointOf(grove), ScreenPointOf(to), 0.5f);
 				Lift();
 				Click(edit.RotateButton);

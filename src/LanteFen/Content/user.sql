@@ -16,7 +16,7 @@ CREATE TABLE "user_item" ("item_id" integer primary key, "quantity" integer);
 CREATE TABLE "user_character" ("user_character_id" integer primary key autoincrement, "character_id" integer, "action_type" varchar, "position_x" float, "position_z" float, "rotation" float, "hidden_by_imo" integer);
 INSERT INTO "user_data" ("user_id","user_coin","user_gem","user_xp","user_level","storage_count","inited","launch_version","game_time") VALUES (1,0,0,0,1,0,0,'',0);
 INSERT INTO "user_structure" ("structure_id","map_id","rating","position_x","position_z","rotation","is_constructing","process_type","process_progress","can_search","is_invisible") VALUES
-(13,1,1,20.0,20.0,0,0,'none',1,0,0),(52,1,1,21.0,27.0,0,0,'none',1,0,0),(3,1,1,26.0,26.0,0,0,'none',1,0,0),(8,1,1,28.0,21.0,0,0,'none',1,0,0),(7,1,2,28.0,28.0,0,0,'none',1,0,0),(5,1,1,24.0,28.0,0,0,'none',1,0,0);
+(13,1,1,20.0,20.0,0,0,'none',1,0,0),(52,1,1,21.0,27.0,0,0,'none',1,0,0),(3,1,1,15.0,2.0,0,0,'none',1,0,0),(8,1,1,28.0,21.0,0,0,'none',1,0,0),(7,1,2,28.0,28.0,0,0,'none',1,0,0),(5,1,1,24.0,28.0,0,0,'none',1,0,0);
 INSERT INTO "user_tile_group" VALUES (1),(2),(3),(12),(13);
 INSERT INTO "user_resource_drop_chance_zone" ("structure_id","zone_type","count") VALUES (3,'start',0),(4,'start',0);
 INSERT INTO "user_obstacle_drop_chance_zone" ("zone_type","count") VALUES ('start',0);

@@ -83,7 +83,8 @@ public static class FingerGestures
 	}
 
 	/// <summary>
-	/// Whether a finger put down is still on the screen (it goes down in the next frame).
+	/// Whether a finger put down is still on the screen (it goes down in the next frame). A point
+	/// outside the screen has no finger put down.
 	/// </summary>
 	public static bool Touching
 	{
@@ -92,10 +93,17 @@ public static class FingerGestures
 
 	static void Touch(Vector2 from, Vector2 to, float seconds)
 	{
+		if (!OnScreen(from))
+			return;
 		pathFrom = from;
 		pathTo = to;
 		pathSeconds = seconds;
 		finger = new Finger();
+	}
+
+	static bool OnScreen(Vector2 point)
+	{
+		return point.x >= 0f && point.y >= 0f && point.x <= Screen.width && point.y <= Screen.height;
 	}
 
 	// The finger as it stands in this frame, or null when none is down or the filter refused it.
@@ -130,6 +138,8 @@ public static class FingerGestures
 		finger.WentDown = false;
 		float elapsed = Time.time - finger.DownTime;
 		Vector2 position = pathSeconds > 0f ? Vector2.Lerp(pathFrom, pathTo, elapsed / pathSeconds) : pathTo;
+		// A finger moved past the screen's edge stays at the edge.
+		position = new Vector2(Mathf.Clamp(position.x, 0f, Screen.width), Mathf.Clamp(position.y, 0f, Screen.height));
 		finger.DeltaPosition = position - finger.Position;
 		finger.Position = position;
 		if (elapsed >= pathSeconds)
