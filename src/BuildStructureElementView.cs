@@ -165,7 +165,7 @@ public class BuildStructureElementView : BaseCollectionViewCell
             }
             // The price row is shown only while more copies can still be built. At the maximum
             // count there is nothing left to pay for.
-            MoneyRequirementContainer.SetActive(ViewModel.StructureCount < ViewModel.StructureMaxCount.Count);
+            MoneyRequirementContainer.SetActive(ViewModel.StructureMaxCount == null || ViewModel.StructureCount < ViewModel.StructureMaxCount.Count);
         }
         else
         {
