@@ -94,8 +94,8 @@ public class BuildStructurePanelView : BaseCollectionViewController
 		BottomContainer.transform.localPosition = new Vector3 (0, -200, 0);
 		BuildStructurePanelContainer.transform.localPosition = new Vector3 (350, 0, 0);
 
-		// With an empty list no paging or progress event will come, so the completion handler is
-		// called directly; in that case the slide-in tween is never started.
+		// With an empty list no paging or progress event will come, so both handlers are
+		// called directly.
 		if (ViewModel.StructureList.Count > 0)
 		{
 			StructureList.EndAsyncPaging += OnStructureList_EndAsyncPaging;
@@ -103,7 +103,8 @@ public class BuildStructurePanelView : BaseCollectionViewController
 		}
 		else
 		{
-			// Sender is this and args are null; the handler uses neither.
+			// Sender is this and args are null; the handlers use neither.
+			OnStructureList_EndAsyncPaging (this, null);
 			OnStructureList_ProgressCompleted (this, null);
 		}
 
