@@ -76,10 +76,10 @@ public class CameraAccelerometerController : MonoBehaviour
         float rollFlip = semiTrackEffect.rollFlip ? -1 : 1;
         float pitchFlip = semiTrackEffect.pitchFlip ? -1 : 1;
         float yawFlip = semiTrackEffect.yawFlip ? -1 : 1;
-        // With accel.x at 0.2 and a multiplier of 33, the target is about 6.6 plus the flip term.
-        float roll = (accel.x * semiTrackEffect.rollMultiplesEffect) + rollFlip;
-        float pitch = accel.y * semiTrackEffect.pitchMultiplesEffect;
-        float yaw = accel.z * semiTrackEffect.yawMultiplesEffect;
+        // With accel.x at 0.2 and a multiplier of 33, the target is about 6.6, negated when flipped.
+        float roll = (accel.x * semiTrackEffect.rollMultiplesEffect) * rollFlip;
+        float pitch = accel.y * semiTrackEffect.pitchMultiplesEffect * pitchFlip;
+        float yaw = accel.z * semiTrackEffect.yawMultiplesEffect * yawFlip;
 
         // Readings inside the threshold dead zone ease the angle back toward 0.
         if (semiTrackEffect.rollEffect && Mathf.Abs(accel.x) > semiTrackEffect.threshold)
