@@ -179,6 +179,15 @@ public class CharacterCameraController : MonoBehaviour
 			}
 			else
 			{
+				if(tweener_pos != null)
+					tweener_pos.Kill();
+				
+				if(tweener_near != null)
+					tweener_near.Kill();
+				
+				if(tweener_far != null)
+					tweener_far.Kill();
+				
 				transform.localPosition = tpos;
 				transform.localRotation = trot;
 				
