@@ -335,9 +335,9 @@ public abstract class CharacterView : BaseCollectionViewCell
         _blob.transform.position = characterArt.position;
         
 		overlayCamera.enabled = true;
-		characterArt.gameObject.layer = LayerMask.NameToLayer("Character");
+		characterArt.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
 		foreach(Renderer r in characterContainer.GetComponentsInChildren<Renderer>()) {
-			r.gameObject.layer = LayerMask.NameToLayer("Character");
+			r.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
 		}
 	}
 	
@@ -360,9 +360,9 @@ public abstract class CharacterView : BaseCollectionViewCell
 		
 		this.overlayCamera.cullingMask = 1 << LayerMask.NameToLayer("Overlay");
 		this.overlayCamera.GetComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("Overlay");
-		characterArt.gameObject.layer = LayerMask.NameToLayer("Character");
+		characterArt.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
 		foreach(Renderer r in characterContainer.GetComponentsInChildren<Renderer>()) {
-			r.gameObject.layer = LayerMask.NameToLayer("Character");
+			r.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
 		}
 	}
 	
