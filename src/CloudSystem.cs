@@ -115,6 +115,7 @@ public class RandomCenter : MonoBehaviour {
 			pos.x += Random.Range( 0f, this.range.x ) - this.range.x / 2f ;
 			pos.y += Random.Range( 0f, this.range.y ) - this.range.y / 2f ;
 			pos.z += Random.Range( 0f, this.range.z ) - this.range.z / 2f ;
+			cloud.transform.localPosition = pos;
 			
 			// Each angle falls in [rotateBase, rotateBase + rotate); for example, base y 0 and
 			// rotate y 360 allow any heading.
