@@ -69,7 +69,7 @@ public class DatabaseVerifier : MonoBehaviour {
 								UnityEngine.Debug.Log("All done loaded!!!:" + sw.ElapsedMilliseconds);
 								Started = false;
 							}
-						} else {
+						} else if(kvp.Value.ABR == null) {
 							kvp.Value.ABR = kvp.Value.ABCR.assetBundle.LoadAsync(kvp.Value.PrefabName,typeof(GameObject));
 						}
 					}
