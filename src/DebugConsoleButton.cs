@@ -29,6 +29,7 @@ public class DebugConsoleButton : MonoBehaviour
 	
 	public void Start(){		
 		_devManager = DevSingleTon<DevManager>.Instance;
+		InitStyle ();
 		UpdateSetting ();
 	}
 	
