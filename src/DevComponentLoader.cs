@@ -72,7 +72,7 @@ public class DevComponentLoader : DevMonoBehaviour
 			// AllowCloned 0 means unlimited; any other value caps how many tracked copies may
 			// exist.
 			if (_obj.AllowCloned == 0 || _obj.AllowCloned > _obj.createdObject.Count){
-				var createdObject = Instantiate(spawnObj, spawnPos, spawnRot) as Transform;
+				var createdObject = (Instantiate(spawnObj, spawnPos, spawnRot) as Component).transform;
 								
 				// return to original name, so it can be removed afterward
 				var cloneModifier = string.Format("(Clone {0:000})", _obj.createdObject.Count+1);
