@@ -285,6 +285,7 @@ public class DialogPanelView : BaseViewController, IMvxModalUnityView
 	private void OnContinueButtonClick()
 	{
 		if (!_canProceed) return;
+		_canProceed = false;
 
 		// Fades the panel out first; the view model is only asked to advance or close after the
 		// fade ends.
