@@ -173,15 +173,18 @@ namespace EvdaFen.IO
             try
             {
                 ZipFile zip = null;
-                if (!apkThreadDictionary.ContainsKey(threadID))
+                lock (apkThreadDictionary)
                 {
-                    String sourceDir = GetApplicationSourcePath();
-                    zip = new ZipFile(sourceDir);
-                    apkThreadDictionary.Add(threadID, zip);
-                }
-                else
-                {
-                    zip = apkThreadDictionary[threadID];
+                    if (!apkThreadDictionary.ContainsKey(threadID))
+                    {
+                        String sourceDir = GetApplicationSourcePath();
+                        zip = new ZipFile(sourceDir);
+                        apkThreadDictionary.Add(threadID, zip);
+                    }
+                    else
+                    {
+                        zip = apkThreadDictionary[threadID];
+                    }
                 }
 
                 // An existing destination is kept and reported as copied unless overwrite is 1.
