@@ -11,9 +11,16 @@ namespace EvdaFen.IO.Compression.TinyInflater
         /// </summary>
         private IntPtr state;
         private bool disposed = false;
+        // Held for the lifetime of the native state, which keeps pointers to these delegates.
+        private FillInputBufferCallback fillBufferCallback;
+        private OutputBufferReadyCallback outReadyCallback;
+        private LogCallback logCallbackRef;
 
         public InflaterInputStreamState(FillInputBufferCallback fillBufferPointer, int in_size, OutputBufferReadyCallback outReadyPointer, int out_size, IntPtr object_handle, bool rawStream=false, LogCallback logCallback=null)
         {
+            this.fillBufferCallback = fillBufferPointer;
+            this.outReadyCallback = outReadyPointer;
+            this.logCallbackRef = logCallback;
             this.state = TinyInflaterWrapper.tinfl_decompress_callback_to_callback_state_create(fillBufferPointer, in_size, outReadyPointer, out_size,
                 object_handle, rawStream, logCallback);
         }
@@ -25,7 +32,9 @@ namespace EvdaFen.IO.Compression.TinyInflater
             if (disposed || state == IntPtr.Zero)
                 return TinyInflaterStatus.Failed;
 
-            return TinyInflaterWrapper.tinfl_decompress_callback_to_callback_state_step(state);
+            TinyInflaterStatus status = TinyInflaterWrapper.tinfl_decompress_callback_to_callback_state_step(state);
+            GC.KeepAlive(this);
+            return status;
         }
 
         ~InflaterInputStreamState()
