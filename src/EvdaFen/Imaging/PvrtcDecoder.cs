@@ -39,9 +39,11 @@ namespace EvdaFen.Imaging
             {
                 EvdaFenDebugTrace.TaggedTrace(GetType().Name, string.Format("MipMap {0}: width={1} height={2}", mipMapLevel, width, height));
 
-                // Blocks have a fixed minimum, so small mips are padded up: a 4x4 PVRTC 2bpp level
-                // gives 4*4*2/8 = 4 bytes, raised to 32.
-                var size = Math.Max((long) width * height * bitsPerPixel / 8, minimumDataSize);
+                // Sides are rounded up to whole blocks (8x4 at 2bpp, 4x4 otherwise) and blocks have a
+                // fixed minimum, so small mips are padded up: a 4x4 PVRTC 2bpp level gives
+                // 8*4*2/8 = 8 bytes, raised to 32.
+                var blockWidth = bitsPerPixel == 2 ? 8 : 4;
+                var size = Math.Max((long) ((width + blockWidth - 1) / blockWidth * blockWidth) * ((height + 3) / 4 * 4) * bitsPerPixel / 8, minimumDataSize);
                 // Checked before reading so a header claiming more mip data than the file holds
                 // fails here instead of overrunning the array.
                 if (size > dataSizePerSurface - offset)
