@@ -16,7 +16,7 @@ namespace EvdaFen.Net.Protocol
         {
             Priority = priority;
             SetData("module", protocolName);
-            SetData("params", param.ToHashtable());
+            SetData("params", param == null ? null : param.ToHashtable());
         }
 
         private JsonResponse.CallbackHandler jsonResponseHandler = null;
