@@ -199,7 +199,7 @@ public class HUDFPS : DevSingleTon<HUDFPS>
     /// </summary>
     public Texture2D FPSImage()
     {
-        Texture2D _image = new Texture2D(this.fpsWidth, this.fpsHeight);
+        Texture2D _image = new Texture2D(this.fpsHeight, this.fpsWidth);
 
         // Bars are appended whole, oldest first, giving fpsWidth × fpsHeight pixels, the texture's
         // pixel count.
