@@ -56,8 +56,8 @@ public class ItemCraftRecipeView : BaseCollectionViewCell
 			bindingSet.Bind(UnlockLabel).To(vm=>vm.ItemCraftRecipe.UnlockLevel).WithConversion(Converters.StringFormat, "Unlock at\nLevel {0}");
 			bindingSet.Bind(UnlockLabel.gameObject).To(vm=>vm.IsLocked);
 			
-			// The locked tint is set once, at bind time; UpdateIsSelected later overwrites the
-			// color and alpha whenever selection or craftability changes.
+			// The locked tint is set at bind time and reapplied by UpdateIsSelected whenever
+			// selection or craftability changes.
 			if (ViewModel.IsLocked){
 				CraftItemSprite.color = new UnityEngine.Color(0f,0f,0f);
 				CraftItemSprite.alpha = 0.5f;
@@ -99,6 +99,10 @@ public class ItemCraftRecipeView : BaseCollectionViewCell
 			CraftItemSprite.alpha = 1f;
 			CraftItemSprite.color = new UnityEngine.Color(0.75f,0.75f,0.75f);
 			SelectedGlow.alpha = 0f;
+		}
+		if (ViewModel.IsLocked){
+			CraftItemSprite.color = new UnityEngine.Color(0f,0f,0f);
+			CraftItemSprite.alpha = 0.5f;
 		}
 		
 		if(ViewModel.CanCraft){
