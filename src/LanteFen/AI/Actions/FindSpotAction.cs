@@ -51,7 +51,7 @@ namespace LanteFen.AI.Actions
             // target instead of taking a spot.
             if(_viewModel != null && _viewModel.UserCharacter.ActionType != "idle" && _viewModel.UserCharacter.ActionType != "pending")
             {
-                (_viewModel as GuestViewModel).StopForceAICommand.Execute(null);
+                if(_viewModel is GuestViewModel) (_viewModel as GuestViewModel).StopForceAICommand.Execute(null);
                 ai.WorkingMemory.SetItem<int>("target_harness_spot", -1);
                 ai.WorkingMemory.RemoveItem("entrance_position");
 
@@ -73,10 +73,10 @@ namespace LanteFen.AI.Actions
             else
             {
                 // When no spot was found, harness may be null or inactive; the guest branch reads
-                // harness.StructureId regardless.
+                // harness.StructureId only when harness exists.
                 if(_viewModel.Character.CharacterType == "guest")
                 {
-                    Structure structure = _viewModel.UserModel.GetStructure(harness.StructureId);
+                    Structure structure = harness != null ? _viewModel.UserModel.GetStructure(harness.StructureId) : null;
                     // Failed factory visits are counted for the guest.
                     if(structure is Factory)
                     {
