@@ -46,7 +46,7 @@ namespace LanteFen.AI.Actions
                 if(_cachedTransform.parent != null)
                 {
                     _view = _cachedTransform.parent.GetComponent<CharacterView>();
-                    _viewModel = _view.ViewModel;
+                    _viewModel = (_view != null) ? _view.ViewModel : null;
                 }
             }
 

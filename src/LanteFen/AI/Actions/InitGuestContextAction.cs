@@ -39,7 +39,7 @@ namespace LanteFen.AI.Actions
 				_userModel = Mvx.Resolve<UserModel>();
 				if (_cachedTransform.parent != null) {
 					_view = _cachedTransform.parent.GetComponent<CharacterView>();
-					_viewModel = _view.ViewModel;
+					_viewModel = (_view != null) ? _view.ViewModel : null;
 				}
 			}
 			
@@ -154,9 +154,9 @@ namespace LanteFen.AI.Actions
 											}
 										}
 										
-										// This check runs even when the SpotAnimations entry is
-										// null.
-										if(!spotAnimation.hasBlob)
+										// This check runs only when the SpotAnimations entry is
+										// set.
+										if(spotAnimation != null && !spotAnimation.hasBlob)
 										{
 											var spotBlob = ai.Body.transform.FindChild("Blob");
 										

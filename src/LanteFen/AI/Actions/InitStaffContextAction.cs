@@ -34,7 +34,7 @@ namespace LanteFen.AI.Actions
 				_userModel = Mvx.Resolve<UserModel>();
 				if (_cachedTransform.parent != null) {
 					_view = _cachedTransform.parent.GetComponent<CharacterView>();
-					_viewModel = _view.ViewModel;
+					_viewModel = (_view != null) ? _view.ViewModel : null;
 				}
 			}
 			
