@@ -74,7 +74,7 @@ namespace LanteFen.AI.Actions
             {
                 // When no spot was found, harness may be null or inactive; the guest branch reads
                 // harness.StructureId only when harness exists.
-                if(_viewModel.Character.CharacterType == "guest")
+                if(_viewModel != null && _viewModel.Character.CharacterType == "guest")
                 {
                     Structure structure = harness != null ? _viewModel.UserModel.GetStructure(harness.StructureId) : null;
                     // Failed factory visits are counted for the guest.

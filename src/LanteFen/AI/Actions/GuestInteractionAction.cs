@@ -50,7 +50,7 @@ namespace LanteFen.AI.Actions
         public override ActionResult Execute(RAIN.Core.AI ai)
         {
             // Only guests request interactions; other characters succeed without doing anything.
-            if(_viewModel.Character.CharacterType == "guest")
+            if(_viewModel != null && _viewModel.Character.CharacterType == "guest")
             {
                 // Set before the command so the tree's branch on "request_interact" sees it even
                 // if the command changes state.

@@ -47,7 +47,7 @@ namespace LanteFen.AI.Actions
 		/// </summary>
 		public override ActionResult Execute(RAIN.Core.AI ai)
 		{
-			if(_viewModel.Character.CharacterType == "staff")
+			if(_viewModel != null && _viewModel.Character.CharacterType == "staff")
 			{
 				// Set before the command runs, so memory already says "interact" when it executes.
 				ai.WorkingMemory.SetItem<string>("action_structure_type", "interact");
