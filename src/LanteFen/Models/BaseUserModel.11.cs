@@ -487,10 +487,9 @@ namespace LanteFen.Models
                     FinishUserQuest(questItemRequirement.QuestId);
                 }
                 //必須手動操作的任務、用戶接受完成後即扣除的部分物件
-                else
+                else if (CanProgressUserQuest(questItemRequirement.QuestId))
                 {
-                    // Any quest that cannot finish yet is progressed instead, whatever its other
-                    // requirements.
+                    // A quest that cannot finish yet is progressed instead, when it can progress.
                     ProgressUserQuest(questItemRequirement.QuestId);
                 }
 
