@@ -481,7 +481,7 @@ namespace LanteFen.Models
                             {
                                 // if character trigger, just check if character has been clicked
                                 var userQuestImoRequirement = GetUserQuestImoRequirementByQuestImoRequirementId(questImoRequirement.QuestImoRequirementId);
-                                imoTriggerComplete = userQuestImoRequirement.Complete;
+                                imoTriggerComplete = userQuestImoRequirement != null && userQuestImoRequirement.Complete;
                             }
 
                             // When a trigger is neither a structure nor a character trigger,
