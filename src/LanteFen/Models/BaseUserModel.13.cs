@@ -293,8 +293,11 @@ namespace LanteFen.Models
 				else if (structure.StructureType == "landmark")
 				{
 					// landmarkは建築する必要がない建物なので、Buildingを表示解除して非表示にする
-					userStructure.ImoTriggerId = 0;
-					userStructure.Save();
+					if (userStructure != null)
+					{
+						userStructure.ImoTriggerId = 0;
+						userStructure.Save();
+					}
 				}
 			}
 			else if (imoTrigger.CharacterId > 0)
