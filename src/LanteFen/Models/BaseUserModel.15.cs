@@ -42,9 +42,9 @@ namespace LanteFen.Models {
                 session = CreateUserStructureSession(structureId);
             } else {
                 session.SessionConfigId += 1;
-                // Config ids wrap back to 1 once they reach the number of configs, so an id equal
-                // to the config count is never kept. With 4 configs the ids run 1, 2, 3, 1.
-                if ( session.SessionConfigId >= SessionConfigList.Count() ) {
+                // Config ids wrap back to 1 once they pass the number of configs, so an id equal
+                // to the config count is kept. With 4 configs the ids run 1, 2, 3, 4, 1.
+                if ( session.SessionConfigId > SessionConfigList.Count() ) {
                     session.SessionConfigId = 1;
                 }
                 session.LastStartTime = (int)CurrentGameTime;
