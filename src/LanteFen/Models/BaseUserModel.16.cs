@@ -85,9 +85,13 @@ namespace LanteFen.Models
 				UserStructureList.Add (userStructure);
 				LockedUserStructureList.Remove (lockedUserStructure);
 				var index = IUserStructureList.IndexOf (lockedUserStructure);
-				// If the locked structure is not in IUserStructureList, IndexOf gives -1, the
-				// indexer throws, and the visible list is not updated.
-				IUserStructureList [index] = userStructure;
+				// If the locked structure is not in IUserStructureList, IndexOf gives -1 and the
+				// unlocked structure is appended instead.
+				if (index == -1) {
+					IUserStructureList.Add (userStructure);
+				} else {
+					IUserStructureList [index] = userStructure;
+				}
 				var vIndex = VisibleUserStructureList.IndexOf (lockedUserStructure);
 				// A locked structure that was never visible, such as an obstacle on a hidden tile
 				// group, is appended so the unlocked structure appears.
@@ -98,7 +102,7 @@ namespace LanteFen.Models
 				}
 
 			} catch (Exception) {
-				return;
+				throw;
 			}
 		}
 
