@@ -209,9 +209,10 @@ namespace LanteFen.Models
 		{
 			TryRunInTransaction(() => {
 			  	var structureRating = GetStructureRating(userStructure.StructureId, userStructure.Rating);
-			    // Only spots 1..StructureSpotCount of the current rating are freed; resources and
-			    // obstacles with no rating row make structureRating null here.
-			    for (var i = 1; i <= structureRating.StructureSpotCount; i++) {
+			    // Only spots 1..StructureSpotCount of the current rating are freed; with no rating
+			    // row the allowed spot count is used instead.
+			    var spotCount = structureRating != null ? structureRating.StructureSpotCount : GetAllowedUserStructureSpotCount(userStructure);
+			    for (var i = 1; i <= spotCount; i++) {
 			    	var userStructureSpot = GetUserStructureSpot(userStructure.UserStructureId, i);
 			    	if (userStructureSpot != null) {
 			            FreeUserStructureSpot(userStructureSpot);
@@ -408,8 +409,9 @@ namespace LanteFen.Models
 
 			for (int i = 0; i < structureList.Count; i++) {
 				// GetStructureMaxCount can return null for a structure with no row reachable at
-				// the current level, and reading Count then throws.
-				maxCount += GetStructureMaxCount(structureList[i].StructureId).Count;
+				// the current level; such a structure adds nothing to the limit.
+				var structureMaxCount = GetStructureMaxCount(structureList[i].StructureId);
+				maxCount += structureMaxCount == null ? 0 : structureMaxCount.Count;
 				alreadyBuiltCount += GetUserStructureCount(structureList[i].StructureId);
 			}
 
