@@ -169,7 +169,7 @@ namespace LanteFen.Models
             // This turns the 1-based id back into a 0-based index before it is split into row and
             // column.
             groupId--;
-            int column = Mathf.CeilToInt((float) (groupId%TileGroupRows));
+            int column = Mathf.CeilToInt((float) (groupId%TileGroupColumns));
             int row = Mathf.CeilToInt((float) (groupId/TileGroupColumns));
             int positionX = column*TileGroupSizeX;
             int positionZ = row*TileGroupSizeZ;
