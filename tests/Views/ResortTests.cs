@@ -53,6 +53,7 @@ namespace Tests.Views
 		{
 			Play((vm, user) =>
 			{
+				vm.LevelMaxCommand.Execute(null);
 				vm.AddAllItemCommand.Execute(null);
 				// A house for the guests, finished with a tap once rushed; the Jacuzzi takes guests
 				// while its event, started from the panel a tap on it opens, runs.
@@ -63,10 +64,13 @@ namespace Tests.Views
 				TouchTests.Click(Object.FindObjectOfType<FacilityEventElementView>().ActiveButton);
 				Assert.Equal("event", jacuzzi.ProcessType);
 
-				// The boat's guests order an item at the Cafe and wait there, their stay held, until
-				// the order button serves it from storage; the one asking for a chat is left waiting.
+				// The boat's guests order an item at the Cafe by the level's chance (three in five at
+				// the top level, where a boat brings four) and wait there, their stay held, until the
+				// order button serves it from storage; the one asking for a chat orders nothing and is
+				// left waiting.
 				UserCharacter guest = null;
-				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 100000));
+				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 600000));
+				Assert.Equal("none", user.UserCharacterList.First(c => c.GuestInteractionId > 0).DesireItemOrderState);
 				TouchTests.Click(Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
 				Harness house = Object.FindObjectsOfType(typeof(Harness)).Cast<Harness>().Single(h => h.UserStructureId == guest.ActionUserStructureId);

@@ -409,9 +409,9 @@ namespace LanteFen.Models
 								houseStructureRating = GetDesireStructureRating(newGuest.Tier, "house");
 								facilityStructureRating = GetDesireStructureRating(newGuest.Tier, "facility");
 
-								GuestBudget budget = GetGuestBudgetByCharacterId(newGuest.CharacterId);
-								newUserItemOrder = GenerateUserItemOrder(budget.BudgetOrderCoin, 0);
-								if (_random.NextDouble() <= config.GuestItemOrderChance || (houseStructureRating == null && facilityStructureRating == null)) {
+								if (guestInteractionId == 0 && (_random.NextDouble() <= config.GuestItemOrderChance || (houseStructureRating == null && facilityStructureRating == null))) {
+									GuestBudget budget = GetGuestBudgetByCharacterId(newGuest.CharacterId);
+									newUserItemOrder = GenerateUserItemOrder(budget.BudgetOrderCoin, 0);
 								}
 							}
 
