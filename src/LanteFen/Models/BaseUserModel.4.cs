@@ -302,7 +302,7 @@ namespace LanteFen.Models
                 var character = GetCharacter(uniqueGuestTrigger.CharacterId);
                 if( character.CharacterType == "staff")
                 {
-                    var userCharacter = GetUserCharacter(character.CharacterId);
+                    var userCharacter = GetUserCharacterByCharacterId(character.CharacterId);
                     if (userCharacter != null)
                     {
                         lock (userCharacter.UpdateLock)
