@@ -173,7 +173,7 @@ namespace LanteFen.Models
 
             // The session is reset only when the elapsed time is strictly greater than the reset
             // time.
-            if (CurrentGameTime - structureSession.LastStartTime > orderBoat.BoatSessionResetTime)
+            if (orderBoat != null && CurrentGameTime - structureSession.LastStartTime > orderBoat.BoatSessionResetTime)
             {
                 ResetUserStructureSessionByStructureId(structureId);
             }
@@ -340,7 +340,7 @@ namespace LanteFen.Models
                         x.EffortValue >= 1 && x.Servable && (x.UnlockLevel <= UserData.UserLevel)).ToList();
                 // The item is picked once, so every raw cart asks for the same item and the same
                 // quantity.
-                Item rawItem = rawItemList.ElementAt(_random.Next(0, rawItemList.Count() - 1));
+                Item rawItem = rawItemList.ElementAt(_random.Next(0, rawItemList.Count()));
 
                 // The quantity comes from the total effort split across carts, for example effort
                 // 120, item effort 8 and 2 raw carts gives 15, then 15 / 2 = 7 per cart with
@@ -377,7 +377,7 @@ namespace LanteFen.Models
                     x =>
                         x.ItemType == "crafted" && x.ItemType != "expansion" && x.EffortValue >= 1 &&
                         x.Servable && (x.UnlockLevel <= UserData.UserLevel)).ToList();
-                Item craftItem = craftItemList.ElementAt(_random.Next(0, craftItemList.Count() - 1));
+                Item craftItem = craftItemList.ElementAt(_random.Next(0, craftItemList.Count()));
 
                 int craftValue = (int) Math.Round(craftItemTotalEffortValue/craftItem.EffortValue, MidpointRounding.AwayFromZero);
 
@@ -538,10 +538,10 @@ namespace LanteFen.Models
 
         public void UpdateUserFetcherSlot(FetcherItemObject fetcherItemObject)
         {
-            // This matches on Slot alone, not on the fetcher, so with several fetchers it updates
-            // the first slot with that number in slot order.
+            // This matches on both fetcher and slot number.
             UserFetcherSlot userFetcherSlot =
-                UserFetcherSlotList.FirstOrDefault(x => x.Slot == fetcherItemObject.Slot);
+                UserFetcherSlotList.FirstOrDefault(
+                    x => x.UserFetcherId == fetcherItemObject.UserFetcherId && x.Slot == fetcherItemObject.Slot);
 
             userFetcherSlot.UserFetcherId = fetcherItemObject.UserFetcherId;
             userFetcherSlot.RequestItemId = fetcherItemObject.RequestItemId;
