@@ -416,10 +416,11 @@ namespace LanteFen.Models
 						itemId = storageableItemId;
 						ingredientsSelected = true;
 					}
-					// This assignment runs on every pass after the band checks, so the item sent
-					// to RaiseUserItemOrder is always randomItemId whatever band was hit, and the
-					// loop ends on the first pass if that id is above 0.
-					itemId = randomItemId;				
+					// When no band picked an item, randomItemId is used instead, and the loop
+					// ends on the first pass if the chosen id is above 0.
+					if (itemId == 0) {
+						itemId = randomItemId;
+					}
 					if (itemId > 0) {
 						data = GetItem(itemId);
 					}
