@@ -161,6 +161,26 @@ namespace Tests.Views
 		}
 
 		[Fact]
+		public void GoOnTheBuyPanelOfAnItemWhoseStructureIsNotBuiltOpensTheBuildPanel()
+		{
+			using (var scene = new GameScene())
+				scene.RunToMainMenu(menu =>
+				{
+					// The storage upgrade's missing Wheat grows at structure 4, which the new save
+					// lacks; its user structure 4 is the Bush.
+					menu.ViewModel.StorageFullButtonCommand.Execute(null);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoragePanelView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<StoragePanelView>().ToggleUpgradeButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ItemRequirementView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<ItemRequirementView>().ItemButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuyItemPanelView>() != null, 100));
+					Click(UnityEngine.Object.FindObjectOfType<BuyItemPanelView>().GoButton);
+					Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>() != null, 100));
+					Assert.Equal(4, UnityEngine.Object.FindObjectOfType<BuildStructurePanelView>().ViewModel.HintedStructure.StructureId);
+				});
+		}
+
+		[Fact]
 		public void TheBuildPanelClosesAndOpensAgain()
 		{
 			using (var scene = new GameScene())

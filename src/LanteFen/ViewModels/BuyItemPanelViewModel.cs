@@ -144,7 +144,7 @@ namespace LanteFen.ViewModels
                 // The panel closes first so the screen or panel opened next is not covered by it.
                 DoClose();
                 
-                var userStructure = UserModel.GetUserStructure(Structure.StructureId);
+                var userStructure = UserModel.GetUserStructure(Structure.StructureId, 1);
                 if (userStructure == null)
                 {
                     // build
