@@ -161,6 +161,7 @@ namespace LanteFen.ViewModels
                                           OnAfterEffect = EarnCoin
 
                                       });
+                CoinToEarn = 0;
                 IMvxSound.Play("BuyCoin");
             }
 
@@ -173,6 +174,7 @@ namespace LanteFen.ViewModels
                                       OnAfterEffect = EarnGem
 
                                   }); 
+                GemToEarn = 0;
                 IMvxSound.Play("BuyGem");
             }
         }
