@@ -103,7 +103,8 @@ namespace LanteFen.ViewModels
             Structure = UserModel.GetStructure(UserStructure.StructureId);
             // UpdateUnlockMessage reads UnlockLevel from this rating, so the lookup must return a
             // value for the structure.
-            NextStructureRating = UserModel.GetStructureRating(UserStructure.StructureId, 2);
+            NextStructureRating = UserModel.GetStructureRating(UserStructure.StructureId,
+                Math.Min(UserStructure.Rating + 1, UserModel.GetMaxStructureRating(UserStructure.StructureId)));
             List<FacilityEventElementViewModel> items = new List<FacilityEventElementViewModel>();
             var fcs = UserModel.GetFacilityEventForStructure(Structure.StructureId);
             foreach (var fc in fcs)
