@@ -100,7 +100,7 @@ public class FactoryPanelView : BaseCollectionViewController, IMvxModalUnityView
         // empty label rather than null.
         if (ViewModel.UserFactorySlot.Status == "started")
         {
-            CraftLabel.text = (ViewModel.CurrentItemCraftRecipe != null && ViewModel.CurrentItemCraftRecipe.ItemCraftText !=  null) ? ViewModel.CurrentItemCraftRecipe.ItemCraftText : string.Empty;
+            CraftLabel.text = (ViewModel.FactorySlotRecipe != null && ViewModel.FactorySlotRecipe.ItemCraftText !=  null) ? ViewModel.FactorySlotRecipe.ItemCraftText : string.Empty;
         }
         
         SelectLabel.text = (ViewModel.Structure as Factory).RecipeText;

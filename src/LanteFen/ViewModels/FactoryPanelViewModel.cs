@@ -378,7 +378,7 @@ namespace LanteFen.ViewModels
         /// <summary>
         /// The craft time shows the selected recipe with the speed_up boost applied. The remaining
         /// fields describe whatever slot 1 is producing now. When slot 1 is busy,
-        /// CurrentItemCraftRecipe is replaced by the recipe in progress.
+        /// CurrentItemCraftRecipe stays the selected recipe.
         /// </summary>
         private void UpdateItemInformation()
         {
@@ -393,8 +393,7 @@ namespace LanteFen.ViewModels
             {
                 FactorySlotRecipe = UserModel.GetItemCraftRecipe(UserFactorySlot.ItemId);
                 FactorySlotItem = UserModel.GetItem(FactorySlotRecipe.ItemId);
-                CurrentItemCraftRecipe = UserModel.GetItemCraftRecipe(FactorySlotItem.ItemId);
-                CraftingText = CurrentItemCraftRecipe.ItemCraftText;
+                CraftingText = FactorySlotRecipe.ItemCraftText;
             }
             else
             {
