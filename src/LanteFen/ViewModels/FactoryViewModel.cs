@@ -331,7 +331,7 @@ namespace LanteFen.ViewModels {
 
 					// tutorial require two ice, reclaim the materials that player have used during the tutorial
 					foreach (var mat in UserModel.GetItemCraftMaterialListForRecipe(UserModel.GetItem("Ice").ItemId)) {
-						var ui = UserModel.GetUserItem(mat.ItemId);
+						var ui = UserModel.GetUserItem(mat.MaterialItemId);
 						// With no user item the whole recipe quantity is given back; zero or
 						// negative results are skipped.
 						var reclaimQuantity = null != ui ? (mat.Quantity - ui.Quantity) : mat.Quantity;

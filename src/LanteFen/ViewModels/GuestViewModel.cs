@@ -936,7 +936,7 @@ namespace LanteFen.ViewModels
 				Debug.Log("Check is craft tutorial is strted if not start it!!!!");
 				UserModel.CheckUserTutorialUnlocked(TutorialId.StartCraftTutorial);
 				foreach (ItemCraftMaterial itemCraftMaterial in UserModel.GetItemCraftMaterialListForRecipe(UserItemOrderViewModel.UserItemOrder.ItemId)) {
-					UserItem userItem = UserModel.GetUserItem(itemCraftMaterial.ItemId);
+					UserItem userItem = UserModel.GetUserItem(itemCraftMaterial.MaterialItemId);
 				
 					// Tops the user up to exactly the recipe quantity. Example: the recipe needs 3
 					// and the user has 1, so 2 are given; having 3 or more gives none.
