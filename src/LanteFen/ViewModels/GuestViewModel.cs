@@ -927,7 +927,7 @@ namespace LanteFen.ViewModels
 
 			// The first Ice order before the craft tutorial starts triggers that tutorial and
 			// grants the missing materials. It then returns and does not serve the order.
-			if (UserItemOrderViewModel.UserItemOrder.ItemId == UserModel.GetItem("Ice").ItemId && !UserModel.IsUserTutorialStarted(TutorialId.StartCraftTutorial) && !UserModel.IsUserTutorialFinished(TutorialId.StartCraftTutorial)) { 
+			if (UserItemOrderViewModel != null && UserItemOrderViewModel.UserItemOrder.ItemId == UserModel.GetItem("Ice").ItemId && !UserModel.IsUserTutorialStarted(TutorialId.StartCraftTutorial) && !UserModel.IsUserTutorialFinished(TutorialId.StartCraftTutorial)) { 
 
 				if (UserModel.UserData.IsUIPanelOpened) {
 					return;
@@ -964,7 +964,7 @@ namespace LanteFen.ViewModels
 
 			// While the factory tutorial runs, only item 201 goes on to the normal serve flow.
 			if (UserModel.IsUserTutorialStarted(TutorialId.FactoryCrafting)) {
-				if (!UserModel.IsUserTutorialFinished(TutorialId.FactoryCrafting) && UserItemOrderViewModel.UserItemOrder.ItemId == 201) {
+				if (!UserModel.IsUserTutorialFinished(TutorialId.FactoryCrafting) && UserItemOrderViewModel != null && UserItemOrderViewModel.UserItemOrder.ItemId == 201) {
 					Debug.Log("Factory crafting started and item clicked");
 				} else {
 					Debug.Log("Not letting it finish");
@@ -1020,7 +1020,7 @@ namespace LanteFen.ViewModels
 						DoShowItemOrderPanel();
 					}
 				} else {
-					EvdaFenDebugTrace.TaggedTrace(GetType().Name, "GuestViewModel : UserItemOrderViewModel = {0}\nUserItemOrderViewModel.Item = {1}\n_isGiving = {2}", (UserItemOrderViewModel != null), (UserItemOrderViewModel.Item != null), !_isGiving);
+					EvdaFenDebugTrace.TaggedTrace(GetType().Name, "GuestViewModel : UserItemOrderViewModel = {0}\nUserItemOrderViewModel.Item = {1}\n_isGiving = {2}", (UserItemOrderViewModel != null), (UserItemOrderViewModel != null && UserItemOrderViewModel.Item != null), !_isGiving);
 				}
 			} 
 		}
