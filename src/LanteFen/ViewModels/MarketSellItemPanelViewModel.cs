@@ -366,6 +366,8 @@ namespace LanteFen.ViewModels
 		/// </summary>
 		public void CalculateSellPrice()
 		{
+			if (SelectedItem == null)
+				return;
 			SellPrice = (int)(SelectedItem.SellCoin * SellQuantity * ((MarketHotItem == null || MarketHotItem.ItemId != SelectedItem.ItemId)? 1.0f : MarketHotItem.CoinMultiplier));
 		}
 
