@@ -134,12 +134,11 @@ namespace LanteFen.ViewModels
         {
             InvokeOnMainThread(() =>
             {
-                // Removal uses First, which throws if no element wraps that dynamic quest, so
-                // every added dynamic quest must have gone through CreateViewModel and into
-                // QuestList.
+                // Removal uses FirstOrDefault, so a dynamic quest with no element in QuestList
+                // is ignored.
                 e.OnNotifyCollectionChangedAction<UserDynamicQuest>(
                     x => QuestList.Add(CreateViewModel(x)),
-                    userDynamicQuest => QuestList.Remove(QuestList.First(y => y.UserDynamicQuest == userDynamicQuest)));
+                    userDynamicQuest => QuestList.Remove(QuestList.FirstOrDefault(y => y.UserDynamicQuest == userDynamicQuest)));
             });
         }
 
