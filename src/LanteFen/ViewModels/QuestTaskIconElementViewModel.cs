@@ -988,12 +988,15 @@ namespace LanteFen.ViewModels
                 if(ViewModel.CurrentQuantity < ViewModel.QuestImoRequirement.Quantity)
                 {
                     var userStructure = UserModel.GetUserStructure(ViewModel.Structure.StructureId, 1);
-                    ViewModel.Publish(new FocusStructureMessage(this)
+                    if (userStructure != null)
                     {
-                        UserStructureId = userStructure.UserStructureId,
-                        ShowHintButton = true,
-                        FocusCamera = true
-                    });
+                        ViewModel.Publish(new FocusStructureMessage(this)
+                        {
+                            UserStructureId = userStructure.UserStructureId,
+                            ShowHintButton = true,
+                            FocusCamera = true
+                        });
+                    }
                 }
             }
 			
