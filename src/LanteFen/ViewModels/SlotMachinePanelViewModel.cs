@@ -540,7 +540,7 @@ namespace LanteFen.ViewModels
 				// goes to the rival (2).
 				if(UserModel.UserData.SlotEnemyBoatDistance >= 1f && UserModel.UserData.SlotSelfBoatDistance >= 1f)
 				{
-					if(distance < enemyDistance)
+					if(distance > enemyDistance)
 						_BoatRaceWinner = 1;
 					else
 						_BoatRaceWinner = 2;
