@@ -1456,7 +1456,7 @@ namespace LanteFen.ViewModels
             // unlocked list. For example, if the last unlocked entry has NotifyLevel 5 and the
             // next row has NotifyLevel 8, Level_1 through Level_7 are checked below. The loop
             // stops at Count - 1 so that i + 1 always indexes a real row.
-            for (int i = 0; i < levelBundleMappingList2.Count - 1; i++)
+            for (int i = 0; i < levelBundleMappingList2.Count - 1 && levelBundleMappingList.Count > 0; i++)
             {
                 if (levelBundleMappingList2[i].NotifyLevel == levelBundleMappingList[levelBundleMappingList.Count - 1].NotifyLevel)
                 {
@@ -1467,6 +1467,10 @@ namespace LanteFen.ViewModels
 
             if (levelBundleMappingWithBiggestLevel == null)
             {
+                if (levelBundleMappingList2.Count == 0)
+                {
+                    return true;
+                }
                 //levelBundleMapping of current level is not found. Use the last item.
                 levelBundleMappingWithBiggestLevel = levelBundleMappingList2[levelBundleMappingList2.Count - 1];
             }
@@ -1546,7 +1550,7 @@ namespace LanteFen.ViewModels
             // Same threshold search as in IsBundleAssetDownloadFinished. The two must stay in
             // step, or the readiness check and the download set would cover different Level_
             // ranges.
-            for (int i = 0; i < levelBundleMappingQuery.Count - 1; i++)
+            for (int i = 0; i < levelBundleMappingQuery.Count - 1 && levelBundleMappingList.Count > 0; i++)
             {
                 if (levelBundleMappingQuery[i].NotifyLevel == levelBundleMappingList[levelBundleMappingList.Count - 1].NotifyLevel)
                 {
@@ -1555,7 +1559,7 @@ namespace LanteFen.ViewModels
                 }
             }
 
-            if (levelBundleMappingWithBiggestLevel == null)
+            if (levelBundleMappingWithBiggestLevel == null && levelBundleMappingQuery.Count > 0)
             {
                 //levelBundleMapping of current level is not found. Use the last item.
                 levelBundleMappingWithBiggestLevel = levelBundleMappingQuery[levelBundleMappingQuery.Count - 1];
@@ -1563,7 +1567,7 @@ namespace LanteFen.ViewModels
 
             // Queues Level_1 up to one below the next threshold's NotifyLevel, mirroring the
             // readiness check.
-            for (int i = 1; i < levelBundleMappingWithBiggestLevel.NotifyLevel; i++)
+            for (int i = 1; levelBundleMappingWithBiggestLevel != null && i < levelBundleMappingWithBiggestLevel.NotifyLevel; i++)
             {
                 _levelBundleList.Add("Level_" + i);
             }
