@@ -234,10 +234,12 @@ namespace LanteFen.ViewModels
                 //buy gem item
                 foreach (var requirement in UserModel.GetTileGroupItemRequirementByTileGroupId(TileGroup.TileGroupId))
                 {
-                    // Any required item of type "nonrecycle" stops the gem offer, even one the
-                    // player already owns in full. The alert is shown instead and the method
+                    // Any required item of type "nonrecycle" that the player does not own in
+                    // full stops the gem offer. The alert is shown instead and the method
                     // returns.
-                    if (UserModel.GetItem(requirement.ItemId).ItemType == "nonrecycle")
+                    UserItem questUserItem = UserModel.GetUserItem(requirement.ItemId);
+                    if (UserModel.GetItem(requirement.ItemId).ItemType == "nonrecycle"
+                        && (questUserItem == null || questUserItem.Quantity < requirement.Quantity))
                     {
                         // The token is shared with the gem-buy confirmation. Only one of these
                         // alerts is expected to be waiting for a click at a time.
