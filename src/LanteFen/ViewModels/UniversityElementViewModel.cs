@@ -208,13 +208,13 @@ namespace LanteFen.ViewModels
                 Debug.LogException(ex);
             }
             // The speed definition's StartBoostRating is used as the base for all three types. If
-            // no speed definition exists, boost is null and the lines below throw.
+            // no speed definition exists, boost is null and Requirements is left empty.
             boost = UserModel.StructureBoostList.Where(x => x.StructureId == this.Structure.StructureId && x.StructureBoostType == "speed_up").FirstOrDefault();
-            UnityEngine.Debug.LogError("Structure start boost rating:" + boost.StartBoostRating);
+            if (boost != null) UnityEngine.Debug.LogError("Structure start boost rating:" + boost.StartBoostRating);
             // Requirements for the next level come from rows whose BoostRating equals the start
             // rating plus the summed levels. For example, start 1 and levels 2+1+0 select rows
             // with BoostRating 4. No match gives an empty list.
-            Requirements = UserModel.StructureBoostItemList.Where(x => x.BoostRating == TotalRating + (boost.StartBoostRating)).ToList();
+            Requirements = boost != null ? UserModel.StructureBoostItemList.Where(x => x.BoostRating == TotalRating + (boost.StartBoostRating)).ToList() : new System.Collections.Generic.List<LanteFen.Models.DB.StructureBoostItem>();
             StorageCount = new System.Collections.Generic.List<int>();
             // StorageCount is index-aligned with Requirements. An item the user does not own
             // counts as 0.

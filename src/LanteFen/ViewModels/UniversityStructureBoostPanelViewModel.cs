@@ -294,7 +294,7 @@ namespace LanteFen.ViewModels
 			
 			var sb = UserModel.StructureBoostList.Where(x => x.StructureId == Structure.StructureId && x.StructureBoostType == "speed_up").FirstOrDefault();
 			
-			Debug.LogError("Structure start boost rating:"+sb.StartBoostRating);
+			if (sb != null) Debug.LogError("Structure start boost rating:"+sb.StartBoostRating);
 			
 			// Get Current Rating
 			try {
@@ -376,14 +376,14 @@ namespace LanteFen.ViewModels
 		public void UpdateRequirements()
 		{
 			// The speed_up boost row supplies the start rating for every boost type; a structure
-			// without one throws here.
+			// without one gets no requirements.
 			var StructureBoost = UserModel.StructureBoostList.Where(x => x.StructureId == Structure.StructureId && x.StructureBoostType == "speed_up").FirstOrDefault();
-			Debug.LogError("Structure start boost rating:"+StructureBoost.StartBoostRating);
+			if (StructureBoost != null) Debug.LogError("Structure start boost rating:"+StructureBoost.StartBoostRating);
 			// Next-level items are those whose BoostRating equals the sum of all three boost
 			// ratings plus the speed_up start rating, so every boost type draws from one shared
 			// level counter. Example: ratings 2, 1, 0 with start rating 1 select items of rating
 			// 4.
-			Requirements = UserModel.StructureBoostItemList.Where(x => x.BoostRating == CurrentRating + StructureBoost.StartBoostRating).ToList();
+			Requirements = StructureBoost != null ? UserModel.StructureBoostItemList.Where(x => x.BoostRating == CurrentRating + StructureBoost.StartBoostRating).ToList() : new List<StructureBoostItem>();
 			
 			// StorageCount is rebuilt in step with Requirements, so StorageCount[i] always pairs
 			// with Requirements[i]; callers index both lists with the same i.
