@@ -169,6 +169,16 @@ namespace Tests.Views
 				UserStructureViewModel university = Build(vm, "factory", "University");
 				Assert.True(Engine.RunUntil(() => !university.UserStructure.IsConstructing && university.UserStructure.UserStructureId > 0, 100));
 				Assert.Equal(121, university.UserStructure.StructureId);
+
+				// Its panel, opened by a second tap and closed, gives the XP display back.
+				university.StructureClickCommand.Execute(null);
+				Engine.RunFrames(5);
+				university.StructureClickCommand.Execute(null);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UniversityPanelView>() != null, 100));
+				Assert.False(user.UserData.ShowXPDisplay);
+				TouchTests.Click(Object.FindObjectOfType<UniversityPanelView>().CloseButton);
+				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<UniversityPanelView>() == null, 100));
+				Assert.True(user.UserData.ShowXPDisplay);
 			});
 		}
 	}

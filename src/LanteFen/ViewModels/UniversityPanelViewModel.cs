@@ -59,6 +59,7 @@ namespace LanteFen.ViewModels
         } 
 
         private bool _showBlackBase;
+        private bool _factoryPanelWasOpened;
         public bool ShowBlackBase
         {
             get { return _showBlackBase; }
@@ -89,6 +90,7 @@ namespace LanteFen.ViewModels
                 SubscribeClosePanelMessage();
             }
             AnimatePanel = parameters.AnimatePanel;
+            _factoryPanelWasOpened = UserModel.UserData.IsFactoryPanelOpened;
             UpdateFactoryPanelOpened(true);
             UpdatePanelHideMainMenu(true);
             UserModel.UserData.ShowXPDisplay = false;
@@ -174,6 +176,7 @@ namespace LanteFen.ViewModels
             base.DoClose();
             UpdatePanelHideMainMenu(false);
             UpdateUIPanelOpened(false);
+            UpdateFactoryPanelOpened(_factoryPanelWasOpened);
             if (UserModel.UserData.IsFactoryPanelOpened)
             {
                 //Do not set show xp display
