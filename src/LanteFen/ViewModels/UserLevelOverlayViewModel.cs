@@ -199,9 +199,10 @@ namespace LanteFen.ViewModels
 			
 			AddDisposable(userData.WeakSubscribe(() => userData.UserLevel, UpdateUserLevel));
 			AddDisposable(userData.WeakSubscribe(() => userData.UserXp, UpdateUserXp));
-			// The next-level XP depends on level, and on XP through HasBonusGem, but is only
-			// refreshed here when the level changes.
+			// The next-level XP depends on level, and on XP through HasBonusGem, so it is
+			// refreshed here when either changes.
 			AddDisposable(userData.WeakSubscribe(() => userData.UserLevel, UpdateNextLevelXp));
+			AddDisposable(userData.WeakSubscribe(() => userData.UserXp, UpdateNextLevelXp));
 			AddDisposable(userData.WeakSubscribe(() => userData.ShowXPDisplay, OnShowDisplay));
 			
 			// The overlay starts visible whatever ShowXPDisplay holds, until that property next
