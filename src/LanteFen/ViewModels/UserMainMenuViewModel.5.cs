@@ -783,7 +783,7 @@ namespace LanteFen.ViewModels
 				// Zooming back in happens only when a saved zoom amount exists; otherwise the
 				// overview stays.
 				if (UserModel.CanGetCurrentCameraZoomAmount ()) {
-					GameObject.FindGameObjectWithTag ("CameraPivot").GetComponent<CameraController> ().minZoomAmount = (EvdaFen.SystemInfo.SystemMemorySize > 512 ? _lowEndDeviceMinZoomAmount : _defaultMinZoomAmount);
+					GameObject.FindGameObjectWithTag ("CameraPivot").GetComponent<CameraController> ().minZoomAmount = (EvdaFen.SystemInfo.SystemMemorySize <= 512 ? _lowEndDeviceMinZoomAmount : _defaultMinZoomAmount);
 					GameObject.FindGameObjectWithTag ("CameraPivot").GetComponent<CameraController> ().ZoomAmount = UserModel.GetCurrentCameraZoomAmount ();
 					if (_previousCameraPosition != Vector3.zero) {
 						GameObject.FindGameObjectWithTag ("CameraPivot").GetComponent<CameraController> ().FlyTo (_previousCameraPosition, 0);
