@@ -540,11 +540,9 @@ namespace LanteFen.ViewModels
 					}
 					else
 					{
-						// Incrementing the outer counter undoes the decrement of the next outer
-						// pass, so a failed spawn retries this same land; maxCount ends the
-						// retries after four failures in a row.
-						landSpaceListCount++;//defend when land cannot spawn.
-						maxCount++;
+						// A failed spawn moves on to the next point of this same land; maxCount
+						// ends the retries after four failures in a row.
+						maxCount++;//defend when land cannot spawn.
 					}
 				}
 			}
