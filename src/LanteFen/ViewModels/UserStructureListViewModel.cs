@@ -42,7 +42,9 @@ namespace LanteFen.ViewModels
 	  get {
 		return _selectionChangedCommand ??
 		  (_selectionChangedCommand = new MvxCommand<UserStructureViewModel>(item => {
-			UnityEngine.Debug.Log(item.UserStructure.UserStructureId);
+			if (item != null && item.UserStructure != null) {
+			  UnityEngine.Debug.Log(item.UserStructure.UserStructureId);
+			}
 		  }));
 	  }
 	}
