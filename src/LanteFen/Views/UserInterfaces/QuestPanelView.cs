@@ -61,6 +61,8 @@ namespace LanteFen.Views.UserInterfaces
             }
             else
             {
+                if(ViewModel.AnimatePanel)
+                    OnQuestList_EndAsyncPaging(this, null);
                 OnQuestList_ProgressCompleted(this, null);
             }
             set.Apply();
