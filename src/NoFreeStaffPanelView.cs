@@ -207,7 +207,10 @@ public partial class NoFreeStaffPanelView : BaseViewController, IMvxModalUnityVi
         bindingSet.Apply();
 
         //check buttons setting
-        _uiicons[1].gameObject.SetActive(ViewModel.ShowQuestButton);
+        if (_uiicons.Count > 1)
+        {
+            _uiicons[1].gameObject.SetActive(ViewModel.ShowQuestButton);
+        }
         _buttons[1].gameObject.SetActive(ViewModel.ShowQuestButton);
     }
 
