@@ -39,6 +39,8 @@ public class OrderBoardElementView : BaseCollectionViewCell
     public InteractionRequestTrigger DisplayCollectCoinTrigger = new InteractionRequestTrigger();
 
     private float _tweenSpeed = 0.1f;
+    private bool _countDownStarted;
+    private bool _countDownPaused;
 
     #endregion
 
@@ -98,6 +100,7 @@ public class OrderBoardElementView : BaseCollectionViewCell
             if (TimeLimitLabel != null)
             {
                 StartCoroutine(CountDownTimer());
+                _countDownStarted = true;
             }
 
             #region Adjust the depth defend on stack panel depth
@@ -131,12 +134,22 @@ public class OrderBoardElementView : BaseCollectionViewCell
     }
 
     /// <summary>
-    /// Stops CountDownTimer along with any other coroutines; note that Awake starts the countdown
-    /// only once, so it does not come back after the card is re-enabled.
+    /// Stops CountDownTimer along with any other coroutines; OnEnable restarts the countdown
+    /// when the card is re-enabled.
     /// </summary>
     void OnDisable()
     {
         StopAllCoroutines();
+        _countDownPaused = _countDownStarted;
+    }
+
+    void OnEnable()
+    {
+        if (_countDownPaused)
+        {
+            _countDownPaused = false;
+            StartCoroutine(CountDownTimer());
+        }
     }
 
     /// <summary>
