@@ -81,6 +81,7 @@ public class QuestTaskIconElementView : BaseCollectionViewCell
             NGUITools.SetActive(gameObject, false);
             return;
         }
+        NGUITools.SetActive(gameObject, true);
         // Devices reporting 512 or less memory size load the FirstStructureRating icon instead, so
         // FirstStructureRating must be set whenever StructureRating is.
         if (SetDisplayReturnVisible(StructureContainer.gameObject, !ReferenceEquals(data.StructureRating, null)))
