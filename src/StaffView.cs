@@ -64,8 +64,8 @@ public class StaffView: CharacterView
 	private void OnStaffStopAnimation(StaffStopAnimationMessage message)
 	{
 		// Every staff view receives this message, so only the matching character reacts; this
-		// check compares CharacterId, while the job and interact checks compare UserCharacterId.
-		if (ViewModel.UserCharacter.CharacterId == message.StaffUserCharacterId)
+		// check compares UserCharacterId, as the job and interact checks do.
+		if (ViewModel.UserCharacter.UserCharacterId == message.StaffUserCharacterId)
 		{
 			StopAnimation();
 			PlayAnimation("Idle");
