@@ -522,6 +522,11 @@ public abstract class StructureView : BaseCollectionViewCell
 			// unassign editView
 			if (IsInEditMode || ViewModel.IsConstructing)
 			{
+				if (_editPanelEventListener != null) _editPanelEventListener.onClick -= OnEditPanelClick;
+				if (_okButtonEventListener != null) _okButtonEventListener.onClick -= OnOkButtonClick;
+				if (_cancelButtonEventListener != null) _cancelButtonEventListener.onClick -= OnCancelButtonClick;
+				if (_rotateButtonEventListener != null) _rotateButtonEventListener.onClick -= OnRotateButtonClick;
+				if (_removeButtonEventListener != null) _removeButtonEventListener.onClick -= OnRemoveButtonClick;
 				editView.gameObject.transform.parent = CollectionView.transform;
 				editView.gameObject.SetActive(false);
 			}
