@@ -43,7 +43,12 @@ public static class Texture2DExtensions
             }
         }
 
-        texture.SetPixels32(rotatedPixels.ToArray());
+        Color32[] resultPixels = rotatedPixels.ToArray();
+        if (rotation != Rotation.HalfCircle)
+        {
+            texture.Resize(texture.height, texture.width);
+        }
+        texture.SetPixels32(resultPixels);
         texture.Apply();
     }
 }
