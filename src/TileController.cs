@@ -120,6 +120,8 @@ public class TileController : MonoBehaviour
             Vector3 hitPoint = new Vector3();
             if (Physics.Raycast(ray, out hit, 1000, 1 << LayerMask.NameToLayer("Grid"))) {
                 hitPoint = hit.point;
+            } else {
+                break;
             }
             if (allowPainting) {
                 TileIndex hitTileIdx = MonoSingleton<TilePainter>.Instance.CurrentSystem.ClosestTileIndexFromWorld(hitPoint);
@@ -175,6 +177,8 @@ public class TileController : MonoBehaviour
                 Vector3 hitPoint = new Vector3();
                 if (Physics.Raycast(ray, out hit, 1000, 1 << LayerMask.NameToLayer("Grid"))) {
                     hitPoint = hit.point;
+                } else {
+                    return;
                 }
                 hitPoint.y = cachedTransform.position.y;
                 // This checks the position before the move below.
