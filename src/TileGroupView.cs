@@ -243,7 +243,7 @@ public class TileGroupView
 		// fog and unlock cost
 		var clouds = _childs.Where (x => x.tag == "Cloud").ToList ();
 		foreach (var cloud in clouds) {
-			cloud.gameObject.SetActive (false);
+			cloud.gameObject.SetActive (true);
 		}
 
 		var signs = _childs.Where (x => x.name == "Sign").ToList ();
