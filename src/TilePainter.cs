@@ -50,8 +50,8 @@ public class TilePainter : MonoSingleton<TilePainter>
 		_currentSystem.BeginBulkEdit();
 		foreach (var t in tileList)
 		{
-			_currentBrush = brushs[t.TileTypeId - 1];
-			_currentBrush.Paint(_currentSystem, t.Row, t.Column);
+			var brush = brushs[t.TileTypeId - 1];
+			brush.Paint(_currentSystem, t.Row, t.Column);
 			//Paint penalty to the graph
 			//The grass tile just contain the texture, but there is not a blocking wall (Astar,could spawn in the game, but can't enter )
 			if (t.TileTypeId == 1)
@@ -85,31 +85,32 @@ public class TilePainter : MonoSingleton<TilePainter>
 				{
 					// Array.IndexOf gives -1 for an unlisted brush; an empty cell keeps the
 					// default type.
-					userTile.TileTypeId = Array.IndexOf(brushs, _currentSystem.GetTile(index).brush);
+					userTile.TileTypeId = Array.IndexOf(brushs, _currentSystem.GetTile(index).brush) + 1;
 				}
 
 				// The undo entry holds the prior tile and is pushed before painting; it applies
-				// penalties with the opposite sign.
+				// the painted tile's penalty with the opposite sign.
+				int paintedTypeId = _currentTileTypeId;
 				UndoRedoManager.Instance.Push((t) =>
 				  {	//Undo method
-					var brush = brushs[t.TileTypeId];
+					var brush = t.TileTypeId > 0 ? brushs[t.TileTypeId - 1] : null;
 					if (brush != null)
 					{
 						brush.Paint(_currentSystem, t.Row, t.Column);
-						if (t.TileTypeId == 1)
-						{
-							GraphUpdate(t.Row, t.Column, 20000);
-						}
-						else
-						{
-							GraphUpdate(t.Row, t.Column, -20000);
-						}
-						AstarPath.active.FlushGraphUpdates();
 					}
 					else
 					{
 						_currentSystem.EraseTile(t.Row, t.Column);
 					}
+					if (paintedTypeId == 1)
+					{
+						GraphUpdate(t.Row, t.Column, 20000);
+					}
+					else
+					{
+						GraphUpdate(t.Row, t.Column, -20000);
+					}
+					AstarPath.active.FlushGraphUpdates();
 					_currentSystem.RefreshSurroundingTiles(t.Row, t.Column);
 
 				}, userTile, "PaintTile");
