@@ -57,8 +57,16 @@ public class UnitOffScreenIndicator : MonoBehaviour {
 						// Viewport x/y are mirrored for points behind the camera, so they are
 						// flipped back to keep the icon on the side the target really lies.
 						if (up < 0f) {
-								relativePositionOnCamera.y = -1f * relativePositionOnCamera.y;
-								relativePositionOnCamera.x = -1f * relativePositionOnCamera.x;
+								relativePositionOnCamera.y = 1f - relativePositionOnCamera.y;
+								relativePositionOnCamera.x = 1f - relativePositionOnCamera.x;
+								// A target behind the camera is never on screen, so its direction from the
+								// centre is pushed out to the viewport's edge.
+								Vector2 fromCentre = new Vector2 (relativePositionOnCamera.x - 0.5f, relativePositionOnCamera.y - 0.5f);
+								float reach = Mathf.Max (Mathf.Abs (fromCentre.x), Mathf.Abs (fromCentre.y));
+								if (reach > 0f && reach < 0.5f) {
+										relativePositionOnCamera.x = 0.5f + fromCentre.x * 0.5f / reach;
+										relativePositionOnCamera.y = 0.5f + fromCentre.y * 0.5f / reach;
+								}
 						}
 		
 						//ターゲットがカメラ内に映っているか否か
