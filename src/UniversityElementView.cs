@@ -65,6 +65,8 @@ public class UniversityElementView : BaseCollectionViewCell
 
 	void OnGoButtonClick(GameObject go)
 	{
+		if (!GoButton.enabled)
+			return;
 		ViewModel.GoCommand.Execute(null);
 	}
 
