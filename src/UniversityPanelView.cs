@@ -64,6 +64,11 @@ public class UniversityPanelView : BaseCollectionViewController, IMvxModalUnityV
 		}
 		else
 		{
+			if (ViewModel.AnimatePanel)
+			{
+				QuestContainer.transform.localPosition = new Vector3(0f, -0, 0f);
+				BlackBase.alpha = 0.5f;
+			}
 			OnQuestList_ProgressCompleted(this, null);
 		}
 		set.Apply();
