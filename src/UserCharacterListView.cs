@@ -215,6 +215,8 @@ public class UserCharacterListView : BaseCollectionViewController {
 		// The interaction panel starts hidden. For the "interact" action it is shown instead of
 		// the desire and order panels.
 		this.guestInfoView.InteractionPanel.gameObject.SetActive(false);
+		this.guestInfoView.DesirePanel.gameObject.SetActive(true);
+		this.guestInfoView.ItemOrderPanel.gameObject.SetActive(true);
 
 		if(this.ViewModel.Current.UserCharacter.ActionType == "interact"){
 			Debug.Log("Setting interaction info active");
