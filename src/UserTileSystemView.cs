@@ -147,7 +147,7 @@ public class UserTileSystemView : BaseViewController
 			var otherTileGroupViews =
 				List.ChildList
 				.Select (x => x.GetComponent<TileGroupView> ())
-				.Where (x => x != tileGroupView)
+				.Where (x => x != null && x != tileGroupView)
 				.Where (x => x.ViewModel.Selected && !x.ViewModel.Unlocking)
 				;
 			// Groups that are unlocking stay selected, and the tapped group is skipped so it keeps
