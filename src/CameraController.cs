@@ -277,7 +277,7 @@ public class CameraController : MonoBehaviour
 		DefaultPos = cameras[0].transform.localPosition;
 		DefaultFov = cameras[0].fieldOfView;
 		// Reciprocal of sin(pitch). A pitch of 30 degrees gives 2. A pitch of 0 divides by zero.
-		DefaultPitchAdjust = 1f / Mathf.Sin(cameras[0].transform.localEulerAngles.x * ((float)Math.PI / 180f));
+		DefaultPitchAdjust = 1f / Mathf.Sin(cameras[0].transform.localEulerAngles.x * Mathf.Deg2Rad);
 		ZoomAmount = startZoomAmount;
 		RotateAmount = startRotateAmount;
 	}
@@ -351,29 +351,29 @@ public class CameraController : MonoBehaviour
 		dragGesture = gesture;
 		Paning = true;
 		// Edge panning only happens while a selected object is being dragged and edgePaning is on.
-		if (!(gesture.Selection != null) || !EdgePaning)
+		if (gesture.Selection == null || !EdgePaning)
 		{
 			return;
 		}
-		Vector3 vector = Camera.main.ScreenToViewportPoint(new Vector3(gesture.Position.x, gesture.Position.y, 0f));
+		Vector3 viewportPoint = Camera.main.ScreenToViewportPoint(new Vector3(gesture.Position.x, gesture.Position.y, 0f));
 		// Skip unless the finger is within the outer 20% of the viewport on any side; the middle
 		// 60% by 60% region never edge-pans.
-		if (!(vector.x >= 0.8f) && !(vector.x <= 0.2f) && !(vector.y >= 0.8f) && !(vector.y <= 0.2f))
+		if (!(viewportPoint.x >= 0.8f) && !(viewportPoint.x <= 0.2f) && !(viewportPoint.y >= 0.8f) && !(viewportPoint.y <= 0.2f))
 		{
 			return;
 		}
-		GestureForwardEvents component = gesture.Selection.GetComponent<GestureForwardEvents>();
+		GestureForwardEvents forwardEvents = gesture.Selection.GetComponent<GestureForwardEvents>();
 		// This path runs only when normal drag panning is off, so dragging an object and panning
 		// the view don't both happen. The step grows with the finger's distance from the screen
 		// centre.
-		if (!AllowPaning && component != null && component.onFingerDrag)
+		if (!AllowPaning && forwardEvents != null && forwardEvents.onFingerDrag)
 		{
-			Vector2 vector2 = sensitivity * 0.05f * FingerGestures.PixelDistanceScale * new Vector2(gesture.Position.x - (float)Screen.width * 0.5f, gesture.Position.y - (float)Screen.height * 0.5f);
-			vector2 *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y);
-			Vector3 vector3 = vector2.x * _cachedTransform.right + vector2.y * _cachedTransform.forward;
+			Vector2 panStep = sensitivity * 0.05f * FingerGestures.PixelDistanceScale * new Vector2(gesture.Position.x - Screen.width * 0.5f, gesture.Position.y - Screen.height * 0.5f);
+			panStep *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y);
+			Vector3 worldStep = panStep.x * _cachedTransform.right + panStep.y * _cachedTransform.forward;
 			// The sign is opposite to Update's drag pan: the view moves toward the finger, not
 			// away from it.
-			idealPos += vector3;
+			idealPos += worldStep;
 		}
 	}
 
@@ -383,15 +383,15 @@ public class CameraController : MonoBehaviour
 	/// </summary>
 	private bool ShouldProcessTouch(int fingerIndex, Vector2 position)
 	{
-		Ray ray = _uiCamera.ScreenPointToRay(position);
-		Ray ray2 = _overlayCamera.ScreenPointToRay(position);
-		RaycastHit hitInfo;
-		Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 1 << LayerMask.NameToLayer("UI"));
-		RaycastHit hitInfo2;
-		Physics.Raycast(ray2, out hitInfo2, float.PositiveInfinity, (1 << LayerMask.NameToLayer("Overlay")) | (1 << LayerMask.NameToLayer("EditableOverlay")));
-		int num = ((hitInfo.collider != null) ? 1 : 0);
-		int num2 = ((_overlayCamera.enabled && hitInfo2.collider != null) ? 1 : 0);
-		return num == 0 && num2 == 0;
+		Ray uiRay = _uiCamera.ScreenPointToRay(position);
+		Ray overlayRay = _overlayCamera.ScreenPointToRay(position);
+		RaycastHit uiHit;
+		Physics.Raycast(uiRay, out uiHit, float.PositiveInfinity, 1 << LayerMask.NameToLayer("UI"));
+		RaycastHit overlayHit;
+		Physics.Raycast(overlayRay, out overlayHit, float.PositiveInfinity, (1 << LayerMask.NameToLayer("Overlay")) | (1 << LayerMask.NameToLayer("EditableOverlay")));
+		bool touchesUI = uiHit.collider != null;
+		bool touchesOverlay = _overlayCamera.enabled && overlayHit.collider != null;
+		return !touchesUI && !touchesOverlay;
 	}
 
 	private void Start()
@@ -427,28 +427,28 @@ public class CameraController : MonoBehaviour
 			{
 				// Drag pixels are scaled by the camera's height-derived distance, so a swipe
 				// covers a similar share of the screen at any height.
-				Vector2 vector = sensitivity * FingerGestures.PixelDistanceScale * dragGesture.DeltaMove;
-				vector *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y);
-				Vector3 vector2 = vector.x * _cachedTransform.right + vector.y * _cachedTransform.forward;
+				Vector2 dragStep = sensitivity * FingerGestures.PixelDistanceScale * dragGesture.DeltaMove;
+				dragStep *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y);
+				Vector3 worldStep = dragStep.x * _cachedTransform.right + dragStep.y * _cachedTransform.forward;
 				// Subtracted so the ground follows the finger.
-				idealPos -= vector2;
+				idealPos -= worldStep;
 				if (this.OnPan != null)
 				{
-					this.OnPan(this, vector2);
+					this.OnPan(this, worldStep);
 				}
 			}
 			else if (lastDragGesture != null)
 			{
-				Vector2 vector3 = sensitivity * FingerGestures.PixelDistanceScale * lastDragGesture.DeltaMove;
+				Vector2 lastDragStep = sensitivity * FingerGestures.PixelDistanceScale * lastDragGesture.DeltaMove;
 				// The release step is dragEndDistanceMultiplier times larger (3 by default) to
 				// give a small fling, and lastDragGesture is cleared so it applies once.
-				vector3 *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y) * dragEndDistanceMultiplier;
+				lastDragStep *= Distance(Camera.main.fieldOfView, Camera.main.transform.position.y) * dragEndDistanceMultiplier;
 				lastDragGesture = null;
-				Vector3 vector4 = vector3.x * _cachedTransform.right + vector3.y * _cachedTransform.forward;
-				idealPos -= vector4;
+				Vector3 lastWorldStep = lastDragStep.x * _cachedTransform.right + lastDragStep.y * _cachedTransform.forward;
+				idealPos -= lastWorldStep;
 				if (this.OnPan != null)
 				{
-					this.OnPan(this, vector4);
+					this.OnPan(this, lastWorldStep);
 				}
 			}
 		}
@@ -543,9 +543,9 @@ public class CameraController : MonoBehaviour
 	/// </summary>
 	public void TeleportTo(Vector3 worldPos, float viewOffsetY = 0f)
 	{
-		Vector3 vector = Camera.main.WorldToViewportPoint(worldPos);
-		vector.y += viewOffsetY;
-		Vector3 p = Camera.main.ViewportToWorldPoint(vector);
+		Vector3 viewportPoint = Camera.main.WorldToViewportPoint(worldPos);
+		viewportPoint.y += viewOffsetY;
+		Vector3 p = Camera.main.ViewportToWorldPoint(viewportPoint);
 		_cachedTransform.position = (idealPos = ConstrainToPanningPlane(p));
 	}
 
@@ -554,9 +554,9 @@ public class CameraController : MonoBehaviour
 	/// </summary>
 	public void FlyTo(Vector3 worldPos, float viewOffsetY = 0f)
 	{
-		Vector3 vector = Camera.main.WorldToViewportPoint(worldPos);
-		vector.y += viewOffsetY;
-		Vector3 p = Camera.main.ViewportToWorldPoint(vector);
+		Vector3 viewportPoint = Camera.main.WorldToViewportPoint(worldPos);
+		viewportPoint.y += viewOffsetY;
+		Vector3 p = Camera.main.ViewportToWorldPoint(viewportPoint);
 		idealPos = ConstrainToPanningPlane(p);
 	}
 
