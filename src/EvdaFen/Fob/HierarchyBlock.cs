@@ -31,8 +31,8 @@ namespace EvdaFen.Fob
     }
     private void DeserializeHierarchyNode(BinaryReader reader, HierarchyNode parent)
     {
-      int key = (int)reader.ReadUInt16();
-      int num = (int)reader.ReadUInt16();
+      int key = reader.ReadUInt16();
+      int childCount = reader.ReadUInt16();
       HierarchyNode node;
       // A repeated id reuses the first node, so one node can gain several parents, and its stored
       // childCount stays the first value read even though this loop uses the current one.
@@ -41,7 +41,7 @@ namespace EvdaFen.Fob
         node = (resourceNodeMap[key] = new HierarchyNode
         {
           resID = key,
-          childCount = num
+          childCount = childCount
         });
       }
       if (parent != null)
@@ -56,7 +56,7 @@ namespace EvdaFen.Fob
       }
       // Children follow their parent depth-first in the stream, so each recursive call must
       // consume a whole subtree before the next sibling is read.
-      for (int i = 0; i < num; i++)
+      for (int i = 0; i < childCount; i++)
       {
         DeserializeHierarchyNode(reader, node);
       }
