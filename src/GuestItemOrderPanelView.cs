@@ -104,7 +104,7 @@ public class GuestItemOrderPanelView : BaseCollectionViewController, IMvxModalUn
 		GameObject.FindGameObjectWithTag("OverlayCamera").GetComponent<Camera>().enabled = false;
 		guestItemOrderPanelViewModel.Bind<UnityEngine.GameObject>(this.PopupGlow.gameObject).To("CanComplete || HasCraftMaterial");
 		guestItemOrderPanelViewModel.Bind<UISprite>(this.PopupBackground).To("If(CanComplete, 'ui_bubble03', 'ui_bubble01')");
-		bool flag = false;
+		bool revealNow = false;
 		if (this.ViewModel.NeedToCraft)
 		{
 			MvxCollectionViewSource mvxCollectionViewSource = new MvxCollectionViewSource(this.ItemRequirementList);
@@ -113,13 +113,13 @@ public class GuestItemOrderPanelView : BaseCollectionViewController, IMvxModalUn
 			// An empty list builds no items, so the completion event would not be raised for it.
 			if (this.ViewModel.ItemList.Count == 0)
 			{
-				flag = true;
+				revealNow = true;
 			}
 			this.ItemRequirementList.ProgressCompleted += new ProgressChangedEventHandler(this.OnItemListCompleted);
 		}
 		else
 		{
-			flag = true;
+			revealNow = true;
 		}
 		guestItemOrderPanelViewModel.Apply();
 		// The panel starts transparent and fades in over 0.2s after a 0.2s delay.
@@ -133,7 +133,7 @@ public class GuestItemOrderPanelView : BaseCollectionViewController, IMvxModalUn
 		}
 		// With nothing to craft, or an empty requirement list, no ProgressCompleted event is
 		// expected, so the reveal has to be started by hand.
-		if (flag)
+		if (revealNow)
 		{
 			this.OnItemListCompleted(this, null);
 		}

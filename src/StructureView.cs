@@ -843,13 +843,13 @@ public abstract class StructureView : BaseCollectionViewCell
 		// Middle screen raycast
 		Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f));
 		RaycastHit hit;
-		Vector3 vector3 = new Vector3();
+		Vector3 gridPoint = new Vector3();
 		if (Physics.Raycast(ray, out hit, 1000f, 1 << LayerMask.NameToLayer("Grid")))
 		{
-			vector3 = hit.point;
+			gridPoint = hit.point;
 		}
 
-		Vector3 hitPosition = new Vector3(vector3.x, 0, vector3.z);
+		Vector3 hitPosition = new Vector3(gridPoint.x, 0, gridPoint.z);
 		return hitPosition;
 	}
 

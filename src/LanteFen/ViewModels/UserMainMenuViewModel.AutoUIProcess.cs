@@ -129,14 +129,14 @@ namespace LanteFen.ViewModels {
 
 						StructureRating structureRating = this.UserModel.GetStructureRating(structure.StructureId, 2);
 						if (UserModel.UserData.UserLevel >= structureRating.UnlockLevel && UserModel.IsUserTutorialFinished(TutorialId.FactoryCrafting)) {
-							bool flag = true;
+							bool itemUnlocked = true;
 							// Blocks opening the factory panel for an item that is above the
 							// user's level.
 							if (this.CurrentSearchHintItem != null && this._currentSearchHintItem.UnlockLevel > UserModel.UserData.UserLevel) {
-								flag = false;
+								itemUnlocked = false;
 							}
 
-							if (flag) {
+							if (itemUnlocked) {
 								// Does not stack a factory panel on another open panel. The hint
 								// panel also stays open in this case, because the early return
 								// skips the close below.
