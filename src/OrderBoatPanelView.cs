@@ -221,7 +221,7 @@ public class OrderBoatPanelView : BaseCollectionViewController, IMvxModalUnityVi
         UpdateRewardPanel("[gem]", ViewModel.RewardList[2], RewardGemContainer);
     }
 
-    private void UpdateRewardPanel(string iconStr, int num, Transform container)
+    private void UpdateRewardPanel(string iconStr, int amount, Transform container)
     {
         if (container == null)
             return;
@@ -232,10 +232,10 @@ public class OrderBoatPanelView : BaseCollectionViewController, IMvxModalUnityVi
             return;
         
         // Zero or negative amounts clear the label, so that reward line shows nothing.
-        if (num > 0)
+        if (amount > 0)
         {
             if (label != null)
-                label.text = string.Format("{0} {1}", iconStr, num);
+                label.text = string.Format("{0} {1}", iconStr, amount);
 
             label.alpha = 0.01f;
         }

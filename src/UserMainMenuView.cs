@@ -603,10 +603,10 @@ public class UserMainMenuView : BaseCollectionViewController
 	{
 		// The event args are cast to the extended type to read the old value. Only gains or no
 		// change animate the icon; a loss is silent.
-		PropertyChangedExtendedEventArgs<int> obj = (PropertyChangedExtendedEventArgs<int>)(object)e;
-		int oldValue = obj.OldValue;
-		int num = obj.NewValue - oldValue;
-		if (num >= 0)
+		PropertyChangedExtendedEventArgs<int> change = (PropertyChangedExtendedEventArgs<int>)e;
+		int oldValue = change.OldValue;
+		int gain = change.NewValue - oldValue;
+		if (gain >= 0)
 		{
 			TweenScale tweenScale = TweenScale.Begin(CoinIcon.gameObject, 0.1f, new Vector3(1.15f, 1.15f, 1f));
 			EventDelegate.Set(tweenScale.onFinished, delegate
@@ -624,10 +624,10 @@ public class UserMainMenuView : BaseCollectionViewController
 
 	private void OnUserGemChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
 	{
-		PropertyChangedExtendedEventArgs<int> obj = (PropertyChangedExtendedEventArgs<int>)(object)e;
-		int oldValue = obj.OldValue;
-		int num = obj.NewValue - oldValue;
-		if (num >= 0)
+		PropertyChangedExtendedEventArgs<int> change = (PropertyChangedExtendedEventArgs<int>)e;
+		int oldValue = change.OldValue;
+		int gain = change.NewValue - oldValue;
+		if (gain >= 0)
 		{
 			TweenScale tweenScale = TweenScale.Begin(GemIcon.gameObject, 0.1f, new Vector3(1.15f, 1.15f, 1f));
 			EventDelegate.Set(tweenScale.onFinished, delegate
@@ -1248,7 +1248,7 @@ public class UserMainMenuView : BaseCollectionViewController
 
 	private void CheckShowStoryIntro()
 	{
-		float num = 0.5f;
+		float durationScale = 0.5f;
 		// Every intro element is reset to hidden or unfilled before the branch, so a replay starts
 		// from a blank postcard.
 		StoryIntroContainer.alpha = 0f;
@@ -1270,7 +1270,7 @@ public class UserMainMenuView : BaseCollectionViewController
 			ViewModel.UserModel.CheckUserTutorialUnlocked(TutorialId.StoryIntro);
 			StoryIntroContainer.gameObject.SetActive(value: true);
 			story = new Sequence();
-			story.Append(HOTween.To(StoryIntroContainer, 1.5f * num, new TweenParms().Prop("alpha", 1f)));
+			story.Append(HOTween.To(StoryIntroContainer, 1.5f * durationScale, new TweenParms().Prop("alpha", 1f)));
 			story.AppendInterval(0.5f);
 			story.Append(HOTween.To(PostCardFront, 0.5f, new TweenParms().Prop("alpha", 0f)));
 			story.AppendInterval(0.1f);
@@ -1286,8 +1286,8 @@ public class UserMainMenuView : BaseCollectionViewController
 			story.Append(HOTween.To(PostCardText2, 0.5f, new TweenParms().Prop("fillAmount", 1)));
 			story.Append(HOTween.To(PostCardText3, 0.5f, new TweenParms().Prop("fillAmount", 1)));
 			story.Append(HOTween.To(PostCardText5, 0.5f, new TweenParms().Prop("fillAmount", 1).Delay(0.5f)));
-			story.AppendInterval(1.5f * num);
-			story.Append(HOTween.To(StoryIntroContainer, 1.5f * num, new TweenParms().Prop("alpha", 0f)));
+			story.AppendInterval(1.5f * durationScale);
+			story.Append(HOTween.To(StoryIntroContainer, 1.5f * durationScale, new TweenParms().Prop("alpha", 0f)));
 			// When the intro ends, its assets are released and the StoryIntro tutorial is marked
 			// finished. The skip branch below does the same steps.
 			story.AppendCallback(delegate

@@ -294,7 +294,7 @@ namespace LanteFen.ViewModels
 			InitSDK();
 			
 			// zoom out more if it's ipad
-			if (((float)Screen.height / (float)Screen.width) > 0.7f)
+			if (((float)Screen.height / Screen.width) > 0.7f)
 			{
 				// ipad
 				GameObject.FindGameObjectWithTag("CameraPivot").GetComponent<CameraController>().minZoomAmount = -12f;
