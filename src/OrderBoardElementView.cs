@@ -123,10 +123,10 @@ public class OrderBoardElementView : BaseCollectionViewCell
             }
             if (panel != null)
             {
-                UIPanel[] array = base.GetComponentsInChildren<UIPanel>(true);
-                for (int i = 0; i < array.Length; i++)
+                UIPanel[] panels = base.GetComponentsInChildren<UIPanel>(true);
+                for (int i = 0; i < panels.Length; i++)
                 {
-                    array[i].depth += panel.depth;
+                    panels[i].depth += panel.depth;
                 }
             }
             #endregion
