@@ -335,10 +335,7 @@ public abstract class CharacterView : BaseCollectionViewCell
         _blob.transform.position = characterArt.position;
         
 		overlayCamera.enabled = true;
-		characterArt.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
-		foreach(Renderer r in characterContainer.GetComponentsInChildren<Renderer>()) {
-			r.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
-		}
+		RestoreArtLayer();
 	}
 	
 	void EndEdit()
@@ -360,9 +357,17 @@ public abstract class CharacterView : BaseCollectionViewCell
 		
 		this.overlayCamera.cullingMask = 1 << LayerMask.NameToLayer("Overlay");
 		this.overlayCamera.GetComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("Overlay");
-		characterArt.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
+		RestoreArtLayer();
+	}
+	
+	// Puts the art and every renderer under it back on the character's own layer after an edit, as
+	// at load: "ImoCharacter" for an imo character, "Character" for every other type.
+	void RestoreArtLayer()
+	{
+		int layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
+		characterArt.gameObject.layer = layer;
 		foreach(Renderer r in characterContainer.GetComponentsInChildren<Renderer>()) {
-			r.gameObject.layer = LayerMask.NameToLayer(ViewModel.Character.CharacterType != "imo_character" ? "Character" : "ImoCharacter");
+			r.gameObject.layer = layer;
 		}
 	}
 	
