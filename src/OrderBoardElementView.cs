@@ -40,7 +40,6 @@ public class OrderBoardElementView : BaseCollectionViewCell
 
     private float _tweenSpeed = 0.1f;
     private bool _countDownStarted;
-    private bool _countDownPaused;
 
     #endregion
 
@@ -140,14 +139,12 @@ public class OrderBoardElementView : BaseCollectionViewCell
     void OnDisable()
     {
         StopAllCoroutines();
-        _countDownPaused = _countDownStarted;
     }
 
     void OnEnable()
     {
-        if (_countDownPaused)
+        if (_countDownStarted)
         {
-            _countDownPaused = false;
             StartCoroutine(CountDownTimer());
         }
     }
