@@ -65,12 +65,16 @@ namespace Tests.Views
 				Assert.Equal("event", jacuzzi.ProcessType);
 
 				// The boat's guests order an item at the Cafe by the level's chance (three in five at
-				// the top level, where a boat brings four) and wait there, their stay held, until the
-				// order button serves it from storage; the one asking for a chat orders nothing and is
-				// left waiting.
-				UserCharacter guest = null;
-				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 600000));
+				// the top level, where a boat brings four; should none of them, the cheat build's spawn
+				// button brings guests until one does) and wait there, their stay held, until the order
+				// button serves it from storage; the one asking for a chat orders nothing and is left
+				// waiting.
+				Assert.True(Engine.RunUntil(() => user.UserCharacterList.Any(c => c.GuestInteractionId > 0), 100000));
 				Assert.Equal("none", user.UserCharacterList.First(c => c.GuestInteractionId > 0).DesireItemOrderState);
+				for (int i = 0; i < 20 && user.UserCharacterList.All(c => c.DesireItemOrderState != "present"); i++)
+					vm.CheatSpawnGuestCommand.Execute(null);
+				UserCharacter guest = null;
+				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 100000));
 				TouchTests.Click(Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
 				Harness house = Object.FindObjectsOfType(typeof(Harness)).Cast<Harness>().Single(h => h.UserStructureId == guest.ActionUserStructureId);
