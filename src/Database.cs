@@ -221,6 +221,7 @@ public class Database : SQLiteDatabaseManager
 
 			// Error - rollback transaction
 			Connection.Rollback();
+			throw;
 		}
 	}
 

@@ -110,11 +110,11 @@ namespace Tests.Data
 		public void UpgradeRollsBackEverythingWhenARuleFails()
 		{
 			// A player is saved but app.db has no storage capacity ratings, so the storage rule
-			// throws after the quantities were fixed.
+			// throws after the quantities were fixed, and the caller is told.
 			Save("user.db", new UserData { UserLevel = 3 });
 			Save("user.db", new UserItem { ItemId = 1, Quantity = -4 });
 
-			ConnectAndUpgrade();
+			Assert.ThrowsAny<Exception>(ConnectAndUpgrade);
 
 			var db = database.Connection;
 			Assert.False(db.IsInTransaction);
