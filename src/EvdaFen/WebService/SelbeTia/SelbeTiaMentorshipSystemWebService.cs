@@ -11,7 +11,7 @@ namespace EvdaFen.WebService.SelbeTia
 		/// Initializes a new instance of the SelbeTiaMentorshipSystemWebService class
 		/// </summary>
 		public SelbeTiaMentorshipSystemWebService()
-			: base("EvdaFen_SelbeTia_SelbeTiaMentorship", "mentorship_id,mentor_id,mentor_id,status", "findGetFriendList:user_id;actionAddFriend:user_id,user_input;actionAcceptFriend:userA_id,userB_id;actionDeclineFriend:userA_id,userB_id;actionAddFriendByFacebook:user_id,facebook_id;actionRemoveFriend:userA_id,userB_id")
+			: base("EvdaFen_SelbeTia_SelbeTiaMentorship", "mentorship_id,mentor_id,mentee_id,status", "findGetFriendList:user_id;actionAddFriend:user_id,user_input;actionAcceptFriend:userA_id,userB_id;actionDeclineFriend:userA_id,userB_id;actionAddFriendByFacebook:user_id,facebook_id;actionRemoveFriend:userA_id,userB_id")
 		{
 		}
 
