@@ -206,11 +206,9 @@ namespace LanteFen.ViewModels
 
         public void OnUserStructureRemoved(object sender, UserStructureRemovedEventArgs e)
         {
-            // The flag is set before the id check, so a removal event for any structure blocks
-            // later removal requests from this view model.
-            StructureRemoved = true;
             if (this.UserStructure.UserStructureId != e.UserStructureId)
                 return;
+            StructureRemoved = true;
 
             this.IsRemoving = false;
 
