@@ -1769,7 +1769,7 @@ namespace LanteFen.ViewModels
 						{ 
 							GemAmount = RushGem - UserModel.UserData.UserGem,
 							StructureId = Structure.StructureId,
-							Rating = ProcessType == StructureProcess.Build ? UserStructure.Rating : NextStructureRating.Rating,
+							Rating = ProcessType != StructureProcess.Upgrade ? UserStructure.Rating : NextStructureRating.Rating,
 							ActionType = actionType,
 							SelectedProductType = "gem",
 							UpdateUIProcess = false
