@@ -152,6 +152,16 @@ public class OrderBoatPanelView : BaseCollectionViewController, IMvxModalUnityVi
         StopAllCoroutines();
     }
 
+    protected void OnEnable()
+    {
+        // A return trip cut off by OnDisable runs again from its start, so the reward panel shows
+        // and the trip's end is reached.
+        if (_scrollBackgroundMovementType == ScrollBackgroundMovementType.Right)
+        {
+            StartCoroutine(_BoatHeadBackPier());
+        }
+    }
+
     #endregion
 
     #region Logic
