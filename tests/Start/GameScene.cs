@@ -41,7 +41,7 @@ namespace Tests.Start
 			}
 		}
 
-		public void Run(Action body)
+		public void Run(Action body, int timeoutMilliseconds = 180000)
 		{
 			StartTests.OnMainThread(() =>
 			{
@@ -71,19 +71,19 @@ namespace Tests.Start
 					MvxSingleton.ClearAllSingletons();
 					Harness.InstanceList.Clear();
 				}
-			}, 180000);
+			}, timeoutMilliseconds);
 		}
 
 		/// <summary>
 		/// Runs the start to the main menu of a new player's save and hands the menu's view on.
 		/// </summary>
-		public void RunToMainMenu(Action<UserMainMenuView> body)
+		public void RunToMainMenu(Action<UserMainMenuView> body, int timeoutMilliseconds = 180000)
 		{
 			Run(() =>
 			{
 				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserMainMenuView>() != null, 2000));
 				body(UnityEngine.Object.FindObjectOfType<UserMainMenuView>());
-			});
+			}, timeoutMilliseconds);
 		}
 	}
 }

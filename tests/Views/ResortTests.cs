@@ -17,7 +17,7 @@ namespace Tests.Views
 	{
 		// Runs the menu with the tutorial skipped and the cheat build's buttons shown; frames need
 		// not take real time.
-		static void Play(System.Action<UserMainMenuViewModel, UserModel> body)
+		static void Play(System.Action<UserMainMenuViewModel, UserModel> body, int timeoutMilliseconds = 180000)
 		{
 			using (var scene = new GameScene())
 				scene.RunToMainMenu(menu =>
@@ -26,7 +26,7 @@ namespace Tests.Views
 					menu.ViewModel.SkipTutorialCommand.Execute(null);
 					Engine.Paced = false;
 					body(menu.ViewModel, menu.ViewModel.UserModel);
-				});
+				}, timeoutMilliseconds);
 		}
 
 		// Builds the structure of that name from the build panel's list of its type and rushes it.
@@ -55,26 +55,28 @@ namespace Tests.Views
 			{
 				vm.LevelMaxCommand.Execute(null);
 				vm.AddAllItemCommand.Execute(null);
-				// A house for the guests, finished with a tap once rushed; the Jacuzzi takes guests
-				// while its event, started from the panel a tap on it opens, runs.
+				// A house for the guests and an Ice Cream Parlor beside the Cafe, so that each order is
+				// made where it can be ordered, finished with a tap once rushed.
 				Build(vm, "house", "Beach Hut").StructureClickCommand.Execute(null);
+				Build(vm, "factory", "Ice Cream Parlor").StructureClickCommand.Execute(null);
+				// The Jacuzzi takes guests while its event runs; a tap on it opens the panel that starts
+				// it, once a guest waits with its order.
 				UserStructure jacuzzi = user.UserStructureList.Single(x => x.StructureId == 5);
 				FingerGestures.Tap(TouchTests.ScreenPointOf(jacuzzi));
 				TouchTests.Lift();
-				TouchTests.Click(Object.FindObjectOfType<FacilityEventElementView>().ActiveButton);
-				Assert.Equal("event", jacuzzi.ProcessType);
+				FacilityEventElementView events = Object.FindObjectOfType<FacilityEventElementView>();
 
-				// The boat's guests order an item at the Cafe by the level's chance (three in five at
-				// the top level, where a boat brings four; should none of them, the cheat build's spawn
-				// button brings guests until one does) and wait there, their stay held, until the order
-				// button serves it from storage; the one asking for a chat orders nothing and is left
-				// waiting.
+				// The boat's guests order an item at one of the factories by the level's chance (three
+				// in five at the top level, where a boat brings four; should none of them, the next
+				// boat's guests may) and wait there, their stay held, until the order button serves it
+				// from storage; the one asking for a chat orders nothing and is left waiting. The cheat
+				// build's guests stay too short for all three.
 				Assert.True(Engine.RunUntil(() => user.UserCharacterList.Any(c => c.GuestInteractionId > 0), 100000));
 				Assert.Equal("none", user.UserCharacterList.First(c => c.GuestInteractionId > 0).DesireItemOrderState);
-				for (int i = 0; i < 20 && user.UserCharacterList.All(c => c.DesireItemOrderState != "present"); i++)
-					vm.CheatSpawnGuestCommand.Execute(null);
 				UserCharacter guest = null;
-				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 100000));
+				Assert.True(Engine.RunUntil(() => (guest = user.UserCharacterList.FirstOrDefault(c => c.ActionType == "order" && c.GuestInteractionId == 0)) != null, 300000));
+				TouchTests.Click(events.ActiveButton);
+				Assert.Equal("event", jacuzzi.ProcessType);
 				TouchTests.Click(Object.FindObjectsOfType(typeof(GuestView)).Cast<GuestView>().Single(x => x.ViewModel.UserCharacter == guest).ItemOrderButton);
 				Assert.True(Engine.RunUntil(() => guest.ActionType == "serving", 100000));
 				Harness house = Object.FindObjectsOfType(typeof(Harness)).Cast<Harness>().Single(h => h.UserStructureId == guest.ActionUserStructureId);
@@ -88,7 +90,7 @@ namespace Tests.Views
 				Assert.Equal(new[] { "served", "served", "served" }, new[] { guest.DesireHouseState, guest.DesireFacilityState, guest.DesireItemOrderState });
 				int coins = user.UserData.UserCoin;
 				Assert.True(Engine.RunUntil(() => user.UserData.UserCoin > coins, 100000));
-			});
+			}, 420000);
 		}
 
 		[Fact]
